@@ -1,0 +1,9 @@
+namespace MelvoRio.CantWaitToLearn.Character
+{
+    public enum CharacterType
+    {
+        Zombie,
+        Narrator,
+        Boss
+    }
+}

@@ -1,0 +1,16 @@
+using MelvoRio.CantWaitToLearn.Interface;
+using Zenject;
+
+namespace MelvoRio.CantWaitToLearn.ClassroomLogin
+{
+    public class ClassroomLoginInstaller: MonoInstaller
+    {
+        public override void InstallBindings()
+        {
+            // The controller is created at load. The view has no NonLazy, so it is resolved only
+            // when first injected.
+            Container.Bind<ClassroomLoginController>().FromNewComponentOnNewGameObject().AsSingle().NonLazy();
+            Container.Bind<ClassroomLoginView>().FromComponentInHierarchy(true).AsSingle();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MelvoRio.CantWaitToLearn.Exercise.Model
+{
+    public enum ExerciseType
+    {
+        OrderedExercise = 0
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using MelvoRio.CantWaitToLearn.Domain;
+using MelvoRio.CantWaitToLearn.Services.Analytics;
+using Object = UnityEngine.Object;
+
+namespace MelvoRio.CantWaitToLearn.Gameworld
+{
+    /// <summary>
+    /// Saved game world position: the current view's index and its id.
+    /// </summary>
+    [Serializable]
+    public class GameworldData
+    {
+        public int CurrentViewIndex;
+        public string CurrentViewId = "";
+    }
+}

@@ -1,0 +1,16 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using MelvoRio.CantWaitToLearn.Core.Models;
+
+namespace MelvoRio.CantWaitToLearn.Grades
+{
+	/// <summary>
+	/// Background and foreground layers for the grade named by GradeId.
+	/// </summary>
+	public class GradeBackgrounds
+	{
+		public string GradeId { get; set; }
+		public List<Background> Backgrounds = new List<Background>();
+		public List<Background> Foregrounds = new List<Background>();
+	}
+}

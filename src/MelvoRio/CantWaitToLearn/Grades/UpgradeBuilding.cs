@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using MelvoRio.CantWaitToLearn.Core.Models;
+
+namespace MelvoRio.CantWaitToLearn.Grades
+{
+	/// <summary>
+	/// Links a building id to the ids of its major upgrades.
+	/// </summary>
+	public class UpgradeBuilding
+	{
+		public string BuildingId;
+		public List<string> MajorUpgradeReferences = new List<string>();
+	}
+}

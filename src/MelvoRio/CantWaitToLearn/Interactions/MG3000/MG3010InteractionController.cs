@@ -1,0 +1,14 @@
+using MelvoRio.CantWaitToLearn.Helper;
+using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
+using MelvoRio.CantWaitToLearn.Interactions.ReadingContent;
+using Zenject;
+
+namespace MelvoRio.CantWaitToLearn.Interactions.MG3000
+{
+    /// <summary>
+    /// Subtraction controller; all of its behaviour comes from the base class.
+    /// </summary>
+    public class MG3010InteractionController : WordProblemInteractionController
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using MelvoRio.CantWaitToLearn.Interactions.TypingInteraction;
+using MelvoRio.CantWaitToLearn.Utils;
+
+namespace MelvoRio.CantWaitToLearn.Interactions.RMG523
+{
+    /// <summary>
+    /// Typing game set up entirely by the shared launcher, and only its type and instruction are
+    /// set here.
+    /// </summary>
+    public class RMG523InteractionLauncher : NonTargetWordTypingInteractionLauncher<TypeNonTargetWordInteractionData>
+    {
+        public override string InteractionType => "MG523Interaction";
+        public override string InstructionId => MinigameInstructionHelper.RMG523_Introduction;
+    }
+}

@@ -1,0 +1,15 @@
+using MelvoRio.CantWaitToLearn.Interactions.TypingInteraction;
+using MelvoRio.CantWaitToLearn.Utils;
+
+namespace MelvoRio.CantWaitToLearn.Interactions.RMG525
+{
+    /// <summary>
+    /// Typing game set up entirely by the shared launcher, and only its type and instruction are
+    /// set here.
+    /// </summary>
+    public class RMG525InteractionLauncher : NonTargetWordTypingInteractionLauncher<TypeNonTargetWordInteractionData>
+    {
+        public override string InteractionType => "MG525Interaction";
+        public override string InstructionId => MinigameInstructionHelper.RMG525_Introduction;
+    }
+}

@@ -1,0 +1,11 @@
+namespace MelvoRio.CantWaitToLearn.NarrativeCutscene.Events
+{
+    public enum OnboardingEventState
+    {
+        /// <summary>
+        /// Started and Completed bracket one onboarding event.
+        /// </summary>
+        Started,
+        Completed
+    }
+}

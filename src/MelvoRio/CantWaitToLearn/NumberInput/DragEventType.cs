@@ -1,0 +1,9 @@
+namespace MelvoRio.CantWaitToLearn.NumberInput
+{
+    public enum DragEventType
+    {
+        OnBegin,
+        OnDrag,
+        OnEnd,
+    }
+}

@@ -1,0 +1,8 @@
+namespace MelvoRio.CantWaitToLearn.Onboarding
+{
+    public enum ShapeSize
+    {
+        Small,
+        Large,
+    }
+}

@@ -1,0 +1,9 @@
+using Cysharp.Threading.Tasks;
+
+namespace MelvoRio.CantWaitToLearn.Programme.Provider
+{
+    public interface IProgrammeResettableProvider
+    {
+        UniTask Reset();
+    }
+}

@@ -1,0 +1,8 @@
+namespace MelvoRio.CantWaitToLearn.Service.Base
+{
+    public enum ModalType
+    {
+        None,
+        TestModal
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelvoRio.CantWaitToLearn.Service.Base
+{
+    public enum NavigationMenuStyle
+    {
+        /// <summary>
+        /// Only None exists.
+        /// </summary>
+        None,
+    }
+}

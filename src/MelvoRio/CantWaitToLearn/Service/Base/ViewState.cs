@@ -1,0 +1,9 @@
+namespace MelvoRio.CantWaitToLearn.Service.Base
+{
+    public enum ViewState
+    {
+        Unknown,
+        Active,
+        Inactive
+    }
+}

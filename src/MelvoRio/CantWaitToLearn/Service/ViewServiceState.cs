@@ -1,0 +1,7 @@
+namespace MelvoRio.CantWaitToLearn.Service
+{
+    public enum ViewServiceState
+    {
+        View, Modal
+    }
+}

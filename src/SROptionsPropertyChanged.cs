@@ -1,0 +1,4 @@
+/// <summary>
+/// propertyName is a plain string and is not checked against real members.
+/// </summary>
+public delegate void SROptionsPropertyChanged(object sender, string propertyName);
