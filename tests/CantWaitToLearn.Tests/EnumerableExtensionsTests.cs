@@ -11,8 +11,8 @@ namespace CantWaitToLearn.Tests
         public void DistinctByKeepsFirstOfEachKeyInOrder()
         {
             var words = new[] { "apple", "avocado", "banana", "blueberry", "cherry" };
-            Assert.Equal(new[] { "apple", "banana", "cherry" }, words.DistinctBy(w => w[0]).ToArray());
-            Assert.Null(((IEnumerable<string>)null).DistinctBy(w => w.Length));
+            Assert.Equal(new[] { "apple", "banana", "cherry" }, IEnumerableDistinctBy.DistinctBy(words, w => w[0]).ToArray());
+            Assert.Null(IEnumerableDistinctBy.DistinctBy((IEnumerable<string>)null, w => w.Length));
         }
     }
 }
