@@ -39,6 +39,11 @@ namespace Syvovo.Events
 		/// </summary>
 		public T Cast<T>() where T : AbstractEvent => this as T;
 
+		/// <summary>
+		/// A copy of the event; events with fields that must not be shared override it.
+		/// </summary>
+		public virtual AbstractEvent Clone() => (AbstractEvent)MemberwiseClone();
+
     }
 
 	/// <summary>

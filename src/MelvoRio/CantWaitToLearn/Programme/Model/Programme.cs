@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using MelvoRio.CantWaitToLearn.Content;
-using MelvoRio.CantWaitToLearn.RemoteConfiguration.CWTLRemoteConfig;
+using static MelvoRio.CantWaitToLearn.RemoteConfiguration.CWTLRemoteConfig;
 
 namespace MelvoRio.CantWaitToLearn.Programme.Model
 {

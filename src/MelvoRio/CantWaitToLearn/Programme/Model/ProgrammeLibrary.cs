@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using MelvoRio.CantWaitToLearn.RemoteConfiguration.CWTLRemoteConfig;
+using static MelvoRio.CantWaitToLearn.RemoteConfiguration.CWTLRemoteConfig;
 using UnityEngine;
 
 namespace MelvoRio.CantWaitToLearn.Programme.Model

@@ -1,7 +1,7 @@
 using System.Linq;
 using MelvoRio.CantWaitToLearn.Content;
 using MelvoRio.CantWaitToLearn.Programme.Model;
-using MelvoRio.CantWaitToLearn.RemoteConfiguration.CWTLRemoteConfig;
+using static MelvoRio.CantWaitToLearn.RemoteConfiguration.CWTLRemoteConfig;
 
 namespace MelvoRio.CantWaitToLearn.Programme.Util
 {

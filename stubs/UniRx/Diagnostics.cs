@@ -1,0 +1,7 @@
+// Stand-in for UniRx.Diagnostics: src imports the namespace but calls none of its members.
+namespace UniRx.Diagnostics
+{
+    public static class ObservableDebugExtensions
+    {
+    }
+}

@@ -1,0 +1,60 @@
+// Stand-in for UniRx's Subscribe overloads and AddTo (UniRx.ObservableExtensions, DisposableExtensions).
+using System;
+using System.Collections.Generic;
+using UniRx.Triggers;
+using UnityEngine;
+
+namespace UniRx
+{
+    /// <summary>
+    /// Files that also import System get System.Reactive's System.ObservableExtensions.Subscribe, which does the same.
+    /// The trailing optional parameter makes that one the better overload there, so the call is not ambiguous.
+    /// </summary>
+    public static class ObservableExtensions
+    {
+        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError = null, Action onCompleted = null, bool _ = false)
+            => source.Subscribe(System.Reactive.Observer.Create(onNext, onError ?? Rethrow, onCompleted ?? Nothing));
+
+        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted, bool _ = false)
+            => source.Subscribe(System.Reactive.Observer.Create(onNext, Rethrow, onCompleted));
+
+        private static void Rethrow(Exception error) => System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+
+        private static void Nothing()
+        {
+        }
+    }
+
+    public static class DisposableExtensions
+    {
+        public static T AddTo<T>(this T disposable, ICollection<IDisposable> container) where T : IDisposable
+        {
+            container.Add(disposable);
+            return disposable;
+        }
+
+        /// <summary>Disposed when the GameObject is destroyed (at once if it already is).</summary>
+        public static T AddTo<T>(this T disposable, GameObject gameObject) where T : IDisposable
+        {
+            if (gameObject == null)
+            {
+                disposable.Dispose();
+                return disposable;
+            }
+            var trigger = gameObject.GetComponent<ObservableDestroyTrigger>();
+            if (trigger == null) trigger = gameObject.AddComponent<ObservableDestroyTrigger>();
+            trigger.AddDisposableOnDestroy(disposable);
+            return disposable;
+        }
+
+        public static T AddTo<T>(this T disposable, Component component) where T : IDisposable
+        {
+            if (component == null)
+            {
+                disposable.Dispose();
+                return disposable;
+            }
+            return AddTo(disposable, component.gameObject);
+        }
+    }
+}

@@ -1,0 +1,66 @@
+// Stand-in for UniRx ReactiveProperty (UniRx): a value whose changes are pushed; subscribers get the current value first.
+using System;
+using System.Collections.Generic;
+using System.Reactive.Subjects;
+
+namespace UniRx
+{
+    public interface IReactiveProperty<T> : IObservable<T>
+    {
+        T Value { get; set; }
+    }
+
+    /// <summary>Only Value is public state, so Newtonsoft (de)serialises it as {"Value": ...}.</summary>
+    [Serializable]
+    public class ReactiveProperty<T> : IReactiveProperty<T>, IDisposable
+    {
+        private readonly BehaviorSubject<T> subject;
+        private T value;
+
+        public ReactiveProperty()
+            : this(default(T))
+        {
+        }
+
+        public ReactiveProperty(T initialValue)
+        {
+            value = initialValue;
+            subject = new BehaviorSubject<T>(initialValue);
+        }
+
+        public T Value
+        {
+            get => value;
+            set
+            {
+                if (EqualityComparer<T>.Default.Equals(this.value, value)) return;
+                SetValueAndForceNotify(value);
+            }
+        }
+
+        public void SetValueAndForceNotify(T value)
+        {
+            this.value = value;
+            if (!subject.IsDisposed) subject.OnNext(value);
+        }
+
+        public IDisposable Subscribe(IObserver<T> observer)
+        {
+            if (subject.IsDisposed)
+            {
+                observer.OnCompleted();
+                return Disposable.Empty;
+            }
+            return subject.Subscribe(observer);
+        }
+
+        public void Dispose()
+        {
+            if (subject.IsDisposed) return;
+            subject.OnCompleted();
+            subject.Dispose();
+        }
+
+        public override string ToString() => value == null ? "(null)" : value.ToString();
+    }
+}

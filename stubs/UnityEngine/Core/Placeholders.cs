@@ -1,0 +1,129 @@
+// Stand-in for what scenes and prefabs provide (UnityEngine): blank objects for serialized references the missing scene/prefab would have set.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Placeholders
+    {
+        /// <summary>How deep Fill goes into the components it creates.</summary>
+        public static int MaxDepth = 3;
+
+        /// <summary>Sets null serialized Object fields (public or [SerializeField]) of target to blank placeholders.</summary>
+        public static void Fill(object target)
+        {
+            if (target == null) return;
+            World.suppressLifecycle++;
+            var created = new List<GameObject>();
+            try
+            {
+                Fill(target, 0, created);
+            }
+            finally
+            {
+                World.suppressLifecycle--;
+            }
+            foreach (var go in created)
+                if (!go.isDestroyed) World.RefreshHierarchy(go);
+        }
+
+        /// <summary>One blank object of the type (a Component comes on a new GameObject of its own).</summary>
+        public static Object Make(Type type)
+        {
+            World.suppressLifecycle++;
+            var created = new List<GameObject>();
+            Object result;
+            try
+            {
+                result = Make(type, null, type.Name, 0, created);
+            }
+            finally
+            {
+                World.suppressLifecycle--;
+            }
+            foreach (var go in created)
+                if (!go.isDestroyed) World.RefreshHierarchy(go);
+            return result;
+        }
+
+        private static void Fill(object target, int depth, List<GameObject> created)
+        {
+            var parent = (target as Component)?.transform;
+            foreach (var f in SerializationRules.SerializedFields(target.GetType()))
+            {
+                if (!typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+                var current = f.GetValue(target) as Object;
+                if (current != null) continue;
+                var made = Make(f.FieldType, parent, FieldLabel(f), depth, created);
+                if (made != null) f.SetValue(target, made);
+            }
+        }
+
+        private static string FieldLabel(FieldInfo f)
+        {
+            var n = f.Name.TrimStart('_');
+            if (n.StartsWith("m_", StringComparison.Ordinal)) n = n.Substring(2);
+            return n.Length > 0 ? char.ToUpperInvariant(n[0]) + n.Substring(1) : f.FieldType.Name;
+        }
+
+        private static Object Make(Type type, Transform parent, string name, int depth, List<GameObject> created)
+        {
+            if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
+            {
+                if (type != typeof(Object) && type != typeof(Component)) return null;
+                type = typeof(GameObject);
+            }
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                var go = new GameObject(name, type == typeof(RectTransform) || (parent is RectTransform));
+                if (parent != null) go.transform.SetParent(parent, false);
+                else created.Add(go);
+                if (type == typeof(GameObject)) return go;
+                if (typeof(Transform).IsAssignableFrom(type)) return World.AddComponent(go, type, false);
+                var c = World.AddComponent(go, type, false);
+                if (c != null && depth < MaxDepth) Fill(c, depth + 1, created);
+                return c;
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                var so = ScriptableObject.CreateUnstarted(type);
+                so.name = name;
+                if (depth < MaxDepth) Fill(so, depth + 1, created);
+                World.StartScriptableObject(so);
+                return so;
+            }
+            try
+            {
+                var o = (Object)Activator.CreateInstance(type, true);
+                o.name = name;
+                return o;
+            }
+            catch (MissingMethodException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>A prefab-like asset: a GameObject outside every scene, not active in the hierarchy (clones are).</summary>
+        internal static GameObject MakeAsset(Type type, string name)
+        {
+            World.suppressLifecycle++;
+            try
+            {
+                var go = new GameObject(name, false);
+                World.MakeAsset(go);
+                if (type != typeof(GameObject) && !type.IsAbstract)
+                {
+                    var c = World.AddComponent(go, type, false);
+                    if (c != null && !(c is Transform)) Fill(c, 1, new List<GameObject>());
+                }
+                return go;
+            }
+            finally
+            {
+                World.suppressLifecycle--;
+            }
+        }
+    }
+}
