@@ -1,3 +1,4 @@
+using MelvoRio.CantWaitToLearn.Colors;
 using Zenject;
 
 public class ColorBankInstaller : MonoInstaller
@@ -7,5 +8,6 @@ public class ColorBankInstaller : MonoInstaller
         // Binds a new ColorBankConfig instance rather than a project asset, created at install
         // time because of NonLazy.
         Container.BindInterfacesAndSelfTo<ColorBankConfig>().AsSingle().NonLazy();
+        Container.BindInterfacesAndSelfTo<RuntimeColorProvider>().AsSingle();
     }
 }

@@ -203,7 +203,7 @@ public class ContextInformationController : MonoBehaviour
         // If download is aborted, the mode prompt runs again; this repeats with no limit until the
         // download is not aborted.
         var ret = await launchDownloadableContentFactory.Create().ExecuteDownloadSelection(true, true);
-        if (ret.State == ProgrammeInstallResult.StateEnum.Aborted)
+        if (ret.State == DownloadContentResult.ResultState.Aborted)
         {
             await PromptDownloadModeAndDownloadContent();
         }

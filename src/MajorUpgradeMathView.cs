@@ -8,7 +8,6 @@ using MelvoRio.CantWaitToLearn.Gameworld;
 using MelvoRio.CantWaitToLearn.Gameworld.Math.Upgrade;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.Helper;
-using MelvoRio.CantWaitToLearn.Helper.DOTweenUniTask;
 using MelvoRio.CantWaitToLearn.Upgrades;
 using MelvoRio.CantWaitToLearn.User.Services;
 using Zenject;

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UniRx;
+using UniRx.Triggers;
 using MelvoRio.CantWaitToLearn.Audio;
 using MelvoRio.CantWaitToLearn.Content;
 using MelvoRio.CantWaitToLearn.Exercise;
@@ -176,7 +177,7 @@ public class VirtualTeacherOnboardingView : MonoBehaviour
     /// <summary>
     /// Blocks input and waits, but never unblocks. The caller must do that.
     /// </summary>
-    public async UniTask BlockAndDelay(float delay)
+    public async UniTask BlockAndDelay(float delay = 0.6f)
     {
         interactionBlocker?.Activate();
 

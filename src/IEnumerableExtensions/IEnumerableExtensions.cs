@@ -18,7 +18,7 @@ namespace IEnumerableExtensions
     }
     public static class IEnumerableExtensions
     {
-        public static IEnumerable<(T item, int index)> WithIndex<T>(this IEnumerable<T> self)
+        public static IEnumerable<(T value, int index)> WithIndex<T>(this IEnumerable<T> self)
             => self?.Select((item, index) => (item, index)) ?? new List<(T item, int index)>();
         public static IEnumerable<T> RandomTake<T>(this IEnumerable<T> enumerable, int count)
         {

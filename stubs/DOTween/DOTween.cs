@@ -42,7 +42,7 @@ namespace DG.Tweening
                         t.DoKill();
                         continue;
                     }
-                    if (!t.isPlaying) continue;
+                    if (!t.isPlaying || t.updateType == UpdateType.Manual) continue;
                     var dt = t.isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime;
                     t.Advance(dt * t.timeScale);
                     if (t.targetLost && t.active) t.DoKill();

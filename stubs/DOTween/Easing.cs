@@ -21,6 +21,8 @@ namespace DG.Tweening
         {
             if (duration <= 0f) return 1f;
             var x = Math.Clamp(time / duration, 0f, 1f);
+            if (x >= 1f) return 1f;
+            if (x <= 0f) return 0f;
             switch (ease)
             {
                 case Ease.Linear: return x;

@@ -351,7 +351,9 @@ namespace DG.Tweening
 
         internal override void Render(float loopTime, int loopIndex)
         {
-            var p = duration <= 0f ? 0f : duration * Easing.Evaluate(this, loopTime, duration);
+            var p = duration <= 0f || loopTime <= 0f ? 0f
+                : loopTime >= duration ? duration
+                : duration * Easing.Evaluate(this, loopTime, duration);
             if (p >= lastTime)
             {
                 for (var i = 0; i < items.Count && active; i++)

@@ -323,6 +323,14 @@ namespace DG.Tweening
             if (t.active) t.SetPlaying(andPlay);
         }
 
+        /// <summary>Advances the tween now by the given time (on top of the regular frame updates).</summary>
+        public static void ManualUpdate(this Tween t, float deltaTime, float unscaledDeltaTime)
+        {
+            if (t == null || !t.active || t.IsNested) return;
+            t.Advance((t.isIndependentUpdate ? unscaledDeltaTime : deltaTime) * t.timeScale);
+            if (t.targetLost && t.active) t.DoKill();
+        }
+
         public static bool IsActive(this Tween t) => t != null && t.active;
 
         public static bool IsPlaying(this Tween t) => t != null && t.active && t.isPlaying;

@@ -39,6 +39,11 @@ namespace Sirenix.OdinInspector
             Add(new ValueDropdownItem<T>(text, value));
         }
     }
+
+    /// <summary>A ScriptableObject whose fields Odin serializes; here the engine's own rules apply.</summary>
+    public abstract class SerializedScriptableObject : UnityEngine.ScriptableObject
+    {
+    }
 }
 
 namespace Sirenix.Utilities

@@ -29,8 +29,6 @@ namespace UniRx
     {
         private readonly System.Reactive.Subjects.Subject<T> inner = new System.Reactive.Subjects.Subject<T>();
 
-        public bool HasObservers => inner.HasObservers;
-
         public void OnNext(T value) => inner.OnNext(value);
         public void OnError(Exception error) => inner.OnError(error);
         public void OnCompleted() => inner.OnCompleted();
@@ -55,30 +53,12 @@ namespace UniRx
         public override string ToString() => $"({Previous}, {Current})";
     }
 
-    public static class Disposable
-    {
-        public static readonly IDisposable Empty = System.Reactive.Disposables.Disposable.Empty;
-
-        public static IDisposable Create(Action disposeAction) => System.Reactive.Disposables.Disposable.Create(disposeAction);
-    }
-
     public sealed class CompositeDisposable : ICollection<IDisposable>, IDisposable
     {
-        private readonly System.Reactive.Disposables.CompositeDisposable inner;
-
-        public CompositeDisposable()
-        {
-            inner = new System.Reactive.Disposables.CompositeDisposable();
-        }
-
-        public CompositeDisposable(params IDisposable[] disposables)
-        {
-            inner = new System.Reactive.Disposables.CompositeDisposable(disposables);
-        }
+        private readonly System.Reactive.Disposables.CompositeDisposable inner = new System.Reactive.Disposables.CompositeDisposable();
 
         public int Count => inner.Count;
         public bool IsReadOnly => false;
-        public bool IsDisposed => inner.IsDisposed;
 
         public void Add(IDisposable item) => inner.Add(item);
         public bool Remove(IDisposable item) => inner.Remove(item);
@@ -93,8 +73,6 @@ namespace UniRx
     public sealed class SerialDisposable : IDisposable
     {
         private readonly System.Reactive.Disposables.SerialDisposable inner = new System.Reactive.Disposables.SerialDisposable();
-
-        public bool IsDisposed => inner.IsDisposed;
 
         /// <summary>Setting a new one disposes the previous one.</summary>
         public IDisposable Disposable

@@ -32,7 +32,8 @@ namespace UniRx
             };
         }
 
-        private double Seconds => ignoreTimeScale ? Time.unscaledTime : Time.time;
+        /// <summary>Engine time rounded to the millisecond, so float drift does not push work a frame late.</summary>
+        private double Seconds => Math.Round(ignoreTimeScale ? Time.unscaledTime : Time.time, 3);
 
         public DateTimeOffset Now => Origin + TimeSpan.FromSeconds(Seconds);
 
@@ -57,7 +58,7 @@ namespace UniRx
         private void Tick()
         {
             List<Item> due;
-            var now = Seconds + 1e-6;
+            var now = Seconds + 1e-4;
             lock (gate)
             {
                 if (items.Count == 0) return;

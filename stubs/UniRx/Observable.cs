@@ -1,7 +1,5 @@
 // Stand-in for UniRx's Observable (UniRx): sources and operators handed on to System.Reactive; time and frames are the engine's.
 using System;
-using System.Collections.Generic;
-using System.Reactive.Disposables;
 using Cysharp.Threading.Tasks;
 using UniRx.Triggers;
 using UnityEngine;
@@ -14,8 +12,6 @@ namespace UniRx
         // ---- sources ----
 
         public static IObservable<long> Timer(TimeSpan dueTime) => Rx.Timer(dueTime, EngineScheduler.MainThread);
-
-        public static IObservable<long> Timer(TimeSpan dueTime, TimeSpan period) => Rx.Timer(dueTime, period, EngineScheduler.MainThread);
 
         public static IObservable<long> Interval(TimeSpan period) => Rx.Interval(period, EngineScheduler.MainThread);
 
@@ -118,7 +114,7 @@ namespace UniRx
                     value => Later(() => observer.OnNext(value)),
                     error => Later(() => observer.OnError(error)),
                     () => Later(observer.OnCompleted)));
-                return new CompositeDisposable(subscription, System.Reactive.Disposables.Disposable.Create(() => disposed = true));
+                return new System.Reactive.Disposables.CompositeDisposable(subscription, System.Reactive.Disposables.Disposable.Create(() => disposed = true));
             });
         }
 

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Reactive.Linq;
 
 namespace UniRx
 {
@@ -37,13 +36,13 @@ namespace UniRx
 
     public interface IReactiveCollection<T> : IList<T>
     {
-        IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false);
+        IObservable<int> ObserveCountChanged();
         IObservable<CollectionReplaceEvent<T>> ObserveReplace();
     }
 
     public interface IReactiveDictionary<TKey, TValue> : IDictionary<TKey, TValue>
     {
-        IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false);
+        IObservable<int> ObserveCountChanged();
         IObservable<DictionaryReplaceEvent<TKey, TValue>> ObserveReplace();
     }
 
@@ -88,8 +87,7 @@ namespace UniRx
             if (before > 0) countChanged.OnNext(Count);
         }
 
-        public IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false)
-            => notifyCurrentCount ? countChanged.StartWith(Count) : countChanged.AsObservable();
+        public IObservable<int> ObserveCountChanged() => countChanged.AsObservable();
 
         public IObservable<CollectionReplaceEvent<T>> ObserveReplace() => replaced.AsObservable();
     }
@@ -174,8 +172,7 @@ namespace UniRx
         IEnumerator<KeyValuePair<TKey, TValue>> IEnumerable<KeyValuePair<TKey, TValue>>.GetEnumerator() => inner.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => inner.GetEnumerator();
 
-        public IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false)
-            => notifyCurrentCount ? countChanged.StartWith(inner.Count) : countChanged.AsObservable();
+        public IObservable<int> ObserveCountChanged() => countChanged.AsObservable();
 
         public IObservable<DictionaryReplaceEvent<TKey, TValue>> ObserveReplace() => replaced.AsObservable();
     }

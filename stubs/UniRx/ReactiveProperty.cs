@@ -20,28 +20,31 @@ namespace UniRx
         public ReactiveProperty()
             : this(default(T))
         {
+            HasValue = false;
         }
 
         public ReactiveProperty(T initialValue)
         {
             value = initialValue;
             subject = new BehaviorSubject<T>(initialValue);
+            HasValue = true;
         }
+
+        /// <summary>True once a value was given, by the constructor or the setter.</summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public bool HasValue { get; private set; }
 
         public T Value
         {
             get => value;
             set
             {
-                if (EqualityComparer<T>.Default.Equals(this.value, value)) return;
-                SetValueAndForceNotify(value);
+                var had = HasValue;
+                HasValue = true;
+                if (had && EqualityComparer<T>.Default.Equals(this.value, value)) return;
+                this.value = value;
+                if (!subject.IsDisposed) subject.OnNext(value);
             }
-        }
-
-        public void SetValueAndForceNotify(T value)
-        {
-            this.value = value;
-            if (!subject.IsDisposed) subject.OnNext(value);
         }
 
         public IDisposable Subscribe(IObserver<T> observer)
@@ -49,7 +52,7 @@ namespace UniRx
             if (subject.IsDisposed)
             {
                 observer.OnCompleted();
-                return Disposable.Empty;
+                return System.Reactive.Disposables.Disposable.Empty;
             }
             return subject.Subscribe(observer);
         }

@@ -33,8 +33,6 @@ namespace UniRx.Triggers
         private List<IDisposable> disposables;
         private bool isDestroyed;
 
-        public bool IsCalledOnDestroy => isDestroyed;
-
         public void AddDisposableOnDestroy(IDisposable disposable)
         {
             if (isDestroyed)

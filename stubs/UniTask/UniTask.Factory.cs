@@ -15,31 +15,17 @@ namespace Cysharp.Threading.Tasks
 
         public static UniTask<T> FromResult<T>(T value) => new UniTask<T>(Task.FromResult(value));
 
-        public static UniTask FromException(Exception exception) => new UniTask(Task.FromException(exception));
-
-        public static UniTask<T> FromException<T>(Exception exception) => new UniTask<T>(Task.FromException<T>(exception));
-
-        public static UniTask FromCanceled(CancellationToken cancellationToken = default) => new UniTask(Task.FromCanceled(Canceled(cancellationToken)));
-
-        public static UniTask<T> FromCanceled<T>(CancellationToken cancellationToken = default) => new UniTask<T>(Task.FromCanceled<T>(Canceled(cancellationToken)));
+        internal static UniTask FromCanceled(CancellationToken cancellationToken = default) => new UniTask(Task.FromCanceled(Canceled(cancellationToken)));
 
         private static CancellationToken Canceled(CancellationToken token) => token.IsCancellationRequested ? token : new CancellationToken(true);
-
-        public static UniTask Never(CancellationToken cancellationToken = default) => Wait(PlayerLoopTiming.Update, cancellationToken, () => false);
 
         // ---- frame and time waits ----
 
         public static UniTask Yield(PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
             => Wait(timing, cancellationToken, () => true);
 
-        public static UniTask Yield(CancellationToken cancellationToken) => Yield(PlayerLoopTiming.Update, cancellationToken);
-
         public static UniTask NextFrame(PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
             => DelayFrame(1, timing, cancellationToken);
-
-        public static UniTask NextFrame(CancellationToken cancellationToken) => NextFrame(PlayerLoopTiming.Update, cancellationToken);
-
-        public static UniTask WaitForEndOfFrame(CancellationToken cancellationToken = default) => Yield(PlayerLoopTiming.LastPostLateUpdate, cancellationToken);
 
         public static UniTask DelayFrame(int delayFrameCount, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
         {
@@ -63,22 +49,19 @@ namespace Cysharp.Threading.Tasks
             if (delayType == DelayType.Realtime)
             {
                 var start = Time.realtimeSinceStartup;
-                return Wait(delayTiming, cancellationToken, () => Time.frameCount != startFrame && Time.realtimeSinceStartup - start >= seconds);
+                return Wait(delayTiming, cancellationToken, () => Time.frameCount != startFrame && Time.realtimeSinceStartup - start + 1e-4f >= seconds);
             }
             var elapsed = 0f;
             return Wait(delayTiming, cancellationToken, () =>
             {
                 if (Time.frameCount == startFrame) return false;
                 elapsed += delayType == DelayType.UnscaledDeltaTime ? Time.unscaledDeltaTime : Time.deltaTime;
-                return elapsed >= seconds;
+                return elapsed + 1e-4f >= seconds;
             });
         }
 
         public static UniTask WaitUntil(Func<bool> predicate, PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
             => Wait(timing, cancellationToken, predicate);
-
-        public static UniTask WaitWhile(Func<bool> predicate, PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
-            => Wait(timing, cancellationToken, () => !predicate());
 
         /// <summary>Completes at the first pass of the timing's frame hook where done() holds.</summary>
         internal static UniTask Wait(PlayerLoopTiming timing, CancellationToken cancellationToken, Func<bool> done)
@@ -116,23 +99,9 @@ namespace Cysharp.Threading.Tasks
 
         public static UniTask WhenAll(IEnumerable<UniTask> tasks) => new UniTask(Task.WhenAll(tasks.Select(t => t.InnerTask)));
 
-        public static UniTask<T[]> WhenAll<T>(params UniTask<T>[] tasks) => new UniTask<T[]>(Task.WhenAll(tasks.Select(t => t.InnerTask)));
-
         public static UniTask<T[]> WhenAll<T>(IEnumerable<UniTask<T>> tasks) => new UniTask<T[]>(Task.WhenAll(tasks.Select(t => t.InnerTask)));
 
         public static UniTask<T[]> WhenAll<T>(IEnumerable<Task<T>> tasks) => new UniTask<T[]>(Task.WhenAll(tasks));
-
-        public static async UniTask<(T1, T2)> WhenAll<T1, T2>(UniTask<T1> task1, UniTask<T2> task2)
-        {
-            await Task.WhenAll(task1.InnerTask, task2.InnerTask);
-            return (task1.InnerTask.Result, task2.InnerTask.Result);
-        }
-
-        public static async UniTask<(T1, T2, T3)> WhenAll<T1, T2, T3>(UniTask<T1> task1, UniTask<T2> task2, UniTask<T3> task3)
-        {
-            await Task.WhenAll(task1.InnerTask, task2.InnerTask, task3.InnerTask);
-            return (task1.InnerTask.Result, task2.InnerTask.Result, task3.InnerTask.Result);
-        }
 
         /// <summary>Index of the first task to complete.</summary>
         public static async UniTask<int> WhenAny(params UniTask[] tasks)
@@ -141,13 +110,6 @@ namespace Cysharp.Threading.Tasks
             var first = await Task.WhenAny(inner);
             await first;
             return Array.IndexOf(inner, first);
-        }
-
-        public static async UniTask<(int winArgumentIndex, T result)> WhenAny<T>(params UniTask<T>[] tasks)
-        {
-            var inner = tasks.Select(t => t.InnerTask).ToArray();
-            var first = await Task.WhenAny(inner);
-            return (Array.IndexOf(inner, first), await first);
         }
 
         // ---- threads ----

@@ -100,11 +100,6 @@ namespace Cysharp.Threading.Tasks
             this.task = task;
         }
 
-        public UniTask(T result)
-        {
-            task = Task.FromResult(result);
-        }
-
         internal Task<T> InnerTask => task ?? Task.FromResult(default(T));
 
         public UniTaskStatus Status => UniTask.StatusOf(task);

@@ -11,8 +11,6 @@ namespace Cysharp.Threading.Tasks
 
         public UniTask Task => new UniTask(source.Task);
 
-        public UniTaskStatus UnsafeGetStatus() => UniTask.StatusOf(source.Task);
-
         public bool TrySetResult() => source.TrySetResult(true);
 
         public bool TrySetException(Exception exception) => source.TrySetException(exception);
@@ -25,8 +23,6 @@ namespace Cysharp.Threading.Tasks
         private readonly TaskCompletionSource<T> source = new TaskCompletionSource<T>();
 
         public UniTask<T> Task => new UniTask<T>(source.Task);
-
-        public UniTaskStatus UnsafeGetStatus() => UniTask.StatusOf(source.Task);
 
         public bool TrySetResult(T result) => source.TrySetResult(result);
 

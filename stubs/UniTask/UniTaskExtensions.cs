@@ -1,6 +1,6 @@
 // Stand-in for UniTask's extensions (Cysharp.Threading.Tasks.UniTaskExtensions): Forget, Task conversions.
 using System;
-using System.Threading;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Cysharp.Threading.Tasks.CompilerServices;
 
@@ -25,6 +25,9 @@ namespace Cysharp.Threading.Tasks
                 if (t.IsFaulted) UniTaskLog.Unhandled(t.Exception);
             }, TaskContinuationOptions.ExecuteSynchronously);
         }
+
+        /// <summary>Awaiting a sequence of tasks awaits them all and gives their results in order.</summary>
+        public static UniTask<T[]>.Awaiter GetAwaiter<T>(this IEnumerable<UniTask<T>> tasks) => UniTask.WhenAll(tasks).GetAwaiter();
 
         public static Task AsTask(this UniTask task) => task.InnerTask;
 

@@ -399,6 +399,9 @@ namespace Zenject
         internal Component InstantiatePrefabInternal(Object prefab, Transform parent, Type componentType, List<TypeValue> args, out GameObject clone)
         {
             var prefabGo = prefab as GameObject ?? (prefab as Component)?.gameObject;
+            // A prefab field of an abstract type gets no placeholder; the bound type tells what the prefab held.
+            if (prefabGo == null && componentType != null && !componentType.IsAbstract && typeof(Component).IsAssignableFrom(componentType))
+                prefabGo = Placeholders.MakeAsset(componentType, componentType.Name);
             if (prefabGo == null)
                 throw new ZenjectException($"Cannot instantiate a null prefab{(componentType != null ? $" for '{Describe(componentType)}'" : "")}.");
 

@@ -55,9 +55,22 @@ namespace UnityEngine
                 if (!typeof(Object).IsAssignableFrom(f.FieldType)) continue;
                 var current = f.GetValue(target) as Object;
                 if (current != null) continue;
-                var made = Make(f.FieldType, parent, FieldLabel(f), depth, created);
+                var made = IsPrefabField(f)
+                    ? PrefabAsset(f.FieldType, FieldLabel(f))
+                    : Make(f.FieldType, parent, FieldLabel(f), depth, created);
                 if (made != null) f.SetValue(target, made);
             }
+        }
+
+        /// <summary>A field named as a prefab refers to an asset, not to an object of the scene.</summary>
+        private static bool IsPrefabField(FieldInfo f) =>
+            f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
+            && (f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract));
+
+        private static Object PrefabAsset(Type type, string name)
+        {
+            var go = MakeAsset(type, name);
+            return type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
         }
 
         private static string FieldLabel(FieldInfo f)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Beardy.BeardsGridLayoutGroup.Runtime;
 using UnityEngine;
 using UnityEngine.UI;
-using MelvoRio.CantWaitToLearn.Stats;
 using MelvoRio.CantWaitToLearn.User.Models;
 using Zenject;
 

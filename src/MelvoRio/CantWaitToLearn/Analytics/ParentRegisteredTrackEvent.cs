@@ -1,7 +1,3 @@
-using MelvoRio.CantWaitToLearn.Enums;
-using MelvoRio.CantWaitToLearn.Neighborhood.Managers;
-using MelvoRio.CantWaitToLearn.Networking;
-
 namespace MelvoRio.CantWaitToLearn.Analytics
 {
     /// <summary>

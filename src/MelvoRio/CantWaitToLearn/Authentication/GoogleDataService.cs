@@ -17,7 +17,6 @@ using System.Linq;
 using System.Text;
 using MelvoRio.CantWaitToLearn.Classroom;
 using MelvoRio.CantWaitToLearn.Programme.Model;
-using MelvoRio.CantWaitToLearn.Session;
 using MelvoRio.CantWaitToLearn.User.Models;
 using Zenject;
 
@@ -61,6 +60,8 @@ namespace MelvoRio.CantWaitToLearn.Authentication
 
         [Inject]
         protected AccessTokenRefresher accessTokenRefresher;
+        [Inject]
+        protected BuildPipeline.FeatureFlags featureFlags;
 
         private const double AccessTokenRefreshThresholdInSeconds = 300d;
         private bool initialized = false;
@@ -96,13 +97,15 @@ namespace MelvoRio.CantWaitToLearn.Authentication
             Log("Initializing ClassroomService");
             classroomService = new ClassroomService(new Google.Apis.Services.BaseClientService.Initializer()
             {
-                HttpClientInitializer = GoogleCredential.FromAccessToken(AccessToken)
+                HttpClientInitializer = GoogleCredential.FromAccessToken(AccessToken),
+                BaseUri = string.IsNullOrEmpty(featureFlags.GoogleApiBaseUrl) ? null : featureFlags.GoogleApiBaseUrl + "classroom/"
             });
             
             Log("Initializing DriveService");
             driveService = new DriveService(new Google.Apis.Services.BaseClientService.Initializer()
             {
-                HttpClientInitializer = GoogleCredential.FromAccessToken(AccessToken)
+                HttpClientInitializer = GoogleCredential.FromAccessToken(AccessToken),
+                BaseUri = string.IsNullOrEmpty(featureFlags.GoogleApiBaseUrl) ? null : featureFlags.GoogleApiBaseUrl + "drive/v3/"
             });
             
             Log("Initialized!");

@@ -91,6 +91,12 @@ namespace MelvoRio.CantWaitToLearn.BuildPipeline
         [SerializeField]
         [DefaultsToEnvironmentVariable("GOOGLE_OAUTH_REDIRECT_URI")]
         private string googleOauthRedirectUri = "http://127.0.0.1:2985";
+
+        /// <summary>
+        /// Base address of the Google APIs; empty means Google's own endpoints.
+        /// </summary>
+        [SerializeField]
+        private string googleApiBaseUrl = "";
         
         [SerializeField]
         [DefaultsToEnvironmentVariable("FEATURE_FLAG_CHECK_FOR_SAVEGAME_DESYNCS")]
@@ -114,6 +120,7 @@ namespace MelvoRio.CantWaitToLearn.BuildPipeline
         public string GoogleOauthClientId => googleOauthClientId;
         public string GoogleOauthClientSecret => googleOauthClientSecret;
         public string GoogleOauthRedirectUri => googleOauthRedirectUri;
+        public string GoogleApiBaseUrl => googleApiBaseUrl;
         public bool CheckForSavegameDesyncs => checkForSavegameDesyncs;
         public bool EnableQuickPlay => enableQuickPlay;
 

@@ -6,7 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using MelvoRio.CantWaitToLearn.User.Databases;
 using MelvoRio.CantWaitToLearn.User.Models;
 using MelvoRio.CantWaitToLearn.Accounts;
 using MelvoRio.CantWaitToLearn.User.Providers;

@@ -16,19 +16,13 @@ using MelvoRio.CantWaitToLearn.Authentication;
 using MelvoRio.CantWaitToLearn.DownloadableContent;
 using MelvoRio.CantWaitToLearn.DownloadMode;
 using MelvoRio.CantWaitToLearn.Gameworld;
-using MelvoRio.CantWaitToLearn.Gameworld.Bicycle;
 using MelvoRio.CantWaitToLearn.HUD;
-using MelvoRio.CantWaitToLearn.Logging;
 using MelvoRio.CantWaitToLearn.Onboarding;
-using MelvoRio.CantWaitToLearn.RestAPI;
-using MelvoRio.CantWaitToLearn.RestAPI.Routes.Playlist;
 using MelvoRio.CantWaitToLearn.Programme.Model;
-using MelvoRio.CantWaitToLearn.Scripts;
 using MelvoRio.CantWaitToLearn.User.Models;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
 using MelvoRio.CantWaitToLearn.Utils;
-using MelvoRio.CantWaitToLearn.Utils.Text;
 using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.Caregiver

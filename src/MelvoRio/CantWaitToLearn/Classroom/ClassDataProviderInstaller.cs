@@ -11,6 +11,10 @@ namespace MelvoRio.CantWaitToLearn.Classroom
             // on first injection.
             Container.Bind<ClassDataProvider>().AsSingle()
                 .NonLazy();
+            // Ticked so the access token is refreshed before it expires.
+            Container.BindInterfacesAndSelfTo<Authentication.GoogleDataService>().AsSingle();
+            Container.Bind<Authentication.AccessTokenRefresher>().AsSingle();
+            Container.BindInterfacesTo<Authentication.GoogleDataService.DebugTooling>().AsSingle();
             // AsTransient: each Create on the factory returns a new command.
             Container.BindFactory<FetchClassroomUserDataCommand, FetchClassroomUserDataCommand.Factory>()
                 .AsTransient();

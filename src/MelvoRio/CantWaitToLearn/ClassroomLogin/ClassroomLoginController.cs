@@ -7,7 +7,6 @@ using MelvoRio.CantWaitToLearn.BuildPipeline;
 using MelvoRio.CantWaitToLearn.Caregiver;
 using MelvoRio.CantWaitToLearn.ChooseContext.Controller;
 using MelvoRio.CantWaitToLearn.Classroom;
-using MelvoRio.CantWaitToLearn.Dispatchers.Attributes;
 using MelvoRio.CantWaitToLearn.User.Controllers;
 using MelvoRio.CantWaitToLearn.User.Models;
 using MelvoRio.CantWaitToLearn.User.Providers;
@@ -95,7 +94,7 @@ namespace MelvoRio.CantWaitToLearn.ClassroomLogin
         
         public async UniTask PlayerLogin()
         {
-            UserProfile userProfile = await googleDataService.GetClassroomProfile();
+            UserProfile userProfile = await googleDataService.GetClassroomProfileOfAuthenticatedUser();
             Debug.Log("logged in as: " + userProfile.Name.FullName);
             // Any course returned for this account makes it a teacher; an empty list sends it down
             // the pupil path.
@@ -208,7 +207,7 @@ namespace MelvoRio.CantWaitToLearn.ClassroomLogin
             {
                 // Opens the caregiver menu on its students panel; the binding applies only to the
                 // caregiver installer.
-                container.BindInstance(PanelName.Students).WhenInjectedInto<CaregiverInstaller>();
+                container.BindInstance<PanelName?>(PanelName.Students).WhenInjectedInto<CaregiverInstaller>();
             });
         }
 

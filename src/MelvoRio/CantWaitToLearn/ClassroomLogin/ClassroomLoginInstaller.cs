@@ -1,4 +1,3 @@
-using MelvoRio.CantWaitToLearn.Interface;
 using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.ClassroomLogin
@@ -11,6 +10,7 @@ namespace MelvoRio.CantWaitToLearn.ClassroomLogin
             // when first injected.
             Container.Bind<ClassroomLoginController>().FromNewComponentOnNewGameObject().AsSingle().NonLazy();
             Container.Bind<ClassroomLoginView>().FromComponentInHierarchy(true).AsSingle();
+            Container.Bind<Authentication.AbstractGoogleAuthenticationController>().To<Authentication.GoogleAuthenticationController>().AsSingle();
         }
     }
 }

@@ -9,7 +9,6 @@ using MelvoRio.CantWaitToLearn.Classroom;
 using MelvoRio.CantWaitToLearn.Audio;
 using MelvoRio.CantWaitToLearn.Authentication;
 using MelvoRio.CantWaitToLearn.ClassroomLogin;
-using MelvoRio.CantWaitToLearn.Dev;
 using MelvoRio.CantWaitToLearn.User;
 using MelvoRio.CantWaitToLearn.User.Services;
 using Zenject;
@@ -54,7 +53,7 @@ namespace MelvoRio.CantWaitToLearn.ClassroomLogin
 
             // The global loader is hidden only after the list is filled, so the empty screen is
             // never shown.
-            await globalLoaderView.HideAsync(forced: false);
+            await globalLoaderView.HideAsync(instant: false);
         }
 
         protected void OnClassSelected(CWTLClass cwtlClass)
@@ -75,7 +74,7 @@ namespace MelvoRio.CantWaitToLearn.ClassroomLogin
         /// </summary>
         public async UniTask GoBack()
         {
-            await globalLoaderView.ShowAsync(forced: false);
+            await globalLoaderView.ShowAsync(instant: false);
 
             await userService.LogOut();
 
@@ -119,7 +118,7 @@ namespace MelvoRio.CantWaitToLearn.ClassroomLogin
 
         protected async UniTask HandleClassSelection(CWTLClass cwtlClass)
         {
-            await globalLoaderView.ShowAsync(forced: false);
+            await globalLoaderView.ShowAsync(instant: false);
 
             await classDataProvider.SetCurrentUsersCurrentClass(cwtlClass);
 

@@ -1,6 +1,4 @@
-using MelvoRio.CantWaitToLearn.Interface;
 using Zenject;
-using MelvoRio.CantWaitToLearn.ClassroomSelection;
 
 namespace MelvoRio.CantWaitToLearn.ClassroomLogin
 {

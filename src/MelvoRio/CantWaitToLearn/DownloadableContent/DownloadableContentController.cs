@@ -103,7 +103,7 @@ namespace MelvoRio.CantWaitToLearn.DownloadableContent
                     var toggle = selectionView.GradeToggles.FirstOrDefault(toggle => toggle.ChunkStatus.Chunk.GradeId == gradeId);
                     // Toggling on goes through the OnValueChanged subscription, which sets the
                     // chunk action, so no direct UpdateChunk call is needed here.
-                    toggle?.ToggleOn();
+                    toggle?.ToggleOn(true);
                 }
             }
             

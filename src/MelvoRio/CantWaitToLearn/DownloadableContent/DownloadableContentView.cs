@@ -9,7 +9,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using MelvoRio.CantWaitToLearn.Audio;
 using MelvoRio.CantWaitToLearn.BuildPipeline;
-using MelvoRio.CantWaitToLearn.DI.Scopes;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
 using Zenject;

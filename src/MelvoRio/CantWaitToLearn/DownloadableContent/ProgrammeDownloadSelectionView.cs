@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
 using Polyglot;
-using MelvoRio.CantWaitToLearn.Licensing;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
 

@@ -23,7 +23,7 @@ namespace MelvoRio.CantWaitToLearn.DragAndDrop
         protected ButtonPosNegFeedback posNegFeedback;
         protected DragAndDropSlotData slotData;
 
-        public void Init(DragAndDropSlotData slot, int index)
+        public void Init(DragAndDropSlotData slot, int index = 0)
         {
             Index = index;
             rectTransform = GetComponent<RectTransform>();

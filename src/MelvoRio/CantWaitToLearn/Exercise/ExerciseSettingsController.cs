@@ -4,7 +4,6 @@ using UniRx;
 using UnityEngine;
 using MelvoRio.CantWaitToLearn.Audio;
 using MelvoRio.CantWaitToLearn.Exercise.View;
-using MelvoRio.CantWaitToLearn.Utility;
 using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.Exercise

@@ -9,6 +9,7 @@ using UnityEngine;
 using MelvoRio.CantWaitToLearn.Content;
 using MelvoRio.CantWaitToLearn.User.Services;
 using UnityEngine.SceneManagement;
+using WatchVideoInteraction = MelvoRio.CantWaitToLearn.Interactions.WatchVideoInteraction;
 
 
 

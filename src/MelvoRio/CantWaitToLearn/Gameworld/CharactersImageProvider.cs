@@ -63,7 +63,7 @@ namespace MelvoRio.CantWaitToLearn.Gameworld
             {
                 foreach (var entry in MajorEntryItemCollection)
                 {
-                    Destroy(entry.Sprite);
+                    UnityEngine.Object.Destroy(entry.Sprite);
                 }
 
                 MajorEntryItemCollection.Clear();

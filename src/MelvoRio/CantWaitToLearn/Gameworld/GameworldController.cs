@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BezierSolution;
-using CantWaitToLearn.Extensions;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using Syvovo.ScreenTransition;
 using UniRx;
 using UniRx.Diagnostics;
+using UniRx.Triggers;
 using UnityEngine;
 using Zenject;
 using Ease = DG.Tweening.Ease;
@@ -20,17 +20,13 @@ using System.Runtime.CompilerServices;
 using MelvoRio.CantWaitToLearn.App;
 using MelvoRio.CantWaitToLearn.Audio;
 using MelvoRio.CantWaitToLearn.BuildPipeline;
-using MelvoRio.CantWaitToLearn.Extensions;
 using MelvoRio.CantWaitToLearn.Exercise;
 using MelvoRio.CantWaitToLearn.Grades;
-using MelvoRio.CantWaitToLearn.GuidedDebug;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.Feedback;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.View;
 using MelvoRio.CantWaitToLearn.Score;
 using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
 using MelvoRio.CantWaitToLearn.Shared;
-using MelvoRio.CantWaitToLearn.Shared.Extensions;
-using MelvoRio.CantWaitToLearn.User.Interfaces;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
 using MelvoRio.CantWaitToLearn.Upgrades;
@@ -248,6 +244,11 @@ namespace MelvoRio.CantWaitToLearn.Gameworld
                 return false;
             }
         }
+
+        // Each programme's gameworld decides when a major upgrade is earned and how it is handed out.
+        protected virtual bool ShouldMajorUpgradeBeUnlocked() => false;
+
+        protected virtual UniTask UnlockMajorUpgrade() => UniTask.CompletedTask;
 
         public async UniTask CheckUpgrades()
         {

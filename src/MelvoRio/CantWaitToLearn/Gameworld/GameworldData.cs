@@ -1,6 +1,4 @@
 using System;
-using MelvoRio.CantWaitToLearn.Domain;
-using MelvoRio.CantWaitToLearn.Services.Analytics;
 using Object = UnityEngine.Object;
 
 namespace MelvoRio.CantWaitToLearn.Gameworld

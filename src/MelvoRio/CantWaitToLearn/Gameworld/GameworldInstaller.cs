@@ -1,9 +1,7 @@
 using UnityEngine;
 using Zenject;
 using MelvoRio.CantWaitToLearn.Programme;
-using MelvoRio.CantWaitToLearn.PlaySession.Domain;
 using MelvoRio.CantWaitToLearn.User;
-using MelvoRio.CantWaitToLearn.Buildings;
 using MelvoRio.CantWaitToLearn.Exercise;
 using MelvoRio.CantWaitToLearn.Onboarding;
 using MelvoRio.CantWaitToLearn.Shared;

@@ -86,7 +86,7 @@ namespace MelvoRio.CantWaitToLearn.Gameworld
                 {
                     // Sprites are destroyed before the list is dropped so they do not outlive
                     // their entries.
-                    Destroy(entry.Sprite);
+                    UnityEngine.Object.Destroy(entry.Sprite);
                 }
                 MajorEntryItemCollection.Clear();
                 MajorEntryItemCollection = null;

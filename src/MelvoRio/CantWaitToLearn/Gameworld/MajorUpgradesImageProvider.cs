@@ -72,7 +72,7 @@ namespace MelvoRio.CantWaitToLearn.Gameworld
                 foreach (var entry in MajorEntryItemCollection)
                 {
                     // Entries never fetched still have a null sprite here.
-                    Destroy(entry.Sprite);
+                    UnityEngine.Object.Destroy(entry.Sprite);
                 }
                 MajorEntryItemCollection.Clear();
                 MajorEntryItemCollection = null;

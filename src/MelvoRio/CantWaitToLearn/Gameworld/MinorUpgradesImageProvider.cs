@@ -71,7 +71,7 @@ namespace MelvoRio.CantWaitToLearn.Gameworld
                     // Skips entries whose picture was never fetched.
                     if (entry.Sprite != null)
                     {
-                        Destroy(entry.Sprite);
+                        UnityEngine.Object.Destroy(entry.Sprite);
                     }
                 }
                 MinorEntryItemCollection.Clear();

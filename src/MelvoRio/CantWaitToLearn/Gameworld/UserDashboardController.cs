@@ -11,8 +11,6 @@ using MelvoRio.CantWaitToLearn.DownloadableContent;
 using MelvoRio.CantWaitToLearn.Exercise;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.Onboarding;
-using MelvoRio.CantWaitToLearn.PipelineLifecycle.State.Buildings;
-using MelvoRio.CantWaitToLearn.PlaySession.Application;
 using MelvoRio.CantWaitToLearn.PlaySession.Controller;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
@@ -95,9 +93,9 @@ namespace MelvoRio.CantWaitToLearn.Gameworld
                     (Guid playerId, int newGrade) = gradeData;
                     // The loader is shown and hidden without awaiting, so the grade change never
                     // waits on the fade.
-                    globalLoaderView.ShowAsync(callback: false).Forget();
+                    globalLoaderView.ShowAsync(instant: false).Forget();
                     await PressedGrade(playerId, newGrade);
-                    globalLoaderView.HideAsync(callback: false).Forget();
+                    globalLoaderView.HideAsync(instant: false).Forget();
                 })
                 .AddTo(this);
         }
@@ -228,7 +226,7 @@ namespace MelvoRio.CantWaitToLearn.Gameworld
                 {
                     SetButtonBackgroundColorToSelected(currentGradeNumber - 1);
                     // The loader is hidden and awaited here before returning.
-                    await globalLoaderView.HideAsync(callback: false);
+                    await globalLoaderView.HideAsync(instant: false);
                     return false;
                 }
 
@@ -236,7 +234,7 @@ namespace MelvoRio.CantWaitToLearn.Gameworld
                 {
                     UpdateGradeButtons();
                 }
-                await globalLoaderView.HideAsync(callback: false);
+                await globalLoaderView.HideAsync(instant: false);
             }
 
             await userService.SetPlayerGrade(userId, newGrade);

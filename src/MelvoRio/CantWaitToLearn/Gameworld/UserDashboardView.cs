@@ -100,7 +100,7 @@ namespace MelvoRio.CantWaitToLearn.Gameworld
         
         void ShowUserDashboard()
         {
-            userDashboardController.ShowUserDashboard();
+            userDashboardController.ShowUserDashboard(true);
         }
         
         void InitProgrammeButtons()

@@ -10,6 +10,7 @@ using Zenject;
 using System.Linq;
 using MelvoRio.CantWaitToLearn.Audio;
 using MelvoRio.CantWaitToLearn.Colors;
+using MelvoRio.CantWaitToLearn.Gameworld;
 using MelvoRio.CantWaitToLearn.User.Services;
 
 namespace MelvoRio.CantWaitToLearn.Grades

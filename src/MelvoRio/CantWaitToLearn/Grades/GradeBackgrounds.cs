@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using MelvoRio.CantWaitToLearn.Core.Models;
 
 namespace MelvoRio.CantWaitToLearn.Grades
 {

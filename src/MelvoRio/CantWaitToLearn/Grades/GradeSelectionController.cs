@@ -5,11 +5,7 @@ using System.Linq;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using MelvoRio.CantWaitToLearn.Core.Models;
 using MelvoRio.CantWaitToLearn.DownloadableContent;
-using MelvoRio.CantWaitToLearn.Extensions;
-using MelvoRio.CantWaitToLearn.Helpers;
-using MelvoRio.CantWaitToLearn.MonoBehaviours.Core.Views;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
 using MelvoRio.CantWaitToLearn.User.Providers;
@@ -75,7 +71,7 @@ namespace MelvoRio.CantWaitToLearn.Grades
 				if (downloadCheck.Any())
 				{
 					var contentDownloadResult = await launchDownloadableContentFactory.Create().ExecuteDownloadConfirmationForGrades(true, downloadCheck);
-					if (contentDownloadResult.State == DownloadContentResult.ResultState.DownloadCancelled)
+					if (contentDownloadResult.State == DownloadContentResult.ResultState.CancelledByUser)
 					{
 						// if user cancelled, hide the dialog.
 						gradeSelectionView.Hide();

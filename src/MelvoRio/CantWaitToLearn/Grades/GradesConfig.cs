@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
-using MelvoRio.CantWaitToLearn.Core.Models;
 
 namespace MelvoRio.CantWaitToLearn.Grades
 {

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using MelvoRio.CantWaitToLearn.Core.Models;
 
 namespace MelvoRio.CantWaitToLearn.Grades
 {

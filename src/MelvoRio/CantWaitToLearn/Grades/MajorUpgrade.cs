@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using UnityEngine;
-using MelvoRio.CantWaitToLearn.Core.Models;
 using MelvoRio.CantWaitToLearn.User.Models;
 
 namespace MelvoRio.CantWaitToLearn.Grades

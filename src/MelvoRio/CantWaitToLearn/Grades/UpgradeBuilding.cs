@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MelvoRio.CantWaitToLearn.Core.Models;
 
 namespace MelvoRio.CantWaitToLearn.Grades
 {

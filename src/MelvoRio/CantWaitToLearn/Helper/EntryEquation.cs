@@ -26,7 +26,7 @@ namespace MelvoRio.CantWaitToLearn.Helper
             minValue: -1000,
             maxValue: 1000,
             useCustomEquation: false,
-            null
+            equations: null
         );
 
         public int[] Numbers;

@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using MelvoRio.CantWaitToLearn.BookAudio;
-using MelvoRio.CantWaitToLearn.BookAudio.Loader;
 using MelvoRio.CantWaitToLearn.Content;
 using MelvoRio.CantWaitToLearn.Exercise;
 using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;

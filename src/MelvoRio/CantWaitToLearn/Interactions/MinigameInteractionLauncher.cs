@@ -2,7 +2,6 @@ using RSG;
 using UnityEngine;
 using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.InteractionLaunch;
-using MelvoRio.CantWaitToLearn.Tabbing;
 using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.Interactions

@@ -35,7 +35,7 @@ namespace MelvoRio.CantWaitToLearn.LocalDebugContent
         public bool IsCriticalUpdateNeeded()
         {
             var remoteConfig = remoteConfigurationProvider.GetRemoteConfig();
-            var localVersion = appVersion.GetVersionString(useShortVersion: false);
+            var localVersion = appVersion.GetVersionString(withBuildNumber: false);
             var version = remoteConfig.MinimumVersion;
             // System.Version needs two to four numeric parts, so a version string such as
             // "1.2.3-beta" throws here.
@@ -49,7 +49,7 @@ namespace MelvoRio.CantWaitToLearn.LocalDebugContent
         public void TriggerUpdateNeeded()
         {
             var remoteConfig = remoteConfigurationProvider.GetRemoteConfig();
-            var evt = new Network.Events.CriticalUpdateRequiredEvent(appVersion.GetVersionString(useShortVersion: false), remoteConfig.MinimumVersion, remoteConfig.GetStoreUrl());
+            var evt = new Network.Events.CriticalUpdateRequiredEvent(appVersion.GetVersionString(withBuildNumber: false), remoteConfig.MinimumVersion, remoteConfig.GetStoreUrl());
             eventDispatcher.DispatchEvent(evt);
         }
     }

@@ -129,7 +129,7 @@ namespace MelvoRio.CantWaitToLearn.LocalDebugContent
         {
             // Only logs; the local status keeps reporting demo packages as available whatever is
             // requested.
-            Debug.LogWarning($"[{GetType().Name}] DownloadDemoPackagesForProgramme \"{programme.DisplayName}\" does not save the will to download package in the local content status (it refers to the persistent content).");
+            Debug.LogWarning($"[{GetType().Name}] DownloadDemoPackagesForProgramme \"{programme.Label}\" does not save the will to download package in the local content status (it refers to the persistent content).");
             return Task.CompletedTask;
         }
 

@@ -489,7 +489,7 @@ namespace MelvoRio.CantWaitToLearn.Onboarding
 
 				await changeProgrammeCommandFactory.Create(programme.Id).Execute();
 				var gradeData = gradeDataProvider.DemoExercise;
-				var result = await exerciseLaunchCommandFactory.Create(gradeData.ExerciseId).ExecuteAndWait(ExerciseMode.Demo);
+				var result = await exerciseLaunchCommandFactory.Create(gradeData.ExerciseId, null, null, null).ExecuteAndWait(ExerciseMode.Demo);
 
 				if (result.CompletionStatus == ExerciseResult.CompletionState.Incomplete)
 				{
@@ -623,7 +623,7 @@ namespace MelvoRio.CantWaitToLearn.Onboarding
 			// The shade background gets a fixed colour once the video is done, before moving to
 			// the next screen.
 			view.ShadeBackground.color = new Color32(0x75, 0xDC, 0xF4, 0xFF);
-			view.NextScreen(skipNextTransition: false);
+			view.NextScreen(instant: false);
 		}
 
 		private void HandleVideoSkipRequest(VideoCloseRequestedEvent ev)

@@ -1,7 +1,4 @@
 using MelvoRio.CantWaitToLearn.Interactions.Shared.Feedback;
-using MelvoRio.CantWaitToLearn.Interface;
-using MelvoRio.CantWaitToLearn.LTI;
-using MelvoRio.CantWaitToLearn.Environment;
 using MelvoRio.CantWaitToLearn.Video;
 using Zenject;
 

@@ -30,7 +30,7 @@ namespace MelvoRio.CantWaitToLearn.Onboarding
         /// <summary>
         /// Maps each programme to the grade id the learner picked in it.
         /// </summary>
-        public Dictionary<Programme, string> GetSelectedGradeIdByProgramme()
+        public Dictionary<Programme.Model.Programme, string> GetSelectedGradeIdByProgramme()
         {
             return gradeSelectionView.GetSelectedGradeIdByProgramme();
         } 

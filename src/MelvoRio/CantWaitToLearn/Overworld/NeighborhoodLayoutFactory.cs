@@ -1,4 +1,3 @@
-using Syvovo.SignalsCommands;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using MelvoRio.CantWaitToLearn.Exercise;

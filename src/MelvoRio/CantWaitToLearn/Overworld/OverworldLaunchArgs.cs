@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MelvoRio.CantWaitToLearn.Map;
 
 namespace MelvoRio.CantWaitToLearn.Overworld
 {

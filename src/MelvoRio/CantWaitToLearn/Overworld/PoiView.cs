@@ -83,7 +83,7 @@ namespace MelvoRio.CantWaitToLearn.Overworld
 
       infectedArea.Active = true;
       situationView.SetState(isUnlocked: true, isCompleted: false);
-      stateView.SetState(isVisible: true, score: 0);
+      stateView.SetState(isUnlocked: true, starsScore: 0, isCompleted: false);
       director.time = 0;
       director.Evaluate();
     }
@@ -106,7 +106,7 @@ namespace MelvoRio.CantWaitToLearn.Overworld
           .Subscribe(_ =>
           {
             situationView.SetState(isUnlocked: true, isCompleted: true);
-            stateView.SetState(isVisible: true, score: score, isAnimating: true);
+            stateView.SetState(isUnlocked: true, starsScore: score, isCompleted: true);
           });
 
       // Evaluate before Play applies frame zero right away, so the first rendered frame matches
@@ -138,7 +138,7 @@ namespace MelvoRio.CantWaitToLearn.Overworld
 
       infectedArea.Active = true;
       situationView.SetState(isUnlocked: true, isCompleted: false, newlyUnlocked: true);
-      stateView.SetState(isVisible: true, score: 0);
+      stateView.SetState(isUnlocked: true, starsScore: 0, isCompleted: false);
 
       director.time = 0;
       director.Evaluate();
@@ -161,7 +161,7 @@ namespace MelvoRio.CantWaitToLearn.Overworld
             onSignalReceived?.Invoke();
 
             situationView.SetState(isUnlocked: true, isCompleted: false);
-            stateView.SetState(isVisible: true, score: 0);
+            stateView.SetState(isUnlocked: true, starsScore: 0, isCompleted: false);
           });
 
       director.Evaluate();

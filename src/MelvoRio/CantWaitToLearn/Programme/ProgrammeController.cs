@@ -187,7 +187,7 @@ namespace MelvoRio.CantWaitToLearn.Programme
 
 			var userChoice = await requestProgrammeChangeCommandFactory.Create(programme).Execute(true);
 			
-			if (userChoice == Controller.RequestProgrammeChangeCommand.ProgrammeChangeResult.UserDeclinedProgrammeChange)
+			if (userChoice == Controller.RequestProgrammeChangeCommand.ProgrammeChangeResult.Cancelled)
 			{
 				// Declining goes back through the normal back path.
 				await HandleBackButtonPressed();

@@ -1,7 +1,7 @@
 using MelvoRio.CantWaitToLearn.Exercise;
 using MelvoRio.CantWaitToLearn.Interactions;
 using Zenject;
-using static MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
+using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
 
 namespace MelvoRio.CantWaitToLearn.Quiz
 {

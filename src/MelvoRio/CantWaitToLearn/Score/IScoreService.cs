@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.Helper;
-using MelvoRio.CantWaitToLearn.Score.Model;
 using UniRx;
 using MelvoRio.CantWaitToLearn.Exercise;
 

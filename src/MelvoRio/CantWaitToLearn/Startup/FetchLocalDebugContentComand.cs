@@ -6,12 +6,10 @@ using UnityEngine;
 using MelvoRio.CantWaitToLearn.Analytics;
 using MelvoRio.CantWaitToLearn.Content;
 using MelvoRio.CantWaitToLearn.Localization;
-using MelvoRio.CantWaitToLearn.Logger;
 using MelvoRio.CantWaitToLearn.RemoteConfiguration;
 using MelvoRio.CantWaitToLearn.RemoteConfiguration.Model;
 using MelvoRio.CantWaitToLearn.Utils;
 using Zenject;
-using LogType = MelvoRio.CantWaitToLearn.Logger.LogType;
 
 namespace MelvoRio.CantWaitToLearn.Startup
 {

@@ -11,15 +11,11 @@ using UniTaskEx = Cysharp.Threading.Tasks.UniTask;
 using Cdm.Authentication.Clients;
 using Cdm.Authentication.Browser;
 using Syvovo.ScreenTransition;
-using Syvovo.StateMachines;
 using Syvovo.Events;
-using Syvovo.Services.UnityApp;
 using Syvovo.Version;
 using MelvoRio.CantWaitToLearn.AppSupport;
 using MelvoRio.CantWaitToLearn.Authentication;
-using MelvoRio.CantWaitToLearn.Authentication.Services;
 using MelvoRio.CantWaitToLearn.BuildPipeline;
-using MelvoRio.CantWaitToLearn.ChooseContext.States;
 using MelvoRio.CantWaitToLearn.ChooseContext.Controller;
 using MelvoRio.CantWaitToLearn.Classroom;
 using MelvoRio.CantWaitToLearn.Localization;
@@ -35,12 +31,9 @@ using MelvoRio.CantWaitToLearn.Splash;
 using MelvoRio.CantWaitToLearn.Storage;
 using MelvoRio.CantWaitToLearn.ExperienceApi.Controller;
 using MelvoRio.CantWaitToLearn.PlaySession.Controller;
-using MelvoRio.CantWaitToLearn.Localization.Controller;
 using MelvoRio.CantWaitToLearn.Analytics;
-using MelvoRio.CantWaitToLearn.Trackers;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
-using MelvoRio.CantWaitToLearn.User.States;
 using MelvoRio.CantWaitToLearn.User.Migration;
 using MelvoRio.CantWaitToLearn.App;
 using MelvoRio.CantWaitToLearn.DownloadableContent;
@@ -52,6 +45,7 @@ using Newtonsoft.Json.Linq;
 
 namespace MelvoRio.CantWaitToLearn.Startup
 {
+    using Programme = MelvoRio.CantWaitToLearn.Programme.Model.Programme;
     /// <summary>
     /// Drives the whole startup sequence once per launch, from cached content and remote config
     /// through to the first interactive scene.

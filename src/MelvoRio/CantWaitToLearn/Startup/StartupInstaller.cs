@@ -1,9 +1,6 @@
-using Syvovo.StateMachines;
 using Zenject;
 using Syvovo.Stage;
 using MelvoRio.CantWaitToLearn.Localization;
-using MelvoRio.CantWaitToLearn.Localization.Controller;
-using MelvoRio.CantWaitToLearn.Localization.Service;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.Onboarding;
 

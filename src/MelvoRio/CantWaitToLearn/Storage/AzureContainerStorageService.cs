@@ -6,8 +6,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.Networking;
 using MelvoRio.CantWaitToLearn.Content;
-using MelvoRio.CantWaitToLearn.Logger;
-using LogType = MelvoRio.CantWaitToLearn.Logger.LogType;
 using Zenject;
 using System.Security.Cryptography;
 
@@ -48,7 +46,10 @@ namespace MelvoRio.CantWaitToLearn.Storage
 		{
 			// Container and file names are joined as given, with no escaping, so they must already
 			// be valid URL path segments.
-			return "https://" + azureContainerStorageAccountName + ".blob.core.windows.net/" + containerName + "/" + fileName;
+			var serviceUrl = string.IsNullOrEmpty(azureContainerStorageSettings.BlobServiceUrl)
+				? "https://" + azureContainerStorageAccountName + ".blob.core.windows.net"
+				: azureContainerStorageSettings.BlobServiceUrl.TrimEnd('/');
+			return serviceUrl + "/" + containerName + "/" + fileName;
 		}
 
 		public async UniTask<T> RetrieveObjectFromAzureBlobStorage<T>(string containerName, string fileName) where T : class

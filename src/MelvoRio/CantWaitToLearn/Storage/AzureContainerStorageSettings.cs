@@ -28,6 +28,11 @@ namespace MelvoRio.CantWaitToLearn.Storage {
         [SerializeField] protected string accountKey = "ACCOUNT_KEY_PLACEHOLDER";
 
         /// <summary>
+        /// The blob service address; empty means the account's own host on blob.core.windows.net.
+        /// </summary>
+        [SerializeField] protected string blobServiceUrl = "";
+
+        /// <summary>
         /// Trimmed on read so stray whitespace typed in the inspector does not end up in the
         /// account name.
         /// </summary>
@@ -36,5 +41,6 @@ namespace MelvoRio.CantWaitToLearn.Storage {
         /// Trimmed on read for the same reason as the account name.
         /// </summary>
         public string AccountKey { get => this.accountKey.Trim(); }
+        public string BlobServiceUrl { get => this.blobServiceUrl.Trim(); }
     }
 }

@@ -1,7 +1,6 @@
 namespace MelvoRio.CantWaitToLearn.Storage
 {
     using UnityEngine;
-    using MelvoRio.CantWaitToLearn.Firebase;
     using Zenject;
     using Syvovo.Stage;
 

@@ -9,5 +9,6 @@ namespace MelvoRio.CantWaitToLearn.Storage
     {
         string AccountName { get; }
         string AccountKey { get; }
+        string BlobServiceUrl { get; }
     }
 }

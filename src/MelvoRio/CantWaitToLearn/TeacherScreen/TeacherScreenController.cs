@@ -19,11 +19,9 @@ using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
 using Zenject;
 using App = MelvoRio.CantWaitToLearn.App;
-using MelvoRio.CantWaitToLearn.UI.Intro;
 using System.IO;
 using MelvoRio.CantWaitToLearn.ChooseContext.Controller;
 using MelvoRio.CantWaitToLearn.DownloadableContent;
-using MelvoRio.CantWaitToLearn.Localization.Overview.UI;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 
 namespace MelvoRio.CantWaitToLearn.TeacherScreen

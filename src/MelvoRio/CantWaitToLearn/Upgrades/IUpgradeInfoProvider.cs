@@ -11,7 +11,7 @@ namespace MelvoRio.CantWaitToLearn.Upgrades
         /// With a null building, the current building is used instead.
         /// </summary>
         int GetCurrentMajorUpgradeIndex(Building buildingConfig = null);
-        MajorUpgrade GetCurrentMajorUpgrade(Building buildingConfig);
+        MajorUpgrade GetCurrentMajorUpgrade(Building buildingConfig = null);
         MajorUpgrade GetNextMajorUpgrade(Building buildingConfig = null);
         IEnumerable<MajorUpgrade> GetUnlockedMajorUpgradesForBuilding(Building buildingConfig);
         IEnumerable<MinorUpgrade> GetUnlockedMinorUpgradesForCurrentBuildingStage(Building buildingConfig = null);

@@ -7,7 +7,6 @@ using UnityEngine;
 using MelvoRio.CantWaitToLearn.App;
 using MelvoRio.CantWaitToLearn.BuildPipeline;
 using MelvoRio.CantWaitToLearn.Gameworld;
-using MelvoRio.CantWaitToLearn.User.Collections;
 using MelvoRio.CantWaitToLearn.User.Models;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;

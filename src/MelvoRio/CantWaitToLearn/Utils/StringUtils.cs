@@ -11,7 +11,7 @@ namespace MelvoRio.CantWaitToLearn.Utils
         /// Uses the invariant culture, so results don't vary with device locale; two nulls compare
         /// equal.
         /// </summary>
-        public static bool IsEqualsIgnoreCase(string a, string b)
+        public static bool IsEqualsIgnoreCase(this string a, string b)
         {
             return String.Equals(a, b, StringComparison.InvariantCultureIgnoreCase); 
         }

@@ -136,6 +136,16 @@ namespace MelvoRio.CantWaitToLearn.Video
         }
 
         /// <summary>
+        /// Assumes Load has already created the player. Completes once playback is started, not
+        /// when the video ends.
+        /// </summary>
+        public UniTask Play()
+        {
+            mediaPlayer.Play();
+            return UniTask.CompletedTask;
+        }
+
+        /// <summary>
         /// Assumes Load has already created the player.
         /// </summary>
         public void Pause()

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using MelvoRio.CantWaitToLearn.Exercise;
 using MelvoRio.CantWaitToLearn.Exercise.Model;
 using MelvoRio.CantWaitToLearn.Score;
-using MelvoRio.CantWaitToLearn.Score.Model;
 using MelvoRio.CantWaitToLearn.User.Services;
 using Zenject;
 

@@ -18,7 +18,6 @@ using MelvoRio.CantWaitToLearn.Exercise.Events;
 using MelvoRio.CantWaitToLearn.Exercise.Model;
 using MelvoRio.CantWaitToLearn.Exercise.ProgressionSystem;
 using MelvoRio.CantWaitToLearn.Exercise.View;
-using MelvoRio.CantWaitToLearn.Globals;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.Feedback;
 using Syvovo.ScreenTransition;
@@ -359,7 +358,7 @@ namespace MelvoRio.CantWaitToLearn.Exercise.Controller
 				globalLoaderView.HideAsync().Forget();
 
 				// Hide loading screen
-				exerciseLoaderView.HideAsync(duration: 0.15f).AsTask().AsPromise();
+				exerciseLoaderView.HideAsync().AsTask().AsPromise();
 			}).Done();
 		}
 
@@ -452,11 +451,11 @@ namespace MelvoRio.CantWaitToLearn.Exercise.Controller
 					// still update stars but their result is dropped.
 					if (scoreUpdateResult == null && isCompleted)
 					{
-						scoreUpdateResult = scoreService.UpdateStars(exerciseConfig.Id, stars, saveProgress: false);
+						scoreUpdateResult = scoreService.UpdateStars(exerciseConfig.Id, stars);
 					}
 					else
 					{
-						scoreService.UpdateStars(exerciseConfig.Id, stars, saveProgress: false);
+						scoreService.UpdateStars(exerciseConfig.Id, stars);
 					}
 
 					await UniTask.Delay(100);
@@ -471,7 +470,7 @@ namespace MelvoRio.CantWaitToLearn.Exercise.Controller
 				// it stays equal to initialScore when scoring was skipped.
 				int finalScore = scoreService.GetStarsWonInExercise(exerciseConfig.ExerciseId);
 				TrackExerciseEnded(
-					isCompleted ? ExerciseEndedTrackEvent.ExerciseOutcome.Win : ExerciseEndedTrackEvent.ExerciseOutcome.Loss,
+					isCompleted ? ExerciseEndedTrackEvent.ExerciseOutcome.Win : ExerciseEndedTrackEvent.ExerciseOutcome.Fail,
 					isCompleted && !isInitiallyCompleted, initialScore, finalScore, mistakesMade);
 
 				// Counters are reset before EndExercise saves them, so a finished exercise is
@@ -483,7 +482,7 @@ namespace MelvoRio.CantWaitToLearn.Exercise.Controller
 				await exerciseLoaderView.ShowAsync(false, 0f); // Set loading screen on full again (After reward wheel)
 				exerciseView.PracticeModeVideo.gameObject.SetActive(false);
 
-				exerciseLoaderView.HideAsync(duration: 0f).Forget();
+				exerciseLoaderView.HideAsync(true).Forget();
 				audioController.StopBackgroundMusic(2f, Ease.OutCubic);
 
 				// A finished practice round does not end the exercise; it offers the assessment

@@ -21,6 +21,8 @@ using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.ExperienceApi.Controller
 {
+    using Context = TinCan.Context;
+
     /// <summary>
     /// Builds statements and queues them for the general store or a programme store. Queued
     /// requests are sent one per frame with retries and handed to persistence when they fail.

@@ -20,6 +20,8 @@ using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.ExperienceApi.Controller
 {
+    using Context = TinCan.Context;
+
     /// <summary>
     /// Turns game events into learning-record statements and saves them through the experience API
     /// service. Listeners are added on Initialize and removed on Dispose, so both lists must name

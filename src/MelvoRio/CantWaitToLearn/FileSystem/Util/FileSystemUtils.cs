@@ -4,7 +4,7 @@ namespace MelvoRio.CantWaitToLearn.FileSystem.Util
 {
     public static class FileSystemUtils
     {
-        public static void EnsureDirectoryToFilePathExists(string filePath)
+        public static void EnsureDirectoryToFilePathExists(this string filePath)
         {
             var directoryName = Path.GetDirectoryName(filePath);
             // Does nothing if the directory already exists.

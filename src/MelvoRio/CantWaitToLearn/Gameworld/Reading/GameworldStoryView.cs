@@ -73,7 +73,7 @@ namespace MelvoRio.CantWaitToLearn.Gameworld.Reading
             }
         }
 
-        private async UniTask SetCharacter(Character characterData)
+        private async UniTask SetCharacter(Grades.Character characterData)
         {
             if (characterData != null)
             {

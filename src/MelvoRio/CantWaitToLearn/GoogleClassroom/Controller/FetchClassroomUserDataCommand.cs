@@ -29,7 +29,7 @@ namespace MelvoRio.CantWaitToLearn.GoogleClassroom.Controller
         [Inject] private readonly CompressedUserProgressTranslator progressTranslator = default;
         [Inject] private readonly AzureContainerStorageService azureContainerStorageService = default;
 
-        public async UniTask Execute(CourseData course, Programme programme)
+        public async UniTask Execute(CourseData course, Programme.Model.Programme programme)
         {
             var students = await googleDataService.GetClassroomStudents(course.Id);
             var courseWork = await googleDataService.GetCourseWork(course.Id, "DO NOT DELETE - CWTL Course Work",

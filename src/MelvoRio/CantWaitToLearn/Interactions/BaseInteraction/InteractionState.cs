@@ -13,5 +13,9 @@ namespace MelvoRio.CantWaitToLearn.Interactions.BaseInteraction
         ShowFeedback = 4, //Imagefeedback, the interaction can show additioanl feedback through this state
         ShowCorrectAnswers = 5, // Highlight the correct answers after the mistakeStreak has been reached.
         Completed = 6, //Final state, went through once
+        Passed = GiveFeedbackSuccess, //The interaction ended in success; the feedback then completes it
+        Retry = GiveFeedbackFail, //The interaction ended in failure; the feedback then completes it
+        Success = Passed,
+        Fail = Retry,
     }
 }

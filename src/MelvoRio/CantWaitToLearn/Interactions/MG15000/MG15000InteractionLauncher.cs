@@ -1,7 +1,5 @@
 using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
 using MelvoRio.CantWaitToLearn.Interactions.MG15000;
-using MelvoRio.CantWaitToLearn.Interactions.OperatorSelectionInteraction;
-using MelvoRio.CantWaitToLearn.Exercise.InstructionSentences;
 using MelvoRio.CantWaitToLearn.Helper;
 using Zenject;
 

@@ -207,7 +207,7 @@ namespace MelvoRio.CantWaitToLearn.Interactions.MG15000
         /// <summary>
         /// With loseFocus false, a deselected column keeps the focus and color of its slots.
         /// </summary>
-        public void ToggleSelected(bool firstDigitSelected, bool secondDigitSelected, bool showCarryOver = false, bool loseFocus = true)
+        public void ToggleSelected(bool firstDigitSelected, bool secondDigitSelected = false, bool showCarryOver = false, bool loseFocus = true)
         {
             firstDigitSelectionIndicator.enabled = firstDigitSelected;
             secondDigitSelectionIndicator.enabled = secondDigitSelected;

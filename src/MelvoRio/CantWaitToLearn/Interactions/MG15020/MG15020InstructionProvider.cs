@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MelvoRio.CantWaitToLearn.Interactions.MG12031;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.MG15020
 {

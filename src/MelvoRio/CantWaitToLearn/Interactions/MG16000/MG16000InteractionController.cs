@@ -28,16 +28,16 @@ namespace MelvoRio.CantWaitToLearn.Interactions.MG16000
         private void GenerateInteraction()
         {
             var equationSettings = new EquationSettings(
-                allowNegativeNumbers: data.MinValue < 0, 
-                allowBracketsWhenNegative: false, 
-                allowBracketsWhenPositive: data.MinValue < 0,
+                allowNegativeOutCome: data.MinValue < 0, 
+                allowFractions: false, 
+                allowZeros: data.MinValue < 0,
                 allowCarryOverOrBorrowing: data.AllowCarryOverOrBorrowing
                 , data.MinValue
                 , data.MaxValue
             );
             
             // Addition only; the two numbers become the sizes of the two picture groups.
-            EntryEquation tailsEquation = mathHelper.GenerateEquation(EquationOperator.plus, equationSettings, answerRangeLimit: 1000);
+            EntryEquation tailsEquation = mathHelper.GenerateEquation(EquationOperator.plus, equationSettings, maxRetries: 1000);
 
             // One random item asset is used for both groups. AvailableItemAssets must not be
             // empty.
@@ -45,15 +45,15 @@ namespace MelvoRio.CantWaitToLearn.Interactions.MG16000
             data.Objective = (int)tailsEquation.GetAnswer();
             data.EquationNumbers = tailsEquation.Numbers.ToList();
             
-            // Answers exclude the objective, so the configured list holds only distractors, drawn
-            // with MinValue excluded and MaxValue included.
+            // The objective sits at a random index; the other answers are distinct distractors
+            // drawn from MinValue to MaxValue, both included.
             List<int> answers = mathHelper.GetListOfRandomAnswers(
-                answerCount: data.AnswerCount, 
-                rangeMin: data.MinValue, 
-                rangeMax: data.MaxValue, 
-                dontContain: data.Objective, 
-                excludeMin: true, 
-                excludeMax: false
+                count: data.AnswerCount, 
+                min: data.MinValue, 
+                max: data.MaxValue, 
+                objective: data.Objective, 
+                allDifferent: true, 
+                maxExclusive: false
             );
 
             data.Answers = answers;

@@ -51,12 +51,12 @@ namespace MelvoRio.CantWaitToLearn.Interactions.MG22000
                 mathProvider.SetInstructionVar("columnCount", data.ColumnCount.ToString());
             }
             
-            // Negative numbers and brackets are only allowed when the configured minimum is below
+            // Negative results and zeros are only allowed when the configured minimum is below
             // zero.
             var equationSettings = new EquationSettings(
-                allowNegativeNumbers: data.MinValue < 0, 
-                allowBracketsWhenNegative: false, 
-                allowBracketsWhenPositive: data.MinValue < 0,
+                allowNegativeOutCome: data.MinValue < 0, 
+                allowFractions: false, 
+                allowZeros: data.MinValue < 0,
                 allowCarryOverOrBorrowing: data.AllowCarryOverOrBorrowing
                 , data.MinValue
                 , data.MaxValue
@@ -207,7 +207,7 @@ namespace MelvoRio.CantWaitToLearn.Interactions.MG22000
             List<EquationsGridCellView> winningGridCellViews = GetWinningGridCellViews();
             for (int i = 0; i < winningGridCellViews.Count; i++)
             {
-                await winningGridCellViews[i].GetComponent<ButtonPosNegFeedback>().PositiveFeedback(true, positivefeedbackWhiteTool: 1.1f, negativefeedbackWhiteTool:-1);
+                await winningGridCellViews[i].GetComponent<ButtonPosNegFeedback>().PositiveFeedback(true, popupMultiplier: 1.1f, shapeScale:-1);
             }
         }
         

@@ -65,7 +65,7 @@ namespace MelvoRio.CantWaitToLearn.Interactions.MG22000
                     var cellView = Instantiate(equationsGridCellPrefab, equationsGridCellPrefab.transform.parent);
                     gridCellViews[i][j] = cellView;
                     cellView.Init(
-                        $"{gridCell.Equation.Numbers[0]} {equationOperator.GetOperatorInTextForm().ColorizeAsMathOperator()} {gridCell.Equation.Numbers[1]}"
+                        $"{gridCell.Equation.Numbers[0]} {MathHelper.GetOperatorInTextForm(equationOperator).ColorizeAsMathOperator()} {gridCell.Equation.Numbers[1]}"
                     );
             
                     cellView.OnClickAsObservable().Subscribe(_ =>

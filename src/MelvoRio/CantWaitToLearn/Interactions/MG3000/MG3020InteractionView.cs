@@ -56,7 +56,7 @@ namespace MelvoRio.CantWaitToLearn.Interactions.MG3000
         /// </summary>
         public async UniTask Init(WordProblemInteractionData data, EquationOperator equationOperator)
         {
-            Debug.Log(data.EquationNumbers[0] + " " + equationOperator.GetOperatorInTextForm() + " " + data.EquationNumbers[1]);
+            Debug.Log(data.EquationNumbers[0] + " " + MathHelper.GetOperatorInTextForm(equationOperator) + " " + data.EquationNumbers[1]);
 
             await InitPhaseOne(data, equationOperator);
             await InitPhaseTwo(data, equationOperator);
@@ -141,9 +141,9 @@ namespace MelvoRio.CantWaitToLearn.Interactions.MG3000
         private UniTask InitPhaseTwo(WordProblemInteractionData data, EquationOperator equationOperator)
         {
             // One digit slot per digit of the objective, so an objective of 12 gets two slots.
-            answerSlotGroup.Init(data.Objective.GetDigitsInNumber().Count);
+            answerSlotGroup.Init(MathHelper.GetDigitsInNumber(data.Objective).Count);
 
-            equationLabel.text = data.EquationNumbers[0] + " " + equationOperator.GetOperatorInTextForm().ColorizeAsMathOperator() + " " + data.EquationNumbers[1] + " = ";
+            equationLabel.text = data.EquationNumbers[0] + " " + MathHelper.GetOperatorInTextForm(equationOperator).ColorizeAsMathOperator() + " " + data.EquationNumbers[1] + " = ";
 
             return UniTask.CompletedTask;
         }

@@ -1,6 +1,5 @@
 using Zenject;
 using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
-using MelvoRio.CantWaitToLearn.Data;
 using MelvoRio.CantWaitToLearn.Helper;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.MG3000

@@ -3,7 +3,6 @@ using Zenject;
 using MelvoRio.CantWaitToLearn.Helper;
 using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
 using MelvoRio.CantWaitToLearn.Interactions.RMGBook;
-using MelvoRio.CantWaitToLearn.Management;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.RMG110
 {

@@ -4,7 +4,6 @@ using TMPro;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using MelvoRio.CantWaitToLearn.Audio.Components;
 using MelvoRio.CantWaitToLearn.Helper;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.ReadingMiniGames;
 using Zenject;

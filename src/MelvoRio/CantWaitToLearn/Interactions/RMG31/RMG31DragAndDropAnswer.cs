@@ -6,7 +6,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using MelvoRio.CantWaitToLearn.Audio;
-using MelvoRio.CantWaitToLearn.Audio.Components;
 using MelvoRio.CantWaitToLearn.DragAndDrop;
 using MelvoRio.CantWaitToLearn.Helper;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.ReadingMiniGames;

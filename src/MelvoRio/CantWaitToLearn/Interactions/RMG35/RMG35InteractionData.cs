@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
-using MelvoRio.CantWaitToLearn.Interactions.PhonicBook;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.RMG35
 {

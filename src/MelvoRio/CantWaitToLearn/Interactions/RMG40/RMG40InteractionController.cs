@@ -6,7 +6,7 @@ using UnityEngine;
 using MelvoRio.CantWaitToLearn.Audio;
 using MelvoRio.CantWaitToLearn.DragAndDrop;
 using MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteraction;
-using MelvoRio.CantWaitToLearn.IEnumerableExtensions;
+using IEnumerableExtensions;
 using MelvoRio.CantWaitToLearn.Interactions.ReadingContent;
 using Zenject;
 

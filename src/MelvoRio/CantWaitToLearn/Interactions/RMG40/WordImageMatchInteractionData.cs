@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using MelvoRio.CantWaitToLearn.Interactions.ReadingContent;
-using MelvoRio.CantWaitToLearn.IEnumerableExtensions;
 using MelvoRio.CantWaitToLearn.DragAndDrop;
 using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using MelvoRio.CantWaitToLearn.App;
 using MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteraction;
 using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
-using MelvoRio.CantWaitToLearn.Interactions.Math;
 using MelvoRio.CantWaitToLearn.Interactions.RMG460;
 using Zenject;
 

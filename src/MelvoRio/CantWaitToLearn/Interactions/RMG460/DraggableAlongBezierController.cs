@@ -9,8 +9,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Zenject;
 using MelvoRio.CantWaitToLearn.Helper;
-using MelvoRio.CantWaitToLearn.GameProgress;
-using MelvoRio.CantWaitToLearn.App.LearningAssessment;
 using MelvoRio.CantWaitToLearn.DragAndDrop;
 using MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteraction;
 using Object = UnityEngine.Object;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MelvoRio.CantWaitToLearn.Exercise.Streetwise.Instruction;
 using MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions;
 using MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteraction;
 using Zenject;

@@ -3,10 +3,7 @@ using Cysharp.Threading.Tasks;
 using UniRx;
 using MelvoRio.CantWaitToLearn.Audio;
 using MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteraction;
-using MelvoRio.CantWaitToLearn.Input.InputContext;
 using MelvoRio.CantWaitToLearn.Localization;
-using MelvoRio.CantWaitToLearn.Particles;
-using MelvoRio.CantWaitToLearn.UI.Interactions.Popups;
 using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.RMG460

@@ -1,18 +1,6 @@
 using UnityEngine;
-using MelvoRio.CantWaitToLearn.Configuration;
-using MelvoRio.CantWaitToLearn.Data;
-using MelvoRio.CantWaitToLearn.Effects;
-using MelvoRio.CantWaitToLearn.Effects.AnimationEffect;
-using MelvoRio.CantWaitToLearn.Effects.AutomaticAudioEffect;
-using MelvoRio.CantWaitToLearn.Effects.AutomaticEffect;
 using MelvoRio.CantWaitToLearn.Helper;
 using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
-using MelvoRio.CantWaitToLearn.Interactions.CounterNumberGame;
-using MelvoRio.CantWaitToLearn.Interactions.CounterNumberGame.Interfaces;
-using MelvoRio.CantWaitToLearn.Interactions.DragAndDrop;
-using MelvoRio.CantWaitToLearn.Interactions.OperationSolution;
-using MelvoRio.CantWaitToLearn.Interactions.OperationSolution.Components;
-using MelvoRio.CantWaitToLearn.Interactions.OperationSolution.OperationTypes;
 using Zenject;
 
 

@@ -2,13 +2,9 @@ using Cysharp.Threading.Tasks;
 using TMPro;
 using UniRx;
 using MelvoRio.CantWaitToLearn.Colors;
-using MelvoRio.CantWaitToLearn.Exercise.Helpers;
-using MelvoRio.CantWaitToLearn.Exercise.Math;
 using MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteraction;
-using MelvoRio.CantWaitToLearn.InputProcess;
 using UnityEngine;
 using UnityEngine.UI;
-using MelvoRio.CantWaitToLearn.Colors.Enums.CWTL;
 using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.RMG460

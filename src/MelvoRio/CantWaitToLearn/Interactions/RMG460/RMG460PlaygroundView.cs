@@ -1,7 +1,6 @@
 using Cysharp.Threading.Tasks;
 using MelvoRio.CantWaitToLearn.App;
 using MelvoRio.CantWaitToLearn.Colors;
-using MelvoRio.CantWaitToLearn.Exercise.Math.EquationUI;
 using Syvovo.ScreenTransition;
 using Sirenix.OdinInspector;
 using UniRx;

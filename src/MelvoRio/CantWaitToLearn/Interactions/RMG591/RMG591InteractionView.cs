@@ -8,13 +8,10 @@ using MelvoRio.CantWaitToLearn.DragAndDrop;
 using MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteraction;
 using MelvoRio.CantWaitToLearn.Helper;
 using MelvoRio.CantWaitToLearn.Interactions.ReadingContent;
-using MelvoRio.CantWaitToLearn.Rendering;
 using MelvoRio.CantWaitToLearn.Utils;
-using MelvoRio.CantWaitToLearn.Interactions.Shared.Databased;
 using UnityEngine.UI;
 using SRF;
 using Zenject;
-using Logger = MelvoRio.CantWaitToLearn.Utils.Logger;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.RMG591
 {

@@ -10,7 +10,6 @@ using System.Linq;
 using MelvoRio.CantWaitToLearn.Helper;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.ReadingMiniGames;
 using MelvoRio.CantWaitToLearn.Interactions.ReadingContent;
-using Logger = MelvoRio.CantWaitToLearn.Utils.Logger;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.RMG591
 {

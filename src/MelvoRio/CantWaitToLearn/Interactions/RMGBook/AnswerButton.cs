@@ -4,8 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using MelvoRio.CantWaitToLearn.Colors;
-using MelvoRio.CantWaitToLearn.Interactions.ReadingContent.BookData;
-using MelvoRio.CantWaitToLearn.Utility;
+using static MelvoRio.CantWaitToLearn.Interactions.ReadingContent.BookData;
 using Zenject;
 using static MelvoRio.CantWaitToLearn.Interactions.ReadingContent.BookData.PageQuestion;
 

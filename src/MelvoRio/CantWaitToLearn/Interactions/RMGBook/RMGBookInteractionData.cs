@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MelvoRio.CantWaitToLearn.Content;
 using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
 using MelvoRio.CantWaitToLearn.Interactions.ReadingContent;
-using MelvoRio.CantWaitToLearn.Manager;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.RMGBook
 {

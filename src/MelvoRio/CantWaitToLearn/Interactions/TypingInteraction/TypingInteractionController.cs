@@ -6,8 +6,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteraction;
-using MelvoRio.CantWaitToLearn.Interactions.Streetwise;
-using MelvoRio.CantWaitToLearn.Interactions.Streetwise.BaseInteraction.Shared.Objects;
+using MelvoRio.CantWaitToLearn.Interactions.ReadingContent;
 using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.TypingInteraction

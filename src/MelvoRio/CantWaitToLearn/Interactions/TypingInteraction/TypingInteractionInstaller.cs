@@ -1,8 +1,5 @@
-using MelvoRio.CantWaitToLearn.Data;
 using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
 using MelvoRio.CantWaitToLearn.Interactions.ReadingContent;
-using MelvoRio.CantWaitToLearn.Interactions.Shared.LevelSelect;
-using MelvoRio.CantWaitToLearn.Narrator;
 using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.TypingInteraction

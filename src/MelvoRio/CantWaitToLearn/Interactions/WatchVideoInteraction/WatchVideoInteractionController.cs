@@ -2,7 +2,6 @@ using System;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using Syvovo.DebugMenu.Events;
-using Syvovo.DebugMenu.Service;
 using Syvovo.ScreenTransition;
 using RSG;
 using UniRx;
@@ -79,7 +78,7 @@ namespace MelvoRio.CantWaitToLearn.Interactions.WatchVideoInteraction
                 return;
             }
 
-            SubmitAnswer();
+            SubmitAnswer(true);
             view.gameObject.SetActive(false);
             exerciseView.ProgressBarSystem.gameObject.SetActive(true);
             exerciseView.RewardsCollection.gameObject.SetActive(true);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Polyglot;
 using UniRx;
+using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

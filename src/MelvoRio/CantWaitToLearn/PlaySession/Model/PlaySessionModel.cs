@@ -113,7 +113,7 @@ namespace MelvoRio.CantWaitToLearn.PlaySession.Model
         /// <param name="programmeId">The id of the programme that is played in this session.</param>
         public void StartSession(DateTime at, string programmeId)
         {
-            if (State != PlaySessionState.NOT_STARTED)
+            if (State != PlaySessionState.UNKNOWN)
             {
                 Debug.LogWarning($"[PlaySessionModel] Tried starting a play session that was already started or ended! Ignoring request...");
                 return;

@@ -12,7 +12,6 @@ using MelvoRio.CantWaitToLearn.Classroom;
 using MelvoRio.CantWaitToLearn.ChooseContext.Controller;
 using MelvoRio.CantWaitToLearn.DownloadableContent;
 using MelvoRio.CantWaitToLearn.Grades;
-using MelvoRio.CantWaitToLearn.Models;
 using MelvoRio.CantWaitToLearn.Onboarding;
 using MelvoRio.CantWaitToLearn.Placement.Controller;
 using MelvoRio.CantWaitToLearn.Programme.Model;
@@ -182,7 +181,7 @@ namespace MelvoRio.CantWaitToLearn.Programme.Controller
             
             // Progress without a grade, or with a grade of zero or below, is treated like having
             // no progress and sends the player through enrollment.
-            return gradeProgress.PlayerGrade != null && gradeProgress.PlayerGrade > 0;
+            return gradeProgress.PlayerGrade != null && gradeProgress.PlayerGrade.Value > 0;
         }
         
         public class Factory : PlaceholderFactory<Model.Programme, RequestProgrammeChangeCommand>

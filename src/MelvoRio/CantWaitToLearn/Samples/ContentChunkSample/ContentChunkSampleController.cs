@@ -147,8 +147,8 @@ namespace MelvoRio.CantWaitToLearn.Samples.ContentChunkSample
                 return;
             }
 
-            var newAction = chunkStatus.ActionToPerform != IChunkStatus.ChunkAction.DoNothing
-                ? IChunkStatus.ChunkAction.DoNothing
+            var newAction = chunkStatus.ActionToPerform != IChunkStatus.ChunkAction.None
+                ? IChunkStatus.ChunkAction.None
                 : IChunkStatus.ChunkAction.Download;
             programmeContentStatus.SetChunkAction(chunkStatus, newAction);
 

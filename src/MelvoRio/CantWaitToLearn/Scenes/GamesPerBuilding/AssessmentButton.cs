@@ -118,7 +118,7 @@ namespace MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding
                 var fruitId = fruitRewardsData[i];
                 var state = i < numFruitRewardsCollected
                     ? ExerciseProgressionSystemView.RewardState.Collected
-                    : ExerciseProgressionSystemView.RewardState.NotCollected;
+                    : ExerciseProgressionSystemView.RewardState.Uncollected;
 
                 var img = fruitGameobjects[i].GetComponent<UnityEngine.UI.Image>();
 

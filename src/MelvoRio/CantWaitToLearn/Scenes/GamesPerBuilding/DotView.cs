@@ -33,7 +33,7 @@ namespace MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding
         /// The completion punch runs without awaiting, so Init returns at once. Passing true plays
         /// the punch even during first setup.
         /// </summary>
-        public void Init(int id, bool isCompleted)
+        public void Init(int id, bool isCompleted = false)
         {
             this.id = id;
             SetCompleted(isCompleted).Forget();

@@ -13,7 +13,6 @@ using MelvoRio.CantWaitToLearn.BuildPipeline;
 using MelvoRio.CantWaitToLearn.DownloadMode;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.View;
-using MelvoRio.CantWaitToLearn.TrackableObjects;
 using MelvoRio.CantWaitToLearn.Network;
 using MelvoRio.CantWaitToLearn.Network.Events;
 using Zenject;
@@ -276,7 +275,7 @@ namespace MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding
             {
                 completedImage.gameObject.SetActive(true);
                 audioController.PlayOneShot(AudioIds.Bell);
-                await buttonFeedback.PositiveFeedback(forceEnlarge: true, punchMagnitude:1.15f);
+                await buttonFeedback.PositiveFeedback(showParticles: true, popupMultiplier: 1.15f);
             }
         }
 

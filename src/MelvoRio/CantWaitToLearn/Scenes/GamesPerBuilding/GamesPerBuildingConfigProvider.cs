@@ -3,7 +3,6 @@ using System.Linq;
 using IEnumerableExtensions;
 using MelvoRio.CantWaitToLearn.ExperienceApi.Events;
 using Syvovo.Events;
-using MelvoRio.CantWaitToLearn.Exercise.Helper;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.User.Models;
 using MelvoRio.CantWaitToLearn.User.Providers;

@@ -10,12 +10,10 @@ using MelvoRio.CantWaitToLearn.App;
 using MelvoRio.CantWaitToLearn.Audio;
 using MelvoRio.CantWaitToLearn.BuildPipeline;
 using MelvoRio.CantWaitToLearn.Exercise;
-using MelvoRio.CantWaitToLearn.Exercise.ExerciseBuilder;
 using MelvoRio.CantWaitToLearn.Exercise.Model;
 using MelvoRio.CantWaitToLearn.ExperienceApi.Events;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.Helper;
-using MelvoRio.CantWaitToLearn.Quizzes;
 using MelvoRio.CantWaitToLearn.Score;
 using MelvoRio.CantWaitToLearn.Shared;
 using MelvoRio.CantWaitToLearn.User.Models;
@@ -30,7 +28,6 @@ using UnityEngine.UI;
 using Zenject;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
-using MelvoRio.CantWaitToLearn.ExperienceApi.Quests;
 
 namespace MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding
 {
@@ -80,7 +77,7 @@ namespace MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding
         /// </summary>
         public async void Initialize()
         {
-            globalLoaderView.Show(true, fadeSpeed: 0f);
+            globalLoaderView.Show(true, delay: 0f);
             currentBuildingId = userService.Progress.PlayerCurrentBuilding.Value;
             view.Initialize();
             await StartConfig();

@@ -1,6 +1,5 @@
 using MelvoRio.CantWaitToLearn.App;
 using MelvoRio.CantWaitToLearn.Exercise;
-using MelvoRio.CantWaitToLearn.Exercise.ExerciseBuilder;
 using MelvoRio.CantWaitToLearn.Exercise.Model;
 using MelvoRio.CantWaitToLearn.Shared;
 using MelvoRio.CantWaitToLearn.Rewards;

@@ -1,5 +1,4 @@
 using MelvoRio.CantWaitToLearn.Content;
-using MelvoRio.CantWaitToLearn.Sprites;
 using System;
 using UnityEngine;
 

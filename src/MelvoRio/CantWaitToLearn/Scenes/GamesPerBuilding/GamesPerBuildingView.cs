@@ -8,22 +8,13 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using MelvoRio.CantWaitToLearn.Audio;
-using MelvoRio.CantWaitToLearn.Authentication.Helper;
 using MelvoRio.CantWaitToLearn.Colors;
-using MelvoRio.CantWaitToLearn.ComebackMessageSystem;
 using MelvoRio.CantWaitToLearn.Exercise;
-using MelvoRio.CantWaitToLearn.Exercise.Base;
-using MelvoRio.CantWaitToLearn.Exercise.Helper;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.Helper;
-using MelvoRio.CantWaitToLearn.Http;
-using MelvoRio.CantWaitToLearn.Scenes.GameWorld;
 using MelvoRio.CantWaitToLearn.Shared;
 using MelvoRio.CantWaitToLearn.User.Models;
 using MelvoRio.CantWaitToLearn.User.Services;
-using MelvoRio.CantWaitToLearn.Views.ConveyorBelt;
-using MelvoRio.CantWaitToLearn.VirtualTeacher.Views;
-using MelvoRio.CantWaitToLearn.XApi;
 using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding

@@ -3,8 +3,9 @@ namespace MelvoRio.CantWaitToLearn.Service.Base
     public enum NavigationMenuStyle
     {
         /// <summary>
-        /// Only None exists.
+        /// The navigation bar is left as it is; Invisible hides its canvas.
         /// </summary>
         None,
+        Invisible,
     }
 }

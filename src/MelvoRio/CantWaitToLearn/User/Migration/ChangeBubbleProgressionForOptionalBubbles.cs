@@ -7,7 +7,6 @@ using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.Programme.Provider;
 using MelvoRio.CantWaitToLearn.RemoteContent;
-using MelvoRio.CantWaitToLearn.User.Migration.Runner;
 using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.User.Migration

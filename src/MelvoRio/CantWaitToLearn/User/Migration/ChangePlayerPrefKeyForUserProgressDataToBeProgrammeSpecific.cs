@@ -1,5 +1,4 @@
 using Cysharp.Threading.Tasks;
-using MelvoRio.CantWaitToLearn.User.Migration.Runner;
 
 namespace MelvoRio.CantWaitToLearn.User.Migration
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using Newtonsoft.Json.Linq;
-using MelvoRio.CantWaitToLearn.User.Migration.Runner;
 
 namespace MelvoRio.CantWaitToLearn.User.Migration
 {

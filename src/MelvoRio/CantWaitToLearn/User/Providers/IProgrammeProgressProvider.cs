@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using MelvoRio.CantWaitToLearn.GoogleClassroom;
 using MelvoRio.CantWaitToLearn.Programme.Model;
-using MelvoRio.CantWaitToLearn.Programme.Services;
 using MelvoRio.CantWaitToLearn.User.Models;
 using UniRx;
 using Newtonsoft.Json;

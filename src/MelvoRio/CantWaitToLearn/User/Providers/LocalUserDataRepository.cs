@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Cysharp.Threading.Tasks;
 using Newtonsoft.Json;
 using UnityEngine;
-using MelvoRio.CantWaitToLearn.Programme.Utils;
 using MelvoRio.CantWaitToLearn.User.Events;
 using MelvoRio.CantWaitToLearn.User.Models;
 using MelvoRio.CantWaitToLearn.Utils;

@@ -89,7 +89,7 @@ namespace MelvoRio.CantWaitToLearn.Interactions.HotspotAudioCue.View
           soundButton.gameObject.transform.localPosition = data.AudioCue.Position.Value;
         }
 
-        await soundButton.Init(new() {
+        await soundButton.Init(new AudioCueEntry() {
           AudioReference = data.AudioCue.Audio
         });
       }

@@ -15,12 +15,10 @@ using MelvoRio.CantWaitToLearn.Interactions.Shared.AttemptSystem;
 using Zenject;
 using Cysharp.Threading.Tasks;
 using Syvovo.ScreenTransition;
-using Syvovo.ScreenTransition.Audio;
 using MelvoRio.CantWaitToLearn.Character;
 using MelvoRio.CantWaitToLearn.Content;
 using MelvoRio.CantWaitToLearn.Helper;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.Events;
-using MelvoRio.CantWaitToLearn.Interactions.Shared.EnergyOrb;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.Shared.Feedback
 {

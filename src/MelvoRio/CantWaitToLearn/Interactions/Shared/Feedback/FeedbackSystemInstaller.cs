@@ -1,10 +1,7 @@
-using Syvovo.ScreenTransition.Audio;
 using UnityEngine;
 using MelvoRio.CantWaitToLearn.Audio;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.AttemptSystem;
-using MelvoRio.CantWaitToLearn.Interactions.Shared.Postcheck;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.View;
-using MelvoRio.CantWaitToLearn.Level;
 using Zenject;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.Shared.Feedback

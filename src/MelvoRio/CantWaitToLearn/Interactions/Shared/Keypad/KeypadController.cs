@@ -28,7 +28,7 @@ namespace MelvoRio.CantWaitToLearn.Interactions.Shared.Keypad {
 		/// arrowDigitPositions holds one slot per digit. Index 0 is where the arrow sits before any
 		/// input, so a non-null list must not be empty.
 		/// </summary>
-		public void SetOptions(int maxDigits, bool shouldAutoSubmit, Vector2? position = null, List<Vector3> arrowDigitPositions = null) {
+		public void SetOptions(int maxDigits, bool shouldAutoSubmit = false, Vector2? position = null, List<Vector3> arrowDigitPositions = null) {
 			this.maxDigits = maxDigits;
 			this.shouldAutoSubmit = shouldAutoSubmit;
 			this.arrowDigitPositions = arrowDigitPositions;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using MelvoRio.CantWaitToLearn.Common;
 
 namespace MelvoRio.CantWaitToLearn.Interactions.Shared.ReadingMiniGames
 {

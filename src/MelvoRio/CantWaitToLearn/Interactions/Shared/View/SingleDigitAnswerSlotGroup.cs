@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using BeardsGridLayoutGroup.Runtime.Scripts;
 using DG.Tweening;
 using Sirenix.OdinInspector;
 using UnityEngine;

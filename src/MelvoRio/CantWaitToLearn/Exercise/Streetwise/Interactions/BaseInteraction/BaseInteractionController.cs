@@ -139,6 +139,7 @@ namespace MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteract
         interactionProgressionSystemController.CorrectAnswersRX.Value += 1;
       } else {
         attemptSystemController.CurrentMistakesRX.Value += 1;
+        attemptSystemController.CurrentLivesRX.Value -= 1;
         Debug.Log("Is not Correct!");
       }
 
@@ -161,7 +162,7 @@ namespace MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteract
 
       // After a wrong answer, input is blocked only briefly so the child can try again.
       if (!isCorrect)
-        interactionBlocker.DeactivateWithDelay();
+        interactionBlocker.DeactivateWithDelay(1f);
     }
 
     public void BlockInteraction() {

@@ -1,0 +1,6 @@
+namespace MelvoRio.CantWaitToLearn.Accounts
+{
+    public interface IAccountsController
+    {
+    }
+}
