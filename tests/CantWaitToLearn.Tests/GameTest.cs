@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using CantWaitToLearn.Host;
+using Cysharp.Threading.Tasks;
+using CantWaitToLearn.Server;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Zenject;
+
+namespace CantWaitToLearn.Tests
+{
+    /// <summary>
+    /// Base of the tests that run the game: a fresh engine with its own data folders, the host's scene
+    /// tables, and the stand-in server on the port the development settings name.
+    /// </summary>
+    public abstract class GameTest : IDisposable
+    {
+        private static readonly Lazy<StubServer> server =
+            new Lazy<StubServer>(() => Task.Run(() => StubServer.StartAsync(StubServer.DefaultPort)).GetAwaiter().GetResult());
+
+        protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "cwtl-tests", Guid.NewGuid().ToString("N"));
+
+        protected GameTest()
+        {
+            EngineLoop.Reset();
+            Application.persistentDataPath = Path.Combine(DataDir, "persistent");
+            Application.temporaryCachePath = Path.Combine(DataDir, "cache");
+            GameTables.Apply();
+        }
+
+        protected static StubServer Server => server.Value;
+
+        protected static DiContainer Project => ProjectContext.Instance.Container;
+
+        protected static DiContainer SceneContainer(string scene) => SceneContext.ForScene(scene).Container;
+
+        protected static bool RunUntil(Func<bool> condition, int maxFrames = 6000) => EngineLoop.RunUntil(condition, maxFrames);
+
+        protected static void Frames(int count) => EngineLoop.Run(count);
+
+        protected static bool IsLoaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
+
+        /// <summary>Loads a scene as the engine does and runs frames until it is loaded.</summary>
+        protected static void LoadScene(string scene, LoadSceneMode mode = LoadSceneMode.Single)
+        {
+            SceneManager.LoadScene(scene, mode);
+            if (!RunUntil(() => IsLoaded(scene), 600))
+                throw new InvalidOperationException($"Scene {scene} did not load");
+        }
+
+        /// <summary>Runs frames until the task ends and gives its result.</summary>
+        protected static T Await<T>(UniTask<T> task)
+        {
+            var t = task.AsTask();
+            if (!RunUntil(() => t.IsCompleted))
+                throw new TimeoutException("The task did not end");
+            return t.GetAwaiter().GetResult();
+        }
+
+        protected static void Await(UniTask task)
+        {
+            var t = task.AsTask();
+            if (!RunUntil(() => t.IsCompleted))
+                throw new TimeoutException("The task did not end");
+            t.GetAwaiter().GetResult();
+        }
+
+        public virtual void Dispose()
+        {
+            EngineLoop.Reset();
+            try { Directory.Delete(DataDir, true); } catch (IOException) { }
+        }
+    }
+}
