@@ -15,11 +15,11 @@ namespace CantWaitToLearn.Host
         {
             "GlobalEventDispatcherInstaller", "AppBoilerplateInstaller", "FeatureFlagsInstaller",
             "RemoteConfigurationInstaller", "RemoteContentInstaller", "AzureServiceInstaller", "AudioInstaller",
-            "AudioBankConfig", "FontsInstaller", "ColorBankInstaller", "AnalyticsInstaller", "ExperienceApiInstaller",
-            "ClassDataProviderInstaller", "GradesConfigInstaller", "GradeSelectionInstaller", "UserServiceInstaller",
-            "ProgrammeProgressInstaller", "ProgrammeInstaller", "GameContextInstaller", "DownloadModeInstaller",
-            "DownloadableContentInstaller", "RemoveContentInstaller", "ExerciseLaunchInstaller", "CelebrationInstaller",
-            "ReadingContentInstaller", "PlaySessionInstaller", "NarrativeCutsceneInstaller", "DebugToolsInstaller",
+            "AudioBankConfig", "FontsInstaller", "ColorBankInstaller", "ClassDataProviderInstaller", "GameContextInstaller",
+            "GradesConfigInstaller", "GradeSelectionInstaller", "UserServiceInstaller", "ProgrammeProgressInstaller",
+            "ProgrammeInstaller", "DownloadModeInstaller", "DownloadableContentInstaller", "RemoveContentInstaller",
+            "ExerciseLaunchInstaller", "CelebrationInstaller", "ReadingContentInstaller", "PlaySessionInstaller",
+            "NarrativeCutsceneInstaller", "AnalyticsInstaller", "ExperienceApiInstaller", "DebugToolsInstaller",
         };
 
         /// <summary>Scene name -> installers of its scene context and the scene's own objects.</summary>

@@ -102,7 +102,7 @@ namespace Zenject
             var key = Scope == ScopeKind.Single ? ScopeKey : this;
             if (Owner.Singletons.TryGetValue(key, out var cached)) return cached;
             if (!Owner.Creating.Add(key))
-                throw new ZenjectException($"Circular dependency while creating '{ConcreteType}': a constructor needs an instance that is still being built.");
+                throw new ZenjectException($"Circular dependency while creating '{ConcreteType}': a constructor needs an instance that is still being built (being built: {string.Join(", ", Owner.Creating)}).");
             try
             {
                 var made = Create(context, list => Owner.Singletons[key] = list);
