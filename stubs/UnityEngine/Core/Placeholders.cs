@@ -62,6 +62,18 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>For an abstract component type (say TMP_Text), the nearest concrete subclass in its assembly.</summary>
+        private static Type ConcreteOf(Type type)
+        {
+            Type best = null;
+            int Depth(Type t) { var d = 0; for (; t != type; t = t.BaseType) d++; return d; }
+            foreach (var t in type.Assembly.GetTypes())
+                if (!t.IsAbstract && !t.ContainsGenericParameters && type.IsAssignableFrom(t)
+                    && (best == null || Depth(t) < Depth(best) || (Depth(t) == Depth(best) && string.CompareOrdinal(t.Name, best.Name) < 0)))
+                    best = t;
+            return best;
+        }
+
         /// <summary>A field named as a prefab refers to an asset, not to an object of the scene.</summary>
         private static bool IsPrefabField(FieldInfo f) =>
             f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
@@ -84,8 +96,9 @@ namespace UnityEngine
         {
             if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
             {
-                if (type != typeof(Object) && type != typeof(Component)) return null;
-                type = typeof(GameObject);
+                if (type == typeof(Object) || type == typeof(Component)) type = typeof(GameObject);
+                else if (!type.IsInterface && typeof(Component).IsAssignableFrom(type) && ConcreteOf(type) is Type concrete) type = concrete;
+                else return null;
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
