@@ -221,7 +221,6 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void AzureStorageUploadsASignedJsonBlobAndReadsItBack()
         {
-            _ = Server; // the development settings point the service at it
             var storage = Project.Resolve<AzureContainerStorageService>();
             storage.Initialize();
             var container = "progress-" + System.Guid.NewGuid().ToString("N");
@@ -238,7 +237,6 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void FetchAppLocalizationLoadsAndSavesTheServerTexts()
         {
-            _ = Server;
             Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
             var localization = Project.Resolve<LocalizationProvider>();
 

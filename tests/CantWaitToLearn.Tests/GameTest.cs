@@ -27,6 +27,7 @@ namespace CantWaitToLearn.Tests
             Application.persistentDataPath = Path.Combine(DataDir, "persistent");
             Application.temporaryCachePath = Path.Combine(DataDir, "cache");
             GameTables.Apply();
+            _ = server.Value;
             // The game keeps its cache folder for the whole run; each test has its own data folder.
             typeof(MelvoRio.CantWaitToLearn.Content.PersistentContentService)
                 .GetField("cachePath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)

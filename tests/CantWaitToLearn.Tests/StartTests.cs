@@ -10,7 +10,6 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void FirstRunGoesFromSplashThroughStartupToChooseContext()
         {
-            _ = Server;
             LoadScene(SceneHelper.Splash);
 
             Assert.True(RunUntil(() => IsLoaded(SceneHelper.ChooseContext), 3000));
