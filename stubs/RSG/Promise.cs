@@ -201,6 +201,18 @@ namespace RSG
 
         public IPromise<ConvertedT> Then<ConvertedT>(Func<IPromise<ConvertedT>> onResolved) => Then(onResolved, null);
 
+        /// <summary>A rejection handler: with no onRejected the result is rejected too, otherwise it recovers.</summary>
+        internal static Action<Exception> RejectOrRecover(Promise result, Action<Exception> onRejected) => ex =>
+        {
+            if (onRejected == null)
+            {
+                result.Reject(ex);
+                return;
+            }
+            onRejected(ex);
+            result.Resolve();
+        };
+
         public IPromise Then(Action onResolved, Action<Exception> onRejected)
         {
             var result = new Promise();
@@ -208,16 +220,7 @@ namespace RSG
             {
                 onResolved?.Invoke();
                 result.Resolve();
-            }, ex =>
-            {
-                if (onRejected == null)
-                {
-                    result.Reject(ex);
-                    return;
-                }
-                onRejected(ex);
-                result.Resolve();
-            }, result);
+            }, Promise.RejectOrRecover(result, onRejected), result);
             return result;
         }
 
@@ -232,16 +235,7 @@ namespace RSG
                     return;
                 }
                 onResolved().Then(result.Resolve, result.Reject);
-            }, ex =>
-            {
-                if (onRejected == null)
-                {
-                    result.Reject(ex);
-                    return;
-                }
-                onRejected(ex);
-                result.Resolve();
-            }, result);
+            }, Promise.RejectOrRecover(result, onRejected), result);
             return result;
         }
 
@@ -444,32 +438,14 @@ namespace RSG
             {
                 onResolved?.Invoke(v);
                 result.Resolve();
-            }, ex =>
-            {
-                if (onRejected == null)
-                {
-                    result.Reject(ex);
-                    return;
-                }
-                onRejected(ex);
-                result.Resolve();
-            }, result);
+            }, Promise.RejectOrRecover(result, onRejected), result);
             return result;
         }
 
         public IPromise Then(Func<PromisedT, IPromise> onResolved, Action<Exception> onRejected)
         {
             var result = new Promise();
-            Handle(v => onResolved(v).Then(result.Resolve, result.Reject), ex =>
-            {
-                if (onRejected == null)
-                {
-                    result.Reject(ex);
-                    return;
-                }
-                onRejected(ex);
-                result.Resolve();
-            }, result);
+            Handle(v => onResolved(v).Then(result.Resolve, result.Reject), Promise.RejectOrRecover(result, onRejected), result);
             return result;
         }
 
