@@ -77,10 +77,12 @@ namespace UnityEngine
         /// <summary>A field named as a prefab refers to an asset, not to an object of the scene.</summary>
         private static bool IsPrefabField(FieldInfo f) =>
             f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
-            && (f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract));
+            && (f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType));
 
+        /// <summary>A blank prefab; for an abstract type none, as only the binding that instantiates it knows what it held.</summary>
         private static Object PrefabAsset(Type type, string name)
         {
+            if (type.IsAbstract) return null;
             var go = MakeAsset(type, name);
             return type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
         }
