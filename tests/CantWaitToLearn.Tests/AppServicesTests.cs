@@ -188,7 +188,7 @@ namespace CantWaitToLearn.Tests
             Assert.Equal("1.0.0", version.GetVersionString());
             Assert.True(version.CompareTo("0.9.9") > 0);
             var flags = Project.Resolve<FeatureFlags>();
-            Assert.Equal("http://127.0.0.1:5280/", flags.GoogleApiBaseUrl);
+            Assert.Equal(Server.BaseUrl.TrimEnd('/') + "/", flags.GoogleApiBaseUrl);
             Assert.True(flags.EnableQuickPlay);
         }
 

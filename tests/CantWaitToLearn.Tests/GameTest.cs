@@ -12,12 +12,29 @@ namespace CantWaitToLearn.Tests
 {
     /// <summary>
     /// Base of the tests that run the game: a fresh engine with its own data folders, the host's scene
-    /// tables, and the stand-in server on the port the development settings name.
+    /// tables, and the stand-in server with the development settings pointed at it.
     /// </summary>
     public abstract class GameTest : IDisposable
     {
-        private static readonly Lazy<StubServer> server =
-            new Lazy<StubServer>(() => Task.Run(() => StubServer.StartAsync(StubServer.DefaultPort)).GetAwaiter().GetResult());
+        private static readonly Lazy<StubServer> server = new Lazy<StubServer>(StartServer);
+
+        /// <summary>
+        /// Starts the stand-in server on a free port and gives this run its own copy of the settings in
+        /// Resources, pointed at that port, so that test runs can overlap.
+        /// </summary>
+        private static StubServer StartServer()
+        {
+            var started = Task.Run(() => StubServer.StartAsync(0)).GetAwaiter().GetResult();
+            var resources = Path.Combine(Path.GetTempPath(), "cwtl-tests", "resources-" + started.Port);
+            foreach (var file in Directory.GetFiles(Resources.Root, "*", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(resources, Path.GetRelativePath(Resources.Root, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.WriteAllText(copy, File.ReadAllText(file).Replace("127.0.0.1:" + StubServer.DefaultPort, "127.0.0.1:" + started.Port));
+            }
+            Resources.Root = resources;
+            return started;
+        }
 
         protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "cwtl-tests", Guid.NewGuid().ToString("N"));
 
