@@ -173,6 +173,7 @@ namespace Zenject
                     var list = new List<object> { found };
                     constructed?.Invoke(list);
                     Owner.InjectIfNeeded(found, Arguments);
+                    if (placeholder) Owner.InjectPlaceholderChildren(found);
                     if (placeholder) found.gameObject.SetActive(true);
                     return list;
                 }
@@ -185,6 +186,7 @@ namespace Zenject
                     var list = found.Cast<object>().ToList();
                     constructed?.Invoke(list);
                     foreach (var f in found) Owner.InjectIfNeeded(f, Arguments);
+                    if (placeholder) Owner.InjectPlaceholderChildren(found[0]);
                     if (placeholder) found[0].gameObject.SetActive(true);
                     return list;
                 }

@@ -96,10 +96,26 @@ namespace Zenject
                 if (go != null) go.SetActive(true);
             if (contextRoot != null) contextRoot.SetActive(true);
 
-            var initializables = Container.ResolveAllLocal<IInitializable>(this);
+            pendingInitializables = Container.ResolveAllLocal<IInitializable>(this);
             tickables = Container.ResolveAllLocal<ITickable>(this);
             disposables = Container.ResolveAllLocal<IDisposable>(this);
             lateDisposables = Container.ResolveAllLocal<ILateDisposable>(this);
+            if (!(this is SceneContext)) Initialize();
+        }
+
+        private List<IInitializable> pendingInitializables;
+
+        /// <summary>A scene's kernel initializes at Start, as the engine starts the scene's objects after the
+        /// scene is loaded (sceneLoaded listeners run first); the project context at once.</summary>
+        protected void Start()
+        {
+            if (this is SceneContext) Initialize();
+        }
+
+        private void Initialize()
+        {
+            if (Initialized || pendingInitializables == null) return;
+            var initializables = pendingInitializables;
             Initialized = true;
             foreach (var i in initializables)
             {

@@ -438,9 +438,9 @@ namespace Zenject
             return target;
         }
 
-        internal GameObject NewGameObject(string name)
+        internal GameObject NewGameObject(string name, bool rectTransform = false)
         {
-            var go = new GameObject(name);
+            var go = new GameObject(name, rectTransform);
             if (DefaultParent != null) go.transform.SetParent(DefaultParent, false);
             else MoveToContextScene(go);
             return go;
@@ -469,11 +469,29 @@ namespace Zenject
         {
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
                 throw new ZenjectException($"No '{Describe(type)}' found in the hierarchy, and no placeholder can be made for it.");
-            var go = NewGameObject(type.Name);
+            var go = NewGameObject(type.Name, true);
             go.SetActive(false);
             var component = go.AddComponent(type);
             Placeholders.Fill(component);
             return component;
+        }
+
+        /// <summary>The placeholder's own child objects stand in for scene objects too, which the scene context
+        /// injects (those it cannot, it logs, as for the other scene objects).</summary>
+        internal void InjectPlaceholderChildren(Component placeholder)
+        {
+            foreach (var mb in placeholder.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                if (mb == placeholder) continue;
+                try
+                {
+                    InjectIfNeeded(mb, null);
+                }
+                catch (ZenjectException e)
+                {
+                    Debug.LogException(e);
+                }
+            }
         }
     }
 

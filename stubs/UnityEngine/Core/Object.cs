@@ -118,8 +118,15 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type, bool includeInactive) => World.Find(type, includeInactive).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => World.Find(typeof(T), false).Cast<T>().ToArray();
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => World.Find(typeof(T), includeInactive).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type) => World.Find(type, false).ToArray();
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive) => World.Find(type, includeInactive).ToArray();
+        public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
+        /// <summary>As in the engine, the array's element type is the type asked for, so `as AudioSource[]` works.</summary>
+        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
+        {
+            var found = World.Find(type, includeInactive).ToList();
+            var array = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
+            for (var i = 0; i < found.Count; i++) array[i] = found[i];
+            return array;
+        }
         public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
         public static T FindFirstObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object => FindObjectOfType<T>(findObjectsInactive == FindObjectsInactive.Include);
         public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();

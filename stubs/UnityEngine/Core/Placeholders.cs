@@ -104,7 +104,8 @@ namespace UnityEngine
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                var go = new GameObject(name, type == typeof(RectTransform) || (parent is RectTransform));
+                // The game's scenes are interfaces: what they hold sits on RectTransforms.
+                var go = new GameObject(name, true);
                 if (parent != null) go.transform.SetParent(parent, false);
                 else created.Add(go);
                 if (type == typeof(GameObject)) return go;
@@ -139,7 +140,7 @@ namespace UnityEngine
             World.suppressLifecycle++;
             try
             {
-                var go = new GameObject(name, false);
+                var go = new GameObject(name, true);
                 World.MakeAsset(go);
                 if (type != typeof(GameObject) && !type.IsAbstract)
                 {

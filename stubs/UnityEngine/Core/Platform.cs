@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Screen, SystemInfo, Input (no device: nothing pressed) and Random (seedable), for the headless engine.
+// Stand-in for UnityEngine.Screen, SystemInfo, Input (no device: a test feeds it) and Random (seedable), for the headless engine.
 using System;
 using System.Collections.Generic;
 
@@ -157,28 +157,48 @@ namespace UnityEngine
     /// <summary>No input device: nothing is pressed and there are no touches (tests drive the game through its own calls).</summary>
     public class Input
     {
+        // Stand-in only: no device, so a test feeds input with Press/Release, SetTouches and mousePosition.
+        // A press is "down" during the next frame and held until Release; touches last the next frame.
+        private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        private static Touch[] frameTouches = Array.Empty<Touch>();
+        private static bool hooked;
+
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool touchSupported => false;
         public static bool mousePresent => false;
         public static bool simulateMouseWithTouches { get; set; } = true;
-        public static int touchCount => 0;
-        public static Touch[] touches => Array.Empty<Touch>();
-        public static Vector3 mousePosition => Vector3.zero;
+        public static int touchCount => frameTouches.Length;
+        public static Touch[] touches => (Touch[])frameTouches.Clone();
+        public static Vector3 mousePosition { get; set; } = Vector3.zero;
         public static Vector2 mouseScrollDelta => Vector2.zero;
         public static Vector3 acceleration => Vector3.zero;
-        public static bool anyKey => false;
-        public static bool anyKeyDown => false;
+        public static bool anyKey => held.Count > 0;
+        public static bool anyKeyDown => down.Count > 0;
         public static string inputString => "";
 
-        public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
-        public static bool GetKey(KeyCode key) => false;
+        /// <summary>Stand-in only: presses a key (KeyCode.Mouse0-2 for mouse buttons) for the next frame.</summary>
+        public static void Press(KeyCode key) { Hook(); if (held.Add(key)) down.Add(key); }
+        /// <summary>Stand-in only: releases a pressed key.</summary>
+        public static void Release(KeyCode key) { Hook(); if (held.Remove(key)) up.Add(key); }
+        /// <summary>Stand-in only: the touches of the next frame.</summary>
+        public static void SetTouches(params Touch[] next) { Hook(); frameTouches = next ?? Array.Empty<Touch>(); }
+
+        private static void Hook()
+        {
+            if (hooked) return;
+            hooked = true;
+            EngineLoop.EndOfFrame += () => { down.Clear(); up.Clear(); frameTouches = Array.Empty<Touch>(); };
+        }
+
+        public static Touch GetTouch(int index) => index >= 0 && index < frameTouches.Length ? frameTouches[index] : throw new ArgumentException("Index out of bounds.");
+        public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
+        public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKey(string name) => false;
-        public static bool GetKeyDown(KeyCode key) => false;
+        public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyDown(string name) => false;
-        public static bool GetKeyUp(KeyCode key) => false;
+        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetKeyUp(string name) => false;
         public static bool GetButton(string buttonName) => false;
         public static bool GetButtonDown(string buttonName) => false;
@@ -187,7 +207,14 @@ namespace UnityEngine
         public static float GetAxisRaw(string axisName) => 0f;
         public static void ResetInputAxes() { }
 
-        internal static void ResetState() { }
+        internal static void ResetState()
+        {
+            held.Clear();
+            down.Clear();
+            up.Clear();
+            frameTouches = Array.Empty<Touch>();
+            mousePosition = Vector3.zero;
+        }
     }
 
     public class Random

@@ -60,7 +60,8 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() => Listeners.Clear();
 
-        public int GetPersistentEventCount() => 0;
+        /// <summary>Listeners a scene or prefab would hold are added headless with AddListener, so all count.</summary>
+        public int GetPersistentEventCount() => Listeners.Count;
         public string GetPersistentMethodName(int index) => null;
         public Object GetPersistentTarget(int index) => null;
         public void SetPersistentListenerState(int index, UnityEventCallState state) { }

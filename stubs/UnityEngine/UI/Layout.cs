@@ -109,6 +109,7 @@ namespace UnityEngine.UI
 
         protected override void OnEnable() => SetDirty();
         protected override void OnDisable() => SetDirty();
+        protected virtual void OnTransformChildrenChanged() => SetDirty();
 
         protected void SetDirty()
         {
