@@ -25,6 +25,8 @@ namespace MelvoRio.CantWaitToLearn.ErrorHandler
 		public void Initialize()
 		{
 			AddEventListeners();
+			isReady = true;
+			FlushActionsQueue();
 		}
 
 		public void Dispose()

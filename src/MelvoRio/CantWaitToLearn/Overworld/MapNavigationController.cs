@@ -17,7 +17,7 @@ namespace MelvoRio.CantWaitToLearn.Overworld
         [Inject] protected NeighborhoodController neighborhoodController;
         [Inject] protected OverworldMapController overworldController;
         [Inject] protected OverworldNavigationState navigationState;
-        [Inject] protected FadeLoaderView fadeLoaderView;
+        [Inject(Id = App.LoaderInstances.GlobalLoader)] protected FadeLoaderView fadeLoaderView;
         [Inject] protected IScoreService scoreService;
         [Inject] protected IPromiseTimer promiseTimer;
         [Inject] protected IEventDispatcher eventDispatcher;

@@ -50,7 +50,7 @@ namespace MelvoRio.CantWaitToLearn.Overworld
 		[SerializeField]
 		protected Camera uiWorldCamera;
 
-		[Inject]
+		[Inject(Id = App.LoaderInstances.GlobalLoader)]
 		private FadeLoaderView fadeLoaderView;
 		[Inject]
 		private IPromiseTimer promiseTimer;

@@ -51,7 +51,7 @@ namespace MelvoRio.CantWaitToLearn.Overworld
 
 		[Inject]
 		protected IPromiseTimer promiseTimer;
-		[Inject]
+		[Inject(Id = App.LoaderInstances.GlobalLoader)]
 		protected FadeLoaderView fadeLoaderView;
 		[Inject]
 		protected IScoreService scoreService;

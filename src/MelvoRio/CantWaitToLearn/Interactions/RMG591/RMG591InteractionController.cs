@@ -136,7 +136,8 @@ namespace MelvoRio.CantWaitToLearn.Interactions.RMG591
 
         protected void OnActionSubmitted(bool allCorrect, bool lastCorrect)
         {
-            SubmitAnswer(allCorrect);
+            if (allCorrect || !lastCorrect)
+                SubmitAnswer(allCorrect);
             view.ShowFeedback(lastCorrect);
         }
 

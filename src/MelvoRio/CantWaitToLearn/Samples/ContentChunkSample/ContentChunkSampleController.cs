@@ -140,7 +140,7 @@ namespace MelvoRio.CantWaitToLearn.Samples.ContentChunkSample
             var chunkStatus = programmeContentStatus.ChunkStatuses[index];
 
             // A true result makes the chunk untoggleable and is logged as already local.
-            var gradeIsAvailable = remoteContentService.GradeNeedsDownload(programmeContentStatus.Programme, chunkStatus.Chunk.GradeId);
+            var gradeIsAvailable = !remoteContentService.GradeNeedsDownload(programmeContentStatus.Programme, chunkStatus.Chunk.GradeId);
             if (gradeIsAvailable)
             {
                 Debug.Log($"[{GetType().Name}] Chunk {chunkStatus.Chunk.Id} is already available locally!");

@@ -37,7 +37,7 @@ namespace MelvoRio.CantWaitToLearn.User.Migration
         {
             // The flag is true only when profiles exist; a device with none is marked as not
             // having finished setup.
-            bool hasAvailableProfiles = await this.userService.HasAvailableProfiles();
+            bool hasAvailableProfiles = (await UserDataMigrationUtil.GetUserProfileData()).Count > 0;
             PlayerPrefsUtils.SetBool(PlayerPrefBools.HasCompletedSetup, hasAvailableProfiles);
 
         }

@@ -47,7 +47,7 @@ namespace MelvoRio.CantWaitToLearn.User.Migration
         /// </summary>
         protected override async UniTask MigrateUp()
         {
-            bool hasAvailableProfiles = await this.userService.HasAvailableProfiles();
+            bool hasAvailableProfiles = (await UserDataMigrationUtil.GetUserProfileData()).Count > 0;
             if (hasAvailableProfiles)
             {
                 this.downloadModeModel.DownloadMode = DownloadMode.DownloadMode.Offline;
