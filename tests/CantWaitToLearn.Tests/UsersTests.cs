@@ -5,6 +5,7 @@ using UnityEngine;
 using MelvoRio.CantWaitToLearn.User.Controllers;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
+using MelvoRio.CantWaitToLearn.Utils;
 using Xunit;
 
 namespace CantWaitToLearn.Tests
@@ -76,6 +77,9 @@ namespace CantWaitToLearn.Tests
             Frames(5);
             Assert.Equal(7, migrator.ExecutedMigrationVersions.Count);
             Assert.False(Await(migrator.ExecuteMigrations()));
+            // A device that already had a profile has finished setup and keeps its content offline.
+            Assert.True(PlayerPrefsUtils.GetBool(PlayerPrefBools.HasCompletedSetup));
+            Assert.Equal(MelvoRio.CantWaitToLearn.DownloadMode.DownloadMode.Offline, Project.Resolve<MelvoRio.CantWaitToLearn.DownloadMode.DownloadModeModel>().DownloadMode);
 
             var data = Project.Resolve<IUserDataProvider>();
             Await(data.Initialize());

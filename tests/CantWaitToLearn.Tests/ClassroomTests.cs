@@ -1,0 +1,320 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using Cdm.Authentication.Browser;
+using System.Collections.Generic;
+using Cdm.Authentication.Clients;
+using MelvoRio.CantWaitToLearn.Authentication;
+using MelvoRio.CantWaitToLearn.ChooseContext.Controller;
+using MelvoRio.CantWaitToLearn.Classroom;
+using MelvoRio.CantWaitToLearn.ClassroomLogin;
+using MelvoRio.CantWaitToLearn.GoogleClassroom.Controller;
+using MelvoRio.CantWaitToLearn.Storage;
+using MelvoRio.CantWaitToLearn.RemoteContent;
+using MelvoRio.CantWaitToLearn.Onboarding;
+using MelvoRio.CantWaitToLearn.Placement.Controller;
+using MelvoRio.CantWaitToLearn.Programme.Model;
+using MelvoRio.CantWaitToLearn.Programme.Controller;
+using MelvoRio.CantWaitToLearn.Content;
+using MelvoRio.CantWaitToLearn.User.Controllers;
+using MelvoRio.CantWaitToLearn.User.Models;
+using MelvoRio.CantWaitToLearn.User.Providers;
+using MelvoRio.CantWaitToLearn.User.Services;
+using UnityEngine;
+using System.Reflection;
+using Xunit;
+
+namespace CantWaitToLearn.Tests
+{
+    /// <summary>C1-C9 Google Classroom: login, class picker, onboarding, Google data, class data, teacher tools, placement.</summary>
+    public class ClassroomTests : GameTest
+    {
+        private const string Teacher = "teacher@school.test";
+        private const string Pupil = "pupil.two@school.test";
+        private const string CourseId = "700000000001";
+        private readonly Programme math = new Programme { Id = "ua-uk-math", Label = "Math", UserProgressDataPostfix = "ua-uk-math",
+            Fonts = new List<FontReference> { Font }, DefaultFont = Font, Colors = new List<ColorReference>() };
+        private static readonly FontReference Font = new FontReference { Id = "default", FontAsset = "math-regular.ttf" };
+
+        /// <summary>What start-up and the school button do before the classroom login.</summary>
+        private void StartClassroom()
+        {
+            var library = Project.Resolve<ProgrammeLibrary>();
+            library.AddProgrammes(math);
+            library.SetCurrentProgramme(math);
+            Await(Project.Resolve<IUserDataProvider>().Initialize());
+            Project.Resolve<AzureContainerStorageService>().Initialize();
+            Project.Resolve<GameContextController>().SetGameContextMode(GameContextMode.Classroom);
+            Frames(5);
+        }
+
+        /// <summary>The consent screen as the user's browser meets it: the server's code for this user.</summary>
+        private static void SignInAs(string email)
+        {
+            using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+            var reply = http.GetAsync(Server.BaseUrl + "/google/auth?redirect_uri=http://127.0.0.1:2985&login_hint=" + email).Result;
+            var query = reply.Headers.Location.Query.TrimStart('?').Split('&').Select(p => p.Split('=', 2));
+            StandaloneBrowser.Code = Uri.UnescapeDataString(query.First(p => p[0] == "code")[1]);
+        }
+
+        /// <summary>A finished sign-in's tokens for the user, straight from the server.</summary>
+        private static OAuthTokenData Token(string email) =>
+            new OAuthTokenData(new AccessTokenResponse { accessToken = Server.Google.IssueAccessToken(email), expiresIn = 3599 });
+
+        [Fact]
+        public void SignedInTeacherWithoutProfileIsSentToTeacherOnboarding()
+        {
+            StartClassroom();
+            SignInAs(Teacher);
+            LoadScene("ClassroomLogin");
+            Assert.True(RunUntil(() => IsLoaded("ClassroomOnboarding")));
+        }
+
+        [Fact]
+        public void OnboardingCreatesTheTeacherAccountInDriveAndTheNextLoginGoesToTheTeacherTool()
+        {
+            StartClassroom();
+            SignInAs(Teacher);
+            LoadScene("ClassroomLogin");
+            Assert.True(RunUntil(() => IsLoaded("ClassroomOnboarding")));
+
+            Frames(3);
+            SceneContainer("ClassroomOnboarding").Resolve<ClassroomOnboardingView>().OnConfirmAvatar();
+            Assert.True(RunUntil(() => IsLoaded("CaregiverMenu")));
+            var google = Project.Resolve<GoogleDataService>();
+            try
+            {
+                var saved = Await(google.GetCurrentUserDataProfile());
+                Assert.Equal("Tess", saved.PlayerName.Value);
+                Assert.True(saved.IsTeacher);
+
+                SignInAs(Teacher);
+                LoadScene("ClassroomLogin");
+                Assert.True(RunUntil(() => IsLoaded("CaregiverMenu")));
+                Assert.Equal(saved.PlayerGuid.Value, Project.Resolve<IUserService>().Profile.PlayerGuid.Value);
+            }
+            finally
+            {
+                Await(google.DeleteUserDataProfile());
+            }
+        }
+
+        [Fact]
+        public void ProfileAndProgressAreKeptInDriveAppDataAndClassConfigInACourseWork()
+        {
+            var google = Project.Resolve<GoogleDataService>();
+            google.Initialize(Token(Pupil));
+            var profile = new UserProfileData();
+            profile.PlayerName.Value = "Paul";
+            var progress = new UserProgressData();
+            progress.Stars["ex1"] = 2;
+            Await(google.SaveCurrentUserDataProfile(profile));
+            Await(google.SaveUserProgressData(progress, math.Id, CourseId));
+            progress.Stars["ex1"] = 3;
+            Await(google.SaveUserProgressData(progress, math.Id, CourseId));
+
+            var names = Server.Google.Files().Where(f => f.Parents.Contains("appDataFolder") && f.Owner == "100000000000000000003").Select(f => f.Name).OrderBy(n => n);
+            Assert.Equal(new[] { CourseId + "_" + math.Id + "_progressData.json", "profile.json" }, names);
+            google.Reset();
+            google.Initialize(Token(Pupil));
+            Assert.Equal(profile.PlayerGuid.Value, Await(google.GetCurrentUserDataProfile()).PlayerGuid.Value);
+            Assert.Equal(3, Await(google.GetUserProgressData(math.Id, CourseId)).Stars["ex1"]);
+            Await(google.DeleteUserDataProfile());
+            Await(google.RemoveUserProgressData(math.Id));
+            Assert.Null(Await(google.GetCurrentUserDataProfile()));
+
+            google.Initialize(Token(Teacher));
+            var config = new ClassConfig { StartingGrades = new List<ProgrammeStartingGrade> { new ProgrammeStartingGrade { ProgrammeId = math.Id, StartingGrade = 2 } } };
+            Await(google.SaveCourseConfig(CourseId, config));
+            google.Initialize(Token(Pupil));
+            Assert.Equal(2, Await(google.GetClassConfig(CourseId)).StartingGrades.Single(g => g.ProgrammeId == math.Id).StartingGrade);
+        }
+
+        [Fact]
+        public void AnExpiringAccessTokenIsRenewedWithTheRefreshToken()
+        {
+            StartClassroom();
+            SignInAs(Teacher);
+            var signIn = Await(Project.Instantiate<GoogleAuthenticationController>().Authenticate());
+            var google = Project.Resolve<GoogleDataService>();
+            google.Initialize(new OAuthTokenData(new AccessTokenResponse { accessToken = signIn.AccessToken, refreshToken = signIn.RefreshToken, expiresIn = 60 }));
+            Assert.True(RunUntil(() => google.AccessToken != signIn.AccessToken, 600));
+            Assert.Equal("Tess", Await(google.GetClassroomProfileOfAuthenticatedUser()).Name.GivenName);
+        }
+    
+        /// <summary>The teacher's class settings as a fresh class has them, whatever an earlier test saved.</summary>
+        private void ClearClassConfig()
+        {
+            var google = Project.Resolve<GoogleDataService>();
+            google.Initialize(Token(Teacher));
+            Await(google.SaveCourseConfig(CourseId, new ClassConfig()));
+        }
+
+        [Fact]
+        public void TeacherSetsUpAClassThatThePupilThenSeesWithItsStartingGrade()
+        {
+            ClearClassConfig();
+            var classes = Project.Resolve<ClassDataProvider>();
+            classes.Initialize(GameContextMode.Classroom);
+            var course = Await(classes.GetAllTeacherCourseData()).Single();
+            Assert.Equal("Class 1A", course.Name);
+            var created = Await(classes.InitializeCWTLClassFromCourse(course, new ProgrammeStartingGrade { ProgrammeId = math.Id, StartingGrade = 3 }));
+            Assert.Equal(3, created.StartingGrades[math.Id]);
+
+            Project.Resolve<GoogleDataService>().Initialize(Token(Pupil));
+            classes.Initialize(GameContextMode.Classroom);
+            var seen = Await(classes.GetAllClasses()).Single();
+            Assert.Equal((CourseId, 3), (seen.Id, seen.StartingGrades[math.Id]));
+            Assert.Equal(new[] { "Paul Pupil", "Pia Pupil" }, Await(classes.GetStudentsDataByClass(CourseId)).Select(s => s.Name).OrderBy(n => n));
+
+            // On the device, one default class stands in for the classroom.
+            classes.Initialize(GameContextMode.OnDevice);
+            Assert.Equal("Default Class", Await(classes.GetAllClasses()).Single().Name);
+        }
+
+        [Fact]
+        public void PupilPicksAClassAndStartsItsProgrammeAtTheClassStartingGrade()
+        {
+            ClearClassConfig();
+            var google = Project.Resolve<GoogleDataService>();
+            Await(google.SaveCourseConfig(CourseId, new ClassConfig { StartingGrades = new List<ProgrammeStartingGrade> { new ProgrammeStartingGrade { ProgrammeId = math.Id, StartingGrade = 2 } } }));
+            StartClassroom();
+            // The pupil's account as onboarding left it in Drive, then logged in as the login does.
+            google.Initialize(Token(Pupil));
+            var profile = new UserProfileData();
+            profile.PlayerName.Value = "Paul";
+            Await(google.SaveCurrentUserDataProfile(profile));
+            try
+            {
+                Await(Project.Resolve<IUserDataProvider>().Reset());
+                Await(Project.Resolve<IUserService>().LogInAs(profile.PlayerGuid.Value));
+
+                LoadScene("ClassroomSelection");
+                // The scene's row prefab for a class.
+                var view = SceneContainer("ClassroomSelection").Resolve<ClassroomSelectionView>();
+                var row = ((ClassSelectionItem)Placeholders.Make(typeof(ClassSelectionItem))).gameObject;
+                typeof(ClassroomSelectionView).GetField("classItemPrefab", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, row);
+                Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<ClassSelectionItem>(true).Length > 1));
+                var classes = Project.Resolve<ClassDataProvider>();
+                view.ClassSelected(Await(classes.GetAllClasses()).Single());
+                view.ConfirmButtonPushed();
+                Assert.True(RunUntil(() => IsLoaded("Programme")));
+                Assert.Equal(CourseId, classes.CurrentClass.Id);
+                var progress = Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(math));
+                Assert.Equal(2, Await(progress.GetProgressForUser(profile.PlayerGuid.Value)).PlayerGrade.Value);
+            }
+            finally
+            {
+                Await(google.DeleteUserDataProfile());
+                Await(google.RemoveUserProgressData(math.Id));
+            }
+        }
+
+        [Fact]
+        public void TeacherImportsTheProgressPupilsLeftInAzureIntoLocalProfiles()
+        {
+            ClearClassConfig();
+            StartClassroom();
+            Project.Resolve<GameContextController>().SetGameContextMode(GameContextMode.OnDevice);
+            Frames(5);
+            var google = Project.Resolve<GoogleDataService>();
+            var work = Await(google.GetCourseWork(CourseId));
+            var submission = Await(google.GetAllStudentSubmission(CourseId, work)).Single(s => s.UserId == "100000000000000000003");
+            // What the pupil's game uploads under its submission.
+            var pupilGuid = Guid.NewGuid();
+            Await(Project.Resolve<AzureContainerStorageService>().UploadObjectToAzureBlobStorage(
+                new CompressedUserProgress { PlayerGuid = pupilGuid, ProgrammeId = math.Id, PlayerGrade = 2, CompletedExerciseIds = new List<string>() },
+                math.Id, CourseId + "_" + work.Id + "_" + submission.Id + "_progress.json"));
+
+            // The teacher screen loads the programme's content (as downloaded: none here) before importing.
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.persistentDataPath, math.Id, "content"));
+            Project.Resolve<IRemoteContentService>().LoadProgrammeContent(math);
+            var course = new CourseData(CourseId, "Class 1A", null);
+            Await(Project.Resolve<FetchClassroomUserDataCommand.Factory>().Create().Execute(course, math));
+            Frames(5);
+
+            var data = Project.Resolve<IUserDataProvider>();
+            var imported = data.GetUserProfileByPlayerGuid(pupilGuid);
+            Assert.Equal(("Paul Pupil", "100000000000000000003"), (imported.PlayerName.Value, imported.ExternalServiceId.Value));
+            var progress = Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(math));
+            Assert.Equal(2, Await(progress.GetProgressForUser(pupilGuid)).PlayerGrade.Value);
+        }
+    
+        private const string Building = "math-g1-building-1";
+
+        /// <summary>Math's common and grade 1 packages as the download leaves them in the programme's content folder.</summary>
+        private void DownloadMathContent()
+        {
+            var packages = System.IO.Path.Combine(Server.ContentRoot, "programmes", "math", "packages");
+            foreach (var package in new[] { "math-common", "math-grade-g1" })
+            {
+                var from = System.IO.Path.Combine(packages, package);
+                foreach (var file in System.IO.Directory.GetFiles(from, "*", System.IO.SearchOption.AllDirectories))
+                {
+                    var to = System.IO.Path.Combine(Application.persistentDataPath, math.Id, "content", System.IO.Path.GetRelativePath(from, file));
+                    System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(to));
+                    System.IO.File.Copy(file, to);
+                }
+            }
+        }
+
+        /// <summary>The user's account in Drive, as onboarding left it, logged in as the login does.</summary>
+        private UserProfileData LogInWithAccount(string email, UserType type)
+        {
+            var google = Project.Resolve<GoogleDataService>();
+            google.Initialize(Token(email));
+            var profile = new UserProfileData();
+            profile.PlayerName.Value = email;
+            profile.PlayerType.Value = type;
+            Await(google.SaveCurrentUserDataProfile(profile));
+            Await(Project.Resolve<IUserDataProvider>().Reset());
+            Await(Project.Resolve<IUserService>().LogInAs(profile.PlayerGuid.Value));
+            return profile;
+        }
+
+        [Fact]
+        public void PupilIsMovedToTheBuildingTheTeacherPlacedItAtOnce()
+        {
+            ClearClassConfig();
+            var placement = new PlacementData { PlacementGuid = Guid.NewGuid(), PlayerId = "100000000000000000003",
+                PlacedAt = new PlacementLocation { LocationId = Building, LocationType = PlacementLocationType.Building, LocationGradeId = "grade-g1" } };
+            var google = Project.Resolve<GoogleDataService>();
+            Await(google.SaveCourseConfig(CourseId, new ClassConfig
+            {
+                StartingGrades = new List<ProgrammeStartingGrade> { new ProgrammeStartingGrade { ProgrammeId = math.Id, StartingGrade = 1 } },
+                StudentPlacements = new List<ProgrammeStudentPlacement> { new ProgrammeStudentPlacement { ProgrammeId = math.Id, PlacementDatas = new List<PlacementData> { placement } } }
+            }));
+            StartClassroom();
+            DownloadMathContent();
+            // The building's first upgrade (the sample grade has none; placing unlocks a building's first upgrade).
+            var upgrades = System.IO.Path.Combine(Application.persistentDataPath, math.Id, "content", "content", "upgrades");
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(upgrades, "majorupgrades"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(upgrades, "characters"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(upgrades, "animals"));
+            System.IO.File.WriteAllText(System.IO.Path.Combine(upgrades, "upgrades-" + Building + ".json"), "{\"BuildingId\":\"" + Building + "\",\"MajorUpgradeReferences\":[\"mu-1\"]}");
+            System.IO.File.WriteAllText(System.IO.Path.Combine(upgrades, "majorupgrades", "mu-1.json"), "{\"MajorUpgradeId\":\"mu-1\",\"CharacterId\":\"ch-1\",\"AnimalId\":\"an-1\"}");
+            System.IO.File.WriteAllText(System.IO.Path.Combine(upgrades, "characters", "ch-1.json"), "{\"CharacterId\":\"ch-1\"}");
+            System.IO.File.WriteAllText(System.IO.Path.Combine(upgrades, "animals", "an-1.json"), "{\"CharacterId\":\"an-1\"}");
+            var pupil = LogInWithAccount(Pupil, UserType.Student);
+            try
+            {
+                var classes = Project.Resolve<ClassDataProvider>();
+                Await(classes.SetCurrentUsersCurrentClass(Await(classes.GetClass(CourseId))));
+                // The programme launch: its content and the pupil's progress, then the placements.
+                Await(Project.Resolve<ChangeProgrammeCommand.Factory>().Create(math.Id).Execute());
+                Await(Project.Resolve<ProcessPlacementsCommand.Factory>().Create().ProgressPlacementsForProgramme(math));
+
+                var progress = Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(math));
+                var placed = Await(progress.GetProgressForUser(pupil.PlayerGuid.Value));
+                Assert.Equal((Building, 1), (placed.PlayerCurrentBuilding.Value, placed.PlayerGrade.Value));
+                Assert.Contains(placement.PlacementGuid, placed.PlacementInfo.ProcessedPlacementGuids);
+                Assert.Empty(Await(Project.Resolve<GoogleClassroomPlacementService>().GetUnprocessedPlacementDataForCurrentUser(classes.CurrentClass, math, "100000000000000000003")));
+            }
+            finally
+            {
+                Await(google.DeleteUserDataProfile());
+                Await(google.RemoveUserProgressData(math.Id));
+            }
+        }
+    }
+}

@@ -1,0 +1,591 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Cysharp.Threading.Tasks;
+using MelvoRio.CantWaitToLearn.Content;
+using MelvoRio.CantWaitToLearn.DragAndDrop;
+using MelvoRio.CantWaitToLearn.Exercise;
+using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
+using MelvoRio.CantWaitToLearn.Interactions.ReadingContent;
+using MelvoRio.CantWaitToLearn.Interactions.Shared.AttemptSystem;
+using MelvoRio.CantWaitToLearn.Interactions.RMG31;
+using MelvoRio.CantWaitToLearn.Interactions.RMG35;
+using MelvoRio.CantWaitToLearn.Interactions.RMG40;
+using MelvoRio.CantWaitToLearn.Interactions.RMG440;
+using MelvoRio.CantWaitToLearn.Interactions.RMG460;
+using MelvoRio.CantWaitToLearn.Interactions.RMG591;
+using MelvoRio.CantWaitToLearn.Interactions.RMG600;
+using MelvoRio.CantWaitToLearn.Interactions.RMGBook;
+using MelvoRio.CantWaitToLearn.Interactions.Shared.Keypad;
+using MelvoRio.CantWaitToLearn.Interactions.Shared.ReadingMiniGames;
+using MelvoRio.CantWaitToLearn.Interactions.SimpleSoundMatch;
+using MelvoRio.CantWaitToLearn.Interactions.TypingInteraction;
+using MelvoRio.CantWaitToLearn.Programme.Controller;
+using MelvoRio.CantWaitToLearn.Programme.Model;
+using MelvoRio.CantWaitToLearn.RemoteContent;
+using MelvoRio.CantWaitToLearn.User.Controllers;
+using MelvoRio.CantWaitToLearn.User.Providers;
+using MelvoRio.CantWaitToLearn.User.Services;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using ProgrammeModel = MelvoRio.CantWaitToLearn.Programme.Model.Programme;
+
+namespace CantWaitToLearn.Tests
+{
+    /// <summary>Reading content and the reading mini-games, fed from the programme's content cache.</summary>
+    public class ReadingGamesTests : GameTest
+    {
+        /// <summary>The reading programme as the remote configuration gives it (a font, the colours the games read).</summary>
+        private static readonly ProgrammeModel Reading = new ProgrammeModel
+        {
+            Id = "ua-uk-reading", Label = "Reading", UserProgressDataPostfix = "ua-uk-reading",
+            Fonts = new List<FontReference> { new FontReference { Id = "main", FontAsset = "main.ttf" } }, DefaultFont = new FontReference(),
+            Colors = new List<ColorReference> { new ColorReference { Id = "cwtl-quaternary", Color = "rgba(20, 40, 60, 1)" } },
+        };
+
+        /// <summary>Writes a content file where the programme's extracted packages would leave it.</summary>
+        private static void WriteContent(string folder, string id, string json)
+        {
+            var path = Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), "content", folder);
+            Directory.CreateDirectory(path);
+            File.WriteAllText(Path.Combine(path, id + ".json"), json);
+        }
+
+        private static void LoadReadingContent() => Project.Resolve<IRemoteContentService>().LoadProgrammeContent(Reading);
+
+        /// <summary>A tiny valid WAV clip (0.1 s of silence) written as a media file of a content library.</summary>
+        private static string WriteClip(string library, string hash)
+        {
+            var path = Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), library);
+            Directory.CreateDirectory(path);
+            using (var writer = new BinaryWriter(File.Create(Path.Combine(path, hash + ".wav"))))
+            {
+                writer.Write("RIFF".ToCharArray()); writer.Write(36 + 1600); writer.Write("WAVEfmt ".ToCharArray());
+                writer.Write(16); writer.Write((short)1); writer.Write((short)1); writer.Write(8000); writer.Write(16000);
+                writer.Write((short)2); writer.Write((short)16); writer.Write("data".ToCharArray()); writer.Write(1600);
+                writer.Write(new byte[1600]);
+            }
+            return "{\"hash\":\"" + hash + "\",\"ext\":\".wav\"}";
+        }
+
+        /// <summary>Letters with their name and sound clips.</summary>
+        private static void WriteLetters(params string[] letters)
+        {
+            foreach (var letter in letters)
+                WriteContent("letters", letter, "{\"LetterId\":\"" + letter + "\",\"Lowercase\":\"" + letter + "\",\"NameAudio\":"
+                    + WriteClip("words-media", "name-" + letter) + ",\"SoundAudio\":" + WriteClip("words-media", "sound-" + letter) + "}");
+        }
+
+        /// <summary>Words spelled letter by letter, each letter a phonic, with their audio.</summary>
+        private static void WriteWords(params string[] words)
+        {
+            foreach (var letter in words.SelectMany(w => w).Distinct())
+                WriteContent("phonics", letter.ToString(), "{\"PhonicId\":\"" + letter + "\",\"PhoneticNotation\":\"" + letter + "\",\"Audio\":" + WriteClip("words-media", "phonic-" + letter) + "}");
+            foreach (var word in words)
+                WriteContent("words", word, "{\"WordId\":\"" + word + "\",\"Spelling\":\"" + word + "\",\"Audio\":" + WriteClip("words-media", "word-" + word) + ",\"Breakdown\":["
+                    + string.Join(",", word.Select(l => "{\"Grapheme\":\"" + l + "\",\"Phoneme\":{\"PhonicId\":\"" + l + "\"}}")) + "]}");
+        }
+
+        /// <summary>Clicks a button as the pointer does.</summary>
+        private static void Click(GameObject button) =>
+            ExecuteEvents.Execute(button, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+
+        /// <summary>A serialized field of a scene object or prefab.</summary>
+        private static T Field<T>(object target, string name) =>
+            (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(target);
+
+        /// <summary>Sets a serialized field of a scene object, as the scene file would.</summary>
+        private static void SetField(object target, string name, object value) =>
+            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).SetValue(target, value);
+
+        /// <summary>Runs the action on the game's scene objects once the scene is built, before its objects start.</summary>
+        private static void OnSceneBuilt(string scene, Action<Zenject.DiContainer> setUp) =>
+            SceneManager.sceneLoaded += (loaded, mode) => { if (loaded.name == scene) setUp(SceneContainer(scene)); };
+
+        /// <summary>Signs a learner in to the reading programme, writes the game's interaction and an exercise of it,
+        /// launches the exercise as a building does and runs frames until the game plays; gives the game's data.</summary>
+        private T Launch<T>(string scene, string type, string fields) where T : BaseInteractionData
+        {
+            WriteContent("interactions", "game", "{\"InteractionType\":\"" + type + "\",\"InteractionId\":\"game\",\"TotalLives\":3," + fields + "}");
+            WriteContent("imagecollection", "imagecollection", "[]");
+            WriteContent("imagecollection", "rewardscollection", "[{\"RewardId\":\"apple\",\"ImageReference\":{\"hash\":\"apple\",\"ext\":\".png\"}}]");
+            WriteContent("exercises", "ex", "{\"ExerciseType\":\"OrderedExercise\",\"ExerciseId\":\"ex\",\"Name\":\"ex\",\"Interactions\":[{\"InteractionId\":\"game\"}]}");
+            Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), "content", "entries", "instructions"));
+            foreach (var media in new[] { "fonts", "images", "audio", "words-media", "books-media", "sentences-media", "interaction-media" })
+                Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), media));
+            var library = Project.Resolve<ProgrammeLibrary>();
+            library.AddProgrammes(Reading);
+            library.SetCurrentProgramme(Reading);
+            Await(Project.Resolve<IUserDataProvider>().Initialize());
+            var builder = Project.Resolve<AccountBuilder>();
+            builder.StartNewAccount();
+            builder.SetUsername("Mia");
+            builder.EnrollInProgramme(Reading, 1);
+            Await(Project.Resolve<IUserService>().LogInAs(Await(builder.CreateAccount())));
+
+            Await(Project.Resolve<ChangeProgrammeCommand.Factory>().Create(Reading.Id).Execute());
+
+            _ = Project.Resolve<ExerciseLaunchCommand.Factory>().Create("ex", "b1", null, null).ExecuteAndWait().AsTask();
+            Assert.True(RunUntil(() => IsLoaded("Exercise") && IsLoaded(scene)), scene + " did not load");
+            var data = Assert.IsType<T>(SceneContainer(scene).Resolve<BaseInteractionData>());
+            Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Playing));
+            Frames(10);
+            return data;
+        }
+
+        /// <summary>After one mistake the right answer ends the round in success.</summary>
+        private void AssertPassedWithOneMistake(string scene, BaseInteractionData data, Action answerRight)
+        {
+            Assert.Equal(1, SceneContainer(scene).Resolve<AttemptSystemController>().CurrentMistakesRX.Value);
+            Frames(120);
+            answerRight();
+            Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Success || data.StateRX.Value == InteractionState.Completed));
+            Assert.True(data.IsSuccess);
+            Assert.Equal(1, data.MistakesMade);
+        }
+
+        /// <summary>UI objects of a scene or prefab have rect transforms.</summary>
+        private static void UiObjects(params GameObject[] roots)
+        {
+            var components = roots.SelectMany(root => root.GetComponentsInChildren<Component>(true)).ToList();
+            foreach (var transform in roots.SelectMany(root => root.GetComponentsInChildren<Transform>(true)).ToList())
+            {
+                if (transform is RectTransform) continue;
+                var rect = transform.gameObject.AddComponent<RectTransform>();
+                // The scene's references to the object's transform are to its rect transform.
+                foreach (var component in components)
+                    for (var type = component.GetType(); type != null; type = type.BaseType)
+                        foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                            if (field.FieldType.IsAssignableFrom(typeof(RectTransform)) && ReferenceEquals(field.GetValue(component), transform))
+                                field.SetValue(component, rect);
+            }
+        }
+
+        /// <summary>Sets up the drag-and-drop scene objects (a slot of 200x200, draggable answers).</summary>
+        private static void DraggableAnswers(Component view, string slotField, string prefabField)
+        {
+            var prefab = Field<Component>(view, prefabField).gameObject;
+            UiObjects(view.gameObject, prefab);
+            view.gameObject.AddComponent<Canvas>();
+            Field<Component>(view, slotField).GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
+            prefab.AddComponent<Image>();
+            prefab.AddComponent<DraggableComponent>();
+            prefab.AddComponent<DragAndDropAnswer>();
+            prefab.AddComponent<ButtonPosNegFeedback>();
+        }
+
+        /// <summary>Drags the answer with the mouse from where it lies onto the slot and lets go there (the canvas sits
+        /// at the world origin, so screen and world points agree).</summary>
+        private static void DropOn(DragAndDropAnswer answer, DragAndDropSlot slot)
+        {
+            Vector3 from = answer.transform.position, to = slot.transform.position;
+            Input.mousePosition = from;
+            Input.Press(KeyCode.Mouse0);
+            ExecuteEvents.Execute(answer.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            for (var step = 1; step <= 5; step++)
+            {
+                Frames(1);
+                Input.mousePosition = Vector3.Lerp(from, to, step / 5f);
+            }
+            Frames(1);
+            Input.Release(KeyCode.Mouse0);
+            Frames(2);
+        }
+
+        [Fact]
+        public void SimpleSoundMatchDraggingTheLetterOfTheNameSucceeds()
+        {
+            WriteLetters("a", "b", "c", "d");
+            OnSceneBuilt("RMGSimpleSoundMatch", container =>
+            {
+                var view = container.Resolve<SimpleSoundMatchInteractionView>();
+                DraggableAnswers(view, "slot", "answerPrefab");
+                Field<Transform>(view, "answersContainer").gameObject.AddComponent<HorizontalLayoutGroup>();
+            });
+            var data = Launch<SimpleSoundMatchInteractionData>("RMGSimpleSoundMatch", "MG220Interaction",
+                "\"TargetLetterOptions\":[\"a\"],\"IncorrectLetterOptions\":[\"b\",\"c\",\"d\"]");
+            Assert.Equal("a", data.InteractionMatchPractice.Target.AnswerText);
+            var view = SceneContainer("RMGSimpleSoundMatch").Resolve<SimpleSoundMatchInteractionView>();
+            Assert.Equal(4, view.Draggables.Count);
+            DragAndDropAnswer Answer(bool right) => view.Draggables.First(d => (d.GetComponent<SimpleSoundMatchAnswer>().GetTargetId() == "a") == right);
+
+            DropOn(Answer(false), view.Slot);
+            AssertPassedWithOneMistake("RMGSimpleSoundMatch", data, () => DropOn(Answer(true), view.Slot));
+        }
+
+        [Fact]
+        public void ReadingContentIsReadFromTheProgrammeContentCache()
+        {
+            WriteContent("phonics", "c", "{\"PhonicId\":\"c\",\"PhoneticNotation\":\"k\"}");
+            WriteContent("phonics", "a", "{\"PhonicId\":\"a\",\"PhoneticNotation\":\"æ\"}");
+            WriteContent("phonics", "ca", "{\"PhonicId\":\"ca\",\"Deconstruct\":[{\"PhonicId\":\"c\"},{\"PhonicId\":\"a\"}]}");
+            WriteContent("words", "cat", "{\"WordId\":\"cat\",\"Spelling\":\"cat\",\"Breakdown\":[{\"Grapheme\":\"c\",\"Phoneme\":{\"PhonicId\":\"c\"}},{\"Grapheme\":\"a\",\"Phoneme\":{\"PhonicId\":\"a\"}}]}");
+            WriteContent("letters", "b", "{\"LetterId\":\"b\",\"Lowercase\":\"b\",\"KeyboardPosition\":4}");
+            WriteContent("sentences", "s1", "{\"SentenceID\":\"s1\",\"Text\":\"The cat sat.\"}");
+            WriteContent("books", "book", "{\"BookId\":\"book\",\"Title\":\"Cats\",\"FrontCredits\":\"By us\",\"License\":\"CC\",\"BookType\":\"Pink\",\"Pages\":["
+                + "{\"Id\":1,\"PageType\":\"PageText\",\"Text\":\"A cat.\"},"
+                + "{\"Id\":2,\"PageType\":\"WordList\",\"Words\":[{\"WordId\":\"cat\"},{\"WordId\":\"cat\"}]},"
+                + "{\"Id\":3,\"PageType\":\"PageQuestion\",\"Text\":\"Cat?\",\"Answers\":[{\"Text\":\"Yes\",\"IsCorrect\":true}]}]}");
+            LoadReadingContent();
+
+            var word = Project.Resolve<WordContentProvider>().GetContent("cat");
+            Assert.Equal(new[] { "k", "æ" }, word.Breakdown.Select(entry => entry.Phoneme.PhoneticNotation));
+            Assert.Equal(new[] { "c", "a" }, Project.Resolve<PhonicContentProvider>().GetContent("ca").Deconstruct.Select(p => p.PhonicId));
+            var letter = Project.Resolve<LetterContentProvider>().GetContentWithLetterCase("B");
+            Assert.Equal(("b", false), (letter.Letter.LetterId, letter.IsLowercase));
+            Assert.Equal("The cat sat.", Project.Resolve<SentenceContentProvider>().GetContent("s1").Text);
+
+            var book = Project.Resolve<BookContentProvider>().GetContent("book");
+            Assert.Equal(BookType.Pink, book.BookType);
+            Assert.Collection(book.Pages,
+                page => Assert.Equal("By us", Assert.IsType<BookData.PageLicense>(page).LicenseUpperText),
+                page => Assert.Equal("A cat.", Assert.IsType<BookData.PageText>(page).Text),
+                page => Assert.Same(word, Assert.IsType<BookData.PageWordList>(page).Word),
+                page => Assert.Same(word, Assert.IsType<BookData.PageWordList>(page).Word),
+                page => Assert.True(Assert.IsType<BookData.PageQuestion>(page).Answers.Single().IsCorrect),
+                page => Assert.Equal("CC", Assert.IsType<BookData.PageLicense>(page).LicenseBottomText));
+        }
+
+        [Fact]
+        public void RMG31DraggingThePictureOfTheSpokenWordSucceeds()
+        {
+            WriteWords("cat", "dog", "sun", "hat");
+            OnSceneBuilt("RMG31", container =>
+            {
+                var view = container.Resolve<RMG31InteractionInteractionView>();
+                DraggableAnswers(view, "slot", "answerPrefab");
+                Field<Transform>(view, "answersContainer").gameObject.AddComponent<HorizontalLayoutGroup>();
+            });
+            var data = Launch<RMG31InteractionData>("RMG31", "MG31Interaction",
+                "\"CorrectWordOptions\":[\"cat\"],\"IncorrectWordOptions\":[\"dog\",\"sun\",\"hat\"]");
+            var view = SceneContainer("RMG31").Resolve<RMG31InteractionInteractionView>();
+            Assert.True(RunUntil(() => view.Draggables.Count == 4));
+            Frames(10);
+            DragAndDropAnswer Answer(bool right) => view.Draggables.First(d => (d.GetComponent<RMG31DragAndDropAnswer>().GetTargetId() == "cat") == right);
+
+            DropOn(Answer(false), view.Slot);
+            AssertPassedWithOneMistake("RMG31", data, () => DropOn(Answer(true), view.Slot));
+        }
+
+        [Fact]
+        public void RMG600TappingEveryTileOfTheTargetLetterSucceeds()
+        {
+            WriteLetters("a", "b", "c");
+            OnSceneBuilt("RMG600", container =>
+            {
+                var view = container.Resolve<RMG600InteractionView>();
+                var positions = Field<RectTransform>(view, "answerPositions");
+                for (var i = 0; i < 5; i++)
+                    new GameObject("Position" + i, typeof(RectTransform)).transform.SetParent(positions, false);
+                var prefab = Field<GameObject>(view, "answerPrefab");
+                prefab.AddComponent<RectTransform>();
+                prefab.AddComponent<Image>();
+                prefab.AddComponent<Button>();
+                prefab.AddComponent<ButtonPosNegFeedback>();
+                Placeholders.Fill(prefab.AddComponent<RMG600Answer>());
+                Field<Component>(prefab.GetComponent<RMG600Answer>(), "text").gameObject.AddComponent<MelvoRio.CantWaitToLearn.Fonts.FontUpdater>();
+            });
+            var data = Launch<RMG600InteractionData>("RMG600", "MG600Interaction",
+                "\"TargetLetterOptions\":[\"a\"],\"IncorrectLetterOptions\":[\"b\",\"c\"],\"CorrectLetterCount\":2");
+            var answers = SceneContainer("RMG600").Resolve<RMG600InteractionView>().Answers;
+            Assert.Equal(5, answers.Count);
+            Assert.Equal(2, answers.Count(a => a.IsCorrect));
+
+            Click(answers.First(a => !a.IsCorrect).gameObject);
+            AssertPassedWithOneMistake("RMG600", data, () =>
+            {
+                foreach (var answer in answers.Where(a => a.IsCorrect).ToList())
+                    Click(answer.gameObject);
+            });
+        }
+
+        [Fact]
+        public void RMG440ExploringHalfThePicturesThenSubmittingSucceeds()
+        {
+            OnSceneBuilt("RMG440", container =>
+            {
+                var prefab = Field<GameObject>(container.Resolve<RMG440InteractionView>(), "clickablePrefab");
+                prefab.AddComponent<RectTransform>();
+                Placeholders.Fill(prefab.AddComponent<Clickable>());
+            });
+            var data = Launch<RMG440InteractionData>("RMG440", "MG440Interaction", "\"BackgroundImageId\":\"park\",\"Clickables\":["
+                + "{\"ImageId\":\"dog\",\"X\":10,\"Y\":20,\"SizeWidth\":100,\"SizeHeight\":100,\"AudioId\":\"dog\"},"
+                + "{\"ImageId\":\"cat\",\"X\":200,\"Y\":20,\"SizeWidth\":100,\"SizeHeight\":100,\"AudioId\":\"cat\"}]");
+            var view = SceneContainer("RMG440").Resolve<RMG440InteractionView>();
+            Assert.True(RunUntil(() => view.Clickables.Count == 2));
+            Frames(10);
+            Assert.Equal(new Vector2(200, 20), view.Clickables[1].GetComponent<RectTransform>().anchoredPosition);
+            Assert.False(view.SubmitButton.gameObject.activeSelf);
+
+            Field<Button>(view.Clickables[0], "button").onClick.Invoke();
+            Assert.True(RunUntil(() => view.SubmitButton.gameObject.activeSelf), "the submit button did not show");
+            view.SubmitButton.onClick.Invoke();
+            Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Success || data.StateRX.Value == InteractionState.Completed));
+            Assert.True(data.IsSuccess);
+            Assert.Equal(0, data.MistakesMade);
+        }
+
+        [Fact]
+        public void RMGBookReadingToTheEndWithTheQuestionAnsweredSucceeds()
+        {
+            WriteContent("books", "cats", "{\"BookId\":\"cats\",\"Title\":\"Cats\",\"BookType\":\"Blue\",\"Pages\":["
+                + "{\"Id\":1,\"PageType\":\"PageText\",\"Text\":\"A cat sat.\"},"
+                + "{\"Id\":2,\"PageType\":\"PageQuestion\",\"Text\":\"Did the cat sit?\",\"Answers\":[{\"Text\":\"No\",\"IsCorrect\":false},{\"Text\":\"Yes\",\"IsCorrect\":true},{\"Text\":\"A dog\",\"IsCorrect\":false}]}]}");
+            OnSceneBuilt("RMGBook", container =>
+            {
+                var view = container.Resolve<RMGBookInteractionView>();
+                var page = Field<BookPageView>(view, "booPagePrefab");
+                UiObjects(view.gameObject, page.gameObject);
+            });
+            var data = Launch<RMGBookInteractionData>("RMGBook", "MG110Interaction", "\"BookId\":\"cats\"");
+            var view = SceneContainer("RMGBook").Resolve<RMGBookInteractionView>();
+            Assert.True(RunUntil(() => view.BookPages?.Count == 2));
+            Frames(10);
+
+            view.BookStartButton.onClick.Invoke();
+            Frames(60);
+            view.BookPages[0].NextButton.onClick.Invoke();
+            Frames(60);
+            AnswerButton AnswerButton(string name) => Field<AnswerButton>(view.BookPages[1], name);
+            Assert.Equal("Yes", AnswerButton("answerButton2").Answer.Text);
+            AnswerButton("answerButton1").GetComponent<Button>().onClick.Invoke();
+            Frames(60);
+            Assert.NotEqual(InteractionState.Success, data.StateRX.Value);
+            AnswerButton("answerButton2").GetComponent<Button>().onClick.Invoke();
+            Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Success || data.StateRX.Value == InteractionState.Completed));
+            Assert.True(data.IsSuccess);
+            // A wrong answer in a book only shows feedback: it costs no attempt.
+            Assert.Equal(0, data.MistakesMade);
+        }
+
+        [Fact]
+        public void TypingTheSpokenWordOnTheKeyboardSucceeds()
+        {
+            WriteWords("cat", "dog");
+            OnSceneBuilt("RMGTypingInteraction", container =>
+            {
+                // The target's sound button, and the keyboard's letter keys as the scene lays them out.
+                var view = container.Resolve<TypingInteractionView>();
+                view.TargetSoundButton.gameObject.AddComponent<Button>();
+                var keyboard = view.Keyboard;
+                foreach (var character in "acot")
+                {
+                    var go = new GameObject("Key " + character);
+                    go.SetActive(false);
+                    go.transform.SetParent(keyboard.transform, false);
+                    var key = go.AddComponent<KeyButton>();
+                    SetField(key, "character", character);
+                    SetField(key, "keyboard", keyboard);
+                    SetField(key, "button", go.AddComponent<Button>());
+                    SetField(key, "characterText", new GameObject("Text").AddComponent<TMPro.TextMeshProUGUI>());
+                    go.SetActive(true);
+                }
+            });
+            var data = Launch<TypingInteractionData>("RMGTypingInteraction", "MG512Interaction", "\"CorrectWordOptions\":[\"cat\"]");
+            var view = SceneContainer("RMGTypingInteraction").Resolve<TypingInteractionView>();
+            var keys = view.Keyboard.GetComponentsInChildren<KeyButton>();
+            void Type(string text)
+            {
+                foreach (var character in text)
+                    Field<Button>(keys.First(k => k.Character == character), "button").onClick.Invoke();
+                Field<Button>(view.Keyboard, "submitButton").onClick.Invoke();
+                Frames(5);
+            }
+
+            Type("cot");
+            Assert.Equal("", view.InputText.text);
+            AssertPassedWithOneMistake("RMGTypingInteraction", data, () => Type("cat"));
+        }
+
+        [Fact]
+        public void RMG40MatchingEachPictureToItsWordSucceeds()
+        {
+            WriteWords("cat", "dog");
+            OnSceneBuilt("RMG40", container =>
+            {
+                // The scene's word-and-slot pairs side by side, and a draggable picture for each.
+                var view = container.Resolve<RMG40InteractionView>();
+                UiObjects(view.gameObject);
+                view.gameObject.AddComponent<Canvas>();
+                var board = new GameObject("Board", typeof(RectTransform)).transform;
+                board.SetParent(view.transform, false);
+                var slots = new List<DragAndDropSlot>();
+                var answers = new List<DragAndDropAnswer>();
+                for (var i = 0; i < 2; i++)
+                {
+                    var pair = new GameObject("Pair" + i, typeof(RectTransform)).transform;
+                    pair.SetParent(board, false);
+                    pair.localPosition = new Vector3(400 * i, 0);
+                    new GameObject("Word", typeof(RectTransform), typeof(TMPro.TextMeshProUGUI)).transform.SetParent(pair, false);
+                    var slot = new GameObject("Slot", typeof(RectTransform));
+                    slot.transform.SetParent(pair, false);
+                    slot.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
+                    slots.Add(slot.AddComponent<DragAndDropSlot>());
+                    var answer = new GameObject("Picture" + i, typeof(RectTransform), typeof(Image), typeof(DraggableComponent));
+                    answer.transform.SetParent(Field<Transform>(view, "answersContainer"), false);
+                    answers.Add(answer.AddComponent<DragAndDropAnswer>());
+                }
+                SetField(view, "slots", slots);
+                SetField(view, "answers", answers);
+            });
+            var data = Launch<WordImageMatchInteractionData>("RMG40", "MG40Interaction", "\"CorrectWordOptions\":[\"cat\",\"dog\"],\"MatchingCount\":2");
+            var view = SceneContainer("RMG40").Resolve<RMG40InteractionView>();
+            Assert.True(RunUntil(() => view.Draggables.Count == 2));
+            Frames(10);
+            var words = view.Slots.Select(slot => slot.transform.parent.GetComponentInChildren<TMPro.TMP_Text>().text).ToList();
+            Assert.Equal(new[] { "cat", "dog" }, words.OrderBy(w => w));
+
+            DropOn(view.Draggables[1], view.Slots[0]);
+            Assert.Null(view.Draggables[1].AddedToSlotIndex);
+            AssertPassedWithOneMistake("RMG40", data, () =>
+            {
+                DropOn(view.Draggables[0], view.Slots[0]);
+                DropOn(view.Draggables[1], view.Slots[1]);
+            });
+        }
+
+        [Fact]
+        public void RMG35BuildingTheWordSoundBySoundSucceeds()
+        {
+            WriteWords("cat");
+            OnSceneBuilt("RMG35", container =>
+            {
+                // Slots laid out in a row, each with its sound button; letter tiles to drag.
+                var view = container.Resolve<RMG35InteractionView>();
+                var slot = Field<DragAndDropSlot>(view, "slotPrefab").gameObject;
+                DraggableAnswers(view, "slotsContainer", "answerPrefab");
+                UiObjects(slot);
+                slot.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
+                new GameObject("Sound", typeof(RectTransform), typeof(Button), typeof(SoundButton)).transform.SetParent(slot.transform, false);
+                var slotsRow = Field<Transform>(view, "slotsContainer");
+                ((RectTransform)slotsRow).sizeDelta = new Vector2(800, 200);
+                slotsRow.gameObject.AddComponent<HorizontalLayoutGroup>().spacing = 50;
+                Field<Transform>(view, "answersContainer").gameObject.AddComponent<HorizontalLayoutGroup>();
+            });
+            var data = Launch<RMG35InteractionData>("RMG35", "MG35Interaction", "\"CorrectWordOptions\":[\"cat\"]");
+            var view = SceneContainer("RMG35").Resolve<RMG35InteractionView>();
+            Assert.True(RunUntil(() => view.Draggables.Count == 3));
+            Frames(10);
+            Assert.Equal(3, view.Slots.Select(slot => slot.transform.position.x).Distinct().Count());
+
+            DropOn(view.Draggables[1], view.Slots[0]);
+            AssertPassedWithOneMistake("RMG35", data, () =>
+            {
+                for (var i = 0; i < 3; i++)
+                    DropOn(view.Draggables[i], view.Slots[i]);
+            });
+        }
+
+        [Fact]
+        public void RMG591FillingTheMissingSoundOfEachWordSucceeds()
+        {
+            WriteWords("cat", "dog");
+            OnSceneBuilt("RMG591", container =>
+            {
+                // The scene's word slots side by side (each with its sound button, picture and text around
+                // the gap), and a draggable sound tile for each; the scene context injects them.
+                var view = container.Resolve<RMG591InteractionView>();
+                UiObjects(view.gameObject);
+                view.gameObject.AddComponent<Canvas>();
+                var board = new GameObject("Board", typeof(RectTransform)).transform;
+                board.SetParent(view.transform, false);
+                var slots = new List<DragAndDropSlot>();
+                var answers = new List<DragAndDropAnswer>();
+                for (var i = 0; i < 2; i++)
+                {
+                    var slot = new GameObject("Slot" + i, typeof(RectTransform));
+                    slot.SetActive(false);
+                    slot.transform.SetParent(board, false);
+                    slot.transform.localPosition = new Vector3(400 * i, 0);
+                    slot.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
+                    slots.Add(slot.AddComponent<DragAndDropSlot>());
+                    var gap = slot.AddComponent<RMG591Slot>();
+                    Placeholders.Fill(gap);
+                    container.Inject(gap);
+                    var answer = new GameObject("Sound" + i, typeof(RectTransform), typeof(Image), typeof(DraggableComponent));
+                    answer.SetActive(false);
+                    answer.transform.SetParent(Field<Transform>(view, "answersContainer"), false);
+                    answers.Add(answer.AddComponent<DragAndDropAnswer>());
+                    Placeholders.Fill(answer.AddComponent<RMG591Answer>());
+                }
+                SetField(view, "slots", slots);
+                SetField(view, "answers", answers);
+            });
+            var data = Launch<RMG591InteractionData>("RMG591", "MG591Interaction", "\"CorrectWordOptions\":[\"cat\",\"dog\"]");
+            var view = SceneContainer("RMG591").Resolve<RMG591InteractionView>();
+            Assert.True(RunUntil(() => view.Draggables.Count == 2));
+            Frames(10);
+
+            DropOn(view.Draggables[1], view.Slots[0]);
+            Assert.Null(view.Draggables[1].AddedToSlotIndex);
+            AssertPassedWithOneMistake("RMG591", data, () =>
+            {
+                DropOn(view.Draggables[0], view.Slots[0]);
+                DropOn(view.Draggables[1], view.Slots[1]);
+            });
+        }
+
+        [Fact]
+        public void RMG460TracingTheLetterAlongItsStrokeSucceeds()
+        {
+            OnSceneBuilt("RMG460", container =>
+            {
+                // The collection's letter prefab (kept on an inactive shelf, as an asset): "l" is one straight
+                // stroke from (100, 100) down to (100, -100), with the pen that traces it.
+                var view = container.Resolve<RMG460InteractionView>();
+                view.gameObject.AddComponent<Canvas>();
+                var shelf = new GameObject("Prefabs");
+                shelf.SetActive(false);
+                GameObject Child(string name, Transform parent, Vector3 position = default)
+                {
+                    var child = new GameObject(name, typeof(RectTransform));
+                    child.transform.SetParent(parent, false);
+                    child.transform.localPosition = position;
+                    return child;
+                }
+                var letter = Child("Letter l", shelf.transform);
+                var part = Child("Stroke", Child("Parts", letter.transform).transform);
+                var spline = Child("Spline", part.transform);
+                foreach (var y in new[] { 100, -100 })
+                    Child("Point", spline.transform, new Vector3(100, y)).AddComponent<BezierSolution.BezierPoint>();
+                var line = Child("Line", part.transform, new Vector3(100, 100));
+                line.AddComponent<UnityEngine.UI.Extensions.UILineRenderer>();
+                SetField(line.AddComponent<BezierSolution.BezierUILineRenderer>(), "m_spline", spline.AddComponent<BezierSolution.BezierSpline>());
+                part.AddComponent<TraceableLetterPart>();
+                var pen = Child("Pen", letter.transform);
+                pen.AddComponent<Image>();
+                var traceable = letter.AddComponent<TraceableLetter>();
+                SetField(traceable, "character", 'l');
+                SetField(traceable, "letterOutlineImage", letter.AddComponent<Image>());
+                SetField(traceable, "sharedDraggable", pen.AddComponent<DraggableAlongBezierController>());
+                SetField(traceable, "circleAlongPathPrefab", Child("Circle", shelf.transform));
+                Field<TraceableLettersCollection>(view, "traceableLettersCollection").TraceableLetters = new List<TraceableLetter> { traceable };
+            });
+            var data = Launch<RMG460InteractionData>("RMG460", "MG460Interaction", "\"TargetLetter\":\"l\",\"TargetLetterCase\":\"Lower\"");
+            var traced = SceneContainer("RMG460").Resolve<RMG460InteractionView>().GetComponentInChildren<TraceableLetter>();
+            Assert.Equal('l', traced.Character);
+            Frames(60);
+
+            // The child puts a finger on the pen and draws the stroke down.
+            var pen = traced.GetComponentInChildren<DraggableAlongBezierController>();
+            Input.mousePosition = new Vector3(100, 100);
+            Input.Press(KeyCode.Mouse0);
+            ExecuteEvents.Execute(pen.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            for (var y = 100; y >= -110; y -= 10)
+            {
+                Input.mousePosition = new Vector3(100, y);
+                Frames(1);
+            }
+            Input.Release(KeyCode.Mouse0);
+            Assert.True(pen.CurrentNormalizedT >= 0.99f, "the stroke was not traced to its end: " + pen.CurrentNormalizedT);
+            Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Success || data.StateRX.Value == InteractionState.Completed));
+            Assert.True(data.IsSuccess);
+            Assert.Equal(0, data.MistakesMade);
+        }
+    }
+}

@@ -1,0 +1,499 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Cdm.Authentication.Clients;
+using Cysharp.Threading.Tasks;
+using MelvoRio.CantWaitToLearn.Authentication;
+using MelvoRio.CantWaitToLearn.ChooseContext.Controller;
+using MelvoRio.CantWaitToLearn.Accounts;
+using MelvoRio.CantWaitToLearn.Audio;
+using MelvoRio.CantWaitToLearn.Caregiver;
+using MelvoRio.CantWaitToLearn.DownloadableContent;
+using MelvoRio.CantWaitToLearn.DownloadMode;
+using MelvoRio.CantWaitToLearn.Gameworld;
+using MelvoRio.CantWaitToLearn.HUD;
+using MelvoRio.CantWaitToLearn.HUD.Modals;
+using MelvoRio.CantWaitToLearn.Onboarding;
+using MelvoRio.CantWaitToLearn.Programme.Model;
+using MelvoRio.CantWaitToLearn.Programme.Util;
+using MelvoRio.CantWaitToLearn.RemoteConfiguration;
+using MelvoRio.CantWaitToLearn.RemoteContent;
+using MelvoRio.CantWaitToLearn.Shared;
+using MelvoRio.CantWaitToLearn.User.Controllers;
+using MelvoRio.CantWaitToLearn.User.Models;
+using MelvoRio.CantWaitToLearn.User.Providers;
+using MelvoRio.CantWaitToLearn.User.Services;
+using MelvoRio.CantWaitToLearn.UserSelection;
+using MelvoRio.CantWaitToLearn.Utils;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+using Object = UnityEngine.Object;
+
+namespace CantWaitToLearn.Tests
+{
+    /// <summary>B2 learning context, B3 profile picker, B4 home onboarding, B5 avatar, B6 caregiver lock,
+    /// B8 progress per programme, B10 caregiver menu, B11 HUD.</summary>
+    public class Users2Tests : GameTest
+    {
+        private readonly Programme math = new Programme { Id = "ua-uk-math", Label = "Math", UserProgressDataPostfix = "ua-uk-math" };
+
+        /// <summary>What start-up does before users are touched: the programme list, then the providers.</summary>
+        private void StartUsers()
+        {
+            var library = Project.Resolve<ProgrammeLibrary>();
+            library.AddProgrammes(math);
+            library.SetCurrentProgramme(math);
+            Await(Project.Resolve<IUserDataProvider>().Initialize());
+        }
+
+        /// <summary>An account made as the onboarding makes it.</summary>
+        private Guid NewAccount(string name)
+        {
+            var builder = Project.Resolve<AccountBuilder>();
+            builder.StartNewAccount();
+            builder.SetUsername(name);
+            builder.EnrollInProgramme(math, 2);
+            return Await(builder.CreateAccount());
+        }
+
+        /// <summary>Runs the setup on the scene's objects once it is built, before their Start, as the scene file holds them.</summary>
+        private static void OnSceneBuilt(string scene, Action setup)
+        {
+            SceneManager.sceneLoaded += (loaded, mode) =>
+            {
+                if (loaded.name == scene) setup();
+            };
+        }
+
+        private static T Field<T>(object owner, string name) => (T)owner.GetType()
+            .GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+
+        private static void Click(Component target) => ExecuteEvents.Execute(target.gameObject,
+            new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+
+        /// <summary>The shapes each instruction names, in the order the caregiver taps them.</summary>
+        private static readonly Dictionary<string, (ShapeType, ShapeSize, int, ShapeType, ShapeSize, int)> instructions =
+            new Dictionary<string, (ShapeType, ShapeSize, int, ShapeType, ShapeSize, int)>
+            {
+                ["caregiver-lock-instruction01"] = (ShapeType.Circle, ShapeSize.Large, 2, ShapeType.Square, ShapeSize.Large, 4),
+                ["caregiver-lock-instruction02"] = (ShapeType.Circle, ShapeSize.Small, 4, ShapeType.Triangle, ShapeSize.Small, 5),
+                ["caregiver-lock-instruction03"] = (ShapeType.Triangle, ShapeSize.Large, 3, ShapeType.Square, ShapeSize.Small, 2),
+                ["caregiver-lock-instruction04"] = (ShapeType.Triangle, ShapeSize.Small, 3, ShapeType.Square, ShapeSize.Large, 1),
+                ["caregiver-lock-instruction05"] = (ShapeType.Circle, ShapeSize.Large, 1, ShapeType.Square, ShapeSize.Small, 3),
+                ["caregiver-lock-instruction06"] = (ShapeType.Circle, ShapeSize.Small, 2, ShapeType.Triangle, ShapeSize.Large, 2),
+            };
+
+        /// <summary>The caregiver reads the instruction on screen and taps the shapes it names.</summary>
+        private static void PassLock(CaregiverLockView view)
+        {
+            var (a, aSize, aTimes, b, bSize, bTimes) = instructions[view.instructionText.GetComponent<Polyglot.LocalizedTextMeshProUGUI>().Key];
+            for (var i = 0; i < aTimes; i++) view.OnShapeTapRx.OnNext(new Shape(a, aSize));
+            for (var i = 0; i < bTimes; i++) view.OnShapeTapRx.OnNext(new Shape(b, bSize));
+        }
+
+        /// <summary>The particle object the first button feedback of a run leaves for all buttons.</summary>
+        private static void ButtonParticles() => Object.DontDestroyOnLoad(new GameObject("Particle System Button",
+            typeof(RectTransform), typeof(ParticleSystem), typeof(Coffee.UIExtensions.UIParticle)));
+
+        /// <summary>In the scene the lock sits on a canvas and its instruction text is localized.</summary>
+        private static void SetUpLock()
+        {
+            var view = Object.FindObjectOfType<CaregiverLockView>(true);
+            view.gameObject.AddComponent<Canvas>();
+            view.instructionText.gameObject.AddComponent<Polyglot.LocalizedTextMeshProUGUI>();
+        }
+
+        [Fact]
+        public void CaregiverLockOpensOnTheNamedShapesAndCanBeCanceled()
+        {
+            ButtonParticles();
+            OnSceneBuilt("ChooseContext", SetUpLock);
+            LoadScene("ChooseContext");
+            Frames(2);
+            var container = SceneContainer("ChooseContext");
+            var controller = container.Resolve<CaregiverLockController>();
+            var view = container.Resolve<CaregiverLockView>();
+
+            var request = controller.RequestLockAndWaitForResult().AsTask();
+            Frames(2);
+            PassLock(view);
+            Assert.True(RunUntil(() => request.IsCompleted));
+            Assert.Equal(CaregiverLockController.LockResult.Correct, request.Result);
+            Assert.False(view.gameObject.activeSelf);
+
+            request = controller.RequestLockAndWaitForResult(true).AsTask();
+            Frames(2);
+            Click(view.CancelButton);
+            Assert.True(RunUntil(() => request.IsCompleted));
+            Assert.Equal(CaregiverLockController.LockResult.Canceled, request.Result);
+        }
+
+        [Fact]
+        public void ProfilePickerLogsInAndOpensProgrammeOrStartsANewAccountOrGoesBack()
+        {
+            StartUsers();
+            var id = NewAccount("Mia");
+            // The scene's card prefab and buttons carry their button and feedback components.
+            OnSceneBuilt("Accounts", () =>
+            {
+                var view = Object.FindObjectOfType<UserSelectionView>(true);
+                var card = Field<UserSelectCard>(view, "accountPrefab").gameObject;
+                card.AddComponent<Button>();
+                card.AddComponent<ButtonPosNegFeedback>();
+                Field<Button>(view, "newAccountButton").gameObject.AddComponent<ButtonPosNegFeedback>();
+                view.BackButton.gameObject.AddComponent<ButtonPosNegFeedback>();
+            });
+
+            LoadScene("Accounts");
+            UserSelectCard mia = null;
+            Assert.True(RunUntil(() => (mia = Object.FindObjectsOfType<UserSelectCard>().FirstOrDefault(c => c.gameObject.activeInHierarchy)) != null));
+            mia.GetComponent<Button>().onClick.Invoke();
+            Assert.True(RunUntil(() => IsLoaded("Programme")));
+            var users = Project.Resolve<IUserService>();
+            Assert.True(users.Authenticated);
+            Assert.Equal(id, users.Profile.PlayerGuid.Value);
+
+            LoadScene("Accounts");
+            Frames(2);
+            Field<Button>(Object.FindObjectOfType<UserSelectionView>(), "newAccountButton").onClick.Invoke();
+            Assert.True(RunUntil(() => IsLoaded("Onboarding")));
+
+            LoadScene("Accounts");
+            Frames(2);
+            Object.FindObjectOfType<UserSelectionView>().BackButton.onClick.Invoke();
+            Assert.True(RunUntil(() => IsLoaded("ChooseContext")));
+        }
+        [Fact]
+        public void AvatarPickedInOnboardingIsSavedToTheLoggedInProfile()
+        {
+            StartUsers();
+            var id = NewAccount("Mia");
+            var users = Project.Resolve<IUserService>();
+            Await(users.LogInAs(id));
+            // The avatar prefab's sprites, as the project holds them.
+            var sprites = new List<Sprite>();
+            foreach (var name in new[] { "fox", "owl" })
+            {
+                var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                sprite.name = name;
+                sprites.Add(sprite);
+            }
+            typeof(AvatarImageProvider).GetField("avatarSprites", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(Project.Resolve<AvatarImageProvider>(), sprites);
+
+            LoadScene("Onboarding");
+            Frames(3);
+            var view = SceneContainer("Onboarding").Resolve<AvatarSelectionView>();
+            Assert.Equal("fox", view.GetSelectedAvatarId());
+            Field<Button>(view.AvatarImageCollection["owl"], "button").onClick.Invoke();
+            Field<MelvoRio.CantWaitToLearn.Generic.ButtonView>(view, "confirmButton").Button.onClick.Invoke();
+
+            Assert.Equal("owl", users.Profile.PlayerAvatarId.Value);
+            Assert.False(view.gameObject.activeSelf);
+            var data = Project.Resolve<IUserDataProvider>();
+            Await(data.Reset());
+            Assert.Equal("owl", data.GetUserProfileByPlayerGuid(id).PlayerAvatarId.Value);
+        }
+
+        [Fact]
+        public void ProgressIsKeptPerProgrammeInTheLocalStore()
+        {
+            var reading = new Programme { Id = "ua-uk-reading", Label = "Reading", UserProgressDataPostfix = "ua-uk-reading" };
+            Project.Resolve<ProgrammeLibrary>().AddProgrammes(reading);
+            StartUsers();
+            var id = NewAccount("Mia");
+            var progress = Project.Resolve<ProgressProvider>();
+            Assert.True(Await(Await(progress.GetProgressForProgramme(math)).HasProgressForUser(id)));
+            Assert.False(Await(Await(progress.GetProgressForProgramme(reading)).HasProgressForUser(id)));
+
+            // Asking for a programme's progress the user has none in starts it; saving keeps it under that programme.
+            var readingProgress = Await(progress.GetUserProgressForProgramme(reading.Id, id));
+            readingProgress.PlayerGrade.Value = 4;
+            Await(progress.SetUserProgressForProgramme(reading.Id, id, readingProgress, true));
+            Await(progress.Reset());
+            Assert.Equal(2, Await(progress.GetUserProgressForProgramme(math.Id, id)).PlayerGrade.Value);
+            Assert.Equal(4, Await(progress.GetUserProgressForProgramme(reading.Id, id)).PlayerGrade.Value);
+            Assert.Contains(id.ToString(), PlayerPrefs.GetString("PlayerProgress_ua-uk-reading", ""));
+
+            Await(progress.RemoveAllProgressForUser(id));
+            Await(progress.Reset());
+            Assert.False(Await(Await(progress.GetProgressForProgramme(math)).HasProgressForUser(id)));
+            Assert.False(Await(Await(progress.GetProgressForProgramme(reading)).HasProgressForUser(id)));
+        }
+        [Fact]
+        public void CaregiverMenuRemovesEditsAndAddsAccountsChangesTheDownloadModeAndLogsOut()
+        {
+            StartUsers();
+            var mia = NewAccount("Mia");
+            var leo = NewAccount("Leo");
+            var users = Project.Resolve<IUserService>();
+            var data = Project.Resolve<IUserDataProvider>();
+            Await(users.LogInAs(mia));
+
+            LoadScene("CaregiverMenu");
+            Frames(3);
+            var accounts = SceneContainer("CaregiverMenu").Resolve<AccountsPanelView>();
+            var leoButton = Object.FindObjectsOfType<AccountButton>(true).Single(b => b.Guid == leo);
+            Field<Button>(leoButton, "removeButton").onClick.Invoke();
+            Field<Button>(accounts, "acceptConfirmationButton").onClick.Invoke();
+            Assert.True(RunUntil(() => !data.GetAllProfiles().Result.ContainsKey(leo)));
+            Assert.False(leoButton.gameObject.activeSelf);
+            Assert.True(data.GetAllProfiles().Result.ContainsKey(mia));
+
+            // Editing an account opens its dashboard.
+            Field<Button>(Object.FindObjectsOfType<AccountButton>(true).Single(b => b.Guid == mia), "editButton").onClick.Invoke();
+            var dashboard = SceneContainer("CaregiverMenu").Resolve<UserDashboardView>();
+            Assert.True(RunUntil(() => dashboard.gameObject.activeSelf));
+            Assert.Equal(mia, accounts.AccountToEdit);
+
+            // The settings change the download mode.
+            var cellular = ModeOption(DownloadMode.StreamingWifiAndCellular);
+            Field<Button>(SceneContainer("CaregiverMenu").Resolve<SettingsPanelView>(), "editDownloadModeButton").onClick.Invoke();
+            Assert.True(RunUntil(() => cellular.gameObject.activeInHierarchy));
+            Frames(2);
+            cellular.GetComponent<Button>().onClick.Invoke();
+            Project.Resolve<DownloadModeView>().ConfirmButton.onClick.Invoke();
+            Assert.True(RunUntil(() => Project.Resolve<DownloadModeModel>().DownloadMode == DownloadMode.StreamingWifiAndCellular));
+
+            // A new account is made in the onboarding, by no one logged in.
+            Field<Button>(accounts, "addUserButton").onClick.Invoke();
+            Assert.True(RunUntil(() => IsLoaded("Onboarding")));
+            Assert.False(users.Authenticated);
+
+            Await(users.LogInAs(mia));
+            LoadScene("CaregiverMenu");
+            Frames(3);
+            Field<Button>(SceneContainer("CaregiverMenu").Resolve<SettingsPanelView>(), "logoutButton").onClick.Invoke();
+            Assert.True(RunUntil(() => IsLoaded("ChooseContext")));
+            Assert.False(users.Authenticated);
+        }
+
+        /// <summary>Loads a gameworld with the HUD; the scene holds the page swiper of its map.</summary>
+        private static void LoadGameworld()
+        {
+            Project.Resolve<ZenjectSceneLoader>().LoadScene("GameworldReading", LoadSceneMode.Single,
+                _ => new GameObject("PageSwiper", typeof(RectTransform), typeof(PageSwiper)));
+            Assert.True(RunUntil(() => IsLoaded("GameworldReading")));
+            Frames(3);
+        }
+
+        [Fact]
+        public void HudMutesSoundOpensTheCaregiverMenuBehindTheLockAndSwitchesAccount()
+        {
+            StartUsers();
+            var users = Project.Resolve<IUserService>();
+            Await(users.LogInAs(NewAccount("Mia")));
+            ButtonParticles();
+            OnSceneBuilt("GameworldReading", SetUpLock);
+            LoadGameworld();
+            var scene = SceneContainer("GameworldReading");
+            var hud = scene.Resolve<HUDView>();
+
+            var audio = Project.Resolve<AudioController>();
+            var muted = audio.SfxVolume.IsMuted.Value;
+            scene.Resolve<SettingsModal>().SfxButton.onClick.Invoke();
+            Assert.Equal(!muted, audio.SfxVolume.IsMuted.Value);
+
+            var lockView = scene.Resolve<CaregiverLockView>();
+            Click(hud.CaregiverButton);
+            Assert.True(RunUntil(() => lockView.gameObject.activeInHierarchy));
+            PassLock(lockView);
+            Assert.True(RunUntil(() => IsLoaded("CaregiverMenu")));
+
+            LoadGameworld();
+            Click(SceneContainer("GameworldReading").Resolve<HUDView>().SwitchAccountButton);
+            Assert.True(RunUntil(() => IsLoaded("Accounts")));
+            Assert.False(users.Authenticated);
+        }
+        /// <summary>An option of a radio list as the scenes hold them: a button with its mark, label and background.</summary>
+        private static T Option<T>(string key, Transform parent) where T : RadioButtonText
+        {
+            var go = new GameObject(key, typeof(RectTransform), typeof(Image), typeof(Button));
+            go.transform.SetParent(parent, false);
+            var option = go.AddComponent<T>();
+            option.radioButton = new GameObject("mark", typeof(RectTransform), typeof(Image)).AddComponent<RadioButton>();
+            option.radioButton.transform.SetParent(go.transform, false);
+            option.text = go.AddComponent<Polyglot.LocalizedTextMeshProUGUI>();
+            option.text.Key = key;
+            option.backgroundImage = go.GetComponent<Image>();
+            return option;
+        }
+
+        /// <summary>An option of the download mode window.</summary>
+        private static DownloadModeRadioButton ModeOption(DownloadMode mode)
+        {
+            var modes = Project.Resolve<DownloadModeView>();
+            var option = Option<DownloadModeRadioButton>("download-mode-" + mode, modes.transform);
+            typeof(DownloadModeRadioButton).GetField("downloadMode", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(option, mode);
+            modes.RadioButtons.Add(option);
+            return option;
+        }
+
+        [Fact]
+        public void LearningContextIsSavedThenTheDownloadModeChosenAndOnboardingOpens()
+        {
+            ButtonParticles();
+            // The download mode window's offline option.
+            var modes = Project.Resolve<DownloadModeView>();
+            var offline = ModeOption(DownloadMode.Offline);
+            ContextInformationView view = null;
+            OnSceneBuilt("ContextInformation", () =>
+            {
+                SetUpLock();
+                view = Object.FindObjectOfType<ContextInformationView>(true);
+                view.gameObject.AddComponent<Canvas>();
+                // Its screens: the caregiver lock, the choice of context, the free text.
+                var screens = Enumerable.Range(0, 3).Select(i => new GameObject("screen" + i, typeof(RectTransform), typeof(CanvasGroup))).ToList();
+                screens.ForEach(screen => screen.transform.SetParent(view.GridLayoutGroupGO.transform, false));
+                view.RadioButtonTexts.Add(Option<ContextInformationRadioButton>("context-information-option-home", screens[1].transform));
+                view.ConfirmButton1.gameObject.AddComponent<ButtonPosNegFeedback>();
+            });
+
+            LoadScene("ContextInformation");
+            Frames(3);
+            PassLock(Object.FindObjectOfType<CaregiverLockView>(true));
+            Assert.True(RunUntil(() => view.CurrentScreen == 1 && view.RadioButtonTexts[0].gameObject.activeInHierarchy));
+            Frames(2);
+            view.RadioButtonTexts[0].GetComponent<Button>().onClick.Invoke();
+            Assert.True(view.ConfirmButton1.gameObject.activeSelf);
+            view.ConfirmButton1.onClick.Invoke();
+            Assert.Equal("context-information-option-home", PlayerPrefsUtils.GetString(PlayerPrefStrings.GameContext, ""));
+
+            Assert.True(RunUntil(() => offline.gameObject.activeInHierarchy));
+            Frames(2);
+            offline.GetComponent<Button>().onClick.Invoke();
+            modes.ConfirmButton.onClick.Invoke();
+            Assert.True(RunUntil(() => IsLoaded("Onboarding")));
+            Assert.Equal(DownloadMode.Offline, Project.Resolve<DownloadModeModel>().DownloadMode);
+            Assert.True(PlayerPrefsUtils.GetBool(PlayerPrefBools.HasCompletedSetup));
+        }
+        /// <summary>Start-up's programme list from the server, with the first math grade downloaded.</summary>
+        private static Programme MathWithItsFirstGrade()
+        {
+            // The download view's prefab holds the flock of its quick-play minigame: one sheep.
+            var flock = Field<RectTransform>(Project.Resolve<DownloadableContentView>(), "sheepsContainer");
+            new GameObject("sheep", typeof(RectTransform)).transform.SetParent(flock, false);
+            Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
+            var library = Project.Resolve<ProgrammeLibrary>();
+            library.AddProgrammes(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes
+                .Select(ProgrammeMapper.ProgrammeFromConfig).ToArray());
+            var programme = library.GetProgrammeById("math");
+            var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(programme);
+            Assert.True(RunUntil(() => refresh.IsCompleted, 600));
+            var view = Project.Resolve<DownloadableContentView>();
+            var download = Project.Resolve<LaunchDownloadableContentCommand.Factory>().Create().ExecuteDownloadConfirmationForGrades(true,
+                new Dictionary<Programme, List<string>> { [programme] = new List<string> { "grade-g1" } }).AsTask();
+            Assert.True(RunUntil(() => view.DownloadConfirmationPanel.activeInHierarchy, 600));
+            view.StartDownloadButton.onClick.Invoke();
+            Assert.True(RunUntil(() => download.IsCompleted, 30000));
+            return programme;
+        }
+
+        [Fact]
+        public void HomeOnboardingCreatesTheAccountAndLeadsThroughProgrammeAndIntroToTheGameworld()
+        {
+            var programme = MathWithItsFirstGrade();
+            // The content's spritesheet list (the guide's animations left out) and the guide's voice.
+            var content = Path.Combine(Application.persistentDataPath, "math", "content");
+            Directory.CreateDirectory(Path.Combine(content, "content", "imagecollection"));
+            File.WriteAllText(Path.Combine(content, "content", "imagecollection", "spritesheetscollection.json"), "[]");
+            Directory.CreateDirectory(Path.Combine(content, "audio", "Character"));
+            File.WriteAllBytes(Path.Combine(content, "audio", "Character", "character-gameguide-g1.ogg"), new byte[0]);
+            var users = Project.Resolve<IUserService>();
+            Await(Project.Resolve<IUserDataProvider>().Initialize());
+            ButtonParticles();
+            OnboardingView view = null;
+            OnSceneBuilt("Onboarding", () =>
+            {
+                SetUpLock();
+                view = Object.FindObjectOfType<OnboardingView>(true);
+                view.gameObject.AddComponent<Canvas>();
+                // Its screens, in order (age and gender follow the consent and are passed over when it is declined).
+                foreach (var name in new[] { "CaregiverLock", "NameView", "DataCollection", "AgeView", "GenderChoiceView", "GradePanel",
+                    "HandOffPrompt", "VideoPlayer", "AvatarView", "ProgrammeView", "VirtualTeacherIntroView" })
+                    new GameObject(name, typeof(RectTransform), typeof(CanvasGroup)).transform.SetParent(view.GridLayoutGroupGO.transform, false);
+                view.VirtualTeacherIntroView.AddComponent<Button>();
+                // The scene context injects the grade selection and the guide on the screens.
+                SceneContainer("Onboarding").Inject(view.AccountCreationGradeSelectionView);
+                SceneContainer("Onboarding").Inject(view.VirtualTeacher);
+                foreach (var button in new Component[] { view.NameInputField, view.DontCollectDataButton, view.AddeGradeButton, view.HandOffConfirm })
+                    button.gameObject.AddComponent<ButtonPosNegFeedback>();
+            });
+            LoadScene("Onboarding");
+            Frames(3);
+
+            PassLock(Object.FindObjectOfType<CaregiverLockView>(true));
+            Assert.True(RunUntil(() => view.NameInputField.gameObject.activeInHierarchy && Screen(view) == "NameView"));
+            view.NameInputField.text = "Mia";
+            view.AddNameButton.Button.onClick.Invoke();
+            Assert.True(RunUntil(() => Screen(view) == "DataCollection"));
+            view.DontCollectDataButton.Button.onClick.Invoke();
+            Assert.True(RunUntil(() => Screen(view) == "GradePanel"));
+            var grades = Object.FindObjectsOfType<ProgrammeGradeSelectionView>().Single(g => g.ProgrammeContentStatus?.Programme == programme);
+            Field<Toggle>(grades.GradeToggles.First(t => t.ChunkStatus.Chunk.GradeId == "grade-g1"), "toggle").isOn = true;
+            Field<MelvoRio.CantWaitToLearn.Generic.ButtonView>(view.AccountCreationGradeSelectionView, "confirmButton").Button.onClick.Invoke();
+
+            // The hand-off screen creates the account and logs it in.
+            Assert.True(RunUntil(() => users.Authenticated));
+            Assert.Equal("Mia", users.Profile.PlayerName.Value);
+            Assert.True(Await(Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(programme)).HasProgressForUser(users.Profile.PlayerGuid.Value)));
+            view.HandOffConfirm.onClick.Invoke();
+            Assert.True(RunUntil(() => Screen(view) == "AvatarView"));
+            view.AvatarConfirm.onClick.Invoke();
+            Assert.True(RunUntil(() => Screen(view) == "VirtualTeacherIntroView"));
+            Assert.Same(programme, Project.Resolve<ProgrammeLibrary>().CurrentProgramme);
+            view.VirtualTeacherIntroView.GetComponent<Button>().onClick.Invoke();
+            Assert.True(RunUntil(() => IsLoaded(programme.Gameworld)));
+            Assert.True(users.IsUserOnboardedAt("cutscene-onboarding-001"));
+        }
+
+        private static string Screen(OnboardingView view) =>
+            view.GridLayoutGroupGO.transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.name).LastOrDefault();
+        [Fact]
+        public void ClassroomProgressIsKeptPerProgrammeInTheLearnersDrive()
+        {
+            // A programme of its own, so that its progress file in the stand-in Drive is this test's.
+            var programme = new Programme { Id = "b8" + Guid.NewGuid().ToString("N"), Label = "Math" };
+            programme.UserProgressDataPostfix = programme.Id;
+            var library = Project.Resolve<ProgrammeLibrary>();
+            library.AddProgrammes(programme);
+            library.SetCurrentProgramme(programme);
+            Project.Resolve<GameContextController>().SetGameContextMode(GameContextMode.Classroom);
+            // The pupil signed in with Google, with the profile the classroom onboarding left in Drive.
+            var google = Project.Resolve<GoogleDataService>();
+            google.Initialize(new OAuthTokenData(new AccessTokenResponse
+                { accessToken = Server.Google.IssueAccessToken("pupil.one@school.test"), expiresIn = 3599 }));
+            var profile = new UserProfileData();
+            profile.PlayerName.Value = "Pia";
+            Await(google.SaveCurrentUserDataProfile(profile));
+            try
+            {
+                var id = profile.PlayerGuid.Value;
+                var progress = Project.Resolve<ProgressProvider>();
+                var store = Await(progress.GetProgressForProgramme(programme));
+                Assert.IsType<ClassroomProgrammeProgressProvider>(store);
+                Assert.False(Await(store.HasProgressForUser(id)));
+
+                var pupilProgress = Await(progress.GetUserProgressForProgramme(programme.Id, id));
+                pupilProgress.PlayerGrade.Value = 3;
+                pupilProgress.FlaggedForRemoteSave = true;
+                Await(progress.SetUserProgressForProgramme(programme.Id, id, pupilProgress, true));
+                Assert.True(RunUntil(() => Server.Google.Files().Any(f => f.Name == "_" + programme.Id + "_progressData.json" && f.Content.Length > 0)));
+
+                Await(progress.Reset());
+                Assert.Equal(3, Await(progress.GetUserProgressForProgramme(programme.Id, id)).PlayerGrade.Value);
+            }
+            finally
+            {
+                Await(google.RemoveUserProgressData(programme.Id));
+                Await(google.DeleteUserDataProfile());
+            }
+        }
+    }
+}

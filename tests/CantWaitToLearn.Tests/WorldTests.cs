@@ -1,0 +1,525 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using MelvoRio.CantWaitToLearn.Celebration;
+using MelvoRio.CantWaitToLearn.Character;
+using MelvoRio.CantWaitToLearn.Content;
+using MelvoRio.CantWaitToLearn.DownloadableContent;
+using MelvoRio.CantWaitToLearn.Generic;
+using MelvoRio.CantWaitToLearn.Gameworld;
+using MelvoRio.CantWaitToLearn.Onboarding;
+using MelvoRio.CantWaitToLearn.Grades;
+using MelvoRio.CantWaitToLearn.NarrativeCutscene.Events;
+using MelvoRio.CantWaitToLearn.NarrativeCutscene.View;
+using MelvoRio.CantWaitToLearn.PlaySession.Controller;
+using MelvoRio.CantWaitToLearn.PlaySession.Events;
+using MelvoRio.CantWaitToLearn.Programme.Controller;
+using MelvoRio.CantWaitToLearn.Programme.Model;
+using MelvoRio.CantWaitToLearn.Programme.Util;
+using MelvoRio.CantWaitToLearn.RemoteConfiguration;
+using MelvoRio.CantWaitToLearn.RemoteContent;
+using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
+using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
+using MelvoRio.CantWaitToLearn.Score;
+using MelvoRio.CantWaitToLearn.Upgrades;
+using MelvoRio.CantWaitToLearn.User.Controllers;
+using MelvoRio.CantWaitToLearn.User.Providers;
+using MelvoRio.CantWaitToLearn.User.Services;
+using Cysharp.Threading.Tasks;
+using Syvovo.Events;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+
+namespace CantWaitToLearn.Tests
+{
+    /// <summary>D. The world: grades, score, play sessions, upgrades, celebration, cutscenes, gameworlds.</summary>
+    public class WorldTests : GameTest
+    {
+        private Programme programme;
+        private string programmeId = "math";
+
+        /// <summary>What start-up does first: the remote config gives the programme list.</summary>
+        private Programme Programmes()
+        {
+            if (programme != null) return programme;
+            Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
+            var config = Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig();
+            var library = Project.Resolve<ProgrammeLibrary>();
+            library.AddProgrammes(config.Programmes.Select(ProgrammeMapper.ProgrammeFromConfig).ToArray());
+            return programme = library.GetProgrammeById(programmeId);
+        }
+
+        /// <summary>
+        /// Grade 1 of the programme as the download leaves it in the "content" library: two buildings,
+        /// the first with a lesson, an assessment, one major upgrade (character, animal, minor upgrade).
+        /// </summary>
+        private void WriteGradeContent()
+        {
+            Programmes();
+            var content = Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "content");
+            void Write(string path, string json)
+            {
+                var file = Path.Combine(content, path);
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                File.WriteAllText(file, json);
+            }
+            Write("grades/grade-g1.json", "{\"GradeId\":\"grade-g1\",\"BuildingReferences\":[\"math-g1-building-1\",\"math-g1-building-2\"]}");
+            Write("grades/grade-g0.json", "{\"GradeId\":\"grade-g0\",\"BuildingReferences\":[],\"IsDemoGrade\":true}");
+            Write("buildings/math-g1-building-1.json", "{\"BuildingId\":\"math-g1-building-1\",\"LessonReferences\":[\"math-g1-b1-lesson-1\",\"math-g1-b1-lesson-2\"]}");
+            Write("buildings/math-g1-building-2.json", "{\"BuildingId\":\"math-g1-building-2\",\"LessonReferences\":[\"math-g1-b2-lesson-1\"]}");
+            Write("lessons/math-g1-b1-lesson-1.json", "{\"LessonId\":\"math-g1-b1-lesson-1\",\"LessonType\":\"Lesson\",\"Configuration\":[{\"ExerciseId\":\"math-g1-ex-1\"},{\"ExerciseId\":\"math-g1-ex-2\",\"IsOptional\":true}]}");
+            Write("lessons/math-g1-b1-lesson-2.json", "{\"LessonId\":\"math-g1-b1-lesson-2\",\"LessonType\":\"Assessment\",\"Configuration\":[{\"ExerciseId\":\"math-g1-ex-3\"}]}");
+            Write("upgrades/upgrades-math-g1-building-1.json", "{\"BuildingId\":\"math-g1-building-1\",\"MajorUpgradeReferences\":[\"math-g1-b1-major-1\",\"math-g1-b1-major-2\"]}");
+            Write("upgrades/majorupgrades/math-g1-b1-major-1.json", "{\"MajorUpgradeId\":\"math-g1-b1-major-1\",\"CharacterId\":\"character-1\",\"AnimalId\":\"animal-1\",\"MinorUpgradeReferences\":[\"math-g1-b1-minor-1\"]}");
+            Write("upgrades/majorupgrades/math-g1-b1-major-2.json", "{\"MajorUpgradeId\":\"math-g1-b1-major-2\",\"MinorUpgradeReferences\":[]}");
+            Write("upgrades/minorupgrades/math-g1-b1-minor-1.json", "{\"MinorUpgradeId\":\"math-g1-b1-minor-1\",\"Label\":\"Swing\"}");
+            Write("upgrades/characters/character-1.json", "{\"CharacterId\":\"character-1\",\"MajorUpgradeId\":\"math-g1-b1-major-1\"}");
+            Write("upgrades/animals/animal-1.json", "{\"CharacterId\":\"animal-1\"}");
+            Write("imagecollection/rewardscollection.json", "[" + string.Join(",", new[] { "apple", "pear", "plum" }.Select(fruit => "{\"RewardId\":\"" + fruit +
+                "\",\"ImageReference\":{\"hash\":\"" + fruit + "\",\"ext\":\".png\"},\"ImageReferenceUncollected\":{\"hash\":\"" + fruit + "-grey\",\"ext\":\".png\"}}")) + "]");
+            Write("imagecollection/spritesheetscollection.json", "[]");
+            Write("imagecollection/gradebackgroundscollection.json", "[]");
+            Write("imagecollection/exercisescollection.json", "[]");
+            Write("backgrounds/backgrounds-grade-g1.json", "{\"GradeId\":\"grade-g1\",\"Backgrounds\":[{\"Location\":\"Sky\",\"ImageReference\":\"sky\"}," +
+                "{\"Location\":\"Backgrounds\",\"ImageReference\":\"hills\"},{\"Location\":\"Clouds\",\"ImageReference\":\"clouds\"},{\"Location\":\"Foregrounds\",\"ImageReference\":\"grass\"}]," +
+                "\"Foregrounds\":[{\"Location\":\"ExtendedForegroundStart\"},{\"Location\":\"ExtendedForegroundEnd\"},{\"Location\":\"RoadStart\"},{\"Location\":\"RoadMid\"},{\"Location\":\"RoadEnd\"}]}");
+            Write("exercises/math-g1-ex-1.json", "{\"ExerciseType\":\"OrderedExercise\",\"ExerciseId\":\"math-g1-ex-1\",\"Interactions\":[{},{},{},{},{}]}");
+            Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "images"));
+            Project.Resolve<IRemoteContentService>().LoadProgrammeContent(programme);
+        }
+
+        /// <summary>What start-up and the profile picker do: programme list, users loaded, a learner in grade 1 logged in.</summary>
+        private Guid LogInLearner()
+        {
+            WriteGradeContent();
+            Await(Project.Resolve<IUserDataProvider>().Initialize());
+            var builder = Project.Resolve<AccountBuilder>();
+            builder.StartNewAccount();
+            builder.SetUsername("Mia");
+            builder.EnrollInProgramme(programme, 1);
+            var id = Await(builder.CreateAccount());
+            Await(Project.Resolve<IUserService>().Initialize());
+            Await(Project.Resolve<IUserService>().LogInAs(id));
+            Await(Project.Resolve<ChangeProgrammeCommand.Factory>().Create(programme.Id).Execute());
+            return id;
+        }
+
+        // D6
+        [Fact]
+        public void GradeContentIsBuiltIntoLinkedGradesBuildingsLessonsAndUpgrades()
+        {
+            WriteGradeContent();
+            var grades = Project.Resolve<IGradeDataProvider>();
+
+            var grade = grades.Grades.Single(g => g.GradeId == "grade-g1");
+            Assert.Equal("grade-g0", grades.DemoGrade.GradeId);
+            Assert.Equal(new[] { "math-g1-building-1", "math-g1-building-2" }, grade.Buildings.Select(b => b.BuildingId));
+            var first = grades.BuildingsById["math-g1-building-1"];
+            Assert.Same(grade.Buildings[1], first.NextBuilding);
+            Assert.Same(grade, first.Grade);
+
+            // Lessons chain across the buildings of a grade; a missing lesson marks its building incomplete.
+            var lesson = grades.LessonsByLessonId["math-g1-b1-lesson-1"];
+            Assert.Same(grades.LessonsByLessonId["math-g1-b1-lesson-2"], lesson.NextLesson);
+            Assert.True(lesson.NextLesson.IsAssessment);
+            Assert.Same(lesson, grades.LessonByExerciseId("math-g1-ex-2"));
+            Assert.True(first.ContentComplete);
+            Assert.False(grades.BuildingsById["math-g1-building-2"].ContentComplete);
+
+            var major = first.MajorUpgrades[0];
+            Assert.Equal(2, first.MajorUpgrades.Count);
+            Assert.Equal("Swing", major.MinorUpgrades.Single().Label);
+            Assert.Same(major, major.MinorUpgrades[0].MajorUpgrade);
+            Assert.Equal("character-1", major.Character.CharacterId);
+            Assert.Equal("animal-1", major.Animal.CharacterId);
+        }
+
+        // D9
+        [Fact]
+        public void ScoreGivesPointsAndStarsAndKeepsTheBestStars()
+        {
+            LogInLearner();
+            var score = Project.Resolve<IScoreService>();
+            var users = Project.Resolve<IUserService>();
+            Await(users.SetPlayerCurrentBuilding("math-g1-building-1"));
+
+            // Five interactions, one mistake: 3 stars; two mistakes: 2 stars. An assessment with two mistakes: 1.
+            Assert.Equal(400, score.UpdateMinigameProgression("math-g1-ex-1", "math-g1-building-1", null, 5, 0, false).Score);
+            Assert.Equal(2, score.UpdateMinigameProgression("math-g1-ex-1", "math-g1-building-1", null, 5, 2, false).Stars);
+            Assert.Equal(1, score.UpdateMinigameProgression("math-g1-ex-1", "math-g1-building-1", null, 5, 2, true).Stars);
+            Assert.Equal(3, score.QueuedMinigameProgression.Count);
+
+            score.UpdateStars("math-g1-ex-1", 2);
+            score.UpdateStars("math-g1-ex-1", 1);
+            Assert.Equal(2, score.GetStarsWonInExercise("math-g1-ex-1"));
+            score.UpdateStars("math-g1-ex-1", 1, true);
+            Assert.Equal(1, score.GetStarsWonInExercise("math-g1-ex-1"));
+
+            // The current stage runs to the first unfinished assessment; optional exercises give no points.
+            var stage = score.GetCurrentStageLessons();
+            Assert.Equal(new[] { "math-g1-b1-lesson-1", "math-g1-b1-lesson-2" }, stage.Select(l => l.LessonId));
+            Assert.Equal(400, score.GetTotalPointsCurrentStage(stage));
+        }
+
+        // D10
+        [Fact]
+        public void PlaySessionStartsIsKeptOverAPauseAndEndsWithItsDuration()
+        {
+            LogInLearner();
+            var events = Project.Resolve<IEventDispatcher>();
+            var sessions = Project.Resolve<PlaySessionController>();
+            Await(sessions.Initialize());
+            PlaySessionEndedEvent ended = null;
+            events.AddEventListener<PlaySessionEndedEvent>(e => ended = e);
+
+            var profile = Project.Resolve<IUserService>().Profile;
+            events.DispatchEvent(new StartPlaySessionEvent { At = DateTime.Now.AddMinutes(-5), UserProfileData = profile, ProgrammeId = "math" });
+            Assert.True(sessions.PlaySessionInProgress);
+            Assert.Equal(profile.PlayerGuid.Value, sessions.CurrentPlaySession.PlayerGuid);
+
+            // Going to the background keeps the session where a killed app finds it on the next start.
+            Application.SimulatePause(true);
+            Assert.True(PlayerPrefs.HasKey("QueuedEndedPlaySession"));
+            Application.SimulatePause(false);
+
+            events.DispatchEvent(new EndPlaySessionEvent { At = DateTime.Now });
+            Assert.False(sessions.PlaySessionInProgress);
+            Assert.Equal("math", ended.PlaySessionModel.ProgrammeId);
+            Assert.True(ended.PlaySessionModel.Duration >= TimeSpan.FromMinutes(4));
+
+            // A session left by a killed app is sent on the next start, once.
+            ended = null;
+            Await(sessions.DispatchPersistedEvents());
+            Assert.NotNull(ended);
+            Assert.False(PlayerPrefs.HasKey("QueuedEndedPlaySession"));
+        }
+
+        // D7
+        [Fact]
+        public void UpgradeInfoLinksUpgradesToProgressAndGivesTheCurrentAndNextOnes()
+        {
+            LogInLearner();
+            Await(Project.Resolve<IUserService>().SetPlayerCurrentBuilding("math-g1-building-1"));
+            var upgrades = Project.Resolve<UpgradeInfoProvider>();
+
+            upgrades.ConnectUpgradesConfigWithProgress();
+            Assert.Equal("math-g1-b1-major-1", upgrades.GetCurrentMajorUpgrade().MajorUpgradeId);
+            Assert.Equal("math-g1-b1-major-2", upgrades.GetNextMajorUpgrade().MajorUpgradeId);
+            Assert.Equal("math-g1-b1-minor-1", upgrades.GetLockedMinorUpgradesForCurrentBuildingStage().Single().MinorUpgradeId);
+            Assert.Equal("math-g1-b1-major-1", upgrades.GetMajorUpgradeFromMinorUpgradeId("math-g1-b1-minor-1").MajorUpgradeId);
+            Assert.Equal("math-g1-b1-major-1", upgrades.GetCharacterIntroduction(1, 0).MajorUpgradeId);
+            Assert.Null(upgrades.GetCharacterIntroduction(1, 1));
+        }
+
+        // D12
+        [Fact]
+        public void EndOfYearCelebrationShowsTheLearnersDiplomaAndClosesOnTheButton()
+        {
+            LogInLearner();
+            var closed = 0;
+            Project.Resolve<IEventDispatcher>().AddEventListener<CelebrationClosedEvent>(_ => closed++);
+
+            var opening = Project.Resolve<EndOfYearCelebrationCommand.Factory>().Create().OpenForCurrent().AsTask();
+            // The scene's close button carries a CanvasGroup that the diploma fades in.
+            Assert.True(RunUntil(() => GameObject.Find("CloseButton") != null, 600));
+            GameObject.Find("CloseButton").AddComponent<CanvasGroup>();
+            Assert.True(RunUntil(() => opening.IsCompleted, 600));
+            Assert.True(IsLoaded("Celebration"));
+            Frames(3);
+            Assert.Equal("Mia", GameObject.Find("PlayerNameTextField").GetComponent<TMP_Text>().text);
+            Assert.Matches("^" + programme.Label + " .* 1$", GameObject.Find("ProgrammeAndGradeTextField").GetComponent<TMP_Text>().text);
+
+            GameObject.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
+            Assert.True(RunUntil(() => !IsLoaded("Celebration"), 60));
+            Assert.Equal(1, closed);
+        }
+
+        // D5
+        [Fact]
+        public void GradeSelectionIsCancelledAtTheDownloadOrConfirmedWithTheLearnerEnrolled()
+        {
+            DownloadViewFlock();
+            var programme = Programmes();
+            var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(programme);
+            Assert.True(RunUntil(() => refresh.IsCompleted, 600));
+            var id = Guid.NewGuid();
+            var selection = Project.Resolve<GradeSelectionController>();
+            var downloads = Project.Resolve<DownloadableContentView>();
+
+            GradeSelectionController.ResultState Choose(Action<DownloadableContentView> atDownload)
+            {
+                var choosing = selection.RequestSelectionAndWaitForResult(id, programme).AsTask();
+                Frames(2);
+                var grades = UnityEngine.Object.FindObjectsOfType<ProgrammeGradeSelectionView>().Single(g => g.ProgrammeContentStatus?.Programme == programme);
+                var toggle = grades.GradeToggles.First(t => t.ChunkStatus.Chunk.GradeId == "grade-g1");
+                Field<Toggle>(toggle, "toggle").isOn = true;
+                Field<ButtonView>(Project.Resolve<GradeSelectionView>(), "confirmButton").Button.onClick.Invoke();
+                // Grade 1 is not on the device: its download is offered.
+                Assert.True(RunUntil(() => downloads.DownloadConfirmationPanel.activeInHierarchy, 600));
+                atDownload(downloads);
+                Assert.True(RunUntil(() => choosing.IsCompleted));
+                return choosing.Result;
+            }
+
+            Assert.Equal(GradeSelectionController.ResultState.Cancelled, Choose(view => view.CancelButton.onClick.Invoke()));
+            var progress = Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(programme));
+            Assert.False(Await(progress.HasProgressForUser(id)));
+
+            Assert.Equal(GradeSelectionController.ResultState.Confirmed, Choose(view => view.StartDownloadButton.onClick.Invoke()));
+            Assert.Equal(1, Await(progress.GetCurrentUserGradeIndex(id)));
+            Assert.False(Project.Resolve<IRemoteContentService>().GradeNeedsDownload(programme, "grade-g1"));
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            for (var type = owner.GetType(); type != null; type = type.BaseType)
+                if (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo field)
+                    return (T)field.GetValue(owner);
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        /// <summary>The download view's prefab holds the flock of its quick-play minigame: one sheep.</summary>
+        private static void DownloadViewFlock() =>
+            new GameObject("sheep", typeof(RectTransform)).transform.SetParent(Field<RectTransform>(Project.Resolve<DownloadableContentView>(), "sheepsContainer"), false);
+
+        // D4
+        [Fact]
+        public void CaregiverDashboardShowsTheLearnerAndChangesGradeOnlyWhenItsContentIsDownloaded()
+        {
+            var id = LogInLearner();
+            DownloadViewFlock();
+            var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(programme);
+            Assert.True(RunUntil(() => refresh.IsCompleted, 600));
+            // The dashboard's programme buttons carry an image and a label.
+            UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> built = (scene, _) =>
+            {
+                if (scene.name != "CaregiverMenu") return;
+                foreach (var name in new[] { "mathButton", "readingButton" })
+                {
+                    var button = Field<Button>(SceneContainer("CaregiverMenu").Resolve<UserDashboardView>(), name);
+                    button.gameObject.AddComponent<Image>();
+                    var label = new GameObject("Label", typeof(TextMeshProUGUI)).transform;
+                    label.SetParent(button.transform, false);
+                    label.SetAsFirstSibling();
+                }
+            };
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += built;
+            LoadScene("CaregiverMenu");
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= built;
+            Frames(3);
+            var dashboard = SceneContainer("CaregiverMenu").Resolve<UserDashboardController>();
+            var view = SceneContainer("CaregiverMenu").Resolve<UserDashboardView>();
+            var downloads = Project.Resolve<DownloadableContentView>();
+            var progress = Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(programme));
+
+            dashboard.ResetGradeView(id);
+            dashboard.ShowUserDashboard(true);
+            Frames(3);
+            Assert.Equal("Mia", Field<TMP_Text>(view, "nameText").text);
+            Assert.Equal("0h 0m", Field<TMP_Text>(view, "timePlayedText").text);
+
+            // Grade 2's content is not on the device: cancelling its download keeps grade 1.
+            Assert.True(Project.Resolve<IRemoteContentService>().GradeNeedsDownload(programme, "grade-g2"));
+            view.OnButtonChangeGradePressRX.OnNext((id, 2));
+            Assert.True(RunUntil(() => downloads.DownloadConfirmationPanel.activeInHierarchy, 600));
+            downloads.CancelButton.onClick.Invoke();
+            Frames(30);
+            Assert.Equal(1, Await(progress.GetCurrentUserGradeIndex(id)));
+
+            view.OnButtonChangeGradePressRX.OnNext((id, 2));
+            Assert.True(RunUntil(() => downloads.DownloadConfirmationPanel.activeInHierarchy, 600));
+            downloads.StartDownloadButton.onClick.Invoke();
+            Assert.True(RunUntil(() => Await(progress.GetCurrentUserGradeIndex(id)) == 2));
+        }
+
+        // D13: nothing in the game binds the provider yet, so the test makes it through the project container.
+        [Fact]
+        public void CharacterProfilesAreReadFromTheContentByTheirId()
+        {
+            WriteGradeContent();
+            var characters = Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "content", "characters");
+            Directory.CreateDirectory(characters);
+            File.WriteAllText(Path.Combine(characters, "teacher.json"), "{\"CharacterId\":\"teacher\",\"CharacterName\":\"Ms Lee\"}");
+            var profiles = Project.Instantiate<CharacterProfileProvider>();
+
+            Assert.Equal("Ms Lee", profiles.GetCharacterProfile("teacher").CharacterName);
+            Assert.Null(profiles.GetCharacterProfile("nobody"));
+        }
+
+        /// <summary>Loads the programme's gameworld as the game does, with the scene data its views hold.</summary>
+        private void LoadGameworld()
+        {
+            // The gameworld's background layers carry their images.
+            UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> built = (scene, _) =>
+            {
+                if (scene.name != programme.Gameworld) return;
+                var world = UnityEngine.Object.FindObjectOfType<GameworldView>();
+                foreach (var layer in new[] { "skyBackground", "backgroundBackground", "cloudBackground", "foregroundBackground" })
+                    Field<GameObject>(world, layer).AddComponent<Image>();
+                // The map's page swiper moves the draggable panel and lights the page dots.
+                var swiper = UnityEngine.Object.FindObjectOfType<MelvoRio.CantWaitToLearn.Shared.PageSwiper>();
+                typeof(MelvoRio.CantWaitToLearn.Shared.PageSwiper).GetField("content", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(swiper, Field<RectTransform>(world, "draggablePanel"));
+                typeof(MelvoRio.CantWaitToLearn.Shared.PageSwiper).GetField("dotsContainer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(swiper, Field<RectTransform>(world, "dotContent"));
+                // A building's segment is a UI prefab: its road and foreground layers carry images.
+                var segmentObject = new GameObject("Segment", typeof(RectTransform));
+                segmentObject.SetActive(false);
+                var segment = segmentObject.AddComponent<GameworldSegmentView>();
+                Placeholders.Fill(segment);
+                typeof(GameworldView).GetField("SegmentPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(world, segment);
+                foreach (var layer in new[] { "emptyforegroundStart", "emptyforegroundEnd", "roadMiddle", "foregroundStart", "foregroundEnd" })
+                    Field<GameObject>(segment, layer).AddComponent<Image>();
+            };
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += built;
+            Project.Resolve<ZenjectSceneLoader>().LoadScene(programme.Gameworld, UnityEngine.SceneManagement.LoadSceneMode.Single,
+                _ => new GameObject("PageSwiper", typeof(RectTransform), typeof(MelvoRio.CantWaitToLearn.Shared.PageSwiper)));
+            Assert.True(RunUntil(() => IsLoaded(programme.Gameworld)));
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= built;
+            Frames(60);
+        }
+
+        // D2
+        [Fact]
+        public void MathGameworldShowsTheGradesBuildingsAndEntersTheCurrentOne()
+        {
+            LogInLearner();
+            LoadGameworld();
+            var users = Project.Resolve<IUserService>();
+            // With no current building the first unlocked one (or the first) becomes current; one segment per building.
+            Assert.Equal("math-g1-building-1", users.Progress.PlayerCurrentBuilding.Value);
+            var view = UnityEngine.Object.FindObjectOfType<GameworldView>();
+            Assert.Equal(new[] { "math-g1-building-1", "math-g1-building-2" }, view.SegmentViews.Select(s => s.Id));
+
+            // Releasing the tap on a building enters it: its lessons page.
+            UnityEngine.Object.FindObjectOfType<GameworldController>().OnBuildingButtonPressRx.OnNext("math-g1-building-2");
+            Assert.True(RunUntil(() => IsLoaded("GamesPerBuilding")));
+            Assert.Equal("math-g1-building-2", users.Progress.PlayerCurrentBuilding.Value);
+        }
+
+        // D3
+        [Fact]
+        public void ReadingGameworldShowsTheGradesBuildingsAndEntersOne()
+        {
+            programmeId = "reading";
+            LogInLearner();
+            LoadGameworld();
+            Assert.IsType<MelvoRio.CantWaitToLearn.Gameworld.Reading.GameworldReadingController>(UnityEngine.Object.FindObjectOfType<GameworldController>());
+            var view = UnityEngine.Object.FindObjectOfType<GameworldView>();
+            Assert.Equal(new[] { "math-g1-building-1", "math-g1-building-2" }, view.SegmentViews.Select(s => s.Id));
+            UnityEngine.Object.FindObjectOfType<GameworldController>().OnBuildingButtonPressRx.OnNext("math-g1-building-1");
+            Assert.True(RunUntil(() => IsLoaded("GamesPerBuilding")));
+        }
+
+        // D11
+        [Fact]
+        public void OnboardingCutsceneShowsItsPagesAndReportsStartAndCompletion()
+        {
+            WriteGradeContent();
+            var cutscenes = Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "content", "cutscenes");
+            Directory.CreateDirectory(cutscenes);
+            File.WriteAllText(Path.Combine(cutscenes, "cutscene-test.json"), "{\"Type\":\"Onboarding\",\"CutsceneId\":\"cutscene-test\",\"Pages\":[" +
+                "{\"Character\":{\"CharacterId\":\"teacher\",\"CharacterName\":\"Ms Lee\"},\"SpeechText\":\"Hello {0}\",\"ActionText\":\"Tap\"}]}");
+            // The cutscene prefab: a canvas with a canvas group, and its onboarding page.
+            var view = Project.Resolve<NarrativeCutsceneView>();
+            typeof(NarrativeCutsceneView).GetField("canvas", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, view.gameObject.AddComponent<Canvas>());
+            typeof(NarrativeCutsceneView).GetField("canvasGroup", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, view.gameObject.AddComponent<CanvasGroup>());
+            var pageObject = new GameObject("OnboardingPage", typeof(RectTransform), typeof(CanvasGroup));
+            pageObject.SetActive(false);
+            var page = pageObject.AddComponent<OnboardingCutscenePageView>();
+            Placeholders.Fill(page);
+            Project.Inject(page);
+            pageObject.SetActive(true);
+            typeof(NarrativeCutsceneView).GetField("onboardingPage", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, page);
+
+            var events = new System.Collections.Generic.List<OnboardingEventState>();
+            Project.Resolve<IEventDispatcher>().AddEventListener<OnboardingEvent>(e => events.Add(e.State));
+            var completed = false;
+            Project.Resolve<IEventDispatcher>().DispatchEvent(new CutsceneEvent("cutscene-test", () => completed = true));
+            Assert.True(view.Canvas.enabled);
+            Assert.True(RunUntil(() => page.State == PageState.Visible, 600));
+            Assert.Equal("Ms Lee", Field<TMP_Text>(page, "heroNameText").text);
+
+            // A tap on the shade hides the last page, fades out and completes.
+            UnityEngine.EventSystems.ExecuteEvents.Execute(view.Shade.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current),
+                UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+            Assert.True(RunUntil(() => completed, 600));
+            Assert.False(view.Canvas.enabled);
+            Assert.Equal(new[] { OnboardingEventState.Started, OnboardingEventState.Completed }, events);
+
+            // A cutscene missing from the content is skipped as completed.
+            completed = false;
+            Project.Resolve<IEventDispatcher>().DispatchEvent(new CutsceneEvent("cutscene-missing", () => completed = true));
+            Assert.True(completed);
+        }
+
+        /// <summary>Sets the data a scene holds before the scene's own objects initialize.</summary>
+        private class SceneData : IInitializable
+        {
+            private readonly Action setup;
+            public SceneData(Action setup) => this.setup = setup;
+            public void Initialize() => setup();
+        }
+
+        private static void SetField(object owner, string name, object value)
+        {
+            for (var type = owner.GetType(); type != null; type = type.BaseType)
+                if (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo field)
+                {
+                    field.SetValue(owner, value);
+                    return;
+                }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        // D8
+        [Fact]
+        public void LessonsPageShowsTheBuildingsExercisesUnlockedAsProgressSaysAndLaunchesOne()
+        {
+            LogInLearner();
+            Await(Project.Resolve<IUserService>().SetPlayerCurrentBuilding("math-g1-building-1"));
+            // The learner comes here through earlier scenes (the lessons page reads the one before).
+            LoadScene("ChooseContext");
+            // The lessons page's scene data: page colours, pages and dots with their images and buttons.
+            Project.Resolve<ZenjectSceneLoader>().LoadScene("GamesPerBuilding", UnityEngine.SceneManagement.LoadSceneMode.Single, scene => scene.Bind<IInitializable>().FromInstance(new SceneData(() =>
+            {
+                var view = UnityEngine.Object.FindObjectOfType<GamesPerBuildingView>(true);
+                SetField(view, "panelColours", new[] { Color.white });
+                var page = Field<GamesPageView>(view, "pagePrefab");
+                page.gameObject.AddComponent<Image>();
+                var assessment = Field<GameObject>(page, "assessmentPrefab").AddComponent<AssessmentButton>();
+                Placeholders.Fill(assessment);
+                Field<Transform>(page, "buttonsParent").gameObject.AddComponent<Beardy.GridLayoutGroup>();
+                SetField(assessment, "fruitGameobjects", Enumerable.Range(0, 3).Select(n => new GameObject("Fruit", typeof(RectTransform), typeof(Image))).ToArray());
+                var swiper = UnityEngine.Object.FindObjectOfType<MelvoRio.CantWaitToLearn.Shared.PageSwiper>(true);
+                SetField(swiper, "content", Field<RectTransform>(view, "content"));
+                SetField(swiper, "dotsContainer", Field<RectTransform>(view, "dotContent"));
+                foreach (var button in new[] { Field<GameButton>(page, "buttonPrefab"), assessment })
+                {
+                    button.gameObject.AddComponent<ButtonPosNegFeedback>();
+                    button.offlineIcon.gameObject.SetActive(false);
+                    var inner = new GameObject("Inner", typeof(Image)).transform;
+                    inner.SetParent(button.lockedImage.transform, false);
+                    inner.SetAsFirstSibling();
+                }
+                var dot = Field<DotView>(view, "pageDot");
+                dot.gameObject.AddComponent<Button>();
+                var marker = new GameObject("Marker").transform;
+                marker.SetParent(dot.transform, false);
+                marker.SetAsFirstSibling();
+            })));
+            Assert.True(RunUntil(() => IsLoaded("GamesPerBuilding")));
+            Frames(30);
+            var buttons = SceneContainer("GamesPerBuilding").Resolve<IGamesPerBuildingView>().GetAllGameButtons();
+            Assert.Equal(new[] { "math-g1-ex-1", "math-g1-ex-2", "math-g1-ex-3" }, buttons.Select(b => b.exerciseId));
+            // The first building has no earlier assessment to pass: all its lessons are open.
+            Assert.All(buttons, b => Assert.False(b.IsLocked()));
+
+            // Tapping an exercise launches it.
+            SceneContainer("GamesPerBuilding").Resolve<GamesPerBuildingController>().OnGameButtonClick(buttons[0].id, buttons[0].exerciseId);
+            Assert.True(RunUntil(() => IsLoaded("Exercise"), 600));
+        }
+    }
+}
