@@ -9,6 +9,7 @@ using MelvoRio.CantWaitToLearn.DownloadableContent;
 using MelvoRio.CantWaitToLearn.Generic;
 using MelvoRio.CantWaitToLearn.Gameworld;
 using MelvoRio.CantWaitToLearn.Onboarding;
+using MelvoRio.CantWaitToLearn.Overworld;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.NarrativeCutscene.Events;
 using MelvoRio.CantWaitToLearn.NarrativeCutscene.View;
@@ -482,7 +483,187 @@ namespace CantWaitToLearn.Tests
             Await(Project.Resolve<IUserService>().SetPlayerCurrentBuilding("math-g1-building-1"));
             // The learner comes here through earlier scenes (the lessons page reads the one before).
             LoadScene("ChooseContext");
-            // The lessons page's scene data: page colours, pages and dots with their images and buttons.
+            LoadLessonsPage(() => { });
+            Frames(30);
+            var buttons = SceneContainer("GamesPerBuilding").Resolve<IGamesPerBuildingView>().GetAllGameButtons();
+            Assert.Equal(new[] { "math-g1-ex-1", "math-g1-ex-2", "math-g1-ex-3" }, buttons.Select(b => b.exerciseId));
+            // The first building has no earlier assessment to pass: all its lessons are open.
+            Assert.All(buttons, b => Assert.False(b.IsLocked()));
+
+            // Tapping an exercise launches it.
+            SceneContainer("GamesPerBuilding").Resolve<GamesPerBuildingController>().OnGameButtonClick(buttons[0].id, buttons[0].exerciseId);
+            Assert.True(RunUntil(() => IsLoaded("Exercise"), 600));
+        }
+
+        // D1: the overworld's provider makes an empty config (nothing in the game loads one), so the test gives the map its neighborhoods through it.
+        [Fact]
+        public void OverworldMapShowsTheConfiguredNeighborhoodsLocksByDependencyAndEntersAnUnlockedOne()
+        {
+            LogInLearner();
+            NeighborhoodConfig Neighborhood(string id, params string[] dependsOn) => new NeighborhoodConfig
+            {
+                NeighborhoodId = id, OverworldZone = new OverworldZoneReference { ZoneId = id }, OverworldCharacter = new CharacterProfile { CharacterId = "character-1" },
+                LayoutType = new NeighborhoodLayoutReference { LayoutId = "town" },
+                DependsOnNeighborhoods = dependsOn.Select(d => new NeighborhoodReference { NeighborhoodId = d }).ToList(),
+            };
+            var park = Neighborhood("park");
+            park.ExerciseLocations.Add(new ExerciseLocationConfig { AssignedPoiId = "poi-1", AssignedExercise = new ExerciseReference { ExerciseId = "math-g1-ex-1" } });
+            Project.Resolve<OverworldConfigProvider>().GetConfig().Neighborhoods.AddRange(new[] { park, Neighborhood("harbour", "park") });
+            // Scene data: the map's zones (a button and a border each) in its scroll content, the installer's asset lists, a layout prefab.
+            var buttons = new System.Collections.Generic.Dictionary<string, NeighborhoodButtonView>();
+            UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> built = (scene, _) =>
+            {
+                if (scene.name != "GameworldMath") return;
+                var map = SceneContainer("GameworldMath").Resolve<OverworldMapView>();
+                var scroll = Field<ScrollRect>(map, "mapScroll");
+                scroll.viewport = (RectTransform)scroll.transform;
+                scroll.content = (RectTransform)new GameObject("Content", typeof(RectTransform)).transform;
+                scroll.content.SetParent(scroll.viewport, false);
+                var zoneType = typeof(OverworldMapView).GetNestedType("NeighborhoodZone", BindingFlags.NonPublic);
+                var zones = (System.Collections.IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(zoneType));
+                foreach (var id in new[] { "park", "harbour" })
+                {
+                    var buttonObject = new GameObject(id, typeof(RectTransform));
+                    buttonObject.SetActive(false);
+                    buttons[id] = buttonObject.AddComponent<NeighborhoodButtonView>();
+                    Placeholders.Fill(buttons[id]);
+                    buttonObject.transform.SetParent(scroll.content, false);
+                    buttonObject.SetActive(true);
+                    var zone = Activator.CreateInstance(zoneType);
+                    zoneType.GetField("zoneId").SetValue(zone, id);
+                    zoneType.GetField("button").SetValue(zone, buttons[id]);
+                    zoneType.GetField("border").SetValue(zone, new GameObject("Border").AddComponent<NeighborhoodBorderView>());
+                    zones.Add(zone);
+                }
+                SetField(map, "neighborhoodZones", zones);
+                var installer = UnityEngine.Object.FindObjectOfType<OverworldInstaller>(true);
+                Field<OverworldMapAssetsConfig>(installer, "overworldMapAssetsConfig").mapAssets = new System.Collections.Generic.List<OverworldMapAssetsConfig.OverworldMapAssets>();
+                var layout = new GameObject("TownLayout");
+                layout.SetActive(false);
+                var layoutView = layout.AddComponent<NeighborhoodLayoutView>();
+                SetField(layoutView, "layoutType", "town");
+                SetField(layoutView, "movementBoundsMesh", layout.AddComponent<MeshRenderer>());
+                var assets = Field<NeighborhoodAssetsConfig>(installer, "neighborhoodAssetsConfig");
+                SetField(assets, "layouts", new System.Collections.Generic.List<NeighborhoodLayoutView> { layoutView });
+                SetField(assets, "situations", new System.Collections.Generic.List<SituationView>());
+            };
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += built;
+            LoadGameworld();
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= built;
+            var state = SceneContainer("GameworldMath").Resolve<OverworldNavigationState>();
+            var map = SceneContainer("GameworldMath").Resolve<OverworldMapView>();
+
+            // No stars yet: the park is open and new (0 of 3 stars); the harbour waits for the park to be completed.
+            Assert.True(map.gameObject.activeSelf);
+            Assert.Equal("park", buttons["park"].NeighborhoodId);
+            Assert.True(Field<GameObject>(buttons["park"], "newIcon").activeSelf);
+            Assert.Equal("0/3", buttons["park"].StarsCountText.text);
+            Assert.True(Field<GameObject>(buttons["harbour"], "lockedState").activeSelf);
+
+            // A locked neighborhood is not entered; an unlocked one is, and the map gives way to it.
+            buttons["harbour"].Button.onClick.Invoke();
+            Frames(5);
+            Assert.Null(state.CurrentNeighborhood.Value);
+            buttons["park"].Button.onClick.Invoke();
+            Assert.True(RunUntil(() => state.CurrentViewState.Value == OverworldNavigationState.ViewState.Neighborhood && state.IsInputUnlocked.Value, 600));
+            Assert.Equal("park", state.CurrentNeighborhood.Value);
+            Assert.False(map.gameObject.activeSelf);
+            Assert.True(SceneContainer("GameworldMath").Resolve<NeighborhoodView>().gameObject.activeSelf);
+        }
+
+        // D14
+        [Fact]
+        public void MajorUpgradeCardsStackInTheGameworldAndOpenAndCloseOnTap()
+        {
+            // A card is the picture of its major upgrade, from the content's image collection.
+            var cache = RemoteContentService.GetContentExtractedPath(Programmes());
+            Directory.CreateDirectory(Path.Combine(cache, "content", "imagecollection"));
+            File.WriteAllText(Path.Combine(cache, "content", "imagecollection", "majorupgradescollection.json"),
+                "[{\"MajorUpgradeId\":\"math-g1-b1-major-1\",\"ImageReference\":{\"hash\":\"stage-1\",\"ext\":\".png\"}}]");
+            Directory.CreateDirectory(Path.Combine(cache, "images"));
+            File.WriteAllBytes(Path.Combine(cache, "images", "stage-1.png"), new byte[] { 1, 2, 3 });
+            LogInLearner();
+            // The building's second stage is open: the first stage's card is earned.
+            var users = Project.Resolve<IUserService>();
+            users.Progress.Grades["grade-g1"].Buildings["math-g1-building-1"].MajorUpgrades["math-g1-b1-major-2"].IsLocked = false;
+            // Scene data: the stacks' places, the opened cards' slots, the stack and card prefabs (a button; the card's picture and tap feedback).
+            UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> built = (scene, _) =>
+            {
+                if (scene.name != "GameworldMath") return;
+                var cards = SceneContainer("GameworldMath").Resolve<CardRewardView>();
+                SetField(cards, "stackPositions", Enumerable.Range(0, 3).Select(n => new GameObject("StackPosition", typeof(RectTransform)).transform).ToList());
+                foreach (var slot in Enumerable.Range(0, 5))
+                    new GameObject("CardSlot", typeof(RectTransform)).transform.SetParent(Field<RectTransform>(cards, "CardPositionsRectTransform"), false);
+                Field<CardRewardStack>(cards, "cardRewardStackPrefab").gameObject.AddComponent<Button>();
+                var card = new GameObject("Card", typeof(RectTransform), typeof(Image), typeof(Button), typeof(MelvoRio.CantWaitToLearn.Interactions.Shared.View.ButtonFeedback));
+                card.SetActive(false);
+                Placeholders.Fill(card.AddComponent<MelvoRio.CantWaitToLearn.Gameworld.Math.Upgrade.CardPolaroid>());
+                SetField(cards, "cardRewardPrefab", card.GetComponent<CardBase>());
+            };
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += built;
+            LoadGameworld();
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= built;
+            var controller = SceneContainer("GameworldMath").Resolve<CardRewardController>();
+            var view = SceneContainer("GameworldMath").Resolve<CardRewardView>();
+
+            var stack = view.Stacks.Single();
+            Assert.Equal("math-g1-b1-major-1", stack.Cards.Single().data.name);
+            Assert.NotNull(Field<Image>(stack.Cards[0], "image").sprite);
+            int opened = 0, closed = 0;
+            controller.OnOpenedStack.Subscribe(_ => opened++);
+            controller.OnClosedStack.Subscribe(_ => closed++);
+
+            // Tapping the stack spreads its cards out; the cancel button gathers them back.
+            UnityEngine.EventSystems.ExecuteEvents.Execute(stack.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current),
+                UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+            Assert.True(RunUntil(() => view.CancelCardsButton.gameObject.activeSelf, 600));
+            Assert.Equal(1, opened);
+            Assert.Same(view.cards, stack.Cards[0].transform.parent);
+            view.CancelCardsButton.onClick.Invoke();
+            Assert.True(RunUntil(() => !view.CancelCardsButton.gameObject.activeSelf, 600));
+            Assert.Equal(1, closed);
+            Assert.Same(stack.transform, stack.Cards[0].transform.parent);
+        }
+
+        // D14: the fruit an exercise won waits in the score queue until the lessons page shows it in its collection and sends it to the exercise.
+        [Fact]
+        public void FruitWonInAnExerciseShowsInTheLessonsPageCollectionAndGoesToItsExercise()
+        {
+            LogInLearner();
+            File.WriteAllBytes(Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "images", "apple.png"), new byte[] { 1, 2, 3 });
+            var users = Project.Resolve<IUserService>();
+            var score = Project.Resolve<IScoreService>();
+            Await(users.SetPlayerCurrentBuilding("math-g1-building-1"));
+            // What the exercise's end leaves: an apple rolled for it and its result queued with the apple.
+            var apple = Await(Project.Resolve<MelvoRio.CantWaitToLearn.Helper.RewardProvider>().GetRandomEntry("apple"));
+            score.UpdateMinigameProgression("math-g1-ex-1", "math-g1-building-1", new[] { apple.InternalId }, 5, 0, false);
+            LoadScene("ChooseContext");
+            GameObject shown = null;
+            LoadLessonsPage(() =>
+            {
+                // The collection's item prefab is a UI image.
+                var collection = UnityEngine.Object.FindObjectOfType<MelvoRio.CantWaitToLearn.Rewards.RewardsCollectionsSystemView>(true);
+                var item = Field<GameObject>(collection, "rewardPrefab");
+                item.AddComponent<Image>();
+                ((RectTransform)item.transform).sizeDelta = new Vector2(50, 50);
+                Field<GameObject>(collection, "Grid").AddComponent<RectTransform>();
+                // The page sits in the scene's canvas, where a completed exercise's button shows its particles.
+                UnityEngine.Object.FindObjectOfType<GamesPerBuildingView>(true).gameObject.AddComponent<Canvas>();
+            });
+            var grid = Field<GameObject>(SceneContainer("GamesPerBuilding").Resolve<MelvoRio.CantWaitToLearn.Rewards.RewardsCollectionsSystemView>(), "Grid").transform;
+            Assert.True(RunUntil(() => (shown = Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).gameObject)
+                .FirstOrDefault(go => go.activeSelf && go.GetComponent<Image>().sprite != null)) != null, 600));
+
+            // After the intro the apple flies to its exercise, and the exercise's result is saved.
+            Assert.True(RunUntil(() => score.QueuedMinigameProgression.Count == 0, 1200));
+            Assert.False(shown.activeSelf);
+            var exercise = users.Progress.Grades["grade-g1"].Buildings["math-g1-building-1"].Lessons["math-g1-b1-lesson-1"].Games["math-g1-ex-1"];
+            Assert.True(exercise.IsCompleted);
+        }
+
+        /// <summary>Loads the lessons page with the data its scene holds (page colours, pages and dots with their images and buttons), and more of it from <paramref name="more"/>.</summary>
+        private void LoadLessonsPage(Action more)
+        {
             Project.Resolve<ZenjectSceneLoader>().LoadScene("GamesPerBuilding", UnityEngine.SceneManagement.LoadSceneMode.Single, scene => scene.Bind<IInitializable>().FromInstance(new SceneData(() =>
             {
                 var view = UnityEngine.Object.FindObjectOfType<GamesPerBuildingView>(true);
@@ -509,17 +690,9 @@ namespace CantWaitToLearn.Tests
                 var marker = new GameObject("Marker").transform;
                 marker.SetParent(dot.transform, false);
                 marker.SetAsFirstSibling();
+                more();
             })));
             Assert.True(RunUntil(() => IsLoaded("GamesPerBuilding")));
-            Frames(30);
-            var buttons = SceneContainer("GamesPerBuilding").Resolve<IGamesPerBuildingView>().GetAllGameButtons();
-            Assert.Equal(new[] { "math-g1-ex-1", "math-g1-ex-2", "math-g1-ex-3" }, buttons.Select(b => b.exerciseId));
-            // The first building has no earlier assessment to pass: all its lessons are open.
-            Assert.All(buttons, b => Assert.False(b.IsLocked()));
-
-            // Tapping an exercise launches it.
-            SceneContainer("GamesPerBuilding").Resolve<GamesPerBuildingController>().OnGameButtonClick(buttons[0].id, buttons[0].exerciseId);
-            Assert.True(RunUntil(() => IsLoaded("Exercise"), 600));
         }
     }
 }
