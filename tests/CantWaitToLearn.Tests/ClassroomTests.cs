@@ -316,5 +316,124 @@ namespace CantWaitToLearn.Tests
                 Await(google.RemoveUserProgressData(math.Id));
             }
         }
+
+        private const BindingFlags Serialized = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        /// <summary>The teacher scenes' lists, set as the scene has them once it is loaded: a button per programme
+        /// under each programme selection (its highlight lists the same buttons), the overview's student row prefab and the result rows' colours.</summary>
+        private static void FillTeacherSceneLists()
+        {
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (loaded, mode) =>
+            {
+                foreach (var selection in UnityEngine.Object.FindObjectsOfType<MelvoRio.CantWaitToLearn.TeacherScreen.ClassProgrammeSelectionView>(true))
+                {
+                    var button = (ProgrammeSelectionButton)Placeholders.Make(typeof(ProgrammeSelectionButton));
+                    button.transform.SetParent(selection.transform, false);
+                    selection.GetType().GetField("buttons", Serialized).SetValue(selection, new List<ProgrammeSelectionButton> { button });
+                    var highlight = selection.GetType().GetField("toggleHighlightView", Serialized).GetValue(selection);
+                    highlight.GetType().GetField("Buttons", Serialized).SetValue(highlight, new[] { (UnityEngine.UI.Button)button.GetType().GetField("programmeButton", Serialized).GetValue(button) });
+                }
+                foreach (var overview in UnityEngine.Object.FindObjectsOfType<MelvoRio.CantWaitToLearn.TeacherScreen.StudentOverviewView>(true))
+                    overview.GetType().GetField("studentItemPrefab", Serialized).SetValue(overview, ((Component)Placeholders.Make(typeof(MelvoRio.CantWaitToLearn.TeacherScreen.StudentListItemView))).gameObject);
+                foreach (var results in UnityEngine.Object.FindObjectsOfType<MelvoRio.CantWaitToLearn.TeacherScreen.LessonResultsView>(true))
+                    results.GetType().GetField("alternatingColorSequence", Serialized).SetValue(results, new[] { Color.white, Color.gray });
+            };
+        }
+
+        /// <summary>What a pupil's game uploads for its submission: its progress in the class's programme.</summary>
+        private void UploadPupilProgress(string userId, Guid playerGuid, int grade, params string[] completedExerciseIds)
+        {
+            var google = Project.Resolve<GoogleDataService>();
+            var work = Await(google.GetCourseWork(CourseId));
+            var submission = Await(google.GetAllStudentSubmission(CourseId, work)).Single(s => s.UserId == userId);
+            Await(Project.Resolve<AzureContainerStorageService>().UploadObjectToAzureBlobStorage(
+                new CompressedUserProgress { PlayerGuid = playerGuid, ProgrammeId = math.Id, PlayerGrade = grade, CompletedExerciseIds = completedExerciseIds.ToList(),
+                    AssessmentProgress = new List<AssessmentProgress>() },
+                math.Id, CourseId + "_" + work.Id + "_" + submission.Id + "_progress.json"));
+        }
+
+        [Fact]
+        public void TeacherResultsShowWhichLessonsEachPupilOfTheClassCompleted()
+        {
+            ClearClassConfig();
+            var google = Project.Resolve<GoogleDataService>();
+            Await(google.SaveCourseConfig(CourseId, new ClassConfig { StartingGrades = new List<ProgrammeStartingGrade> { new ProgrammeStartingGrade { ProgrammeId = math.Id, StartingGrade = 1 } } }));
+            StartClassroom();
+            DownloadMathContent();
+            // The lesson with one exercise (and the exercises' image list); Paul completed it, Pia did not.
+            var content = System.IO.Path.Combine(Application.persistentDataPath, math.Id, "content", "content");
+            System.IO.File.WriteAllText(System.IO.Path.Combine(content, "lessons", "math-g1-b1-lesson-1.json"),
+                "{\"LessonId\":\"math-g1-b1-lesson-1\",\"LessonType\":\"Lesson\",\"Configuration\":[{\"ExerciseId\":\"ex-1\"}]}");
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(content, "imagecollection"));
+            System.IO.File.WriteAllText(System.IO.Path.Combine(content, "imagecollection", "exercisescollection.json"), "[]");
+            var paul = Guid.NewGuid();
+            UploadPupilProgress("100000000000000000003", paul, 1, "ex-1");
+            UploadPupilProgress("100000000000000000002", Guid.NewGuid(), 1);
+            LogInWithAccount(Teacher, UserType.Teacher);
+            try
+            {
+                FillTeacherSceneLists();
+                LoadScene("CaregiverMenu");
+                var view = SceneContainer("CaregiverMenu").Resolve<MelvoRio.CantWaitToLearn.TeacherScreen.TeacherScreenView>();
+                Assert.True(RunUntil(() => view.GetComponentsInChildren<MelvoRio.CantWaitToLearn.TeacherScreen.ResultsNameView>(true).Length == 2));
+                Frames(5);
+
+                Assert.Equal(new[] { "Paul Pupil", "Pia Pupil" }, view.GetComponentsInChildren<MelvoRio.CantWaitToLearn.TeacherScreen.ResultsNameView>(true)
+                    .Select(row => row.GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text));
+                var lesson = ((System.Collections.IDictionary)view.GetType().GetField("lessonsResultViewsByLessonId", Serialized).GetValue(view))["math-g1-b1-lesson-1"];
+                var rows = (System.Collections.IDictionary)lesson.GetType().GetField("studentProgressions", Serialized).GetValue(lesson);
+                Assert.Equal(2, rows.Count);
+                var checkmarks = rows.Keys.Cast<Guid>().ToDictionary(guid => guid == paul ? "Paul" : "Pia",
+                    guid => ((UnityEngine.UI.Image)rows[guid].GetType().GetField("lessonCheckmark", Serialized).GetValue(rows[guid])).gameObject.activeSelf);
+                Assert.Equal(new Dictionary<string, bool> { ["Paul"] = true, ["Pia"] = false }, checkmarks);
+            }
+            finally
+            {
+                Await(google.DeleteUserDataProfile());
+            }
+        }
+
+        [Fact]
+        public void TeacherSetsTheClassGradeAndPlacementInTheStudentOverviewWhichThenListsThePupilsGrades()
+        {
+            ClearClassConfig();
+            StartClassroom();
+            DownloadMathContent();
+            UploadPupilProgress("100000000000000000003", Guid.NewGuid(), 2);
+            UploadPupilProgress("100000000000000000002", Guid.NewGuid(), 1);
+            var google = Project.Resolve<GoogleDataService>();
+            LogInWithAccount(Teacher, UserType.Teacher);
+            try
+            {
+                FillTeacherSceneLists();
+                LoadScene("CaregiverMenu");
+                var scene = SceneContainer("CaregiverMenu");
+                var view = scene.Resolve<MelvoRio.CantWaitToLearn.TeacherScreen.StudentOverviewView>();
+                Assert.True(RunUntil(() => view.PanelEnabled != null));
+                view.SetGradeButtonClicked();
+                scene.Resolve<MelvoRio.CantWaitToLearn.Placement.View.PlacementPanelView>().OnPlacementConfirmed(1, Building);
+
+                ClassConfig config = null;
+                for (int i = 0; i < 100 && !(config?.StartingGrades.Count > 0); i++)
+                {
+                    Frames(20);
+                    config = Await(google.GetClassConfig(CourseId));
+                }
+                Assert.Equal(1, config.StartingGrades.Single(g => g.ProgrammeId == math.Id).StartingGrade);
+                var placed = config.StudentPlacements.Single(p => p.ProgrammeId == math.Id).PlacementDatas;
+                Assert.Equal(new[] { "100000000000000000002", "100000000000000000003" }, placed.Select(p => p.PlayerId).OrderBy(id => id));
+                Assert.All(placed, p => Assert.Equal(Building, p.PlacedAt.LocationId));
+
+                // With the class set up, the overview imports the pupils' progress: a row each with name and grade.
+                string[][] Rows() => view.GetComponentsInChildren<MelvoRio.CantWaitToLearn.TeacherScreen.StudentListItemView>(true)
+                    .Select(row => row.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Take(2).Select(label => label.text).ToArray()).ToArray();
+                Assert.True(RunUntil(() => Rows().Length == 2 && Rows().All(row => !string.IsNullOrEmpty(row[1]))));
+                Assert.Equal(new[] { new[] { "Paul Pupil", "2" }, new[] { "Pia Pupil", "1" } }, Rows().OrderBy(row => row[0]));
+            }
+            finally
+            {
+                Await(google.DeleteUserDataProfile());
+            }
+        }
     }
 }
