@@ -67,15 +67,7 @@ namespace CantWaitToLearn.Tests
             WriteContent("grades", "grade-g1", "{\"GradeId\":\"grade-g1\",\"BuildingReferences\":[\"b1\"]}");
             WriteContent("buildings", "b1", "{\"BuildingId\":\"b1\",\"LessonReferences\":[\"lesson-1\"]}");
             WriteContent("lessons", "lesson-1", "{\"LessonId\":\"lesson-1\",\"LessonType\":\"Lesson\",\"Configuration\":[{\"ExerciseId\":\"ex1\"},{\"ExerciseId\":\"as1\"}]}");
-            var library = Project.Resolve<ProgrammeLibrary>();
-            library.AddProgrammes(math);
-            Await(Project.Resolve<IUserDataProvider>().Initialize());
-            var builder = Project.Resolve<AccountBuilder>();
-            builder.StartNewAccount();
-            builder.SetUsername("Mia");
-            builder.EnrollInProgramme(math, 1);
-            Await(Project.Resolve<IUserService>().LogInAs(Await(builder.CreateAccount())));
-            Await(Project.Resolve<ChangeProgrammeCommand.Factory>().Create(math.Id).Execute());
+            SignInLearner(math);
         }
 
         /// <summary>Writes content/{folder}/{id}.json as the content download leaves it.</summary>

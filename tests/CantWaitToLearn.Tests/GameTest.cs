@@ -4,6 +4,11 @@ using System.Threading.Tasks;
 using CantWaitToLearn.Host;
 using Cysharp.Threading.Tasks;
 using CantWaitToLearn.Server;
+using MelvoRio.CantWaitToLearn.Programme.Controller;
+using MelvoRio.CantWaitToLearn.Programme.Model;
+using MelvoRio.CantWaitToLearn.User.Controllers;
+using MelvoRio.CantWaitToLearn.User.Providers;
+using MelvoRio.CantWaitToLearn.User.Services;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Zenject;
@@ -86,6 +91,24 @@ namespace CantWaitToLearn.Tests
             if (!RunUntil(() => t.IsCompleted))
                 throw new TimeoutException("The task did not end");
             t.GetAwaiter().GetResult();
+        }
+
+        /// <summary>What start-up and the profile picker do: the programme listed and current, users loaded, a new
+        /// learner enrolled in its grade 1 logged in, and the programme's content switched to.</summary>
+        protected static Guid SignInLearner(Programme programme)
+        {
+            var library = Project.Resolve<ProgrammeLibrary>();
+            library.AddProgrammes(programme);
+            library.SetCurrentProgramme(programme);
+            Await(Project.Resolve<IUserDataProvider>().Initialize());
+            var builder = Project.Resolve<AccountBuilder>();
+            builder.StartNewAccount();
+            builder.SetUsername("Mia");
+            builder.EnrollInProgramme(programme, 1);
+            var id = Await(builder.CreateAccount());
+            Await(Project.Resolve<IUserService>().LogInAs(id));
+            Await(Project.Resolve<ChangeProgrammeCommand.Factory>().Create(programme.Id).Execute());
+            return id;
         }
 
         public virtual void Dispose()

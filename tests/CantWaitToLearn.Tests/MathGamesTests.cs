@@ -66,16 +66,7 @@ namespace CantWaitToLearn.Tests
             File.WriteAllText(Path.Combine(content, "exercises", "ex.json"),
                 "{\"ExerciseType\":\"OrderedExercise\",\"ExerciseId\":\"ex\",\"Name\":\"ex\",\"Interactions\":[{\"InteractionId\":\"game\"}]}");
 
-            var library = Project.Resolve<ProgrammeLibrary>();
-            library.AddProgrammes(math);
-            library.SetCurrentProgramme(math);
-            Await(Project.Resolve<IUserDataProvider>().Initialize());
-            var builder = Project.Resolve<AccountBuilder>();
-            builder.StartNewAccount();
-            builder.SetUsername("Mia");
-            builder.EnrollInProgramme(math, 1);
-            Await(Project.Resolve<IUserService>().LogInAs(Await(builder.CreateAccount())));
-            Await(Project.Resolve<ChangeProgrammeCommand.Factory>().Create(math.Id).Execute());
+            SignInLearner(math);
 
             Project.Resolve<ExerciseLaunchCommand.Factory>().Create("ex", "b1", null, null).ExecuteAndWait().Forget();
             Assert.True(RunUntil(() => IsLoaded("Exercise") && IsLoaded(scene)), scene + " did not load");

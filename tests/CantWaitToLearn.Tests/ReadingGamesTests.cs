@@ -118,17 +118,7 @@ namespace CantWaitToLearn.Tests
             Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), "content", "entries", "instructions"));
             foreach (var media in new[] { "fonts", "images", "audio", "words-media", "books-media", "sentences-media", "interaction-media" })
                 Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), media));
-            var library = Project.Resolve<ProgrammeLibrary>();
-            library.AddProgrammes(Reading);
-            library.SetCurrentProgramme(Reading);
-            Await(Project.Resolve<IUserDataProvider>().Initialize());
-            var builder = Project.Resolve<AccountBuilder>();
-            builder.StartNewAccount();
-            builder.SetUsername("Mia");
-            builder.EnrollInProgramme(Reading, 1);
-            Await(Project.Resolve<IUserService>().LogInAs(Await(builder.CreateAccount())));
-
-            Await(Project.Resolve<ChangeProgrammeCommand.Factory>().Create(Reading.Id).Execute());
+            SignInLearner(Reading);
 
             _ = Project.Resolve<ExerciseLaunchCommand.Factory>().Create("ex", "b1", null, null).ExecuteAndWait().AsTask();
             Assert.True(RunUntil(() => IsLoaded("Exercise") && IsLoaded(scene)), scene + " did not load");

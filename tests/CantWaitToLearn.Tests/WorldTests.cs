@@ -21,7 +21,6 @@ using MelvoRio.CantWaitToLearn.Programme.Util;
 using MelvoRio.CantWaitToLearn.RemoteConfiguration;
 using MelvoRio.CantWaitToLearn.RemoteContent;
 using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
-using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
 using MelvoRio.CantWaitToLearn.Score;
 using MelvoRio.CantWaitToLearn.Upgrades;
 using MelvoRio.CantWaitToLearn.User.Controllers;
