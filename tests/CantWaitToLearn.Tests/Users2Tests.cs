@@ -390,6 +390,8 @@ namespace CantWaitToLearn.Tests
             var download = Project.Resolve<LaunchDownloadableContentCommand.Factory>().Create().ExecuteDownloadConfirmationForGrades(true,
                 new Dictionary<Programme, List<string>> { [programme] = new List<string> { "grade-g1" } }).AsTask();
             Assert.True(RunUntil(() => view.DownloadConfirmationPanel.activeInHierarchy, 600));
+            // The panel sets itself up in the frame after it shows, as a player could not tap before.
+            Frames(1);
             view.StartDownloadButton.onClick.Invoke();
             Assert.True(RunUntil(() => download.IsCompleted, 30000));
             return programme;

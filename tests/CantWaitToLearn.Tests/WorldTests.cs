@@ -260,6 +260,7 @@ namespace CantWaitToLearn.Tests
                 Field<ButtonView>(Project.Resolve<GradeSelectionView>(), "confirmButton").Button.onClick.Invoke();
                 // Grade 1 is not on the device: its download is offered.
                 Assert.True(RunUntil(() => downloads.DownloadConfirmationPanel.activeInHierarchy, 600));
+                Frames(1);
                 atDownload(downloads);
                 Assert.True(RunUntil(() => choosing.IsCompleted));
                 return choosing.Result;
@@ -332,6 +333,7 @@ namespace CantWaitToLearn.Tests
 
             view.OnButtonChangeGradePressRX.OnNext((id, 2));
             Assert.True(RunUntil(() => downloads.DownloadConfirmationPanel.activeInHierarchy, 600));
+            Frames(1);
             downloads.StartDownloadButton.onClick.Invoke();
             Assert.True(RunUntil(() => Await(progress.GetCurrentUserGradeIndex(id)) == 2));
         }
