@@ -87,6 +87,7 @@ namespace CantWaitToLearn.Host
             ContextTable.ProjectInstallers = ProjectInstallers.Select(Find).Where(type => type != null).ToList();
             ContextTable.Scenes = Scenes.ToDictionary(scene => scene.Key,
                 scene => scene.Value.Select(Find).Where(type => type != null).ToList());
+            SceneData.Apply();
         }
 
         private static Type Find(string name)

@@ -96,20 +96,7 @@ namespace CantWaitToLearn.Tests
             Assert.True(RunUntil(() => IsLoaded("Exercise") && IsLoaded(scene)), scene + " did not load");
             Assert.True(RunUntil(() => Data<BaseInteractionData>(scene).StateRX.Value == InteractionState.Playing));
             Frames(5);
-            SetUpRewardViews();
             return result;
-        }
-
-        /// <summary>What the Exercise scene's reward views hold in the engine: UI objects (RectTransform), and a
-        /// reward template in the collection's grid that is an Image.</summary>
-        private static void SetUpRewardViews()
-        {
-            Field<GameObject>(UnityEngine.Object.FindObjectOfType<RewardShowcaseView>(true), "showcase").AddComponent<RectTransform>();
-            var template = Field<GameObject>(UnityEngine.Object.FindObjectOfType<RewardsCollectionsSystemView>(true), "rewardPrefab");
-            template.AddComponent<RectTransform>();
-            template.AddComponent<Image>();
-            if (template.GetComponent<CanvasRenderer>() == null)
-                template.AddComponent<CanvasRenderer>();
         }
 
         /// <summary>Sets scene data of an interaction scene once it is built and before its objects start (the
@@ -222,7 +209,6 @@ namespace CantWaitToLearn.Tests
 
             Project.Resolve<PracticeModeLaunchCommand.Factory>().Create("as1").ExecuteAndWait();
             Assert.True(RunUntil(() => IsLoaded("Exercise") && IsLoaded("SampleInteraction")), "practice did not start");
-            SetUpRewardViews();
             for (int i = 0; i < 3; i++)
             {
                 Assert.True(RunUntil(() => IsLoaded("SampleInteraction") && Data<BaseInteractionData>("SampleInteraction").StateRX.Value == InteractionState.Playing));

@@ -115,20 +115,6 @@ namespace CantWaitToLearn.Tests
             SceneManager.sceneLoaded += handler;
         }
 
-        /// <summary>The keypad's digit buttons 0-9, which the scene's KeypadView holds.</summary>
-        private static void KeypadDigitsOf(string scene) => OnLoaded(scene, () =>
-        {
-            var keypad = SceneContainer(scene).Resolve<KeypadView>();
-            keypad.gameObject.AddComponent<RectTransform>();
-            var digits = Enumerable.Range(0, 10).Select(i =>
-            {
-                var go = new GameObject("Digit" + i, typeof(RectTransform), typeof(Button));
-                go.transform.SetParent(keypad.transform, false);
-                return go.GetComponent<Button>();
-            }).ToArray();
-            SetField(keypad, "digitButtons", digits);
-        });
-
         /// <summary>The answer slots' object: a UI grid with an image that shows the answer's feedback; its slot
         /// prefab an image with feedback that can fly as a carried digit.</summary>
         private static void AnswerSlotsLayout(SingleDigitAnswerSlotGroup group)
@@ -228,7 +214,6 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void MG15000AddingColumnByColumnWithCarrySucceeds()
         {
-            KeypadDigitsOf("MG15000");
             OnLoaded("MG15000", () => AnswerSlotsLayout(Field<VerticalEquationSingleColumn>(
                 SceneContainer("MG15000").Resolve<MG15000InteractionView>(), "columnPrefab").AnswerSlotGroup));
             var data = Launch<MG15000InteractionData>("MG15000", "MG15000Interaction",
@@ -241,7 +226,6 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void MG15010SubtractingWithABorrowSucceeds()
         {
-            KeypadDigitsOf("MG15010");
             OnLoaded("MG15010", () =>
             {
                 var column = Field<VerticalEquationSingleColumn>(SceneContainer("MG15010").Resolve<MG15010InteractionView>(), "columnPrefab");
@@ -269,7 +253,6 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void MG15020MultiplyingColumnByColumnWithCarrySucceeds()
         {
-            KeypadDigitsOf("MG15020");
             OnLoaded("MG15020", () =>
             {
                 var column = Field<VerticalEquationMultipleColumn>(SceneContainer("MG15020").Resolve<MG15020InteractionView>(), "columnPrefab");
@@ -286,7 +269,6 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void MG15030MultiplyingByATwoDigitNumberThenAddingTheRowsSucceeds()
         {
-            KeypadDigitsOf("MG15030");
             OnLoaded("MG15030", () =>
             {
                 var view = SceneContainer("MG15030").Resolve<MG15030InteractionView>();
@@ -352,7 +334,6 @@ namespace CantWaitToLearn.Tests
         [InlineData("MG11050Interaction", "/")]
         public void MG11000SeriesTypingTheEquationsAnswerSucceeds(string type, string symbol)
         {
-            KeypadDigitsOf("MG11000Series");
             OnLoaded("MG11000Series", () => AnswerSlotsLayout(SceneContainer("MG11000Series").Resolve<EquationsInteractionView>().AnswerSlotGroup));
             var data = Launch<EquationsInteractionData>("MG11000Series", type, "\"MinValue\":1,\"MaxValue\":9");
             var a = data.EquationNumbers[0];
@@ -503,7 +484,6 @@ namespace CantWaitToLearn.Tests
         [InlineData("MG3010Interaction", "[3,1]", 2)]
         public void MG3000SeriesWordProblemIsShownWithItemsThenTyped(string type, string numbers, int objective)
         {
-            KeypadDigitsOf("MG3000Series");
             OnLoaded("MG3000Series", () => WordProblemScene(SceneContainer("MG3000Series").Resolve<WordProblemInteractionView>()));
             var data = Launch<WordProblemInteractionData>("MG3000Series", type,
                 "\"AvailableItemAssets\":[\"apple\"],\"EquationNumbers\":" + numbers);
@@ -515,7 +495,6 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void MG3020SharingItemsIntoGroupsThenTypingTheQuotient()
         {
-            KeypadDigitsOf("MG3020");
             OnLoaded("MG3020", () => WordProblemScene(SceneContainer("MG3020").Resolve<MG3020InteractionView>()));
             var data = Launch<WordProblemInteractionData>("MG3020", "MG3020Interaction",
                 "\"MinValue\":1,\"MaxValue\":12,\"AvailableItemAssets\":[\"apple\"]");

@@ -10,6 +10,11 @@ namespace UnityEngine
         /// <summary>How deep Fill goes into the components it creates.</summary>
         public static int MaxDepth = 3;
 
+        /// <summary>Stand-in hook for what a scene or prefab holds beyond blank fields (the host sets it): runs for each
+        /// object that Fill prepares (the scene table's objects and every placeholder component, prefab or
+        /// ScriptableObject), after its fields are set and before it wakes.</summary>
+        public static Action<Object> Prepared;
+
         /// <summary>Sets null serialized Object fields (public or [SerializeField]) of target to blank placeholders.</summary>
         public static void Fill(object target)
         {
@@ -50,7 +55,7 @@ namespace UnityEngine
         private static void Fill(object target, int depth, List<GameObject> created)
         {
             var parent = (target as Component)?.transform;
-            foreach (var f in SerializationRules.SerializedFields(target.GetType()))
+            foreach (var f in depth <= MaxDepth ? SerializationRules.SerializedFields(target.GetType()) : Array.Empty<FieldInfo>())
             {
                 if (!typeof(Object).IsAssignableFrom(f.FieldType)) continue;
                 var current = f.GetValue(target) as Object;
@@ -60,6 +65,7 @@ namespace UnityEngine
                     : Make(f.FieldType, parent, FieldLabel(f), depth, created);
                 if (made != null) f.SetValue(target, made);
             }
+            if (target is Object prepared) Prepared?.Invoke(prepared);
         }
 
         /// <summary>For an abstract component type (say TMP_Text), the nearest concrete subclass in its assembly.</summary>
@@ -111,14 +117,14 @@ namespace UnityEngine
                 if (type == typeof(GameObject)) return go;
                 if (typeof(Transform).IsAssignableFrom(type)) return World.AddComponent(go, type, false);
                 var c = World.AddComponent(go, type, false);
-                if (c != null && depth < MaxDepth) Fill(c, depth + 1, created);
+                if (c != null) Fill(c, depth + 1, created);
                 return c;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
                 var so = ScriptableObject.CreateUnstarted(type);
                 so.name = name;
-                if (depth < MaxDepth) Fill(so, depth + 1, created);
+                Fill(so, depth + 1, created);
                 World.StartScriptableObject(so);
                 return so;
             }
@@ -133,6 +139,9 @@ namespace UnityEngine
                 return null;
             }
         }
+
+        /// <summary>A blank prefab (an asset outside every scene) holding a component of the type, or none for GameObject.</summary>
+        public static GameObject MakePrefab(Type type, string name) => MakeAsset(type, name);
 
         /// <summary>A prefab-like asset: a GameObject outside every scene, not active in the hierarchy (clones are).</summary>
         internal static GameObject MakeAsset(Type type, string name)
