@@ -106,7 +106,7 @@ namespace CantWaitToLearn.Tests
             Assert.False(Directory.Exists(Path.Combine(PersistentContentService.CachePath, "full-content")));
 
             Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
-            var math = ProgrammeMapper.ProgrammeFromConfig(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes.First(p => p.Id == "math"));
+            var math = ProgrammeMapper.ProgrammeFromConfig(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes.First(p => p.Id == "ua-uk-math"));
             var content = Project.Resolve<IRemoteContentService>();
             Await(content.RefreshRemoteContentStatus(math).AsUniTask());
             var status = content.GetProgrammeContentStatus(math);
@@ -127,7 +127,7 @@ namespace CantWaitToLearn.Tests
             var extracted = RemoteContentService.GetContentExtractedPath(math);
             Assert.True(File.Exists(Path.Combine(extracted, "content", "grades", "grade-g1.json")));
             Assert.True(File.Exists(Path.Combine(extracted, "math-grade-g1.meta")));
-            Assert.False(Directory.Exists(Path.Combine(PersistentContentService.CachePath, "math", "download-temp")));
+            Assert.False(Directory.Exists(Path.Combine(PersistentContentService.CachePath, "ua-uk-math", "download-temp")));
             Assert.Equal(new[] { "math-common", "math-grade-g1" }, content.GetAssetsManifestForProgramme(math, true, true).Packages.Select(p => p.Id).OrderBy(id => id));
 
             status.SetChunkAction(status.ChunkStatuses.Single(), IChunkStatus.ChunkAction.Remove);
@@ -145,7 +145,7 @@ namespace CantWaitToLearn.Tests
         public void RemoteContentUsesTheCachedManifestWhenTheHostIsUnreachable()
         {
             Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
-            var config = Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes.First(p => p.Id == "math");
+            var config = Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes.First(p => p.Id == "ua-uk-math");
             var online = ProgrammeMapper.ProgrammeFromConfig(config);
             Await(Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(online).AsUniTask());
 
@@ -158,7 +158,7 @@ namespace CantWaitToLearn.Tests
             Assert.False(status.IsRemoteAvailable);
             Assert.Equal("grade-g1", status.ChunkStatuses.Single().Chunk.GradeId);
 
-            var reading = ProgrammeMapper.ProgrammeFromConfig(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes.First(p => p.Id == "reading"));
+            var reading = ProgrammeMapper.ProgrammeFromConfig(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes.First(p => p.Id == "ua-uk-reading"));
             reading.RemoteContentHostAddress = "http://127.0.0.1:1/";
             Assert.Throws<MelvoRio.CantWaitToLearn.Network.RequiredConnectionNotAvailableException>(() => Await(content.RefreshRemoteContentStatus(reading).AsUniTask()));
         }
@@ -480,7 +480,7 @@ namespace CantWaitToLearn.Tests
         public void VideoProviderStreamsFromTheProgrammeHostOnlyOnTheNetworkTheModeAllows()
         {
             Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
-            var math = ProgrammeMapper.ProgrammeFromConfig(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes.First(p => p.Id == "math"));
+            var math = ProgrammeMapper.ProgrammeFromConfig(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes.First(p => p.Id == "ua-uk-math"));
             var library = Project.Resolve<ProgrammeLibrary>();
             library.AddProgrammes(math);
             library.SetCurrentProgramme(math);
@@ -516,7 +516,7 @@ namespace CantWaitToLearn.Tests
         {
             var root = Path.Combine(DataDir, "CwtlData", "LocalDebugContent");
             Directory.CreateDirectory(Path.Combine(root, "localization"));
-            Directory.CreateDirectory(Path.Combine(root, "math", "content"));
+            Directory.CreateDirectory(Path.Combine(root, "ua-uk-math", "content"));
             using (var http = new System.Net.Http.HttpClient())
             {
                 File.WriteAllText(Path.Combine(root, "app-config.json"), http.GetStringAsync(Server.BaseUrl + "/content/app-config.json").Result);
@@ -529,16 +529,16 @@ namespace CantWaitToLearn.Tests
                 var configuration = Project.Instantiate<LocalDebugConfigurationController>();
                 Await(configuration.FetchConfig());
                 Assert.False(configuration.IsCriticalUpdateNeeded());
-                var math = ProgrammeMapper.ProgrammeFromConfig(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes.First(p => p.Id == "math"));
+                var math = ProgrammeMapper.ProgrammeFromConfig(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes.First(p => p.Id == "ua-uk-math"));
 
                 var fetch = Project.Instantiate<FetchLocalDebugContentComand>();
                 Await(fetch.ExecuteAppLocalization());
                 Assert.Equal("Something went wrong", Project.Resolve<LocalizationProvider>().GetText("generic-error-title"));
                 var progress = 0f;
-                Await(fetch.ExecuteRemoteContent(p => progress = p, "math"));
+                Await(fetch.ExecuteRemoteContent(p => progress = p, "ua-uk-math"));
                 Assert.Equal(1f, progress);
                 var content = Project.Resolve<PersistentContentService>();
-                Assert.Equal(Path.GetFullPath(Path.Combine(root, "math", "content", "a.json")), Path.GetFullPath(content.GetFullPath("content", "a.json")));
+                Assert.Equal(Path.GetFullPath(Path.Combine(root, "ua-uk-math", "content", "a.json")), Path.GetFullPath(content.GetFullPath("content", "a.json")));
 
                 var service = Project.Instantiate<LocalDebugContentService>();
                 var status = service.GetProgrammeContentStatus(math);
@@ -560,11 +560,11 @@ namespace CantWaitToLearn.Tests
         public void ContentChunkSampleDownloadsTheChunkPickedWithItsKey()
         {
             // The sample runs on a cache left by an earlier start of the game.
-            Directory.CreateDirectory(Path.Combine(PersistentContentService.CachePath, "math", "content"));
+            Directory.CreateDirectory(Path.Combine(PersistentContentService.CachePath, "ua-uk-math", "content"));
             LoadScene("ContentChunkSample");
             var sample = Object.FindObjectsOfType<ContentChunkSampleController>().Single();
             var status = Field<TextMeshProUGUI>(sample, "contentStatusLabel");
-            Assert.True(RunUntil(() => (status.text ?? "").Contains("Content status for programme: math"), 3000));
+            Assert.True(RunUntil(() => (status.text ?? "").Contains("Content status for programme: ua-uk-math"), 3000));
             Assert.Contains("isLocallyAvailable = False, action = None", status.text);
 
             Input.Press(KeyCode.Alpha1);

@@ -255,7 +255,7 @@ namespace CantWaitToLearn.Tests
         public void CancellingTheGradeDownloadCancelsTheProgrammeChange()
         {
             var library = FetchProgrammes();
-            var math = library.GetProgrammeById("math");
+            var math = library.GetProgrammeById("ua-uk-math");
             PlaceInGrade(SignInNewLearner(), math, 1);
             var view = Project.Resolve<DownloadableContentView>();
 
@@ -277,7 +277,7 @@ namespace CantWaitToLearn.Tests
         public void TappingAProgrammeOnTheProgrammeScreenChangesToItAndLeadsANewLearnerToOnboarding()
         {
             var library = FetchProgrammes();
-            var math = library.GetProgrammeById("math");
+            var math = library.GetProgrammeById("ua-uk-math");
             var learner = SignInNewLearner();
             PlaceInGrade(learner, math, 1);
             DownloadGrade(math, "grade-g1");
@@ -289,7 +289,7 @@ namespace CantWaitToLearn.Tests
             var view = SceneContainer("Programme").Resolve<ProgrammeView>();
             Assert.True(RunUntil(() => view.ProgrammeButtons.Count == 2, 600));
             Frames(1);
-            Assert.Equal(new[] { "math", "reading" }, view.ProgrammeButtons.Select(b => b.Programme.Id));
+            Assert.Equal(new[] { "ua-uk-math", "ua-uk-reading" }, view.ProgrammeButtons.Select(b => b.Programme.Id));
             view.ProgrammeButtons.Single(b => b.Programme == math).programmeButton.onClick.Invoke();
 
             Assert.True(RunUntil(() => IsLoaded("Onboarding")));
@@ -323,18 +323,18 @@ namespace CantWaitToLearn.Tests
         public void ChangingProgrammeLoadsItsContentAndStartsAPlaySessionWithTheLearnersProgress()
         {
             var library = FetchProgrammes();
-            var math = library.GetProgrammeById("math");
+            var math = library.GetProgrammeById("ua-uk-math");
             var guid = SignInNewLearner();
             DownloadGrade(math, "grade-g1");
             var sessions = new List<StartPlaySessionEvent>();
             Project.Resolve<IEventDispatcher>().AddEventListener<StartPlaySessionEvent>(e => sessions.Add(e));
 
-            Await(Project.Resolve<ChangeProgrammeCommand.Factory>().Create("math").Execute());
+            Await(Project.Resolve<ChangeProgrammeCommand.Factory>().Create("ua-uk-math").Execute());
 
             Assert.Same(math, library.CurrentProgramme);
             Assert.Equal("First building", Project.Resolve<LocalizationProvider>().GetText("math-g1-building-1-description"));
             var session = Assert.Single(sessions);
-            Assert.Equal("math", session.ProgrammeId);
+            Assert.Equal("ua-uk-math", session.ProgrammeId);
             Assert.Equal(guid, session.UserProfileData.PlayerGuid.Value);
             Assert.NotNull(session.UserProgressData);
             Assert.Same(Project.Resolve<IUserService>().Progress, session.UserProgressData);
@@ -377,7 +377,7 @@ namespace CantWaitToLearn.Tests
         public void ChoosingOfflineDownloadsTheActiveGradesBeforeKeepingTheMode()
         {
             var library = FetchProgrammes();
-            var math = library.GetProgrammeById("math");
+            var math = library.GetProgrammeById("ua-uk-math");
             var buttons = AddDownloadModeButtons();
             PlaceInGrade(SignInNewLearner(), math, 1);
             var model = Project.Resolve<DownloadModeModel>();
@@ -454,9 +454,9 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void RemovingUnusedContentDeletesOnlyFilesNoInstalledPackageHolds()
         {
-            var math = FetchProgrammes().GetProgrammeById("math");
+            var math = FetchProgrammes().GetProgrammeById("ua-uk-math");
             DownloadGrade(math, "grade-g1");
-            var content = Path.Combine(PersistentContentService.CachePath, "math", "content");
+            var content = Path.Combine(PersistentContentService.CachePath, "ua-uk-math", "content");
             var grade = Directory.GetFiles(content, "grade-g1.json", SearchOption.AllDirectories).Single();
             var stray = Path.Combine(content, "content", "lessons", "left-over.json");
             File.WriteAllText(stray, "{}");
@@ -473,7 +473,7 @@ namespace CantWaitToLearn.Tests
         public void RequestedProgrammeWithoutAGradeEnrolsTheLearnerDownloadsTheGradeAndChanges()
         {
             var library = FetchProgrammes();
-            var math = library.GetProgrammeById("math");
+            var math = library.GetProgrammeById("ua-uk-math");
             var learner = SignInNewLearner();
             var gradeView = Project.Resolve<GradeSelectionView>();
             var downloadView = Project.Resolve<DownloadableContentView>();
@@ -503,14 +503,14 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void ConfirmedGradeDownloadInstallsTheGradeAndReportsItsProgramme()
         {
-            var math = FetchProgrammes().GetProgrammeById("math");
+            var math = FetchProgrammes().GetProgrammeById("ua-uk-math");
             var content = Project.Resolve<IRemoteContentService>();
             Assert.True(content.GradeNeedsDownload(math, "grade-g1"));
 
             var result = DownloadGrade(math, "grade-g1");
 
             Assert.Equal(DownloadContentResult.ResultState.DownloadFinished, result.State);
-            Assert.Contains(result.DownloadedProgrammes, p => p.Id == "math");
+            Assert.Contains(result.DownloadedProgrammes, p => p.Id == "ua-uk-math");
             Assert.False(content.GradeNeedsDownload(math, "grade-g1"));
             Assert.True(content.IsGradeLocallyAvailable(math, "grade-g1"));
         }

@@ -15,7 +15,7 @@ namespace CantWaitToLearn.Tests
             Assert.True(RunUntil(() => IsLoaded(SceneHelper.ChooseContext), 3000));
             // Start-up fetched the localization and the demo packages from the server into the content cache.
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "localization", "app-localization.csv")));
-            Assert.True(Directory.Exists(Path.Combine(Application.persistentDataPath, "math", "content")));
+            Assert.True(Directory.Exists(Path.Combine(Application.persistentDataPath, "ua-uk-math", "content")));
         }
     }
 }

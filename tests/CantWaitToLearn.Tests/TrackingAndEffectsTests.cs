@@ -45,7 +45,7 @@ namespace CantWaitToLearn.Tests
             Await(Project.Resolve<IUserService>().LogInAs(guid));
 
             Await(Project.Resolve<IExperienceApiService>().Initialize());
-            library.SetCurrentProgramme(library.GetProgrammeById("math"));
+            library.SetCurrentProgramme(library.GetProgrammeById("ua-uk-math"));
         }
 
         private static void DispatchStartedBubble(string bubbleId) =>

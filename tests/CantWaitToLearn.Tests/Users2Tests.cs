@@ -383,7 +383,7 @@ namespace CantWaitToLearn.Tests
             var library = Project.Resolve<ProgrammeLibrary>();
             library.AddProgrammes(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes
                 .Select(ProgrammeMapper.ProgrammeFromConfig).ToArray());
-            var programme = library.GetProgrammeById("math");
+            var programme = library.GetProgrammeById("ua-uk-math");
             var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(programme);
             Assert.True(RunUntil(() => refresh.IsCompleted, 600));
             var view = Project.Resolve<DownloadableContentView>();
@@ -402,7 +402,7 @@ namespace CantWaitToLearn.Tests
         {
             var programme = MathWithItsFirstGrade();
             // The content's spritesheet list (the guide's animations left out) and the guide's voice.
-            var content = Path.Combine(Application.persistentDataPath, "math", "content");
+            var content = Path.Combine(Application.persistentDataPath, "ua-uk-math", "content");
             Directory.CreateDirectory(Path.Combine(content, "content", "imagecollection"));
             File.WriteAllText(Path.Combine(content, "content", "imagecollection", "spritesheetscollection.json"), "[]");
             Directory.CreateDirectory(Path.Combine(content, "audio", "Character"));

@@ -40,7 +40,7 @@ namespace CantWaitToLearn.Tests
     public class WorldTests : GameTest
     {
         private Programme programme;
-        private string programmeId = "math";
+        private string programmeId = "ua-uk-math";
 
         /// <summary>What start-up does first: the remote config gives the programme list.</summary>
         private Programme Programmes()
@@ -177,7 +177,7 @@ namespace CantWaitToLearn.Tests
             events.AddEventListener<PlaySessionEndedEvent>(e => ended = e);
 
             var profile = Project.Resolve<IUserService>().Profile;
-            events.DispatchEvent(new StartPlaySessionEvent { At = DateTime.Now.AddMinutes(-5), UserProfileData = profile, ProgrammeId = "math" });
+            events.DispatchEvent(new StartPlaySessionEvent { At = DateTime.Now.AddMinutes(-5), UserProfileData = profile, ProgrammeId = "ua-uk-math" });
             Assert.True(sessions.PlaySessionInProgress);
             Assert.Equal(profile.PlayerGuid.Value, sessions.CurrentPlaySession.PlayerGuid);
 
@@ -188,7 +188,7 @@ namespace CantWaitToLearn.Tests
 
             events.DispatchEvent(new EndPlaySessionEvent { At = DateTime.Now });
             Assert.False(sessions.PlaySessionInProgress);
-            Assert.Equal("math", ended.PlaySessionModel.ProgrammeId);
+            Assert.Equal("ua-uk-math", ended.PlaySessionModel.ProgrammeId);
             Assert.True(ended.PlaySessionModel.Duration >= TimeSpan.FromMinutes(4));
 
             // A session left by a killed app is sent on the next start, once.
@@ -405,7 +405,7 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void ReadingGameworldShowsTheGradesBuildingsAndEntersOne()
         {
-            programmeId = "reading";
+            programmeId = "ua-uk-reading";
             LogInLearner();
             LoadGameworld();
             Assert.IsType<MelvoRio.CantWaitToLearn.Gameworld.Reading.GameworldReadingController>(UnityEngine.Object.FindObjectOfType<GameworldController>());
