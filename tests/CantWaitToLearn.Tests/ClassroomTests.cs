@@ -32,6 +32,8 @@ namespace CantWaitToLearn.Tests
         private const string Teacher = "teacher@school.test";
         private const string Pupil = "pupil.two@school.test";
         private const string CourseId = "700000000001";
+        private const string OtherTeacher = "teacher.two@school.test";
+        private const string OtherCourseId = "700000000002";
         private readonly Programme math = new Programme { Id = "ua-uk-math", Label = "Math", UserProgressDataPostfix = "ua-uk-math",
             Fonts = new List<FontReference> { Font }, DefaultFont = Font, Colors = new List<ColorReference>() };
         private static readonly FontReference Font = new FontReference { Id = "default", FontAsset = "math-regular.ttf" };
@@ -79,7 +81,7 @@ namespace CantWaitToLearn.Tests
             Assert.True(RunUntil(() => IsLoaded("ClassroomOnboarding")));
 
             Frames(3);
-            SceneContainer("ClassroomOnboarding").Resolve<ClassroomOnboardingView>().OnConfirmAvatar();
+            Tap(SceneContainer("ClassroomOnboarding").Resolve<ClassroomOnboardingView>(), "confirmAvatar");
             Assert.True(RunUntil(() => IsLoaded("CaregiverMenu")));
             var google = Project.Resolve<GoogleDataService>();
             try
@@ -163,7 +165,7 @@ namespace CantWaitToLearn.Tests
 
             Project.Resolve<GoogleDataService>().Initialize(Token(Pupil));
             classes.Initialize(GameContextMode.Classroom);
-            var seen = Await(classes.GetAllClasses()).Single();
+            var seen = Await(classes.GetAllClasses()).Single(c => c.Id == CourseId);
             Assert.Equal((CourseId, 3), (seen.Id, seen.StartingGrades[math.Id]));
             Assert.Equal(new[] { "Paul Pupil", "Pia Pupil" }, Await(classes.GetStudentsDataByClass(CourseId)).Select(s => s.Name).OrderBy(n => n));
 
@@ -172,39 +174,41 @@ namespace CantWaitToLearn.Tests
             Assert.Equal("Default Class", Await(classes.GetAllClasses()).Single().Name);
         }
 
+        /// <summary>Taps the view's button.</summary>
+        private static void Tap(object view, string button) => ((UnityEngine.UI.Button)view.GetType().GetField(button, Serialized).GetValue(view)).onClick.Invoke();
+
         [Fact]
-        public void PupilPicksAClassAndStartsItsProgrammeAtTheClassStartingGrade()
+        public void PupilInTwoClassesSignsInPicksOneAndStartsItsProgrammeAtItsStartingGrade()
         {
             ClearClassConfig();
             var google = Project.Resolve<GoogleDataService>();
-            Await(google.SaveCourseConfig(CourseId, new ClassConfig { StartingGrades = new List<ProgrammeStartingGrade> { new ProgrammeStartingGrade { ProgrammeId = math.Id, StartingGrade = 2 } } }));
-            StartClassroom();
-            // The pupil's account as onboarding left it in Drive, then logged in as the login does.
+            google.Initialize(Token(OtherTeacher));
+            Await(google.SaveCourseConfig(OtherCourseId, new ClassConfig { StartingGrades = new List<ProgrammeStartingGrade> { new ProgrammeStartingGrade { ProgrammeId = math.Id, StartingGrade = 2 } } }));
+            // The pupil's account as onboarding left it in Drive.
             google.Initialize(Token(Pupil));
             var profile = new UserProfileData();
             profile.PlayerName.Value = "Paul";
             Await(google.SaveCurrentUserDataProfile(profile));
             try
             {
-                Await(Project.Resolve<IUserDataProvider>().Reset());
-                Await(Project.Resolve<IUserService>().LogInAs(profile.PlayerGuid.Value));
-
-                LoadScene("ClassroomSelection");
-                // The scene's row prefab for a class.
+                StartClassroom();
+                SignInAs(Pupil);
+                LoadScene("ClassroomLogin");
+                Assert.True(RunUntil(() => IsLoaded("ClassroomSelection")));
                 var view = SceneContainer("ClassroomSelection").Resolve<ClassroomSelectionView>();
-                var row = ((ClassSelectionItem)Placeholders.Make(typeof(ClassSelectionItem))).gameObject;
-                typeof(ClassroomSelectionView).GetField("classItemPrefab", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, row);
-                Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<ClassSelectionItem>(true).Length > 1));
-                var classes = Project.Resolve<ClassDataProvider>();
-                view.ClassSelected(Await(classes.GetAllClasses()).Single());
-                view.ConfirmButtonPushed();
+                Assert.True(RunUntil(() => view.GetComponentsInChildren<ClassSelectionItem>().Length == 2));
+                Frames(1);
+                view.GetComponentsInChildren<ClassSelectionItem>().Single(row => row.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == "Class 1B").SelectionToggle.isOn = true;
+                Tap(view, "ConfirmButton");
                 Assert.True(RunUntil(() => IsLoaded("Programme")));
-                Assert.Equal(CourseId, classes.CurrentClass.Id);
+                var classes = Project.Resolve<ClassDataProvider>();
+                Assert.Equal(OtherCourseId, classes.CurrentClass.Id);
                 var progress = Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(math));
                 Assert.Equal(2, Await(progress.GetProgressForUser(profile.PlayerGuid.Value)).PlayerGrade.Value);
             }
             finally
             {
+                google.Initialize(Token(Pupil));
                 Await(google.DeleteUserDataProfile());
                 Await(google.RemoveUserProgressData(math.Id));
             }
@@ -319,25 +323,12 @@ namespace CantWaitToLearn.Tests
 
         private const BindingFlags Serialized = BindingFlags.NonPublic | BindingFlags.Instance;
 
-        /// <summary>The teacher scenes' lists, set as the scene has them once it is loaded: a button per programme
-        /// under each programme selection (its highlight lists the same buttons), the overview's student row prefab and the result rows' colours.</summary>
-        private static void FillTeacherSceneLists()
+        /// <summary>The teacher screens list both programmes of the game.</summary>
+        private void OpenTeacherScreen()
         {
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (loaded, mode) =>
-            {
-                foreach (var selection in UnityEngine.Object.FindObjectsOfType<MelvoRio.CantWaitToLearn.TeacherScreen.ClassProgrammeSelectionView>(true))
-                {
-                    var button = (ProgrammeSelectionButton)Placeholders.Make(typeof(ProgrammeSelectionButton));
-                    button.transform.SetParent(selection.transform, false);
-                    selection.GetType().GetField("buttons", Serialized).SetValue(selection, new List<ProgrammeSelectionButton> { button });
-                    var highlight = selection.GetType().GetField("toggleHighlightView", Serialized).GetValue(selection);
-                    highlight.GetType().GetField("Buttons", Serialized).SetValue(highlight, new[] { (UnityEngine.UI.Button)button.GetType().GetField("programmeButton", Serialized).GetValue(button) });
-                }
-                foreach (var overview in UnityEngine.Object.FindObjectsOfType<MelvoRio.CantWaitToLearn.TeacherScreen.StudentOverviewView>(true))
-                    overview.GetType().GetField("studentItemPrefab", Serialized).SetValue(overview, ((Component)Placeholders.Make(typeof(MelvoRio.CantWaitToLearn.TeacherScreen.StudentListItemView))).gameObject);
-                foreach (var results in UnityEngine.Object.FindObjectsOfType<MelvoRio.CantWaitToLearn.TeacherScreen.LessonResultsView>(true))
-                    results.GetType().GetField("alternatingColorSequence", Serialized).SetValue(results, new[] { Color.white, Color.gray });
-            };
+            Project.Resolve<ProgrammeLibrary>().AddProgrammes(new Programme { Id = "ua-uk-reading", Label = "Reading", UserProgressDataPostfix = "ua-uk-reading",
+                Fonts = new List<FontReference> { Font }, DefaultFont = Font, Colors = new List<ColorReference>() });
+            LoadScene("CaregiverMenu");
         }
 
         /// <summary>What a pupil's game uploads for its submission: its progress in the class's programme.</summary>
@@ -372,8 +363,7 @@ namespace CantWaitToLearn.Tests
             LogInWithAccount(Teacher, UserType.Teacher);
             try
             {
-                FillTeacherSceneLists();
-                LoadScene("CaregiverMenu");
+                OpenTeacherScreen();
                 var view = SceneContainer("CaregiverMenu").Resolve<MelvoRio.CantWaitToLearn.TeacherScreen.TeacherScreenView>();
                 Assert.True(RunUntil(() => view.GetComponentsInChildren<MelvoRio.CantWaitToLearn.TeacherScreen.ResultsNameView>(true).Length == 2));
                 Frames(5);
@@ -405,13 +395,20 @@ namespace CantWaitToLearn.Tests
             LogInWithAccount(Teacher, UserType.Teacher);
             try
             {
-                FillTeacherSceneLists();
-                LoadScene("CaregiverMenu");
+                OpenTeacherScreen();
                 var scene = SceneContainer("CaregiverMenu");
                 var view = scene.Resolve<MelvoRio.CantWaitToLearn.TeacherScreen.StudentOverviewView>();
                 Assert.True(RunUntil(() => view.PanelEnabled != null));
-                view.SetGradeButtonClicked();
-                scene.Resolve<MelvoRio.CantWaitToLearn.Placement.View.PlacementPanelView>().OnPlacementConfirmed(1, Building);
+                Frames(5);
+                Tap(view, "setGradeButton");
+                var placement = scene.Resolve<MelvoRio.CantWaitToLearn.Placement.View.PlacementPanelView>();
+                Assert.True(RunUntil(() => placement.gameObject.activeInHierarchy));
+                Frames(1);
+                Tap(placement, "okButton");
+                var confirmation = placement.GetComponentInChildren<MelvoRio.CantWaitToLearn.Placement.View.PlacementPanelConfirmationView>();
+                Assert.True(RunUntil(() => confirmation.gameObject.activeInHierarchy));
+                Frames(1);
+                Tap(confirmation, "confirmButton");
 
                 ClassConfig config = null;
                 for (int i = 0; i < 100 && !(config?.StartingGrades.Count > 0); i++)

@@ -62,31 +62,17 @@ namespace CantWaitToLearn.Tests
             base.Dispose();
         }
 
-        /// <summary>A panel prefab as the debug menu's prefabs hold it; setUp fills in what the prefab would hold.</summary>
-        private static T PanelPrefab<T>(Action<T> setUp = null) where T : AbstractDebugMenuPanel
-        {
-            var go = new GameObject(typeof(T).Name, typeof(RectTransform));
-            go.SetActive(false);
-            var panel = go.AddComponent<T>();
-            panel.MenuName = typeof(T).Name;
-            Placeholders.Fill(panel);
-            setUp?.Invoke(panel);
-            return panel;
-        }
-
-        private static void LabelChild(Component button) =>
-            new GameObject("label", typeof(RectTransform)).AddComponent<Text>().transform.SetParent(button.transform, false);
-
         private static T Serialized<T>(object target, string field) =>
             (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 
-        /// <summary>A debug tool as the debug tools installer makes it from its prefab: its tab comes up in the debug menu.</summary>
-        private static T Tool<T>(Action<T> setUp = null) where T : AbstractDebugMenuPanel
-        {
-            var tool = (T)Project.Resolve<AbstractDebugMenuPanel.Factory>().Create(PanelPrefab(setUp).gameObject);
-            tool.gameObject.SetActive(true);
-            return tool;
-        }
+        /// <summary>The debug menu's tabs, by name.</summary>
+        private static Dictionary<string, DebugMenuSelectionButton> Tabs(DebugMenuManager manager) =>
+            manager.GetComponentsInChildren<DebugMenuSelectionButton>().ToDictionary(t => t.ButtonNameText.text);
+
+        /// <summary>The panel of that type that the menu holds.</summary>
+        private static T Panel<T>(DebugMenuManager manager) where T : AbstractDebugMenuPanel => manager.GetComponentsInChildren<T>(true).Single();
+
+        private static void Tap(Component button) => ((Button)button).onClick.Invoke();
 
         // H4
         [Fact]
@@ -110,34 +96,46 @@ namespace CantWaitToLearn.Tests
             dispatcher.AddEventListener<MaintenanceModeActivatedEvent>(events.Add);
             dispatcher.AddEventListener<CompleteInteractionEvent>(events.Add);
             dispatcher.AddEventListener<CompleteExerciseEvent>(events.Add);
-
-            var network = Tool<NetworkConnectionDebugMenu>();
-            var cheats = Tool<CheatingMenu>();
-            var playerData = Tool<PlayerDataDebugTool>();
-            var group = Tool<SetPlayerGroupDebugMenu>();
             Frames(1);
-            Assert.Equal(new[] { "CheatingMenu", "NetworkConnectionDebugMenu", "PlayerDataDebugTool", "SetPlayerGroupDebugMenu" },
-                manager.GetComponentsInChildren<DebugMenuSelectionButton>().Select(t => t.ButtonNameText.text).OrderBy(n => n));
+            // Every tool in DebugTools/ (and the time scale panel) has its tab beside the menu's own panels.
+            Assert.Equal(new[] { "CheatingMenu", "CheckMissingFiles", "CheckUnusedInteractionsDebugMenu", "DisplaySettingsMenu", "EndOfYearCelebrationDebugTool",
+                "ExperienceApiDebugTool", "GoogleClassroomDebugTool", "LanguageDebugMenu", "NetworkConnectionDebugMenu", "OpenCutsceneDebugMenu",
+                "OpenExerciseDebugMenu", "OpenOverworldWithArgsDebugMenu", "PlaySessionDebugMenu", "PlayerDataDebugMenu", "PlayerDataDebugTool",
+                "SaveGameSlotsMenu", "ScenesDebugMenu", "SetExerciseScoreDebugMenu", "SetPlayerGroupDebugMenu", "TimeScaleDebugMenu" },
+                Tabs(manager).Keys.OrderBy(n => n, StringComparer.Ordinal));
 
-            Serialized<Button>(network, "connectionLostButton").onClick.Invoke();
-            Serialized<Button>(network, "maintenanceModeOnButton").onClick.Invoke();
-            Serialized<Button>(cheats, "completeInteractionButton").onClick.Invoke();
-            Serialized<Button>(cheats, "completeExerciseButton2").onClick.Invoke();
+            var network = Panel<NetworkConnectionDebugMenu>(manager);
+            var cheats = Panel<CheatingMenu>(manager);
+            Tap(Serialized<Button>(network, "connectionLostButton"));
+            Tap(Serialized<Button>(network, "maintenanceModeOnButton"));
+            Tap(Serialized<Button>(cheats, "completeInteractionButton"));
+            Tap(Serialized<Button>(cheats, "completeExerciseButton2"));
             Assert.Equal(new[] { typeof(ConnectionLostEvent), typeof(MaintenanceModeActivatedEvent), typeof(CompleteInteractionEvent), typeof(CompleteExerciseEvent) },
                 events.Select(e => e.GetType()));
             Assert.Equal(2, ((CompleteExerciseEvent)events[3]).amountMistakes);
 
-            Serialized<Button>(playerData, "refreshDataButton").onClick.Invoke();
+            var playerData = Panel<PlayerDataDebugTool>(manager);
+            Tap(Serialized<Button>(playerData, "refreshDataButton"));
             Assert.Contains(learner.ToString(), Serialized<TMPro.TextMeshProUGUI>(playerData, "playerDataText").text);
-            Serialized<Button>(playerData, "writeCurrentUserDataToFileButton").onClick.Invoke();
+            Tap(Serialized<Button>(playerData, "writeCurrentUserDataToFileButton"));
             Assert.Single(Directory.GetFiles(Application.persistentDataPath, $"*_UserProfileExport_{learner}_Ada.json"));
 
-            // The prefab's dropdown lists the groups; its first change is skipped as the one made on enable.
-            var groups = Serialized<TMPro.TMP_Dropdown>(group, "dropdown");
-            groups.options = Enumerable.Range(1, 3).Select(n => new TMPro.TMP_Dropdown.OptionData("Group " + n)).ToList();
+            // The group panel's dropdown lists the groups; its first change is skipped as the one made on enable.
+            Tabs(manager)["SetPlayerGroupDebugMenu"].Button.onClick.Invoke();
+            var groups = Serialized<TMPro.TMP_Dropdown>(Panel<SetPlayerGroupDebugMenu>(manager), "dropdown");
             groups.value = 1;
             groups.value = 2;
             Assert.Equal(3, Project.Resolve<IUserService>().Profile.PlayerGroup.Value);
+        }
+
+        /// <summary>A tap at a point of the screen.</summary>
+        private static void TapScreen(float x, float y)
+        {
+            Input.mousePosition = new Vector3(x, y, 0);
+            Input.Press(KeyCode.Mouse0);
+            Frames(1);
+            Input.Release(KeyCode.Mouse0);
+            Frames(1);
         }
 
         // H3
@@ -146,60 +144,46 @@ namespace CantWaitToLearn.Tests
         {
             UseDemoMode();
             var manager = Project.Resolve<DebugMenuManager>();
-            var scenes = PanelPrefab<ScenesDebugMenu>(p =>
-            {
-                Serialized<ScenesDebugConfig>(p, "scenesConfig").ScenesDebugConfiguration.Add(
-                    new ScenesDebugConfig.SceneConfig { SceneID = "ChooseContext", SceneTitle = "Home" });
-                LabelChild(Serialized<Button>(p, "sceneButtonSource"));
-            });
-            var playerData = PanelPrefab<PlayerDataDebugMenu>(p =>
-                p.DataEntries.Add(new PlayerDataDebugMenu.DataEntry { Key = "DownloadMode", Type = PlayerDataDebugMenu.DataTypes.Int }));
-            var display = PanelPrefab<DisplaySettingsMenu>();
-            Serialized<List<AbstractDebugMenuPanel>>(manager, "availableDebugPanels").AddRange(new AbstractDebugMenuPanel[] { scenes, playerData, display });
-            var timeScalePrefab = PanelPrefab<TimeScaleDebugMenu>(p => LabelChild(Serialized<Button>(p, "animationButtonSource")));
-            Frames(1);
-            // The time scale panel adds itself to the manager.
-            Project.Resolve<AbstractDebugMenuPanel.Factory>().Create(timeScalePrefab.gameObject).gameObject.SetActive(true);
             Frames(1);
             Assert.False(manager.IsActive);
 
-            Project.Resolve<IEventDispatcher>().DispatchEvent(new SetDebugMenuActiveEvent(true));
+            // The four corners in turn, clockwise from the top left.
+            TapScreen(10, Screen.height - 10);
+            TapScreen(Screen.width - 10, Screen.height - 10);
+            TapScreen(Screen.width - 10, 10);
+            TapScreen(10, 10);
             Assert.True(manager.IsActive);
             Assert.True(Serialized<GameObject>(manager, "overlayCanvas").activeSelf);
-            Serialized<Button>(manager, "debugMenuCollapseButton").onClick.Invoke();
+            Tap(Serialized<Button>(manager, "debugMenuCollapseButton"));
             Assert.True(manager.IsExpand);
 
-            var tabs = manager.GetComponentsInChildren<DebugMenuSelectionButton>().ToDictionary(t => t.ButtonNameText.text);
-            Assert.Equal(new[] { "DisplaySettingsMenu", "PlayerDataDebugMenu", "ScenesDebugMenu", "TimeScaleDebugMenu" }, tabs.Keys.OrderBy(k => k));
-            var panels = manager.GetComponentsInChildren<AbstractDebugMenuPanel>(true).ToDictionary(p => p.MenuName);
-
+            var tabs = Tabs(manager);
             tabs["TimeScaleDebugMenu"].Button.onClick.Invoke();
-            Assert.True(panels["TimeScaleDebugMenu"].gameObject.activeSelf);
-            panels["TimeScaleDebugMenu"].GetComponentsInChildren<Button>().Single(b => b.name == "SetTimeScale - 2").onClick.Invoke();
+            var timeScale = Panel<TimeScaleDebugMenu>(manager);
+            Assert.True(timeScale.gameObject.activeSelf);
+            Tap(timeScale.GetComponentsInChildren<Button>().Single(b => b.name == "SetTimeScale - 2"));
             Assert.Equal(2f, Time.timeScale);
 
             tabs["PlayerDataDebugMenu"].Button.onClick.Invoke();
-            Assert.False(panels["TimeScaleDebugMenu"].gameObject.activeSelf);
-            PlayerPrefs.SetInt("DownloadMode", 1);
-            var data = (PlayerDataDebugMenu)panels["PlayerDataDebugMenu"];
-            data.ReadGameData();
-            Assert.Contains("DownloadMode:\n1", data.DataText.text);
-            data.ClearGameData();
-            Assert.False(PlayerPrefs.HasKey("DownloadMode"));
+            Assert.False(timeScale.gameObject.activeSelf);
+            PlayerPrefs.SetString("GameContext", "School");
+            var data = Panel<PlayerDataDebugMenu>(manager);
+            Tap(data.GetComponentsInChildren<Button>().Single(b => b.name == "Read"));
+            Assert.Contains("GameContext:\nSchool", data.DataText.text);
+            Tap(data.GetComponentsInChildren<Button>().Single(b => b.name == "Clear"));
+            Assert.False(PlayerPrefs.HasKey("GameContext"));
 
             tabs["DisplaySettingsMenu"].Button.onClick.Invoke();
-            var displayPanel = (DisplaySettingsMenu)panels["DisplaySettingsMenu"];
-            var slider = Serialized<Slider>(displayPanel, "resolutionFactorSlider");
-            slider.maxValue = 100;
-            displayPanel.SetFactor(50);
-            Assert.Equal($"Current Resolution: {Screen.width}x{Screen.height}", Serialized<TMPro.TextMeshProUGUI>(displayPanel, "currentResolutionText").text);
-            Assert.Equal("Resolution Factor: 50%", Serialized<TMPro.TextMeshProUGUI>(displayPanel, "currentFactorText").text);
+            var display = Panel<DisplaySettingsMenu>(manager);
+            Serialized<Slider>(display, "resolutionFactorSlider").value = 50;
+            Assert.Equal($"Current Resolution: {Screen.width}x{Screen.height}", Serialized<TMPro.TextMeshProUGUI>(display, "currentResolutionText").text);
+            Assert.Equal("Resolution Factor: 50%", Serialized<TMPro.TextMeshProUGUI>(display, "currentFactorText").text);
 
             tabs["ScenesDebugMenu"].Button.onClick.Invoke();
-            panels["ScenesDebugMenu"].GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<Text>().text.StartsWith("Home")).onClick.Invoke();
+            Tap(Panel<ScenesDebugMenu>(manager).GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<Text>().text.StartsWith("ChooseContext")));
             Assert.True(RunUntil(() => IsLoaded("ChooseContext"), 600));
 
-            Serialized<Button>(manager, "closeDebugMenuButton").onClick.Invoke();
+            Tap(Serialized<Button>(manager, "closeDebugMenuButton"));
             Assert.False(manager.IsActive);
             Assert.False(manager.IsExpand);
         }

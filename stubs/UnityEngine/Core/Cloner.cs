@@ -155,6 +155,28 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A listener on the clone: its target (an object of the original, or a lambda's captured objects) swapped for the clone's.</summary>
+        private static Delegate Remap(Delegate listener, Dictionary<Object, Object> map)
+        {
+            var target = listener.Target;
+            var mapped = target == null ? null : RemapTarget(target, map, 0);
+            return ReferenceEquals(mapped, target) ? listener : Delegate.CreateDelegate(listener.GetType(), mapped, listener.Method);
+        }
+
+        private static object RemapTarget(object target, Dictionary<Object, Object> map, int depth)
+        {
+            if (target is Object o) return map.TryGetValue(o, out var mapped) ? mapped : o;
+            var type = target.GetType();
+            if (depth > 3 || !type.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false)) return target;
+            var copy = memberwiseClone.Invoke(target, null);
+            foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                var v = f.GetValue(target);
+                if (v != null && !f.FieldType.IsValueType) f.SetValue(copy, RemapTarget(v, map, depth + 1));
+            }
+            return copy;
+        }
+
         private static object Copy(object value, Type declared, Dictionary<Object, Object> map, int depth)
         {
             if (value == null) return null;
@@ -162,6 +184,13 @@ namespace UnityEngine
             var type = value.GetType();
             if (type.IsPrimitive || type.IsEnum || value is string || type.IsValueType) return value;
             if (depth > 10) return Skip;
+            if (value is Events.UnityEventBase original)
+            {
+                var copy = (Events.UnityEventBase)SerializationRules.New(type);
+                CopyFields(value, copy, map, depth + 1);
+                copy.CopyPersistentFrom(original, d => Remap(d, map));
+                return copy;
+            }
             if (value is Array array && type.GetArrayRank() == 1)
             {
                 var copy = Array.CreateInstance(type.GetElementType(), array.Length);

@@ -35,9 +35,29 @@ namespace UnityEngine.Events
         [NonSerialized]
         private List<Delegate> listeners = new List<Delegate>();
 
+        /// <summary>The listeners a scene or prefab holds (added while the engine builds it, before it wakes):
+        /// Instantiate gives them to the clone, on the clone's own objects.</summary>
+        [NonSerialized]
+        private List<Delegate> persistent;
+
         protected void AddDelegate(Delegate d)
         {
-            if (d != null) Listeners.Add(d);
+            if (d == null) return;
+            Listeners.Add(d);
+            if (World.suppressLifecycle > 0) (persistent ??= new List<Delegate>()).Add(d);
+        }
+
+        /// <summary>What Instantiate does: the original's scene or prefab listeners, remapped onto the clone.</summary>
+        internal void CopyPersistentFrom(UnityEventBase original, Func<Delegate, Delegate> remap)
+        {
+            if (original.persistent == null) return;
+            persistent = new List<Delegate>();
+            foreach (var d in original.persistent)
+            {
+                var copy = remap(d);
+                Listeners.Add(copy);
+                persistent.Add(copy);
+            }
         }
 
         protected void RemoveDelegate(Delegate d)
@@ -58,7 +78,11 @@ namespace UnityEngine.Events
         /// <summary>Snapshot, so listeners may add/remove while being invoked.</summary>
         protected Delegate[] Snapshot() => Listeners.ToArray();
 
-        public void RemoveAllListeners() => Listeners.Clear();
+        public void RemoveAllListeners()
+        {
+            Listeners.Clear();
+            persistent = null;
+        }
 
         /// <summary>Listeners a scene or prefab would hold are added headless with AddListener, so all count.</summary>
         public int GetPersistentEventCount() => Listeners.Count;

@@ -96,9 +96,8 @@ namespace MelvoRio.CantWaitToLearn.ClassroomLogin
         {
             UserProfile userProfile = await googleDataService.GetClassroomProfileOfAuthenticatedUser();
             Debug.Log("logged in as: " + userProfile.Name.FullName);
-            // Any course returned for this account makes it a teacher; an empty list sends it down
-            // the pupil path.
-            var courses = await googleDataService.GetCourses();
+            // Any course this account teaches makes it a teacher; none sends it down the pupil path.
+            var courses = await googleDataService.GetCourses("me");
             if (courses.Count > 0)
             {
                 Debug.Log("You are a teacher in " + courses.Count + " courses");
