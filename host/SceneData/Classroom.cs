@@ -1,6 +1,7 @@
 // Scene data of the classroom scenes: the classroom onboarding, the class picker and the teacher screens.
 using System.Linq;
 using MelvoRio.CantWaitToLearn.ClassroomLogin;
+using MelvoRio.CantWaitToLearn.Generic;
 using MelvoRio.CantWaitToLearn.Onboarding;
 using MelvoRio.CantWaitToLearn.Placement.View;
 using MelvoRio.CantWaitToLearn.TeacherScreen;
@@ -14,6 +15,9 @@ namespace CantWaitToLearn.Host
     {
         private static void Classroom()
         {
+            // A button view's button shows an image (its target graphic).
+            Holds<ButtonView>(view => view.Button.image = Has<Image>(view.Button));
+
             // The welcome page with the avatar selection, laid out by the grid.
             Holds<ClassroomOnboardingView>(view =>
             {
@@ -25,13 +29,17 @@ namespace CantWaitToLearn.Host
             // A class's row.
             Holds<ClassroomSelectionView>(view => Set(view, "classItemPrefab", Placeholders.MakePrefab(typeof(ClassSelectionItem), "ClassItem")));
 
-            // A button per programme (math, reading) in a row; the highlight slides under them.
+            // A button per programme (math, reading) in a row; the highlight slides under them, on a background the row's size.
             Holds<ClassProgrammeSelectionView>(view =>
             {
                 var row = Child<RectTransform>(view, "Programmes");
                 var buttons = new[] { "Math", "Reading" }.Select(name => Child<ProgrammeSelectionButton>(row, name)).ToList();
                 Set(view, "buttons", buttons);
-                Set(Field<ToggleHighlightView>(view, "toggleHighlightView"), "Buttons", buttons.Select(button => Field<Button>(button, "programmeButton")).ToArray());
+                var highlight = Field<ToggleHighlightView>(view, "toggleHighlightView");
+                Set(highlight, "Buttons", buttons.Select(button => Field<Button>(button, "programmeButton")).ToArray());
+                Set(highlight, "ProgrammeSelection", row);
+                Set(highlight, "SelectionBackground", Child<RectTransform>(highlight, "SelectionBackground"));
+                Set(highlight, "Highlight", Child<RectTransform>(highlight, "Highlight"));
             });
             // A pupil's row; the result rows alternate two colours.
             Holds<StudentOverviewView>(view => Set(view, "studentItemPrefab", Placeholders.MakePrefab(typeof(StudentListItemView), "StudentItem")));

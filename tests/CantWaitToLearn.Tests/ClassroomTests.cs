@@ -36,13 +36,15 @@ namespace CantWaitToLearn.Tests
         private const string OtherCourseId = "700000000002";
         private readonly Programme math = new Programme { Id = "ua-uk-math", Label = "Math", UserProgressDataPostfix = "ua-uk-math",
             Fonts = new List<FontReference> { Font }, DefaultFont = Font, Colors = new List<ColorReference>() };
+        private readonly Programme reading = new Programme { Id = "ua-uk-reading", Label = "Reading", UserProgressDataPostfix = "ua-uk-reading",
+            Fonts = new List<FontReference> { Font }, DefaultFont = Font, Colors = new List<ColorReference>() };
         private static readonly FontReference Font = new FontReference { Id = "default", FontAsset = "math-regular.ttf" };
 
         /// <summary>What start-up and the school button do before the classroom login.</summary>
         private void StartClassroom()
         {
             var library = Project.Resolve<ProgrammeLibrary>();
-            library.AddProgrammes(math);
+            library.AddProgrammes(math, reading);
             library.SetCurrentProgramme(math);
             Await(Project.Resolve<IUserDataProvider>().Initialize());
             Project.Resolve<AzureContainerStorageService>().Initialize();
@@ -323,14 +325,6 @@ namespace CantWaitToLearn.Tests
 
         private const BindingFlags Serialized = BindingFlags.NonPublic | BindingFlags.Instance;
 
-        /// <summary>The teacher screens list both programmes of the game.</summary>
-        private void OpenTeacherScreen()
-        {
-            Project.Resolve<ProgrammeLibrary>().AddProgrammes(new Programme { Id = "ua-uk-reading", Label = "Reading", UserProgressDataPostfix = "ua-uk-reading",
-                Fonts = new List<FontReference> { Font }, DefaultFont = Font, Colors = new List<ColorReference>() });
-            LoadScene("CaregiverMenu");
-        }
-
         /// <summary>What a pupil's game uploads for its submission: its progress in the class's programme.</summary>
         private void UploadPupilProgress(string userId, Guid playerGuid, int grade, params string[] completedExerciseIds)
         {
@@ -363,7 +357,7 @@ namespace CantWaitToLearn.Tests
             LogInWithAccount(Teacher, UserType.Teacher);
             try
             {
-                OpenTeacherScreen();
+                LoadScene("CaregiverMenu");
                 var view = SceneContainer("CaregiverMenu").Resolve<MelvoRio.CantWaitToLearn.TeacherScreen.TeacherScreenView>();
                 Assert.True(RunUntil(() => view.GetComponentsInChildren<MelvoRio.CantWaitToLearn.TeacherScreen.ResultsNameView>(true).Length == 2));
                 Frames(5);
@@ -395,7 +389,7 @@ namespace CantWaitToLearn.Tests
             LogInWithAccount(Teacher, UserType.Teacher);
             try
             {
-                OpenTeacherScreen();
+                LoadScene("CaregiverMenu");
                 var scene = SceneContainer("CaregiverMenu");
                 var view = scene.Resolve<MelvoRio.CantWaitToLearn.TeacherScreen.StudentOverviewView>();
                 Assert.True(RunUntil(() => view.PanelEnabled != null));
