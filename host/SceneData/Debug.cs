@@ -1,5 +1,6 @@
 // Scene data of the debug menu (its manager prefab and panels) and of the debug tools' prefabs (demo builds).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using MelvoRio.CantWaitToLearn.DebugTools;
 using MelvoRio.CantWaitToLearn.DebugTools.LanguageDebug;
@@ -38,7 +39,7 @@ namespace CantWaitToLearn.Host
 
         private static AbstractDebugMenuPanel PanelPrefab(Type type) => (AbstractDebugMenuPanel)Placeholders.MakePrefab(type, type.Name).GetComponent(type);
 
-        /// <summary>A button cloned from a template, with the label the code writes on each clone.</summary>
+        /// <summary>A control's label: the text the code writes on it (or on each clone of a template).</summary>
         private static void Labelled<T>(Component template) where T : Component => Child<T>(template, "Label");
 
         private static void DebugMenu()
@@ -89,8 +90,8 @@ namespace CantWaitToLearn.Host
             // One save slot and its load button.
             Holds<SaveGameSlotsMenu>(panel =>
             {
-                Field<System.Collections.Generic.List<SaveSlotButtonConfig>>(panel, "saveSlotButtons").Add(new SaveSlotButtonConfig { button = Child<Button>(panel, "Save1"), slotNumber = 1 });
-                Field<System.Collections.Generic.List<LoadSlotButtonConfig>>(panel, "loadSlotButtons").Add(new LoadSlotButtonConfig { button = Child<Button>(panel, "Load1"), slotNumber = 1 });
+                Field<List<SaveSlotButtonConfig>>(panel, "saveSlotButtons").Add(new SaveSlotButtonConfig { button = Child<Button>(panel, "Save1"), slotNumber = 1 });
+                Field<List<LoadSlotButtonConfig>>(panel, "loadSlotButtons").Add(new LoadSlotButtonConfig { button = Child<Button>(panel, "Load1"), slotNumber = 1 });
             });
         }
     }

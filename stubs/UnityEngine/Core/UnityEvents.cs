@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent(s) holding runtime listeners.
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent(s) holding listeners (those a scene or prefab holds go with it on Instantiate).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
