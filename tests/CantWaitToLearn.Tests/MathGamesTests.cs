@@ -60,6 +60,10 @@ namespace CantWaitToLearn.Tests
             Directory.CreateDirectory(images);
             File.WriteAllBytes(Path.Combine(images, "apple.png"), Convert.FromBase64String(
                 "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
+            // The learner's grade: one building, one lesson holding the exercise.
+            Write("grades", "grade-g1", "{\"GradeId\":\"grade-g1\",\"BuildingReferences\":[\"b1\"]}");
+            Write("buildings", "b1", "{\"BuildingId\":\"b1\",\"LessonReferences\":[\"lesson-1\"]}");
+            Write("lessons", "lesson-1", "{\"LessonId\":\"lesson-1\",\"LessonType\":\"Lesson\",\"Configuration\":[{\"ExerciseId\":\"ex\"}]}");
             foreach (var id in new[] { "r1", "r2" })
                 Write("interactions", id, "{\"InteractionType\":\"" + type + "\",\"InteractionId\":\"" + id + "\",\"TotalLives\":3," + fields + "}");
             Write("exercises", "ex", "{\"ExerciseType\":\"OrderedExercise\",\"ExerciseId\":\"ex\",\"Name\":\"ex\"," +
@@ -106,22 +110,24 @@ namespace CantWaitToLearn.Tests
 
             Assert.True(RunUntil(() => result.IsCompleted, 20000), "the exercise did not end");
             Assert.Equal(ExerciseResult.CompletionState.Complete, result.Result.CompletionStatus);
+            Assert.Equal(ExerciseResult.SuccessState.Passed, result.Result.SuccessStatus);
             Assert.True(Project.Resolve<IUserService>().Progress.Stars.ContainsKey("ex"));
         }
 
         private static void Press(Component target) =>
             ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 
-        private static IEnumerable<T> Shown<T>(string scene) where T : Component =>
-            Object.FindObjectsOfType<T>().Where(c => c.gameObject.scene.name == scene && c.gameObject.activeInHierarchy);
+        /// <summary>What is on screen, in the scene (or in any).</summary>
+        private static IEnumerable<T> Shown<T>(string scene = null) where T : Component =>
+            Object.FindObjectsOfType<T>().Where(c => (scene == null || c.gameObject.scene.name == scene) && c.gameObject.activeInHierarchy);
 
-        /// <summary>Games answered by tapping one of the number buttons.</summary>
+        /// <summary>Games answered by tapping one of the number buttons (the round's three, none left of another).</summary>
         private void PlayButtons<T>(string scene, string type, string fields, Func<T, int> objective) where T : BaseInteractionData
         {
             void Tap(T data, bool right)
             {
-                Assert.True(RunUntil(() => Shown<NumberAnswerButton>(scene).Count() == 3), "no answer buttons");
-                Press(Shown<NumberAnswerButton>(scene).First(b => (b.Answer == objective(data)) == right).GetComponentInChildren<Button>());
+                Assert.True(RunUntil(() => Shown<NumberAnswerButton>().Count() == 3), "no answer buttons");
+                Press(Shown<NumberAnswerButton>().First(b => (b.Answer == objective(data)) == right).GetComponentInChildren<Button>());
             }
             PlayTwoRounds<T>(scene, type, fields, data => Tap(data, false), data => Tap(data, true));
         }
