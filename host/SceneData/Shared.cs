@@ -1,5 +1,6 @@
 // Scene data that several scenes share: button feedback, the keypad, drag and drop, the exercise's reward views.
 using System.Linq;
+using Coffee.UIExtensions;
 using MelvoRio.CantWaitToLearn.DragAndDrop;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.Keypad;
 using MelvoRio.CantWaitToLearn.Rewards;
@@ -12,11 +13,11 @@ namespace CantWaitToLearn.Host
     {
         private static void Shared()
         {
-            // The feedback's particle prefab holds its emitter as child 0.
+            // The feedback's particle prefab holds its emitter as child 0, shown on the interface by a UIParticle.
             Holds<ButtonPosNegFeedback>(feedback =>
             {
                 var particles = Placeholders.MakePrefab(typeof(GameObject), "ParticlesView");
-                Child<ParticleSystem>(particles.transform, "Particle System");
+                Has<UIParticle>(Child<ParticleSystem>(particles.transform, "Particle System"));
                 Set(feedback, "particlesView", particles);
             });
 
