@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Cysharp.Threading.Tasks;
 using MelvoRio.CantWaitToLearn.Content;
 using MelvoRio.CantWaitToLearn.DragAndDrop;
 using MelvoRio.CantWaitToLearn.Exercise;
+using MelvoRio.CantWaitToLearn.Exercise.Model;
 using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
 using MelvoRio.CantWaitToLearn.Interactions.ReadingContent;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.AttemptSystem;
@@ -30,7 +32,6 @@ using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using ProgrammeModel = MelvoRio.CantWaitToLearn.Programme.Model.Programme;
@@ -95,17 +96,12 @@ namespace CantWaitToLearn.Tests
         private static void Click(GameObject button) =>
             ExecuteEvents.Execute(button, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 
-        /// <summary>A serialized field of a scene object or prefab.</summary>
+        /// <summary>A serialized field of a scene object (what the child sees and taps).</summary>
         private static T Field<T>(object target, string name) =>
             (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(target);
 
-        /// <summary>Sets a serialized field of a scene object, as the scene file would.</summary>
-        private static void SetField(object target, string name, object value) =>
-            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).SetValue(target, value);
-
-        /// <summary>Runs the action on the game's scene objects once the scene is built, before its objects start.</summary>
-        private static void OnSceneBuilt(string scene, Action<Zenject.DiContainer> setUp) =>
-            SceneManager.sceneLoaded += (loaded, mode) => { if (loaded.name == scene) setUp(SceneContainer(scene)); };
+        /// <summary>What the exercise hands back when it ends.</summary>
+        private Task<ExerciseResult> result;
 
         /// <summary>Signs a learner in to the reading programme, writes the game's interaction and an exercise of it,
         /// launches the exercise as a building does and runs frames until the game plays; gives the game's data.</summary>
@@ -113,14 +109,16 @@ namespace CantWaitToLearn.Tests
         {
             WriteContent("interactions", "game", "{\"InteractionType\":\"" + type + "\",\"InteractionId\":\"game\",\"TotalLives\":3," + fields + "}");
             WriteContent("imagecollection", "imagecollection", "[]");
+            // The fruit the exercise rewards, with its image.
             WriteContent("imagecollection", "rewardscollection", "[{\"RewardId\":\"apple\",\"ImageReference\":{\"hash\":\"apple\",\"ext\":\".png\"}}]");
             WriteContent("exercises", "ex", "{\"ExerciseType\":\"OrderedExercise\",\"ExerciseId\":\"ex\",\"Name\":\"ex\",\"Interactions\":[{\"InteractionId\":\"game\"}]}");
             Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), "content", "entries", "instructions"));
             foreach (var media in new[] { "fonts", "images", "audio", "words-media", "books-media", "sentences-media", "interaction-media" })
                 Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), media));
+            File.WriteAllBytes(Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), "images", "apple.png"), new byte[] { 0x89, 0x50, 0x4E, 0x47 });
             SignInLearner(Reading);
 
-            _ = Project.Resolve<ExerciseLaunchCommand.Factory>().Create("ex", "b1", null, null).ExecuteAndWait().AsTask();
+            result = Project.Resolve<ExerciseLaunchCommand.Factory>().Create("ex", "b1", null, null).ExecuteAndWait().AsTask();
             Assert.True(RunUntil(() => IsLoaded("Exercise") && IsLoaded(scene)), scene + " did not load");
             var data = Assert.IsType<T>(SceneContainer(scene).Resolve<BaseInteractionData>());
             Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Playing));
@@ -128,55 +126,32 @@ namespace CantWaitToLearn.Tests
             return data;
         }
 
-        /// <summary>After one mistake the right answer ends the round in success.</summary>
+        /// <summary>The game ends in success with the mistakes made, and its exercise ends and hands its result back.</summary>
+        private void AssertExerciseEnded(BaseInteractionData data, int mistakes)
+        {
+            Assert.True(RunUntil(() => result.IsCompleted, 20000), "the exercise did not end");
+            Assert.True(data.IsSuccess);
+            Assert.Equal(mistakes, data.MistakesMade);
+            Assert.Equal(ExerciseResult.CompletionState.Complete, result.Result.CompletionStatus);
+            Assert.Equal(ExerciseResult.SuccessState.Passed, result.Result.SuccessStatus);
+        }
+
+        /// <summary>After one mistake the right answer ends the game in success, and the exercise with it.</summary>
         private void AssertPassedWithOneMistake(string scene, BaseInteractionData data, Action answerRight)
         {
             Assert.Equal(1, SceneContainer(scene).Resolve<AttemptSystemController>().CurrentMistakesRX.Value);
             Frames(120);
             answerRight();
-            Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Success || data.StateRX.Value == InteractionState.Completed));
-            Assert.True(data.IsSuccess);
-            Assert.Equal(1, data.MistakesMade);
+            AssertExerciseEnded(data, 1);
         }
 
-        /// <summary>UI objects of a scene or prefab have rect transforms.</summary>
-        private static void UiObjects(params GameObject[] roots)
-        {
-            var components = roots.SelectMany(root => root.GetComponentsInChildren<Component>(true)).ToList();
-            foreach (var transform in roots.SelectMany(root => root.GetComponentsInChildren<Transform>(true)).ToList())
-            {
-                if (transform is RectTransform) continue;
-                var rect = transform.gameObject.AddComponent<RectTransform>();
-                // The scene's references to the object's transform are to its rect transform.
-                foreach (var component in components)
-                    for (var type = component.GetType(); type != null; type = type.BaseType)
-                        foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                            if (field.FieldType.IsAssignableFrom(typeof(RectTransform)) && ReferenceEquals(field.GetValue(component), transform))
-                                field.SetValue(component, rect);
-            }
-        }
-
-        /// <summary>Sets up the drag-and-drop scene objects (a slot of 200x200, draggable answers).</summary>
-        private static void DraggableAnswers(Component view, string slotField, string prefabField)
-        {
-            var prefab = Field<Component>(view, prefabField).gameObject;
-            UiObjects(view.gameObject, prefab);
-            view.gameObject.AddComponent<Canvas>();
-            Field<Component>(view, slotField).GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
-            prefab.AddComponent<Image>();
-            prefab.AddComponent<DraggableComponent>();
-            prefab.AddComponent<DragAndDropAnswer>();
-            prefab.AddComponent<ButtonPosNegFeedback>();
-        }
-
-        /// <summary>Drags the answer with the mouse from where it lies onto the slot and lets go there (the canvas sits
+        /// <summary>Presses the mouse on the object at one point, drags to another and lets go there (the canvas sits
         /// at the world origin, so screen and world points agree).</summary>
-        private static void DropOn(DragAndDropAnswer answer, DragAndDropSlot slot)
+        private static void Drag(GameObject pressed, Vector3 from, Vector3 to)
         {
-            Vector3 from = answer.transform.position, to = slot.transform.position;
             Input.mousePosition = from;
             Input.Press(KeyCode.Mouse0);
-            ExecuteEvents.Execute(answer.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(pressed, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
             for (var step = 1; step <= 5; step++)
             {
                 Frames(1);
@@ -187,16 +162,14 @@ namespace CantWaitToLearn.Tests
             Frames(2);
         }
 
+        /// <summary>Drags the answer from where it lies onto the slot.</summary>
+        private static void DropOn(DragAndDropAnswer answer, DragAndDropSlot slot) =>
+            Drag(answer.gameObject, answer.transform.position, slot.transform.position);
+
         [Fact]
         public void SimpleSoundMatchDraggingTheLetterOfTheNameSucceeds()
         {
             WriteLetters("a", "b", "c", "d");
-            OnSceneBuilt("RMGSimpleSoundMatch", container =>
-            {
-                var view = container.Resolve<SimpleSoundMatchInteractionView>();
-                DraggableAnswers(view, "slot", "answerPrefab");
-                Field<Transform>(view, "answersContainer").gameObject.AddComponent<HorizontalLayoutGroup>();
-            });
             var data = Launch<SimpleSoundMatchInteractionData>("RMGSimpleSoundMatch", "MG220Interaction",
                 "\"TargetLetterOptions\":[\"a\"],\"IncorrectLetterOptions\":[\"b\",\"c\",\"d\"]");
             Assert.Equal("a", data.InteractionMatchPractice.Target.AnswerText);
@@ -245,12 +218,6 @@ namespace CantWaitToLearn.Tests
         public void RMG31DraggingThePictureOfTheSpokenWordSucceeds()
         {
             WriteWords("cat", "dog", "sun", "hat");
-            OnSceneBuilt("RMG31", container =>
-            {
-                var view = container.Resolve<RMG31InteractionInteractionView>();
-                DraggableAnswers(view, "slot", "answerPrefab");
-                Field<Transform>(view, "answersContainer").gameObject.AddComponent<HorizontalLayoutGroup>();
-            });
             var data = Launch<RMG31InteractionData>("RMG31", "MG31Interaction",
                 "\"CorrectWordOptions\":[\"cat\"],\"IncorrectWordOptions\":[\"dog\",\"sun\",\"hat\"]");
             var view = SceneContainer("RMG31").Resolve<RMG31InteractionInteractionView>();
@@ -266,24 +233,10 @@ namespace CantWaitToLearn.Tests
         public void RMG600TappingEveryTileOfTheTargetLetterSucceeds()
         {
             WriteLetters("a", "b", "c");
-            OnSceneBuilt("RMG600", container =>
-            {
-                var view = container.Resolve<RMG600InteractionView>();
-                var positions = Field<RectTransform>(view, "answerPositions");
-                for (var i = 0; i < 5; i++)
-                    new GameObject("Position" + i, typeof(RectTransform)).transform.SetParent(positions, false);
-                var prefab = Field<GameObject>(view, "answerPrefab");
-                prefab.AddComponent<RectTransform>();
-                prefab.AddComponent<Image>();
-                prefab.AddComponent<Button>();
-                prefab.AddComponent<ButtonPosNegFeedback>();
-                Placeholders.Fill(prefab.AddComponent<RMG600Answer>());
-                Field<Component>(prefab.GetComponent<RMG600Answer>(), "text").gameObject.AddComponent<MelvoRio.CantWaitToLearn.Fonts.FontUpdater>();
-            });
             var data = Launch<RMG600InteractionData>("RMG600", "MG600Interaction",
                 "\"TargetLetterOptions\":[\"a\"],\"IncorrectLetterOptions\":[\"b\",\"c\"],\"CorrectLetterCount\":2");
             var answers = SceneContainer("RMG600").Resolve<RMG600InteractionView>().Answers;
-            Assert.Equal(5, answers.Count);
+            Assert.Equal(10, answers.Count);
             Assert.Equal(2, answers.Count(a => a.IsCorrect));
 
             Click(answers.First(a => !a.IsCorrect).gameObject);
@@ -297,12 +250,6 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void RMG440ExploringHalfThePicturesThenSubmittingSucceeds()
         {
-            OnSceneBuilt("RMG440", container =>
-            {
-                var prefab = Field<GameObject>(container.Resolve<RMG440InteractionView>(), "clickablePrefab");
-                prefab.AddComponent<RectTransform>();
-                Placeholders.Fill(prefab.AddComponent<Clickable>());
-            });
             var data = Launch<RMG440InteractionData>("RMG440", "MG440Interaction", "\"BackgroundImageId\":\"park\",\"Clickables\":["
                 + "{\"ImageId\":\"dog\",\"X\":10,\"Y\":20,\"SizeWidth\":100,\"SizeHeight\":100,\"AudioId\":\"dog\"},"
                 + "{\"ImageId\":\"cat\",\"X\":200,\"Y\":20,\"SizeWidth\":100,\"SizeHeight\":100,\"AudioId\":\"cat\"}]");
@@ -315,9 +262,7 @@ namespace CantWaitToLearn.Tests
             Field<Button>(view.Clickables[0], "button").onClick.Invoke();
             Assert.True(RunUntil(() => view.SubmitButton.gameObject.activeSelf), "the submit button did not show");
             view.SubmitButton.onClick.Invoke();
-            Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Success || data.StateRX.Value == InteractionState.Completed));
-            Assert.True(data.IsSuccess);
-            Assert.Equal(0, data.MistakesMade);
+            AssertExerciseEnded(data, 0);
         }
 
         [Fact]
@@ -326,12 +271,6 @@ namespace CantWaitToLearn.Tests
             WriteContent("books", "cats", "{\"BookId\":\"cats\",\"Title\":\"Cats\",\"BookType\":\"Blue\",\"Pages\":["
                 + "{\"Id\":1,\"PageType\":\"PageText\",\"Text\":\"A cat sat.\"},"
                 + "{\"Id\":2,\"PageType\":\"PageQuestion\",\"Text\":\"Did the cat sit?\",\"Answers\":[{\"Text\":\"No\",\"IsCorrect\":false},{\"Text\":\"Yes\",\"IsCorrect\":true},{\"Text\":\"A dog\",\"IsCorrect\":false}]}]}");
-            OnSceneBuilt("RMGBook", container =>
-            {
-                var view = container.Resolve<RMGBookInteractionView>();
-                var page = Field<BookPageView>(view, "booPagePrefab");
-                UiObjects(view.gameObject, page.gameObject);
-            });
             var data = Launch<RMGBookInteractionData>("RMGBook", "MG110Interaction", "\"BookId\":\"cats\"");
             var view = SceneContainer("RMGBook").Resolve<RMGBookInteractionView>();
             Assert.True(RunUntil(() => view.BookPages?.Count == 2));
@@ -347,35 +286,14 @@ namespace CantWaitToLearn.Tests
             Frames(60);
             Assert.NotEqual(InteractionState.Success, data.StateRX.Value);
             AnswerButton("answerButton2").GetComponent<Button>().onClick.Invoke();
-            Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Success || data.StateRX.Value == InteractionState.Completed));
-            Assert.True(data.IsSuccess);
             // A wrong answer in a book only shows feedback: it costs no attempt.
-            Assert.Equal(0, data.MistakesMade);
+            AssertExerciseEnded(data, 0);
         }
 
         [Fact]
         public void TypingTheSpokenWordOnTheKeyboardSucceeds()
         {
             WriteWords("cat", "dog");
-            OnSceneBuilt("RMGTypingInteraction", container =>
-            {
-                // The target's sound button, and the keyboard's letter keys as the scene lays them out.
-                var view = container.Resolve<TypingInteractionView>();
-                view.TargetSoundButton.gameObject.AddComponent<Button>();
-                var keyboard = view.Keyboard;
-                foreach (var character in "acot")
-                {
-                    var go = new GameObject("Key " + character);
-                    go.SetActive(false);
-                    go.transform.SetParent(keyboard.transform, false);
-                    var key = go.AddComponent<KeyButton>();
-                    SetField(key, "character", character);
-                    SetField(key, "keyboard", keyboard);
-                    SetField(key, "button", go.AddComponent<Button>());
-                    SetField(key, "characterText", new GameObject("Text").AddComponent<TMPro.TextMeshProUGUI>());
-                    go.SetActive(true);
-                }
-            });
             var data = Launch<TypingInteractionData>("RMGTypingInteraction", "MG512Interaction", "\"CorrectWordOptions\":[\"cat\"]");
             var view = SceneContainer("RMGTypingInteraction").Resolve<TypingInteractionView>();
             var keys = view.Keyboard.GetComponentsInChildren<KeyButton>();
@@ -395,47 +313,20 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void RMG40MatchingEachPictureToItsWordSucceeds()
         {
-            WriteWords("cat", "dog");
-            OnSceneBuilt("RMG40", container =>
-            {
-                // The scene's word-and-slot pairs side by side, and a draggable picture for each.
-                var view = container.Resolve<RMG40InteractionView>();
-                UiObjects(view.gameObject);
-                view.gameObject.AddComponent<Canvas>();
-                var board = new GameObject("Board", typeof(RectTransform)).transform;
-                board.SetParent(view.transform, false);
-                var slots = new List<DragAndDropSlot>();
-                var answers = new List<DragAndDropAnswer>();
-                for (var i = 0; i < 2; i++)
-                {
-                    var pair = new GameObject("Pair" + i, typeof(RectTransform)).transform;
-                    pair.SetParent(board, false);
-                    pair.localPosition = new Vector3(400 * i, 0);
-                    new GameObject("Word", typeof(RectTransform), typeof(TMPro.TextMeshProUGUI)).transform.SetParent(pair, false);
-                    var slot = new GameObject("Slot", typeof(RectTransform));
-                    slot.transform.SetParent(pair, false);
-                    slot.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
-                    slots.Add(slot.AddComponent<DragAndDropSlot>());
-                    var answer = new GameObject("Picture" + i, typeof(RectTransform), typeof(Image), typeof(DraggableComponent));
-                    answer.transform.SetParent(Field<Transform>(view, "answersContainer"), false);
-                    answers.Add(answer.AddComponent<DragAndDropAnswer>());
-                }
-                SetField(view, "slots", slots);
-                SetField(view, "answers", answers);
-            });
-            var data = Launch<WordImageMatchInteractionData>("RMG40", "MG40Interaction", "\"CorrectWordOptions\":[\"cat\",\"dog\"],\"MatchingCount\":2");
+            WriteWords("cat", "dog", "sun");
+            var data = Launch<WordImageMatchInteractionData>("RMG40", "MG40Interaction", "\"CorrectWordOptions\":[\"cat\",\"dog\",\"sun\"]");
             var view = SceneContainer("RMG40").Resolve<RMG40InteractionView>();
-            Assert.True(RunUntil(() => view.Draggables.Count == 2));
+            Assert.True(RunUntil(() => view.Draggables.Count == 3));
             Frames(10);
             var words = view.Slots.Select(slot => slot.transform.parent.GetComponentInChildren<TMPro.TMP_Text>().text).ToList();
-            Assert.Equal(new[] { "cat", "dog" }, words.OrderBy(w => w));
+            Assert.Equal(new[] { "cat", "dog", "sun" }, words.OrderBy(w => w));
 
             DropOn(view.Draggables[1], view.Slots[0]);
             Assert.Null(view.Draggables[1].AddedToSlotIndex);
             AssertPassedWithOneMistake("RMG40", data, () =>
             {
-                DropOn(view.Draggables[0], view.Slots[0]);
-                DropOn(view.Draggables[1], view.Slots[1]);
+                for (var i = 0; i < 3; i++)
+                    DropOn(view.Draggables[i], view.Slots[i]);
             });
         }
 
@@ -443,20 +334,6 @@ namespace CantWaitToLearn.Tests
         public void RMG35BuildingTheWordSoundBySoundSucceeds()
         {
             WriteWords("cat");
-            OnSceneBuilt("RMG35", container =>
-            {
-                // Slots laid out in a row, each with its sound button; letter tiles to drag.
-                var view = container.Resolve<RMG35InteractionView>();
-                var slot = Field<DragAndDropSlot>(view, "slotPrefab").gameObject;
-                DraggableAnswers(view, "slotsContainer", "answerPrefab");
-                UiObjects(slot);
-                slot.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
-                new GameObject("Sound", typeof(RectTransform), typeof(Button), typeof(SoundButton)).transform.SetParent(slot.transform, false);
-                var slotsRow = Field<Transform>(view, "slotsContainer");
-                ((RectTransform)slotsRow).sizeDelta = new Vector2(800, 200);
-                slotsRow.gameObject.AddComponent<HorizontalLayoutGroup>().spacing = 50;
-                Field<Transform>(view, "answersContainer").gameObject.AddComponent<HorizontalLayoutGroup>();
-            });
             var data = Launch<RMG35InteractionData>("RMG35", "MG35Interaction", "\"CorrectWordOptions\":[\"cat\"]");
             var view = SceneContainer("RMG35").Resolve<RMG35InteractionView>();
             Assert.True(RunUntil(() => view.Draggables.Count == 3));
@@ -475,37 +352,6 @@ namespace CantWaitToLearn.Tests
         public void RMG591FillingTheMissingSoundOfEachWordSucceeds()
         {
             WriteWords("cat", "dog");
-            OnSceneBuilt("RMG591", container =>
-            {
-                // The scene's word slots side by side (each with its sound button, picture and text around
-                // the gap), and a draggable sound tile for each; the scene context injects them.
-                var view = container.Resolve<RMG591InteractionView>();
-                UiObjects(view.gameObject);
-                view.gameObject.AddComponent<Canvas>();
-                var board = new GameObject("Board", typeof(RectTransform)).transform;
-                board.SetParent(view.transform, false);
-                var slots = new List<DragAndDropSlot>();
-                var answers = new List<DragAndDropAnswer>();
-                for (var i = 0; i < 2; i++)
-                {
-                    var slot = new GameObject("Slot" + i, typeof(RectTransform));
-                    slot.SetActive(false);
-                    slot.transform.SetParent(board, false);
-                    slot.transform.localPosition = new Vector3(400 * i, 0);
-                    slot.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
-                    slots.Add(slot.AddComponent<DragAndDropSlot>());
-                    var gap = slot.AddComponent<RMG591Slot>();
-                    Placeholders.Fill(gap);
-                    container.Inject(gap);
-                    var answer = new GameObject("Sound" + i, typeof(RectTransform), typeof(Image), typeof(DraggableComponent));
-                    answer.SetActive(false);
-                    answer.transform.SetParent(Field<Transform>(view, "answersContainer"), false);
-                    answers.Add(answer.AddComponent<DragAndDropAnswer>());
-                    Placeholders.Fill(answer.AddComponent<RMG591Answer>());
-                }
-                SetField(view, "slots", slots);
-                SetField(view, "answers", answers);
-            });
             var data = Launch<RMG591InteractionData>("RMG591", "MG591Interaction", "\"CorrectWordOptions\":[\"cat\",\"dog\"]");
             var view = SceneContainer("RMG591").Resolve<RMG591InteractionView>();
             Assert.True(RunUntil(() => view.Draggables.Count == 2));
@@ -523,59 +369,17 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void RMG460TracingTheLetterAlongItsStrokeSucceeds()
         {
-            OnSceneBuilt("RMG460", container =>
-            {
-                // The collection's letter prefab (kept on an inactive shelf, as an asset): "l" is one straight
-                // stroke from (100, 100) down to (100, -100), with the pen that traces it.
-                var view = container.Resolve<RMG460InteractionView>();
-                view.gameObject.AddComponent<Canvas>();
-                var shelf = new GameObject("Prefabs");
-                shelf.SetActive(false);
-                GameObject Child(string name, Transform parent, Vector3 position = default)
-                {
-                    var child = new GameObject(name, typeof(RectTransform));
-                    child.transform.SetParent(parent, false);
-                    child.transform.localPosition = position;
-                    return child;
-                }
-                var letter = Child("Letter l", shelf.transform);
-                var part = Child("Stroke", Child("Parts", letter.transform).transform);
-                var spline = Child("Spline", part.transform);
-                foreach (var y in new[] { 100, -100 })
-                    Child("Point", spline.transform, new Vector3(100, y)).AddComponent<BezierSolution.BezierPoint>();
-                var line = Child("Line", part.transform, new Vector3(100, 100));
-                line.AddComponent<UnityEngine.UI.Extensions.UILineRenderer>();
-                SetField(line.AddComponent<BezierSolution.BezierUILineRenderer>(), "m_spline", spline.AddComponent<BezierSolution.BezierSpline>());
-                part.AddComponent<TraceableLetterPart>();
-                var pen = Child("Pen", letter.transform);
-                pen.AddComponent<Image>();
-                var traceable = letter.AddComponent<TraceableLetter>();
-                SetField(traceable, "character", 'l');
-                SetField(traceable, "letterOutlineImage", letter.AddComponent<Image>());
-                SetField(traceable, "sharedDraggable", pen.AddComponent<DraggableAlongBezierController>());
-                SetField(traceable, "circleAlongPathPrefab", Child("Circle", shelf.transform));
-                Field<TraceableLettersCollection>(view, "traceableLettersCollection").TraceableLetters = new List<TraceableLetter> { traceable };
-            });
             var data = Launch<RMG460InteractionData>("RMG460", "MG460Interaction", "\"TargetLetter\":\"l\",\"TargetLetterCase\":\"Lower\"");
             var traced = SceneContainer("RMG460").Resolve<RMG460InteractionView>().GetComponentInChildren<TraceableLetter>();
             Assert.Equal('l', traced.Character);
             Frames(60);
 
-            // The child puts a finger on the pen and draws the stroke down.
+            // The child puts a finger on the pen and draws the stroke from its start to its end.
             var pen = traced.GetComponentInChildren<DraggableAlongBezierController>();
-            Input.mousePosition = new Vector3(100, 100);
-            Input.Press(KeyCode.Mouse0);
-            ExecuteEvents.Execute(pen.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
-            for (var y = 100; y >= -110; y -= 10)
-            {
-                Input.mousePosition = new Vector3(100, y);
-                Frames(1);
-            }
-            Input.Release(KeyCode.Mouse0);
+            var stroke = traced.GetComponentInChildren<BezierSolution.BezierSpline>();
+            Drag(pen.gameObject, stroke.GetPoint(0), stroke.GetPoint(1));
             Assert.True(pen.CurrentNormalizedT >= 0.99f, "the stroke was not traced to its end: " + pen.CurrentNormalizedT);
-            Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Success || data.StateRX.Value == InteractionState.Completed));
-            Assert.True(data.IsSuccess);
-            Assert.Equal(0, data.MistakesMade);
+            AssertExerciseEnded(data, 0);
         }
     }
 }
