@@ -104,7 +104,8 @@ namespace CantWaitToLearn.Tests
         private Task<ExerciseResult> result;
 
         /// <summary>Signs a learner in to the reading programme, writes the game's interaction and an exercise of it,
-        /// launches the exercise as a building does and runs frames until the game plays; gives the game's data.</summary>
+        /// launches the exercise as a building does and runs frames until the game plays and has told its instructions;
+        /// gives the game's data.</summary>
         private T Launch<T>(string scene, string type, string fields) where T : BaseInteractionData
         {
             WriteContent("interactions", "game", "{\"InteractionType\":\"" + type + "\",\"InteractionId\":\"game\",\"TotalLives\":3," + fields + "}");
@@ -121,7 +122,8 @@ namespace CantWaitToLearn.Tests
             result = Project.Resolve<ExerciseLaunchCommand.Factory>().Create("ex", "b1", null, null).ExecuteAndWait().AsTask();
             Assert.True(RunUntil(() => IsLoaded("Exercise") && IsLoaded(scene)), scene + " did not load");
             var data = Assert.IsType<T>(SceneContainer(scene).Resolve<BaseInteractionData>());
-            Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Playing));
+            // The game takes taps once it is set up and its instructions are over.
+            Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Playing && data.InstructionsCompleted.Value));
             Frames(10);
             return data;
         }
@@ -221,8 +223,7 @@ namespace CantWaitToLearn.Tests
             var data = Launch<RMG31InteractionData>("RMG31", "MG31Interaction",
                 "\"CorrectWordOptions\":[\"cat\"],\"IncorrectWordOptions\":[\"dog\",\"sun\",\"hat\"]");
             var view = SceneContainer("RMG31").Resolve<RMG31InteractionInteractionView>();
-            Assert.True(RunUntil(() => view.Draggables.Count == 4));
-            Frames(10);
+            Assert.Equal(4, view.Draggables.Count);
             DragAndDropAnswer Answer(bool right) => view.Draggables.First(d => (d.GetComponent<RMG31DragAndDropAnswer>().GetTargetId() == "cat") == right);
 
             DropOn(Answer(false), view.Slot);
@@ -254,8 +255,7 @@ namespace CantWaitToLearn.Tests
                 + "{\"ImageId\":\"dog\",\"X\":10,\"Y\":20,\"SizeWidth\":100,\"SizeHeight\":100,\"AudioId\":\"dog\"},"
                 + "{\"ImageId\":\"cat\",\"X\":200,\"Y\":20,\"SizeWidth\":100,\"SizeHeight\":100,\"AudioId\":\"cat\"}]");
             var view = SceneContainer("RMG440").Resolve<RMG440InteractionView>();
-            Assert.True(RunUntil(() => view.Clickables.Count == 2));
-            Frames(10);
+            Assert.Equal(2, view.Clickables.Count);
             Assert.Equal(new Vector2(200, 20), view.Clickables[1].GetComponent<RectTransform>().anchoredPosition);
             Assert.False(view.SubmitButton.gameObject.activeSelf);
 
@@ -273,8 +273,7 @@ namespace CantWaitToLearn.Tests
                 + "{\"Id\":2,\"PageType\":\"PageQuestion\",\"Text\":\"Did the cat sit?\",\"Answers\":[{\"Text\":\"No\",\"IsCorrect\":false},{\"Text\":\"Yes\",\"IsCorrect\":true},{\"Text\":\"A dog\",\"IsCorrect\":false}]}]}");
             var data = Launch<RMGBookInteractionData>("RMGBook", "MG110Interaction", "\"BookId\":\"cats\"");
             var view = SceneContainer("RMGBook").Resolve<RMGBookInteractionView>();
-            Assert.True(RunUntil(() => view.BookPages?.Count == 2));
-            Frames(10);
+            Assert.Equal(2, view.BookPages.Count);
 
             view.BookStartButton.onClick.Invoke();
             Frames(60);
@@ -316,8 +315,7 @@ namespace CantWaitToLearn.Tests
             WriteWords("cat", "dog", "sun");
             var data = Launch<WordImageMatchInteractionData>("RMG40", "MG40Interaction", "\"CorrectWordOptions\":[\"cat\",\"dog\",\"sun\"]");
             var view = SceneContainer("RMG40").Resolve<RMG40InteractionView>();
-            Assert.True(RunUntil(() => view.Draggables.Count == 3));
-            Frames(10);
+            Assert.Equal(3, view.Draggables.Count);
             var words = view.Slots.Select(slot => slot.transform.parent.GetComponentInChildren<TMPro.TMP_Text>().text).ToList();
             Assert.Equal(new[] { "cat", "dog", "sun" }, words.OrderBy(w => w));
 
@@ -336,8 +334,7 @@ namespace CantWaitToLearn.Tests
             WriteWords("cat");
             var data = Launch<RMG35InteractionData>("RMG35", "MG35Interaction", "\"CorrectWordOptions\":[\"cat\"]");
             var view = SceneContainer("RMG35").Resolve<RMG35InteractionView>();
-            Assert.True(RunUntil(() => view.Draggables.Count == 3));
-            Frames(10);
+            Assert.Equal(3, view.Draggables.Count);
             Assert.Equal(3, view.Slots.Select(slot => slot.transform.position.x).Distinct().Count());
 
             DropOn(view.Draggables[1], view.Slots[0]);
@@ -354,8 +351,7 @@ namespace CantWaitToLearn.Tests
             WriteWords("cat", "dog");
             var data = Launch<RMG591InteractionData>("RMG591", "MG591Interaction", "\"CorrectWordOptions\":[\"cat\",\"dog\"]");
             var view = SceneContainer("RMG591").Resolve<RMG591InteractionView>();
-            Assert.True(RunUntil(() => view.Draggables.Count == 2));
-            Frames(10);
+            Assert.Equal(2, view.Draggables.Count);
 
             DropOn(view.Draggables[1], view.Slots[0]);
             Assert.Null(view.Draggables[1].AddedToSlotIndex);
