@@ -42,7 +42,8 @@ namespace CantWaitToLearn.Host
                 Has<HorizontalLayoutGroup>(slotsRow).spacing = 50;
             });
 
-            // G3: three word-and-slot pairs side by side (the word label beside its slot) and a picture for each.
+            // G3: three word-and-slot pairs side by side (the word label beside its slot) and a picture for each: the game
+            // matches three words unless its data asks for fewer.
             Holds<RMG40InteractionView>(view =>
             {
                 Has<Canvas>(view);
@@ -68,7 +69,8 @@ namespace CantWaitToLearn.Host
             Holds<TraceableLettersCollection>(collection => collection.TraceableLetters =
                 Alphabet.SelectMany(c => new[] { c, char.ToUpperInvariant(c) }).Select(LetterPrefab).ToList());
 
-            // G6: three word slots side by side, each with its gap, picture and sound, and a sound tile for each.
+            // G6: three word slots side by side (the most words the game takes), each with its gap, picture and sound, and a
+            // sound tile for each.
             Holds<RMG591InteractionView>(view =>
             {
                 Has<Canvas>(view);
