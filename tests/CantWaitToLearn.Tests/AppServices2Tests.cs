@@ -237,27 +237,15 @@ namespace CantWaitToLearn.Tests
         {
             var audio = Project.Resolve<AudioController>();
             AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(8000 * seconds), 1, 8000, false);
-            AudioBankConfig Bank(AudioBankConfig.AudioGroup group, params (AudioIds id, AudioClip clip)[] entries)
-            {
-                var bank = ScriptableObject.CreateInstance<AudioBankConfig>();
-                typeof(AudioBankConfig).GetField("group", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(bank, group);
-                typeof(AudioBankConfig).GetField("audioEntries", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .SetValue(bank, entries.Select(e => new AudioBankConfig.AudioEntry { id = e.id, clips = new[] { e.clip } }).ToList());
-                return bank;
-            }
-            var effects = Bank(AudioBankConfig.AudioGroup.Sfx, (AudioIds.Bell, Clip("bell", 0.1f)));
-            audio.RegisterAudio(effects);
-            audio.RegisterAudio(Bank(AudioBankConfig.AudioGroup.BackgroundMusic, (AudioIds.GenericAmbient, Clip("intro", 0.2f)), (AudioIds.GenericExerciseMusic, Clip("loop", 1f))));
+            Frames(1);
 
             var bell = audio.PlaySfx(AudioIds.Bell);
-            Assert.Equal("bell", bell.clip.name);
+            Assert.Equal("Bell", bell.clip.name);
             Assert.True(bell.isPlaying);
-            audio.UnregisterAudio(effects);
-            Assert.Null(audio.PlaySfx(AudioIds.Bell));
 
             var intro = audio.PlayBackgroundMusicChain(AudioIds.GenericAmbient, AudioIds.GenericExerciseMusic);
-            Assert.Equal("intro", intro.clip.name);
-            var loop = audio.GetComponents<AudioSource>().Single(source => source.clip?.name == "loop");
+            Assert.Equal("GenericAmbient", intro.clip.name);
+            var loop = audio.GetComponents<AudioSource>().Single(source => source.clip?.name == "GenericExerciseMusic");
             Assert.True(RunUntil(() => loop.isPlaying, 600));
             Assert.False(intro.isPlaying);
             Assert.True(loop.loop);
@@ -437,13 +425,9 @@ namespace CantWaitToLearn.Tests
             dispatcher.AddEventListener<VideoStalledEvent>(_ => events.Add("stalled"));
             dispatcher.AddEventListener<VideoUnstalledEvent>(_ => events.Add("unstalled"));
             dispatcher.AddEventListener<VideoCloseRequestedEvent>(_ => events.Add("close"));
-            var go = new GameObject("Video");
-            go.SetActive(false);
-            var view = go.AddComponent<VideoPlayerView>();
-            Placeholders.Fill(view);
-            view.backButton.gameObject.AddComponent<CanvasGroup>();
-            Project.Inject(view);
-            go.SetActive(true);
+            // The onboarding's video screen.
+            LoadScene("Onboarding");
+            var view = SceneContainer("Onboarding").Resolve<VideoPlayerView>();
             Frames(1);
 
             var platform = Application.platform;

@@ -1,5 +1,6 @@
 using MelvoRio.CantWaitToLearn.ChooseContext;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace CantWaitToLearn.Tests
@@ -7,16 +8,19 @@ namespace CantWaitToLearn.Tests
     /// <summary>B1 choose context.</summary>
     public class HomeFlowTests : GameTest
     {
+        private static void Tap(string button) =>
+            SceneContainer("ChooseContext").Resolve<ChooseContextView>().transform.Find(button).GetComponent<Button>().onClick.Invoke();
+
         [Fact]
         public void HomeLeadsToContextInformationOnFirstUseAndSchoolToClassroomLogin()
         {
             LoadScene("ChooseContext");
-            SceneContainer("ChooseContext").Resolve<ChooseContextView>().NonSchoolButtonPressed();
+            Tap("HomeButton");
             Assert.True(RunUntil(() => IsLoaded("ContextInformation")));
             Assert.Equal(0, PlayerPrefs.GetInt("ClassroomMode", -1));
 
             LoadScene("ChooseContext");
-            SceneContainer("ChooseContext").Resolve<ChooseContextView>().SchoolButtonPressed();
+            Tap("SchoolButton");
             Assert.True(RunUntil(() => IsLoaded("ClassroomLogin")));
             Assert.Equal(1, PlayerPrefs.GetInt("ClassroomMode", -1));
         }

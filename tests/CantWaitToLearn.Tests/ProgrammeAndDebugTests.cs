@@ -208,10 +208,6 @@ namespace CantWaitToLearn.Tests
         private static ProgrammeLibrary FetchProgrammes()
         {
             Assert.NotNull(Server);
-            // The download view's prefab holds the flock of its quick-play minigame: one sheep.
-            var flock = (RectTransform)typeof(DownloadableContentView).GetField("sheepsContainer", BindingFlags.Instance | BindingFlags.NonPublic)
-                .GetValue(Project.Resolve<DownloadableContentView>());
-            new GameObject("sheep", typeof(RectTransform)).transform.SetParent(flock, false);
             Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
             var library = Project.Resolve<ProgrammeLibrary>();
             var programmes = Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes
@@ -351,26 +347,9 @@ namespace CantWaitToLearn.Tests
             Await(progress.Save());
         }
 
-        /// <summary>The download mode view's radio buttons, one per mode, as its prefab holds them.</summary>
-        private static Dictionary<DownloadMode, DownloadModeRadioButton> AddDownloadModeButtons()
-        {
-            var view = Project.Resolve<DownloadModeView>();
-            var buttons = new Dictionary<DownloadMode, DownloadModeRadioButton>();
-            var list = new List<DownloadModeRadioButton>();
-            foreach (var mode in new[] { DownloadMode.Offline, DownloadMode.StreamingWifiOnly, DownloadMode.StreamingWifiAndCellular })
-            {
-                var go = new GameObject(mode.ToString(), typeof(RectTransform));
-                go.transform.SetParent(view.transform, false);
-                go.AddComponent<UnityEngine.UI.Button>();
-                var button = go.AddComponent<DownloadModeRadioButton>();
-                typeof(DownloadModeRadioButton).GetField("downloadMode", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(button, mode);
-                Placeholders.Fill(button);
-                list.Add(button);
-                buttons[mode] = button;
-            }
-            typeof(DownloadModeView).GetField("radioButtons", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, list);
-            return buttons;
-        }
+        /// <summary>The download mode view's radio buttons, one per mode.</summary>
+        private static Dictionary<DownloadMode, DownloadModeRadioButton> DownloadModeButtons() =>
+            Project.Resolve<DownloadModeView>().RadioButtons.ToDictionary(button => button.DownloadMode);
 
         // B14
         [Fact]
@@ -378,7 +357,7 @@ namespace CantWaitToLearn.Tests
         {
             var library = FetchProgrammes();
             var math = library.GetProgrammeById("ua-uk-math");
-            var buttons = AddDownloadModeButtons();
+            var buttons = DownloadModeButtons();
             PlaceInGrade(SignInNewLearner(), math, 1);
             var model = Project.Resolve<DownloadModeModel>();
             Assert.Equal(DownloadMode.StreamingWifiOnly, model.DownloadMode);
@@ -415,7 +394,7 @@ namespace CantWaitToLearn.Tests
         public void LeavingOfflineForStreamingKeepsOfflineUntilTheContentRemovalIsConfirmed()
         {
             FetchProgrammes();
-            var buttons = AddDownloadModeButtons();
+            var buttons = DownloadModeButtons();
             var model = Project.Resolve<DownloadModeModel>();
             model.DownloadMode = DownloadMode.Offline;
             var modeView = Project.Resolve<DownloadModeView>();

@@ -62,15 +62,6 @@ namespace CantWaitToLearn.Tests
             return Await(builder.CreateAccount());
         }
 
-        /// <summary>Runs the setup on the scene's objects once it is built, before their Start, as the scene file holds them.</summary>
-        private static void OnSceneBuilt(string scene, Action setup)
-        {
-            SceneManager.sceneLoaded += (loaded, mode) =>
-            {
-                if (loaded.name == scene) setup();
-            };
-        }
-
         private static T Field<T>(object owner, string name) => (T)owner.GetType()
             .GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
 
@@ -93,27 +84,17 @@ namespace CantWaitToLearn.Tests
         private static void PassLock(CaregiverLockView view)
         {
             var (a, aSize, aTimes, b, bSize, bTimes) = instructions[view.instructionText.GetComponent<Polyglot.LocalizedTextMeshProUGUI>().Key];
-            for (var i = 0; i < aTimes; i++) view.OnShapeTapRx.OnNext(new Shape(a, aSize));
-            for (var i = 0; i < bTimes; i++) view.OnShapeTapRx.OnNext(new Shape(b, bSize));
-        }
-
-        /// <summary>The particle object the first button feedback of a run leaves for all buttons.</summary>
-        private static void ButtonParticles() => Object.DontDestroyOnLoad(new GameObject("Particle System Button",
-            typeof(RectTransform), typeof(ParticleSystem), typeof(Coffee.UIExtensions.UIParticle)));
-
-        /// <summary>In the scene the lock sits on a canvas and its instruction text is localized.</summary>
-        private static void SetUpLock()
-        {
-            var view = Object.FindObjectOfType<CaregiverLockView>(true);
-            view.gameObject.AddComponent<Canvas>();
-            view.instructionText.gameObject.AddComponent<Polyglot.LocalizedTextMeshProUGUI>();
+            void Tap(ShapeType type, ShapeSize size, int times)
+            {
+                for (var i = 0; i < times; i++) view.shapeButtons.Single(b => b.shape.Equals(new Shape(type, size))).button.onClick.Invoke();
+            }
+            Tap(a, aSize, aTimes);
+            Tap(b, bSize, bTimes);
         }
 
         [Fact]
         public void CaregiverLockOpensOnTheNamedShapesAndCanBeCanceled()
         {
-            ButtonParticles();
-            OnSceneBuilt("ChooseContext", SetUpLock);
             LoadScene("ChooseContext");
             Frames(2);
             var container = SceneContainer("ChooseContext");
@@ -139,17 +120,6 @@ namespace CantWaitToLearn.Tests
         {
             StartUsers();
             var id = NewAccount("Mia");
-            // The scene's card prefab and buttons carry their button and feedback components.
-            OnSceneBuilt("Accounts", () =>
-            {
-                var view = Object.FindObjectOfType<UserSelectionView>(true);
-                var card = Field<UserSelectCard>(view, "accountPrefab").gameObject;
-                card.AddComponent<Button>();
-                card.AddComponent<ButtonPosNegFeedback>();
-                Field<Button>(view, "newAccountButton").gameObject.AddComponent<ButtonPosNegFeedback>();
-                view.BackButton.gameObject.AddComponent<ButtonPosNegFeedback>();
-            });
-
             LoadScene("Accounts");
             UserSelectCard mia = null;
             Assert.True(RunUntil(() => (mia = Object.FindObjectsOfType<UserSelectCard>().FirstOrDefault(c => c.gameObject.activeInHierarchy)) != null));
@@ -176,17 +146,6 @@ namespace CantWaitToLearn.Tests
             var id = NewAccount("Mia");
             var users = Project.Resolve<IUserService>();
             Await(users.LogInAs(id));
-            // The avatar prefab's sprites, as the project holds them.
-            var sprites = new List<Sprite>();
-            foreach (var name in new[] { "fox", "owl" })
-            {
-                var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-                sprite.name = name;
-                sprites.Add(sprite);
-            }
-            typeof(AvatarImageProvider).GetField("avatarSprites", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(Project.Resolve<AvatarImageProvider>(), sprites);
-
             LoadScene("Onboarding");
             Frames(3);
             var view = SceneContainer("Onboarding").Resolve<AvatarSelectionView>();
@@ -289,8 +248,6 @@ namespace CantWaitToLearn.Tests
             StartUsers();
             var users = Project.Resolve<IUserService>();
             Await(users.LogInAs(NewAccount("Mia")));
-            ButtonParticles();
-            OnSceneBuilt("GameworldReading", SetUpLock);
             LoadGameworld();
             var scene = SceneContainer("GameworldReading");
             var hud = scene.Resolve<HUDView>();
@@ -311,51 +268,17 @@ namespace CantWaitToLearn.Tests
             Assert.True(RunUntil(() => IsLoaded("Accounts")));
             Assert.False(users.Authenticated);
         }
-        /// <summary>An option of a radio list as the scenes hold them: a button with its mark, label and background.</summary>
-        private static T Option<T>(string key, Transform parent) where T : RadioButtonText
-        {
-            var go = new GameObject(key, typeof(RectTransform), typeof(Image), typeof(Button));
-            go.transform.SetParent(parent, false);
-            var option = go.AddComponent<T>();
-            option.radioButton = new GameObject("mark", typeof(RectTransform), typeof(Image)).AddComponent<RadioButton>();
-            option.radioButton.transform.SetParent(go.transform, false);
-            option.text = go.AddComponent<Polyglot.LocalizedTextMeshProUGUI>();
-            option.text.Key = key;
-            option.backgroundImage = go.GetComponent<Image>();
-            return option;
-        }
-
         /// <summary>An option of the download mode window.</summary>
-        private static DownloadModeRadioButton ModeOption(DownloadMode mode)
-        {
-            var modes = Project.Resolve<DownloadModeView>();
-            var option = Option<DownloadModeRadioButton>("download-mode-" + mode, modes.transform);
-            typeof(DownloadModeRadioButton).GetField("downloadMode", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(option, mode);
-            modes.RadioButtons.Add(option);
-            return option;
-        }
+        private static DownloadModeRadioButton ModeOption(DownloadMode mode) =>
+            Project.Resolve<DownloadModeView>().RadioButtons.Single(option => option.DownloadMode == mode);
 
         [Fact]
         public void LearningContextIsSavedThenTheDownloadModeChosenAndOnboardingOpens()
         {
-            ButtonParticles();
-            // The download mode window's offline option.
             var modes = Project.Resolve<DownloadModeView>();
             var offline = ModeOption(DownloadMode.Offline);
-            ContextInformationView view = null;
-            OnSceneBuilt("ContextInformation", () =>
-            {
-                SetUpLock();
-                view = Object.FindObjectOfType<ContextInformationView>(true);
-                view.gameObject.AddComponent<Canvas>();
-                // Its screens: the caregiver lock, the choice of context, the free text.
-                var screens = Enumerable.Range(0, 3).Select(i => new GameObject("screen" + i, typeof(RectTransform), typeof(CanvasGroup))).ToList();
-                screens.ForEach(screen => screen.transform.SetParent(view.GridLayoutGroupGO.transform, false));
-                view.RadioButtonTexts.Add(Option<ContextInformationRadioButton>("context-information-option-home", screens[1].transform));
-                view.ConfirmButton1.gameObject.AddComponent<ButtonPosNegFeedback>();
-            });
-
             LoadScene("ContextInformation");
+            var view = SceneContainer("ContextInformation").Resolve<ContextInformationView>();
             Frames(3);
             PassLock(Object.FindObjectOfType<CaregiverLockView>(true));
             Assert.True(RunUntil(() => view.CurrentScreen == 1 && view.RadioButtonTexts[0].gameObject.activeInHierarchy));
@@ -376,9 +299,6 @@ namespace CantWaitToLearn.Tests
         /// <summary>Start-up's programme list from the server, with the first math grade downloaded.</summary>
         private static Programme MathWithItsFirstGrade()
         {
-            // The download view's prefab holds the flock of its quick-play minigame: one sheep.
-            var flock = Field<RectTransform>(Project.Resolve<DownloadableContentView>(), "sheepsContainer");
-            new GameObject("sheep", typeof(RectTransform)).transform.SetParent(flock, false);
             Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
             var library = Project.Resolve<ProgrammeLibrary>();
             library.AddProgrammes(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes
@@ -409,25 +329,8 @@ namespace CantWaitToLearn.Tests
             File.WriteAllBytes(Path.Combine(content, "audio", "Character", "character-gameguide-g1.ogg"), new byte[0]);
             var users = Project.Resolve<IUserService>();
             Await(Project.Resolve<IUserDataProvider>().Initialize());
-            ButtonParticles();
-            OnboardingView view = null;
-            OnSceneBuilt("Onboarding", () =>
-            {
-                SetUpLock();
-                view = Object.FindObjectOfType<OnboardingView>(true);
-                view.gameObject.AddComponent<Canvas>();
-                // Its screens, in order (age and gender follow the consent and are passed over when it is declined).
-                foreach (var name in new[] { "CaregiverLock", "NameView", "DataCollection", "AgeView", "GenderChoiceView", "GradePanel",
-                    "HandOffPrompt", "VideoPlayer", "AvatarView", "ProgrammeView", "VirtualTeacherIntroView" })
-                    new GameObject(name, typeof(RectTransform), typeof(CanvasGroup)).transform.SetParent(view.GridLayoutGroupGO.transform, false);
-                view.VirtualTeacherIntroView.AddComponent<Button>();
-                // The scene context injects the grade selection and the guide on the screens.
-                SceneContainer("Onboarding").Inject(view.AccountCreationGradeSelectionView);
-                SceneContainer("Onboarding").Inject(view.VirtualTeacher);
-                foreach (var button in new Component[] { view.NameInputField, view.DontCollectDataButton, view.AddeGradeButton, view.HandOffConfirm })
-                    button.gameObject.AddComponent<ButtonPosNegFeedback>();
-            });
             LoadScene("Onboarding");
+            var view = SceneContainer("Onboarding").Resolve<OnboardingView>();
             Frames(3);
 
             PassLock(Object.FindObjectOfType<CaregiverLockView>(true));

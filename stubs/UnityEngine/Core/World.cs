@@ -186,7 +186,7 @@ namespace UnityEngine
         /// <summary>Creates and attaches a component: no required components, no field defaults, no lifecycle yet.</summary>
         internal static Component CreateRaw(GameObject go, Type type)
         {
-            var component = (Component)Activator.CreateInstance(type, true);
+            var component = (Component)NewComponent(type);
             component.gameObjectField = go;
             go.components.Add(component);
             if (component is MonoBehaviour mb)
@@ -194,6 +194,21 @@ namespace UnityEngine
                 behaviours.Add(mb);
                 pendingStart.Add(mb);
             }
+            return component;
+        }
+
+        /// <summary>A script with only constructors taking arguments is made as the engine makes it: none of its own runs,
+        /// the engine's base classes are set up.</summary>
+        private static object NewComponent(Type type)
+        {
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            if (type.GetConstructor(any, null, Type.EmptyTypes, null) != null)
+                return Activator.CreateInstance(type, true);
+            var component = RuntimeHelpers.GetUninitializedObject(type);
+            var baseType = type.BaseType;
+            while (baseType.GetConstructor(any, null, Type.EmptyTypes, null) == null)
+                baseType = baseType.BaseType;
+            baseType.GetConstructor(any, null, Type.EmptyTypes, null).Invoke(component, null);
             return component;
         }
 
