@@ -38,7 +38,7 @@ namespace CantWaitToLearn.Host
             ["ClassroomOnboarding"] = new[] { "ClassroomOnboardingInstaller" },
             ["TeacherScreen"] = new[] { "TeacherScreenInstaller" },
             ["GameworldMath"] = new[] { "GameworldMathInstaller", "GameworldInstaller", "OverworldInstaller", "HUDInstaller" },
-            ["GameworldReading"] = new[] { "GameworldReadingInstaller", "GameworldInstaller", "HUDInstaller" },
+            ["GameworldReading"] = new[] { "GameworldReadingInstaller", "GameworldInstaller", "HUDInstaller", "PageSwiper" },
             ["GamesPerBuilding"] = new[] { "GamesPerBuildingInstaller", "GamesPerBuildingView", "PageSwiper", "RewardsCollectionsSystemView", "RewardShowcaseView", "VirtualTeacherOnboardingView", "ExerciseInteractionBlockView" },
             ["Celebration"] = new[] { "CelebrationSceneInstaller", "CelebrationView" },
             ["ContentChunkSample"] = new[] { "ContentChunksSampleInstaller", "ContentChunkSampleController" },

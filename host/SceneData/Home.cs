@@ -8,12 +8,18 @@ using MelvoRio.CantWaitToLearn.ChooseContext;
 using MelvoRio.CantWaitToLearn.DownloadableContent;
 using MelvoRio.CantWaitToLearn.DownloadMode;
 using MelvoRio.CantWaitToLearn.Gameworld;
+using MelvoRio.CantWaitToLearn.Generic;
+using MelvoRio.CantWaitToLearn.Grades;
+using MelvoRio.CantWaitToLearn.HUD;
+using MelvoRio.CantWaitToLearn.Interactions.Shared.Feedback;
+using MelvoRio.CantWaitToLearn.Interactions.Shared.View;
 using MelvoRio.CantWaitToLearn.NarrativeCutscene.View;
 using MelvoRio.CantWaitToLearn.Onboarding;
 using MelvoRio.CantWaitToLearn.Shared;
 using MelvoRio.CantWaitToLearn.UserSelection;
 using MelvoRio.CantWaitToLearn.Video;
 using Polyglot;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -105,6 +111,20 @@ namespace CantWaitToLearn.Host
                 Has<Button>(screens.Last());
                 Feedback(view.NameInputField, view.CollectDataButton, view.DontCollectDataButton, view.AddeGradeButton,
                     view.HandOffConfirm, view.HandOffBack, view.GenderConfirm);
+                // The name's error message fades in with its localized text.
+                Has<CanvasGroup>(view.NameErrorMessage);
+                Has<LocalizedTextMeshProUGUI>(view.NameErrorMessage);
+                // The age keypad's digits 0-9 and the four digits it shows.
+                Set(view, "ageDigitButtons", Enumerable.Range(0, 10).Select(digit => Child<Button>(view, "AgeDigit" + digit)).ToArray());
+                Set(view, "ageDisplayTexts", Enumerable.Range(0, 4).Select(i => Has<Image>(Child<SingleDigitAnswerSlot>(view, "AgeSlot" + i))
+                    .GetComponent<SingleDigitAnswerSlot>()).ToArray());
+                // The gender buttons sit in a row, each an image with its label first.
+                var genders = Child<HorizontalLayoutGroup>(view, "Genders");
+                foreach (var gender in new[] { view.GenderFemale, view.GenderMale })
+                {
+                    gender.transform.SetParent(genders.transform, false);
+                    LabelledImage(gender);
+                }
             });
 
             // The avatars the project holds; their ids are the sprites' names.
@@ -138,6 +158,28 @@ namespace CantWaitToLearn.Host
 
             // The video's back button fades as a group.
             Holds<VideoPlayerView>(view => Has<CanvasGroup>(view.backButton));
+
+            // A button view's button shows its sprite on its own image.
+            Holds<ButtonView>(view =>
+            {
+                var button = Field<Button>(view, "button") ?? Has<Button>(view);
+                Set(view, "button", button);
+                button.image = Has<Image>(button);
+            });
+
+            // The guide on the onboarding's last screen is animated from spritesheets.
+            Holds<ExerciseCharacterView>(guide => Has<AnimationComponent>(guide));
+
+            // The learner's dashboard: the programme buttons are images with a label, a button per grade.
+            Holds<UserDashboardView>(view =>
+            {
+                foreach (var name in new[] { "mathButton", "readingButton" })
+                    LabelledImage(Field<Button>(view, name));
+                Set(view, "gradeButtons", Enumerable.Range(1, 4).Select(grade => Child<GradeButton>(view, "Grade" + grade)).ToArray());
+            });
+
+            // The HUD's settings menu is laid out by its layout group in the editor.
+            Holds<HUDView>(hud => Has<VerticalLayoutGroup>(hud.Settings));
         }
 
         /// <summary>A screen of a view's grid: it fades as a group.</summary>
@@ -162,6 +204,13 @@ namespace CantWaitToLearn.Host
             Has<Button>(option);
             option.text.Key = key;
             return option;
+        }
+
+        /// <summary>A button drawn as an image, its label its first child.</summary>
+        private static void LabelledImage(Button button)
+        {
+            Has<Image>(button);
+            Child<TextMeshProUGUI>(button, "Label").transform.SetAsFirstSibling();
         }
 
         private static void Feedback(params Component[] buttons)

@@ -425,7 +425,8 @@ namespace CantWaitToLearn.Tests
             dispatcher.AddEventListener<VideoStalledEvent>(_ => events.Add("stalled"));
             dispatcher.AddEventListener<VideoUnstalledEvent>(_ => events.Add("unstalled"));
             dispatcher.AddEventListener<VideoCloseRequestedEvent>(_ => events.Add("close"));
-            // The onboarding's video screen.
+            // The onboarding's video screen (start-up loads the users first).
+            Await(Project.Resolve<MelvoRio.CantWaitToLearn.User.Providers.IUserDataProvider>().Initialize());
             LoadScene("Onboarding");
             var view = SceneContainer("Onboarding").Resolve<VideoPlayerView>();
             Frames(1);

@@ -1,4 +1,5 @@
 using MelvoRio.CantWaitToLearn.ChooseContext;
+using MelvoRio.CantWaitToLearn.User.Providers;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -14,6 +15,8 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void HomeLeadsToContextInformationOnFirstUseAndSchoolToClassroomLogin()
         {
+            // Start-up loads the users before the start screen.
+            Await(Project.Resolve<IUserDataProvider>().Initialize());
             LoadScene("ChooseContext");
             Tap("HomeButton");
             Assert.True(RunUntil(() => IsLoaded("ContextInformation")));
