@@ -67,26 +67,23 @@ namespace CantWaitToLearn.Tests
                 "\"PlayerGrade\":{\"Value\":2,\"HasValue\":true},\"PlayerCurrentBuilding\":{\"Value\":\"b1\",\"HasValue\":true}," +
                 "\"PlayerUnlockedFirstBuilding\":{\"Value\":true,\"HasValue\":true},\"TotalPlaytime\":{\"Value\":\"00:12:00\",\"HasValue\":true}}}");
             PlayerPrefs.SetString("PlayerProgress", "{\"" + id + "\":{\"Stars\":{\"ex1\":3}}}");
-            var library = Project.Resolve<ProgrammeLibrary>();
-            library.AddProgrammes(math);
-            library.SetCurrentProgramme(math);
 
             // Start-up migrates before the user providers load.
+            LoadScene(MelvoRio.CantWaitToLearn.App.SceneHelper.Splash);
+            Assert.True(RunUntil(() => IsLoaded("Accounts") || IsLoaded("ChooseContext"), 3000));
             var migrator = Project.Resolve<UserDataMigrator>();
-            Assert.True(Await(migrator.ExecuteMigrations()));
-            Frames(5);
             Assert.Equal(7, migrator.ExecutedMigrationVersions.Count);
             Assert.False(Await(migrator.ExecuteMigrations()));
             // A device that already had a profile has finished setup and keeps its content offline.
             Assert.True(PlayerPrefsUtils.GetBool(PlayerPrefBools.HasCompletedSetup));
             Assert.Equal(MelvoRio.CantWaitToLearn.DownloadMode.DownloadMode.Offline, Project.Resolve<MelvoRio.CantWaitToLearn.DownloadMode.DownloadModeModel>().DownloadMode);
 
-            var data = Project.Resolve<IUserDataProvider>();
-            Await(data.Initialize());
-            var profile = data.GetUserProfileByPlayerGuid(id);
+            var profile = Project.Resolve<IUserDataProvider>().GetUserProfileByPlayerGuid(id);
             Assert.Equal("Mia", profile.PlayerName.Value);
             Assert.Equal(UserType.Student, profile.PlayerType.Value);
-            var progress = Await(data.GetUserProgressByPlayerGuid(id));
+            // The old progress is the math programme's, as the server names it.
+            var serverMath = Project.Resolve<ProgrammeLibrary>().GetProgrammeById("ua-uk-math");
+            var progress = Await(Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(serverMath)).GetProgressForUser(id));
             Assert.Equal(2, progress.PlayerGrade.Value);
             Assert.Equal("b1", progress.PlayerCurrentBuilding.Value);
             Assert.Equal(TimeSpan.FromMinutes(12), progress.TotalPlaytime.Value);
