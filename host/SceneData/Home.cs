@@ -36,11 +36,13 @@ namespace CantWaitToLearn.Host
 
         private static void Home()
         {
-            // The cutscene overlay is a canvas of its own; each page fades as a group.
+            // The cutscene overlay is a canvas of its own, its onboarding layout has the onboarding page; each page fades as
+            // a group.
             Holds<NarrativeCutsceneView>(view =>
             {
                 Has<Canvas>(view);
                 Has<CanvasGroup>(view);
+                Set(view, "onboardingPage", Child<OnboardingCutscenePageView>(Field<GameObject>(view, "onboardingWrapper").transform, "OnboardingPage"));
             });
             Holds<BaseCutscenePageView>(page => Has<CanvasGroup>(page));
 

@@ -20,7 +20,6 @@ using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.Programme.Util;
 using MelvoRio.CantWaitToLearn.RemoteConfiguration;
 using MelvoRio.CantWaitToLearn.RemoteContent;
-using MelvoRio.CantWaitToLearn.Shared;
 using MelvoRio.CantWaitToLearn.User.Controllers;
 using MelvoRio.CantWaitToLearn.User.Models;
 using MelvoRio.CantWaitToLearn.User.Providers;
@@ -29,10 +28,8 @@ using MelvoRio.CantWaitToLearn.UserSelection;
 using MelvoRio.CantWaitToLearn.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using Zenject;
 using Object = UnityEngine.Object;
 
 namespace CantWaitToLearn.Tests

@@ -424,17 +424,8 @@ namespace CantWaitToLearn.Tests
             Directory.CreateDirectory(cutscenes);
             File.WriteAllText(Path.Combine(cutscenes, "cutscene-test.json"), "{\"Type\":\"Onboarding\",\"CutsceneId\":\"cutscene-test\",\"Pages\":[" +
                 "{\"Character\":{\"CharacterId\":\"teacher\",\"CharacterName\":\"Ms Lee\"},\"SpeechText\":\"Hello {0}\",\"ActionText\":\"Tap\"}]}");
-            // The cutscene prefab: a canvas with a canvas group, and its onboarding page.
             var view = Project.Resolve<NarrativeCutsceneView>();
-            typeof(NarrativeCutsceneView).GetField("canvas", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, view.gameObject.AddComponent<Canvas>());
-            typeof(NarrativeCutsceneView).GetField("canvasGroup", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, view.gameObject.AddComponent<CanvasGroup>());
-            var pageObject = new GameObject("OnboardingPage", typeof(RectTransform), typeof(CanvasGroup));
-            pageObject.SetActive(false);
-            var page = pageObject.AddComponent<OnboardingCutscenePageView>();
-            Placeholders.Fill(page);
-            Project.Inject(page);
-            pageObject.SetActive(true);
-            typeof(NarrativeCutsceneView).GetField("onboardingPage", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, page);
+            var page = Field<OnboardingCutscenePageView>(view, "onboardingPage");
 
             var events = new System.Collections.Generic.List<OnboardingEventState>();
             Project.Resolve<IEventDispatcher>().AddEventListener<OnboardingEvent>(e => events.Add(e.State));
