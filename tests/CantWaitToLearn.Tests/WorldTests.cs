@@ -242,7 +242,6 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void GradeSelectionIsCancelledAtTheDownloadOrConfirmedWithTheLearnerEnrolled()
         {
-            DownloadViewFlock();
             var programme = Programmes();
             var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(programme);
             Assert.True(RunUntil(() => refresh.IsCompleted, 600));
@@ -283,34 +282,14 @@ namespace CantWaitToLearn.Tests
             throw new MissingFieldException(owner.GetType().Name, name);
         }
 
-        /// <summary>The download view's prefab holds the flock of its quick-play minigame: one sheep.</summary>
-        private static void DownloadViewFlock() =>
-            new GameObject("sheep", typeof(RectTransform)).transform.SetParent(Field<RectTransform>(Project.Resolve<DownloadableContentView>(), "sheepsContainer"), false);
-
         // D4
         [Fact]
         public void CaregiverDashboardShowsTheLearnerAndChangesGradeOnlyWhenItsContentIsDownloaded()
         {
             var id = LogInLearner();
-            DownloadViewFlock();
             var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(programme);
             Assert.True(RunUntil(() => refresh.IsCompleted, 600));
-            // The dashboard's programme buttons carry an image and a label.
-            UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> built = (scene, _) =>
-            {
-                if (scene.name != "CaregiverMenu") return;
-                foreach (var name in new[] { "mathButton", "readingButton" })
-                {
-                    var button = Field<Button>(SceneContainer("CaregiverMenu").Resolve<UserDashboardView>(), name);
-                    button.gameObject.AddComponent<Image>();
-                    var label = new GameObject("Label", typeof(TextMeshProUGUI)).transform;
-                    label.SetParent(button.transform, false);
-                    label.SetAsFirstSibling();
-                }
-            };
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded += built;
             LoadScene("CaregiverMenu");
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= built;
             Frames(3);
             var dashboard = SceneContainer("CaregiverMenu").Resolve<UserDashboardController>();
             var view = SceneContainer("CaregiverMenu").Resolve<UserDashboardView>();
