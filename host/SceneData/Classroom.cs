@@ -15,9 +15,6 @@ namespace CantWaitToLearn.Host
     {
         private static void Classroom()
         {
-            // A button view's button shows an image (its target graphic).
-            Holds<ButtonView>(view => view.Button.image = Has<Image>(view.Button));
-
             // The welcome page with the avatar selection, laid out by the grid.
             Holds<ClassroomOnboardingView>(view =>
             {
