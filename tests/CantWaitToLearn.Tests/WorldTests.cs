@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using MelvoRio.CantWaitToLearn.Accounts;
 using MelvoRio.CantWaitToLearn.Celebration;
 using MelvoRio.CantWaitToLearn.Character;
 using MelvoRio.CantWaitToLearn.Content;
@@ -224,9 +225,6 @@ namespace CantWaitToLearn.Tests
             Project.Resolve<IEventDispatcher>().AddEventListener<CelebrationClosedEvent>(_ => closed++);
 
             var opening = Project.Resolve<EndOfYearCelebrationCommand.Factory>().Create().OpenForCurrent().AsTask();
-            // The scene's close button carries a CanvasGroup that the diploma fades in.
-            Assert.True(RunUntil(() => GameObject.Find("CloseButton") != null, 600));
-            GameObject.Find("CloseButton").AddComponent<CanvasGroup>();
             Assert.True(RunUntil(() => opening.IsCompleted, 600));
             Assert.True(IsLoaded("Celebration"));
             Frames(3);
@@ -242,7 +240,6 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void GradeSelectionIsCancelledAtTheDownloadOrConfirmedWithTheLearnerEnrolled()
         {
-            DownloadViewFlock();
             var programme = Programmes();
             var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(programme);
             Assert.True(RunUntil(() => refresh.IsCompleted, 600));
@@ -283,55 +280,33 @@ namespace CantWaitToLearn.Tests
             throw new MissingFieldException(owner.GetType().Name, name);
         }
 
-        /// <summary>The download view's prefab holds the flock of its quick-play minigame: one sheep.</summary>
-        private static void DownloadViewFlock() =>
-            new GameObject("sheep", typeof(RectTransform)).transform.SetParent(Field<RectTransform>(Project.Resolve<DownloadableContentView>(), "sheepsContainer"), false);
-
         // D4
         [Fact]
         public void CaregiverDashboardShowsTheLearnerAndChangesGradeOnlyWhenItsContentIsDownloaded()
         {
             var id = LogInLearner();
-            DownloadViewFlock();
             var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(programme);
             Assert.True(RunUntil(() => refresh.IsCompleted, 600));
-            // The dashboard's programme buttons carry an image and a label.
-            UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> built = (scene, _) =>
-            {
-                if (scene.name != "CaregiverMenu") return;
-                foreach (var name in new[] { "mathButton", "readingButton" })
-                {
-                    var button = Field<Button>(SceneContainer("CaregiverMenu").Resolve<UserDashboardView>(), name);
-                    button.gameObject.AddComponent<Image>();
-                    var label = new GameObject("Label", typeof(TextMeshProUGUI)).transform;
-                    label.SetParent(button.transform, false);
-                    label.SetAsFirstSibling();
-                }
-            };
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded += built;
+            // The caregiver edits the learner's account: its dashboard opens.
             LoadScene("CaregiverMenu");
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= built;
             Frames(3);
-            var dashboard = SceneContainer("CaregiverMenu").Resolve<UserDashboardController>();
+            Field<Button>(UnityEngine.Object.FindObjectsOfType<AccountButton>(true).Single(b => b.Guid == id), "editButton").onClick.Invoke();
             var view = SceneContainer("CaregiverMenu").Resolve<UserDashboardView>();
             var downloads = Project.Resolve<DownloadableContentView>();
             var progress = Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(programme));
 
-            dashboard.ResetGradeView(id);
-            dashboard.ShowUserDashboard(true);
-            Frames(3);
-            Assert.Equal("Mia", Field<TMP_Text>(view, "nameText").text);
+            Assert.True(RunUntil(() => Field<TMP_Text>(view, "nameText").text == "Mia", 600));
             Assert.Equal("0h 0m", Field<TMP_Text>(view, "timePlayedText").text);
 
             // Grade 2's content is not on the device: cancelling its download keeps grade 1.
             Assert.True(Project.Resolve<IRemoteContentService>().GradeNeedsDownload(programme, "grade-g2"));
-            view.OnButtonChangeGradePressRX.OnNext((id, 2));
+            Tap(view.GradeButtons[1]);
             Assert.True(RunUntil(() => downloads.DownloadConfirmationPanel.activeInHierarchy, 600));
             downloads.CancelButton.onClick.Invoke();
             Frames(30);
             Assert.Equal(1, Await(progress.GetCurrentUserGradeIndex(id)));
 
-            view.OnButtonChangeGradePressRX.OnNext((id, 2));
+            Tap(view.GradeButtons[1]);
             Assert.True(RunUntil(() => downloads.DownloadConfirmationPanel.activeInHierarchy, 600));
             Frames(1);
             downloads.StartDownloadButton.onClick.Invoke();
@@ -352,53 +327,52 @@ namespace CantWaitToLearn.Tests
             Assert.Null(profiles.GetCharacterProfile("nobody"));
         }
 
-        /// <summary>Loads the programme's gameworld as the game does, with the scene data its views hold.</summary>
-        private void LoadGameworld()
+        /// <summary>Loads the programme's gameworld, where the programme screen takes the learner.</summary>
+        private GameworldView LoadGameworld()
         {
-            // The gameworld's background layers carry their images.
-            UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> built = (scene, _) =>
-            {
-                if (scene.name != programme.Gameworld) return;
-                var world = UnityEngine.Object.FindObjectOfType<GameworldView>();
-                foreach (var layer in new[] { "skyBackground", "backgroundBackground", "cloudBackground", "foregroundBackground" })
-                    Field<GameObject>(world, layer).AddComponent<Image>();
-                // The map's page swiper moves the draggable panel and lights the page dots.
-                var swiper = UnityEngine.Object.FindObjectOfType<MelvoRio.CantWaitToLearn.Shared.PageSwiper>();
-                typeof(MelvoRio.CantWaitToLearn.Shared.PageSwiper).GetField("content", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(swiper, Field<RectTransform>(world, "draggablePanel"));
-                typeof(MelvoRio.CantWaitToLearn.Shared.PageSwiper).GetField("dotsContainer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(swiper, Field<RectTransform>(world, "dotContent"));
-                // A building's segment is a UI prefab: its road and foreground layers carry images.
-                var segmentObject = new GameObject("Segment", typeof(RectTransform));
-                segmentObject.SetActive(false);
-                var segment = segmentObject.AddComponent<GameworldSegmentView>();
-                Placeholders.Fill(segment);
-                typeof(GameworldView).GetField("SegmentPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(world, segment);
-                foreach (var layer in new[] { "emptyforegroundStart", "emptyforegroundEnd", "roadMiddle", "foregroundStart", "foregroundEnd" })
-                    Field<GameObject>(segment, layer).AddComponent<Image>();
-            };
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded += built;
-            Project.Resolve<ZenjectSceneLoader>().LoadScene(programme.Gameworld, UnityEngine.SceneManagement.LoadSceneMode.Single,
-                _ => new GameObject("PageSwiper", typeof(RectTransform), typeof(MelvoRio.CantWaitToLearn.Shared.PageSwiper)));
-            Assert.True(RunUntil(() => IsLoaded(programme.Gameworld)));
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= built;
+            LoadScene(programme.Gameworld);
             Frames(60);
+            return UnityEngine.Object.FindObjectOfType<GameworldView>();
         }
 
-        // D2
+        /// <summary>A press and release on the object, as the event system sends them.</summary>
+        private static void Tap(Component target)
+        {
+            var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>A new learner's first tap on the first building opens it, the next enters its lessons page.</summary>
+        private void EnterBuilding(GameworldView world)
+        {
+            Tap(world.SegmentViews[0].Button);
+            Frames(120);
+            Tap(world.SegmentViews[0].Button);
+            Assert.True(RunUntil(() => IsLoaded("GamesPerBuilding")));
+        }
+
+        // D2, D8
         [Fact]
-        public void MathGameworldShowsTheGradesBuildingsAndEntersTheCurrentOne()
+        public void MathGameworldEntersTheTappedBuildingWhoseLessonsPageLaunchesTheTappedExercise()
         {
             LogInLearner();
-            LoadGameworld();
+            var world = LoadGameworld();
             var users = Project.Resolve<IUserService>();
             // With no current building the first unlocked one (or the first) becomes current; one segment per building.
             Assert.Equal("math-g1-building-1", users.Progress.PlayerCurrentBuilding.Value);
-            var view = UnityEngine.Object.FindObjectOfType<GameworldView>();
-            Assert.Equal(new[] { "math-g1-building-1", "math-g1-building-2" }, view.SegmentViews.Select(s => s.Id));
+            Assert.Equal(new[] { "math-g1-building-1", "math-g1-building-2" }, world.SegmentViews.Select(s => s.Id));
 
-            // Releasing the tap on a building enters it: its lessons page.
-            UnityEngine.Object.FindObjectOfType<GameworldController>().OnBuildingButtonPressRx.OnNext("math-g1-building-2");
-            Assert.True(RunUntil(() => IsLoaded("GamesPerBuilding")));
-            Assert.Equal("math-g1-building-2", users.Progress.PlayerCurrentBuilding.Value);
+            EnterBuilding(world);
+            Frames(30);
+            var buttons = SceneContainer("GamesPerBuilding").Resolve<IGamesPerBuildingView>().GetAllGameButtons();
+            Assert.Equal(new[] { "math-g1-ex-1", "math-g1-ex-2", "math-g1-ex-3" }, buttons.Select(b => b.exerciseId));
+            // The first building has no earlier assessment to pass: all its lessons are open.
+            Assert.All(buttons, b => Assert.False(b.IsLocked()));
+
+            Tap(buttons[0]);
+            Assert.True(RunUntil(() => IsLoaded("Exercise"), 600));
         }
 
         // D3
@@ -407,12 +381,10 @@ namespace CantWaitToLearn.Tests
         {
             programmeId = "ua-uk-reading";
             LogInLearner();
-            LoadGameworld();
+            var world = LoadGameworld();
             Assert.IsType<MelvoRio.CantWaitToLearn.Gameworld.Reading.GameworldReadingController>(UnityEngine.Object.FindObjectOfType<GameworldController>());
-            var view = UnityEngine.Object.FindObjectOfType<GameworldView>();
-            Assert.Equal(new[] { "math-g1-building-1", "math-g1-building-2" }, view.SegmentViews.Select(s => s.Id));
-            UnityEngine.Object.FindObjectOfType<GameworldController>().OnBuildingButtonPressRx.OnNext("math-g1-building-1");
-            Assert.True(RunUntil(() => IsLoaded("GamesPerBuilding")));
+            Assert.Equal(new[] { "math-g1-building-1", "math-g1-building-2" }, world.SegmentViews.Select(s => s.Id));
+            EnterBuilding(world);
         }
 
         // D11
@@ -457,14 +429,6 @@ namespace CantWaitToLearn.Tests
             Assert.True(completed);
         }
 
-        /// <summary>Sets the data a scene holds before the scene's own objects initialize.</summary>
-        private class SceneData : IInitializable
-        {
-            private readonly Action setup;
-            public SceneData(Action setup) => this.setup = setup;
-            public void Initialize() => setup();
-        }
-
         private static void SetField(object owner, string name, object value)
         {
             for (var type = owner.GetType(); type != null; type = type.BaseType)
@@ -474,26 +438,6 @@ namespace CantWaitToLearn.Tests
                     return;
                 }
             throw new MissingFieldException(owner.GetType().Name, name);
-        }
-
-        // D8
-        [Fact]
-        public void LessonsPageShowsTheBuildingsExercisesUnlockedAsProgressSaysAndLaunchesOne()
-        {
-            LogInLearner();
-            Await(Project.Resolve<IUserService>().SetPlayerCurrentBuilding("math-g1-building-1"));
-            // The learner comes here through earlier scenes (the lessons page reads the one before).
-            LoadScene("ChooseContext");
-            LoadLessonsPage(() => { });
-            Frames(30);
-            var buttons = SceneContainer("GamesPerBuilding").Resolve<IGamesPerBuildingView>().GetAllGameButtons();
-            Assert.Equal(new[] { "math-g1-ex-1", "math-g1-ex-2", "math-g1-ex-3" }, buttons.Select(b => b.exerciseId));
-            // The first building has no earlier assessment to pass: all its lessons are open.
-            Assert.All(buttons, b => Assert.False(b.IsLocked()));
-
-            // Tapping an exercise launches it.
-            SceneContainer("GamesPerBuilding").Resolve<GamesPerBuildingController>().OnGameButtonClick(buttons[0].id, buttons[0].exerciseId);
-            Assert.True(RunUntil(() => IsLoaded("Exercise"), 600));
         }
 
         // D1: the overworld's provider makes an empty config (nothing in the game loads one), so the test gives the map its neighborhoods through it.
@@ -587,23 +531,7 @@ namespace CantWaitToLearn.Tests
             // The building's second stage is open: the first stage's card is earned.
             var users = Project.Resolve<IUserService>();
             users.Progress.Grades["grade-g1"].Buildings["math-g1-building-1"].MajorUpgrades["math-g1-b1-major-2"].IsLocked = false;
-            // Scene data: the stacks' places, the opened cards' slots, the stack and card prefabs (a button; the card's picture and tap feedback).
-            UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> built = (scene, _) =>
-            {
-                if (scene.name != "GameworldMath") return;
-                var cards = SceneContainer("GameworldMath").Resolve<CardRewardView>();
-                SetField(cards, "stackPositions", Enumerable.Range(0, 3).Select(n => new GameObject("StackPosition", typeof(RectTransform)).transform).ToList());
-                foreach (var slot in Enumerable.Range(0, 5))
-                    new GameObject("CardSlot", typeof(RectTransform)).transform.SetParent(Field<RectTransform>(cards, "CardPositionsRectTransform"), false);
-                Field<CardRewardStack>(cards, "cardRewardStackPrefab").gameObject.AddComponent<Button>();
-                var card = new GameObject("Card", typeof(RectTransform), typeof(Image), typeof(Button), typeof(MelvoRio.CantWaitToLearn.Interactions.Shared.View.ButtonFeedback));
-                card.SetActive(false);
-                Placeholders.Fill(card.AddComponent<MelvoRio.CantWaitToLearn.Gameworld.Math.Upgrade.CardPolaroid>());
-                SetField(cards, "cardRewardPrefab", card.GetComponent<CardBase>());
-            };
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded += built;
             LoadGameworld();
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= built;
             var controller = SceneContainer("GameworldMath").Resolve<CardRewardController>();
             var view = SceneContainer("GameworldMath").Resolve<CardRewardView>();
 
@@ -615,8 +543,7 @@ namespace CantWaitToLearn.Tests
             controller.OnClosedStack.Subscribe(_ => closed++);
 
             // Tapping the stack spreads its cards out; the cancel button gathers them back.
-            UnityEngine.EventSystems.ExecuteEvents.Execute(stack.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current),
-                UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+            Tap(stack);
             Assert.True(RunUntil(() => view.CancelCardsButton.gameObject.activeSelf, 600));
             Assert.Equal(1, opened);
             Assert.Same(view.cards, stack.Cards[0].transform.parent);
@@ -638,19 +565,8 @@ namespace CantWaitToLearn.Tests
             // What the exercise's end leaves: an apple rolled for it and its result queued with the apple.
             var apple = Await(Project.Resolve<MelvoRio.CantWaitToLearn.Helper.RewardProvider>().GetRandomEntry("apple"));
             score.UpdateMinigameProgression("math-g1-ex-1", "math-g1-building-1", new[] { apple.InternalId }, 5, 0, false);
-            LoadScene("ChooseContext");
             GameObject shown = null;
-            LoadLessonsPage(() =>
-            {
-                // The collection's item prefab is a UI image.
-                var collection = UnityEngine.Object.FindObjectOfType<MelvoRio.CantWaitToLearn.Rewards.RewardsCollectionsSystemView>(true);
-                var item = Field<GameObject>(collection, "rewardPrefab");
-                item.AddComponent<Image>();
-                ((RectTransform)item.transform).sizeDelta = new Vector2(50, 50);
-                Field<GameObject>(collection, "Grid").AddComponent<RectTransform>();
-                // The page sits in the scene's canvas, where a completed exercise's button shows its particles.
-                UnityEngine.Object.FindObjectOfType<GamesPerBuildingView>(true).gameObject.AddComponent<Canvas>();
-            });
+            EnterBuilding(LoadGameworld());
             var grid = Field<GameObject>(SceneContainer("GamesPerBuilding").Resolve<MelvoRio.CantWaitToLearn.Rewards.RewardsCollectionsSystemView>(), "Grid").transform;
             Assert.True(RunUntil(() => (shown = Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).gameObject)
                 .FirstOrDefault(go => go.activeSelf && go.GetComponent<Image>().sprite != null)) != null, 600));
@@ -660,40 +576,6 @@ namespace CantWaitToLearn.Tests
             Assert.False(shown.activeSelf);
             var exercise = users.Progress.Grades["grade-g1"].Buildings["math-g1-building-1"].Lessons["math-g1-b1-lesson-1"].Games["math-g1-ex-1"];
             Assert.True(exercise.IsCompleted);
-        }
-
-        /// <summary>Loads the lessons page with the data its scene holds (page colours, pages and dots with their images and buttons), and more of it from <paramref name="more"/>.</summary>
-        private void LoadLessonsPage(Action more)
-        {
-            Project.Resolve<ZenjectSceneLoader>().LoadScene("GamesPerBuilding", UnityEngine.SceneManagement.LoadSceneMode.Single, scene => scene.Bind<IInitializable>().FromInstance(new SceneData(() =>
-            {
-                var view = UnityEngine.Object.FindObjectOfType<GamesPerBuildingView>(true);
-                SetField(view, "panelColours", new[] { Color.white });
-                var page = Field<GamesPageView>(view, "pagePrefab");
-                page.gameObject.AddComponent<Image>();
-                var assessment = Field<GameObject>(page, "assessmentPrefab").AddComponent<AssessmentButton>();
-                Placeholders.Fill(assessment);
-                Field<Transform>(page, "buttonsParent").gameObject.AddComponent<Beardy.GridLayoutGroup>();
-                SetField(assessment, "fruitGameobjects", Enumerable.Range(0, 3).Select(n => new GameObject("Fruit", typeof(RectTransform), typeof(Image))).ToArray());
-                var swiper = UnityEngine.Object.FindObjectOfType<MelvoRio.CantWaitToLearn.Shared.PageSwiper>(true);
-                SetField(swiper, "content", Field<RectTransform>(view, "content"));
-                SetField(swiper, "dotsContainer", Field<RectTransform>(view, "dotContent"));
-                foreach (var button in new[] { Field<GameButton>(page, "buttonPrefab"), assessment })
-                {
-                    button.gameObject.AddComponent<ButtonPosNegFeedback>();
-                    button.offlineIcon.gameObject.SetActive(false);
-                    var inner = new GameObject("Inner", typeof(Image)).transform;
-                    inner.SetParent(button.lockedImage.transform, false);
-                    inner.SetAsFirstSibling();
-                }
-                var dot = Field<DotView>(view, "pageDot");
-                dot.gameObject.AddComponent<Button>();
-                var marker = new GameObject("Marker").transform;
-                marker.SetParent(dot.transform, false);
-                marker.SetAsFirstSibling();
-                more();
-            })));
-            Assert.True(RunUntil(() => IsLoaded("GamesPerBuilding")));
         }
     }
 }

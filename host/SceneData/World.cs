@@ -1,0 +1,132 @@
+// Scene data of the world: the gameworlds (map, building segments, cards), the lessons page, the caregiver
+// dashboard, the grade downloads and the end-of-year celebration.
+using System.Linq;
+using MelvoRio.CantWaitToLearn.Celebration;
+using MelvoRio.CantWaitToLearn.Gameworld;
+using MelvoRio.CantWaitToLearn.Gameworld.Math.Upgrade;
+using MelvoRio.CantWaitToLearn.Gameworld.Reading;
+using MelvoRio.CantWaitToLearn.Grades;
+using MelvoRio.CantWaitToLearn.Interactions.Shared.View;
+using MelvoRio.CantWaitToLearn.Rewards;
+using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
+using MelvoRio.CantWaitToLearn.Shared;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace CantWaitToLearn.Host
+{
+    public static partial class SceneData
+    {
+        private static void World()
+        {
+            // The gameworld's background layers are images; its page swiper moves the segments' panel and lights its dots.
+            Holds<GameworldView>(world =>
+            {
+                foreach (var layer in new[] { "skyBackground", "backgroundBackground", "cloudBackground", "foregroundBackground" })
+                    Has<Image>(Field<GameObject>(world, layer));
+                Swiper(Child<PageSwiper>(world, "PageSwiper"), Field<RectTransform>(world, "draggablePanel"), Field<RectTransform>(world, "dotContent"));
+            });
+
+            // A building's segment: its road and foreground layers are images; "coming soon" shows only on the extra segment.
+            Holds<GameworldSegmentView>(segment =>
+            {
+                foreach (var layer in new[] { "emptyforegroundStart", "emptyforegroundEnd", "roadMiddle", "foregroundStart", "foregroundEnd" })
+                    Has<Image>(Field<GameObject>(segment, layer));
+                Field<TextMeshProUGUI>(segment, "comingSoonText").gameObject.SetActive(false);
+            });
+
+            // A page dot is a button; its first child marks the current page.
+            Holds<DotView>(dot =>
+            {
+                Has<Button>(dot);
+                Child<RectTransform>(dot, "Marker").SetAsFirstSibling();
+            });
+
+            // The lessons page: page colours, a canvas, and the scene's page swiper on its pages and dots.
+            Holds<GamesPerBuildingView>(view =>
+            {
+                Set(view, "panelColours", new[] { Color.white });
+                Has<Canvas>(view);
+            });
+            Holds<PageSwiper>(swiper =>
+            {
+                var view = Object.FindObjectsOfType<GamesPerBuildingView>(true).FirstOrDefault(v => v.gameObject.scene == swiper.gameObject.scene);
+                if (view != null) Swiper(swiper, Field<RectTransform>(view, "content"), Field<RectTransform>(view, "dotContent"));
+            });
+
+            // A lesson's page is an image holding its buttons in a grid; the assessment prefab is an assessment button.
+            Holds<GamesPageView>(page =>
+            {
+                Has<Image>(page);
+                Has<Beardy.GridLayoutGroup>(Field<Transform>(page, "buttonsParent"));
+                Has<AssessmentButton>(Field<GameObject>(page, "assessmentPrefab"));
+            });
+
+            // An exercise's button: a button with feedback, its lock's inner image first; the offline icon shows only when needed.
+            Holds<GameButton>(button =>
+            {
+                Has<Button>(button);
+                Has<ButtonPosNegFeedback>(button);
+                button.offlineIcon.gameObject.SetActive(false);
+                Child<Image>(button.lockedImage, "Inner").transform.SetAsFirstSibling();
+            });
+            Holds<AssessmentButton>(button => Set(button, "fruitGameobjects",
+                Enumerable.Range(0, 3).Select(n => Child<Image>(button, "Fruit" + n).gameObject).ToArray()));
+
+            // The card rewards: three stack places, five card slots, a stack is a button, a card its programme's picture.
+            Holds<CardRewardView>(view =>
+            {
+                Set(view, "stackPositions", Enumerable.Range(0, 3)
+                    .Select(n => (Transform)Child<RectTransform>(Field<RectTransform>(view, "StackPositionsRectTransform"), "StackPosition" + n)).ToList());
+                foreach (var slot in Enumerable.Range(0, 5))
+                    Child<RectTransform>(Field<RectTransform>(view, "CardPositionsRectTransform"), "CardSlot" + slot);
+                var card = view.gameObject.scene.name == "GameworldReading" ? typeof(CardReward) : typeof(CardPolaroid);
+                Set(view, "cardRewardPrefab", Placeholders.MakePrefab(card, "Card").GetComponent(card));
+            });
+            Holds<CardRewardStack>(stack => Has<Button>(stack));
+            Holds<CardBase>(card =>
+            {
+                Has<Image>(card);
+                Has<Button>(card);
+                Has<ButtonFeedback>(card);
+            });
+            Holds<CardReward>(card => Has<RandomButtonFeedback>(card));
+
+            // The dashboard's programme buttons: an image, the label first.
+            Holds<UserDashboardView>(dashboard =>
+            {
+                foreach (var name in new[] { "mathButton", "readingButton" })
+                {
+                    var button = Field<Button>(dashboard, name);
+                    Has<Image>(button);
+                    Child<TextMeshProUGUI>(button, "Label").transform.SetAsFirstSibling();
+                }
+            });
+
+            // The download view's quick-play flock: two sheep (also in issue 18's data).
+            Holds<MelvoRio.CantWaitToLearn.DownloadableContent.DownloadableContentView>(downloads =>
+            {
+                foreach (var sheep in Enumerable.Range(0, 2))
+                    Child<RectTransform>(Field<RectTransform>(downloads, "sheepsContainer"), "Sheep" + sheep);
+            });
+
+            // The feedback's particle emitter (Shared's child 0) is a UI particle, whose scale places the burst.
+            Holds<ButtonPosNegFeedback>(feedback => Has<Coffee.UIExtensions.UIParticle>(Field<GameObject>(feedback, "particlesView").transform.GetChild(0)));
+
+            // The dashboard's grade buttons, grades 1 and 2.
+            Holds<UserDashboardView>(dashboard => Set(dashboard, "gradeButtons",
+                Enumerable.Range(1, 2).Select(grade => Child<GradeButton>(dashboard, "Grade" + grade)).ToArray()));
+
+            // The celebration's close button fades in.
+            Holds<CelebrationView>(celebration => Has<CanvasGroup>(Field<Button>(celebration, "closeButton")));
+        }
+
+        private static void Swiper(PageSwiper swiper, RectTransform content, RectTransform dots)
+        {
+            Set(swiper, "content", content);
+            Set(swiper, "dotsContainer", dots);
+        }
+    }
+}
