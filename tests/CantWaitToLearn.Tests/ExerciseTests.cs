@@ -23,6 +23,7 @@ using MelvoRio.CantWaitToLearn.NumberInput;
 using MelvoRio.CantWaitToLearn.Programme.Controller;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
+using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
 using MelvoRio.CantWaitToLearn.Rewards;
 using MelvoRio.CantWaitToLearn.Score;
 using MelvoRio.CantWaitToLearn.User.Controllers;
@@ -62,10 +63,15 @@ namespace CantWaitToLearn.Tests
             // Interaction images and sounds, videos.
             Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(math), "interaction-media"));
             Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(math), "videos"));
-            WriteContent("imagecollection", "imagecollection", "[]");
-            // The learner's grade: one building, one lesson holding exercise "ex1" and assessment "as1".
+            foreach (var collection in new[] { "imagecollection", "spritesheetscollection", "gradebackgroundscollection", "exercisescollection" })
+                WriteContent("imagecollection", collection, "[]");
+            // The learner's grade: one building, one lesson holding exercise "ex1" and assessment "as1"; its gameworld's backgrounds.
             WriteContent("grades", "grade-g1", "{\"GradeId\":\"grade-g1\",\"BuildingReferences\":[\"b1\"]}");
+            WriteContent("backgrounds", "backgrounds-grade-g1", "{\"GradeId\":\"grade-g1\",\"Backgrounds\":[{\"Location\":\"Sky\"},{\"Location\":\"Backgrounds\"},{\"Location\":\"Clouds\"}," +
+                "{\"Location\":\"Foregrounds\"}],\"Foregrounds\":[{\"Location\":\"ExtendedForegroundStart\"},{\"Location\":\"ExtendedForegroundEnd\"},{\"Location\":\"RoadStart\"},{\"Location\":\"RoadMid\"},{\"Location\":\"RoadEnd\"}]}");
             WriteContent("buildings", "b1", "{\"BuildingId\":\"b1\",\"LessonReferences\":[\"lesson-1\"]}");
+            WriteContent("upgrades", "upgrades-b1", "{\"BuildingId\":\"b1\",\"MajorUpgradeReferences\":[\"b1-major-1\"]}");
+            WriteContent("upgrades/majorupgrades", "b1-major-1", "{\"MajorUpgradeId\":\"b1-major-1\",\"MinorUpgradeReferences\":[]}");
             WriteContent("lessons", "lesson-1", "{\"LessonId\":\"lesson-1\",\"LessonType\":\"Lesson\",\"Configuration\":[{\"ExerciseId\":\"ex1\"},{\"ExerciseId\":\"as1\"}]}");
             SignInLearner(math);
         }
@@ -89,43 +95,35 @@ namespace CantWaitToLearn.Tests
                 string.Join(",", interactions.Select(i => "{\"InteractionId\":\"" + i.id + "\"}")) + "]}");
         }
 
-        /// <summary>Launches the exercise as a building does; runs frames until the first interaction plays.</summary>
-        private UniTask<ExerciseResult> Launch(string exerciseId, string scene, ExerciseMode mode = ExerciseMode.Default)
+        /// <summary>From the gameworld the learner reaches, enters the building and taps exercise "ex1".</summary>
+        private static void Launch(string scene)
         {
-            var result = Project.Resolve<ExerciseLaunchCommand.Factory>().Create(exerciseId, "b1", null, null).ExecuteAndWait(mode);
+            EnterBuilding(LoadGameworld("GameworldMath"));
+            TapExercise(scene);
+        }
+
+        /// <summary>Taps exercise "ex1" on the lessons page; runs frames until its first interaction plays.</summary>
+        private static void TapExercise(string scene)
+        {
+            GameButton button = null;
+            Assert.True(RunUntil(() => (button = UnityEngine.Object.FindObjectsOfType<GameButton>().FirstOrDefault(b => b.exerciseId == "ex1")) != null));
+            Frames(60);
+            PointerClick(button);
             Assert.True(RunUntil(() => IsLoaded("Exercise") && IsLoaded(scene)), scene + " did not load");
             Assert.True(RunUntil(() => Data<BaseInteractionData>(scene).StateRX.Value == InteractionState.Playing));
             Frames(5);
-            return result;
         }
 
-        /// <summary>Sets scene data of an interaction scene once it is built and before its objects start (the
-        /// controllers build their views in Start).</summary>
-        private static void WhenLoaded(string scene, Action setUp) =>
-            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (loaded, mode) =>
-            {
-                if (loaded.name == scene)
-                    setUp();
-            };
-
-        /// <summary>Gives a prefab that the scene's view holds the components the real prefab has.</summary>
-        private static void WhenLoaded<TView>(string scene, string prefabField, params Type[] components) where TView : Component =>
-            WhenLoaded(scene, () =>
-            {
-                var prefab = Field<Component>(UnityEngine.Object.FindObjectOfType<TView>(true), prefabField).gameObject;
-                foreach (var type in components)
-                    if (prefab.GetComponent(type) == null)
-                        prefab.AddComponent(type);
-            });
+        /// <summary>Runs frames until the exercise has ended and the lessons page is back.</summary>
+        private static void WaitForLessonsPage() =>
+            Assert.True(RunUntil(() => IsLoaded("GamesPerBuilding") && !IsLoaded("Exercise"), 20000), "exercise did not end");
 
         /// <summary>A pointer click on the object, as the event system sends it.</summary>
         private static void PointerClick(Component target) => ExecuteEvents.Execute(target.gameObject,
             new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 
-        private static T Field<T>(object target, string name) => (T)FieldInfo(target, name).GetValue(target);
-
-        private static System.Reflection.FieldInfo FieldInfo(object target, string name) => target.GetType()
-            .GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+        private static T Field<T>(object target, string name) => (T)target.GetType()
+            .GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
 
         private static T Data<T>(string scene) where T : BaseInteractionData => SceneContainer(scene).Resolve<T>();
 
@@ -139,24 +137,23 @@ namespace CantWaitToLearn.Tests
         {
             SignIn();
             WriteExercise("ex1", ("s1", "SampleInteraction", "\"Question\":\"1+1\""), ("s2", "SampleInteraction", "\"Question\":\"2+2\""));
-            var result = Launch("ex1", "SampleInteraction").AsTask();
+            Launch("SampleInteraction");
 
             Click("SampleInteraction", "CorrectButton");
             WaitForPlaying("SampleInteraction", "s2");
             Click("SampleInteraction", "IncorrectButton");
             Frames(70);
             Click("SampleInteraction", "CorrectButton");
-            Assert.True(RunUntil(() => result.IsCompleted, 20000), "exercise did not end");
+            WaitForLessonsPage();
 
-            Assert.Equal(ExerciseResult.CompletionState.Complete, result.Result.CompletionStatus);
-            Assert.Equal(ExerciseResult.SuccessState.Passed, result.Result.SuccessStatus);
-            Assert.False(IsLoaded("SampleInteraction"));
+            // The fruit the progression system rolled at the start comes back with the score, which the lessons page plays and saves.
+            var queued = Project.Resolve<IScoreService>().QueuedMinigameProgression;
+            Assert.Equal("ex1", queued.Single().ExerciseId);
+            Assert.StartsWith("apple", Assert.Single(queued.Single().RewardId));
+            Assert.True(RunUntil(() => queued.Count == 0, 1200));
             var users = Project.Resolve<IUserService>();
             Assert.Equal(3, users.Progress.Stars["ex1"]);
-            // The fruit the progression system rolled at the start is handed to the score.
-            var score = Project.Resolve<IScoreService>().QueuedMinigameProgression.Single();
-            Assert.Equal("ex1", score.ExerciseId);
-            Assert.StartsWith("apple", Assert.Single(score.RewardId));
+            Assert.True(users.Progress.GetExerciseProgress("ex1").IsCompleted);
         }
 
         [Fact]
@@ -164,16 +161,16 @@ namespace CantWaitToLearn.Tests
         {
             SignIn();
             WriteExercise("ex1", ("s1", "SampleInteraction", ""), ("s2", "SampleInteraction", ""));
-            var left = Launch("ex1", "SampleInteraction").AsTask();
+            Launch("SampleInteraction");
             Click("SampleInteraction", "CorrectButton");
             WaitForPlaying("SampleInteraction", "s2");
 
             Click("Exercise", "BackButton");
-            Assert.True(RunUntil(() => left.IsCompleted, 20000), "exercise did not close");
-            Assert.Equal(ExerciseResult.CompletionState.Incomplete, left.Result.CompletionStatus);
+            WaitForLessonsPage();
             Assert.Equal(1, Project.Resolve<IUserService>().Progress.GetExerciseProgress("ex1").currentInteraction);
+            Assert.False(Project.Resolve<IUserService>().Progress.GetExerciseProgress("ex1").IsCompleted);
 
-            Launch("ex1", "SampleInteraction");
+            TapExercise("SampleInteraction");
             Assert.Equal("s2", Data<BaseInteractionData>("SampleInteraction").InteractionId);
         }
 
@@ -182,7 +179,9 @@ namespace CantWaitToLearn.Tests
         {
             SignIn();
             WriteExercise("ex1", ("s1", "SampleInteraction", ""));
-            var result = Launch("ex1", "SampleInteraction", ExerciseMode.Demo).AsTask();
+            var result = Project.Resolve<ExerciseLaunchCommand.Factory>().Create("ex1", "b1", null, null).ExecuteAndWait(ExerciseMode.Demo).AsTask();
+            WaitForPlaying("SampleInteraction", "s1");
+            Frames(5);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<DemoExerciseController>());
             Click("SampleInteraction", "CorrectButton");
             Assert.True(RunUntil(() => result.IsCompleted, 20000), "exercise did not end");
@@ -229,7 +228,7 @@ namespace CantWaitToLearn.Tests
         {
             SignIn();
             WriteExercise("ex1", ("s1", "SampleInteraction", "\"Question\":\"1+1\""), ("s2", "SampleInteraction", ""));
-            Launch("ex1", "SampleInteraction");
+            Launch("SampleInteraction");
             var data = Data<BaseInteractionData>("SampleInteraction");
             var attempts = SceneContainer("SampleInteraction").Resolve<AttemptSystemController>();
             Assert.Equal(3, attempts.CurrentLivesRX.Value);
@@ -255,7 +254,7 @@ namespace CantWaitToLearn.Tests
             SignIn();
             WriteExercise("ex1", ("s1", "SampleInteraction", ""));
             WriteContent("interactions", "odd", "{\"InteractionType\":\"NoSuchGame\",\"InteractionId\":\"odd\"}");
-            Launch("ex1", "SampleInteraction");
+            Launch("SampleInteraction");
             var factory = SceneContainer("Exercise").Resolve<InteractionLaunchCommand.Factory>();
 
             foreach (var id in new[] { "missing", "odd" })
@@ -270,10 +269,9 @@ namespace CantWaitToLearn.Tests
         public void QuizCountsAWrongAnswerThenSucceedsOnTheRightOne()
         {
             SignIn();
-            WhenLoaded<QuizView>("Quiz", "answerPrefabVariantC", typeof(RectTransform), typeof(Image));
             WriteExercise("ex1", ("q1", "Quiz", "\"Variant\":\"Textual\",\"Question\":\"2+2?\",\"CorrectAnswer\":1," +
                 "\"Answers\":[{\"Text\":\"3\"},{\"Text\":\"4\"},{\"Text\":\"5\"}]"));
-            Launch("ex1", "Quiz");
+            Launch("Quiz");
             var data = Data<QuizData>("Quiz");
             var answers = SceneContainer("Quiz").Resolve<QuizView>().Answers;
             Assert.Equal(3, answers.Count);
@@ -290,9 +288,8 @@ namespace CantWaitToLearn.Tests
         public void HotspotCountsAWrongSpotThenSucceedsOnTheRightOne()
         {
             SignIn();
-            WhenLoaded<HotspotView>("Hotspot", "answerPrefab", typeof(RectTransform), typeof(Image), typeof(Button), typeof(ButtonPosNegFeedback));
             WriteExercise("ex1", ("h1", "Hotspot", TwoSpots));
-            Launch("ex1", "Hotspot");
+            Launch("Hotspot");
             PlaySpots("Hotspot", SceneContainer("Hotspot").Resolve<HotspotView>().Answers);
         }
 
@@ -315,9 +312,8 @@ namespace CantWaitToLearn.Tests
         public void HotspotWithAudioCueShowsTheCueAndCountsAWrongSpotThenSucceeds()
         {
             SignIn();
-            WhenLoaded<HotspotAudioCueView>("HotspotAudioCue", "answerPrefab", typeof(RectTransform), typeof(Image), typeof(Button), typeof(ButtonPosNegFeedback));
             WriteExercise("ex1", ("h1", "HotspotWithAudioCue", TwoSpots + ",\"AudioCue\":{\"Audio\":{\"hash\":\"cue\",\"ext\":\".ogg\"}}"));
-            Launch("ex1", "HotspotAudioCue");
+            Launch("HotspotAudioCue");
             Assert.True(Field<SoundButton>(SceneContainer("HotspotAudioCue").Resolve<HotspotAudioCueView>(), "soundButton").gameObject.activeSelf);
             PlaySpots("HotspotAudioCue", SceneContainer("HotspotAudioCue").Resolve<HotspotAudioCueView>().Answers);
         }
@@ -326,16 +322,11 @@ namespace CantWaitToLearn.Tests
         public void DragAndDropCountsADropOnTheWrongSlotThenSucceedsOnTheRightOne()
         {
             SignIn();
-            WhenLoaded<DragAndDropView>("DragAndDrop", "answerPrefab", typeof(RectTransform), typeof(Image), typeof(DraggableComponent));
-            WhenLoaded<DragAndDropView>("DragAndDrop", "slotPrefab", typeof(RectTransform), typeof(Image), typeof(ButtonPosNegFeedback));
-            WhenLoaded<DragAndDropView>("DragAndDrop", "backgroundConcealerPrefab", typeof(DragAndDropBackgroundConcealer));
-            // The view sits on a screen-space canvas.
-            WhenLoaded("DragAndDrop", () => UnityEngine.Object.FindObjectOfType<DragAndDropView>(true).gameObject.AddComponent<Canvas>());
             WriteExercise("ex1", ("d1", "DragAndDrop", "\"AnswerSize\":{\"x\":50,\"y\":50}," +
                 "\"Slots\":[{\"SlotSize\":{\"x\":80,\"y\":80},\"SlotPosition\":{\"x\":100,\"y\":100}}," +
                 "{\"SlotSize\":{\"x\":80,\"y\":80},\"SlotPosition\":{\"x\":500,\"y\":100}}]," +
                 "\"Answers\":[{\"AnswerPosition\":{\"x\":300,\"y\":300},\"AllowedSlots\":[{\"Index\":0}]}]"));
-            Launch("ex1", "DragAndDrop");
+            Launch("DragAndDrop");
             var data = Data<BaseInteractionData>("DragAndDrop");
             var answer = SceneContainer("DragAndDrop").Resolve<DragAndDropView>().Answers.Single();
 
@@ -364,18 +355,10 @@ namespace CantWaitToLearn.Tests
         public void NumberInputCountsAWrongNumberThenSucceedsOnTheRightOne()
         {
             SignIn();
-            WhenLoaded<NumberInputView>("NumberInput", "slotPrefab", typeof(RectTransform), typeof(Image), typeof(Button), typeof(ButtonPosNegFeedback));
-            // The keypad's ten digit buttons, as the scene lists them.
-            var digits = new Button[10];
-            WhenLoaded("NumberInput", () =>
-            {
-                for (int i = 0; i < 10; i++)
-                    digits[i] = new GameObject("Digit" + i, typeof(RectTransform)).AddComponent<Button>();
-                FieldInfo(UnityEngine.Object.FindObjectOfType<KeypadView>(true), "digitButtons").SetValue(UnityEngine.Object.FindObjectOfType<KeypadView>(true), digits);
-            });
             WriteExercise("ex1", ("n1", "NumberInput", "\"InputSlots\":[{\"Objective\":7,\"FontSize\":40}]"));
-            Launch("ex1", "NumberInput");
+            Launch("NumberInput");
             var data = Data<NumberInputData>("NumberInput");
+            var digits = Field<Button[]>(SceneContainer("NumberInput").Resolve<KeypadView>(), "digitButtons");
 
             PointerClick(digits[3]);
             Assert.Equal(1, SceneContainer("NumberInput").Resolve<AttemptSystemController>().CurrentMistakesRX.Value);
@@ -394,26 +377,26 @@ namespace CantWaitToLearn.Tests
 
             // Videos play from the downloaded content, not streamed.
             Project.Resolve<DownloadModeModel>().DownloadMode = DownloadMode.Offline;
-            WhenLoaded<VideoPlayerView>("WatchVideoInteraction", "backButton", typeof(CanvasGroup));
 
-            // The player's back button (shown while the video stalls) asks to close a long video.
+            // A tap on a long video shows the player's back button, which closes it.
             var length = MediaPlayer.DefaultDuration;
             MediaPlayer.DefaultDuration = 600;
-            var quit = Launch("ex1", "WatchVideoInteraction").AsTask();
+            Launch("WatchVideoInteraction");
             var player = SceneContainer("WatchVideoInteraction").Resolve<WatchVideoInteractionView>().VideoPlayer;
             Assert.True(RunUntil(() => player.gameObject.activeSelf), "video did not start");
             Frames(60);
-            Project.Resolve<IEventDispatcher>().DispatchEvent(new VideoCloseRequestedEvent());
-            Assert.True(RunUntil(() => quit.IsCompleted, 20000), "exercise did not close");
-            Assert.Equal(ExerciseResult.CompletionState.Incomplete, quit.Result.CompletionStatus);
+            Tap(player);
+            Assert.True(RunUntil(() => player.backButton.gameObject.activeInHierarchy));
+            Tap(player.backButton);
+            WaitForLessonsPage();
             Assert.False(Project.Resolve<IUserService>().Progress.Stars.ContainsKey("ex1"));
 
             MediaPlayer.DefaultDuration = length;
-            var watched = Launch("ex1", "WatchVideoInteraction").AsTask();
+            TapExercise("WatchVideoInteraction");
             var data = Data<BaseInteractionData>("WatchVideoInteraction");
-            Assert.True(RunUntil(() => watched.IsCompleted, 20000), "exercise did not end");
+            WaitForLessonsPage();
             Assert.True(data.IsSuccess);
-            Assert.Equal(ExerciseResult.SuccessState.Passed, watched.Result.SuccessStatus);
+            Assert.True(RunUntil(() => Project.Resolve<IUserService>().Progress.GetExerciseProgress("ex1").IsCompleted, 1200));
         }
 
         /// <summary>Clicks the button the interaction's view holds under the given object name.</summary>

@@ -4,12 +4,14 @@ using System.Threading.Tasks;
 using CantWaitToLearn.Host;
 using Cysharp.Threading.Tasks;
 using CantWaitToLearn.Server;
+using MelvoRio.CantWaitToLearn.Gameworld;
 using MelvoRio.CantWaitToLearn.Programme.Controller;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.User.Controllers;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Zenject;
 
@@ -76,6 +78,33 @@ namespace CantWaitToLearn.Tests
                 throw new InvalidOperationException($"Scene {scene} did not load");
         }
 
+        /// <summary>A press, release and click on the object, as the event system sends a tap.</summary>
+        protected static void Tap(Component target)
+        {
+            var pointer = new PointerEventData(EventSystem.current) { clickCount = 1 };
+            ExecuteEvents.Execute(target.gameObject, pointer, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(target.gameObject, pointer, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(target.gameObject, pointer, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>Loads the learner's gameworld, where the programme screen takes them.</summary>
+        protected static GameworldView LoadGameworld(string gameworld)
+        {
+            LoadScene(gameworld);
+            Frames(60);
+            return UnityEngine.Object.FindObjectOfType<GameworldView>();
+        }
+
+        /// <summary>A new learner's first tap on the first building opens it, the next enters its lessons page.</summary>
+        protected static void EnterBuilding(GameworldView world)
+        {
+            Tap(world.SegmentViews[0].Button);
+            Frames(120);
+            Tap(world.SegmentViews[0].Button);
+            if (!RunUntil(() => IsLoaded("GamesPerBuilding")))
+                throw new InvalidOperationException("The building was not entered");
+        }
+
         /// <summary>Runs frames until the task ends and gives its result.</summary>
         protected static T Await<T>(UniTask<T> task)
         {
@@ -106,6 +135,7 @@ namespace CantWaitToLearn.Tests
             builder.SetUsername("Mia");
             builder.EnrollInProgramme(programme, 1);
             var id = Await(builder.CreateAccount());
+            Await(Project.Resolve<IUserService>().Initialize());
             Await(Project.Resolve<IUserService>().LogInAs(id));
             Await(Project.Resolve<ChangeProgrammeCommand.Factory>().Create(programme.Id).Execute());
             return id;

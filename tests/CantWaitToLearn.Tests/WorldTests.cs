@@ -327,38 +327,12 @@ namespace CantWaitToLearn.Tests
             Assert.Null(profiles.GetCharacterProfile("nobody"));
         }
 
-        /// <summary>Loads the programme's gameworld, where the programme screen takes the learner.</summary>
-        private GameworldView LoadGameworld()
-        {
-            LoadScene(programme.Gameworld);
-            Frames(60);
-            return UnityEngine.Object.FindObjectOfType<GameworldView>();
-        }
-
-        /// <summary>A press and release on the object, as the event system sends them.</summary>
-        private static void Tap(Component target)
-        {
-            var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
-            UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
-            UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);
-            UnityEngine.EventSystems.ExecuteEvents.Execute(target.gameObject, pointer, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
-        }
-
-        /// <summary>A new learner's first tap on the first building opens it, the next enters its lessons page.</summary>
-        private void EnterBuilding(GameworldView world)
-        {
-            Tap(world.SegmentViews[0].Button);
-            Frames(120);
-            Tap(world.SegmentViews[0].Button);
-            Assert.True(RunUntil(() => IsLoaded("GamesPerBuilding")));
-        }
-
         // D2, D8
         [Fact]
         public void MathGameworldEntersTheTappedBuildingWhoseLessonsPageLaunchesTheTappedExercise()
         {
             LogInLearner();
-            var world = LoadGameworld();
+            var world = LoadGameworld(programme.Gameworld);
             var users = Project.Resolve<IUserService>();
             // With no current building the first unlocked one (or the first) becomes current; one segment per building.
             Assert.Equal("math-g1-building-1", users.Progress.PlayerCurrentBuilding.Value);
@@ -381,7 +355,7 @@ namespace CantWaitToLearn.Tests
         {
             programmeId = "ua-uk-reading";
             LogInLearner();
-            var world = LoadGameworld();
+            var world = LoadGameworld(programme.Gameworld);
             Assert.IsType<MelvoRio.CantWaitToLearn.Gameworld.Reading.GameworldReadingController>(UnityEngine.Object.FindObjectOfType<GameworldController>());
             Assert.Equal(new[] { "math-g1-building-1", "math-g1-building-2" }, world.SegmentViews.Select(s => s.Id));
             EnterBuilding(world);
@@ -493,7 +467,7 @@ namespace CantWaitToLearn.Tests
                 SetField(assets, "situations", new System.Collections.Generic.List<SituationView>());
             };
             UnityEngine.SceneManagement.SceneManager.sceneLoaded += built;
-            LoadGameworld();
+            LoadGameworld(programme.Gameworld);
             UnityEngine.SceneManagement.SceneManager.sceneLoaded -= built;
             var state = SceneContainer("GameworldMath").Resolve<OverworldNavigationState>();
             var map = SceneContainer("GameworldMath").Resolve<OverworldMapView>();
@@ -531,7 +505,7 @@ namespace CantWaitToLearn.Tests
             // The building's second stage is open: the first stage's card is earned.
             var users = Project.Resolve<IUserService>();
             users.Progress.Grades["grade-g1"].Buildings["math-g1-building-1"].MajorUpgrades["math-g1-b1-major-2"].IsLocked = false;
-            LoadGameworld();
+            LoadGameworld(programme.Gameworld);
             var controller = SceneContainer("GameworldMath").Resolve<CardRewardController>();
             var view = SceneContainer("GameworldMath").Resolve<CardRewardView>();
 
@@ -566,7 +540,7 @@ namespace CantWaitToLearn.Tests
             var apple = Await(Project.Resolve<MelvoRio.CantWaitToLearn.Helper.RewardProvider>().GetRandomEntry("apple"));
             score.UpdateMinigameProgression("math-g1-ex-1", "math-g1-building-1", new[] { apple.InternalId }, 5, 0, false);
             GameObject shown = null;
-            EnterBuilding(LoadGameworld());
+            EnterBuilding(LoadGameworld(programme.Gameworld));
             var grid = Field<GameObject>(SceneContainer("GamesPerBuilding").Resolve<MelvoRio.CantWaitToLearn.Rewards.RewardsCollectionsSystemView>(), "Grid").transform;
             Assert.True(RunUntil(() => (shown = Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).gameObject)
                 .FirstOrDefault(go => go.activeSelf && go.GetComponent<Image>().sprite != null)) != null, 600));

@@ -1,0 +1,72 @@
+// Scene data of the Exercise scene and the interaction scenes it loads: the teacher's animation, the settings menu,
+// the answers' and slots' templates and prefab parts, the drag-and-drop canvas, the video's back button.
+using MelvoRio.CantWaitToLearn.DragAndDrop;
+using MelvoRio.CantWaitToLearn.Exercise;
+using MelvoRio.CantWaitToLearn.Exercise.View;
+using MelvoRio.CantWaitToLearn.Interactions.Hotspot.Game;
+using MelvoRio.CantWaitToLearn.Interactions.Hotspot.View;
+using MelvoRio.CantWaitToLearn.Interactions.Shared.Feedback;
+using MelvoRio.CantWaitToLearn.NumberInput;
+using MelvoRio.CantWaitToLearn.Quiz;
+using MelvoRio.CantWaitToLearn.Video;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace CantWaitToLearn.Host
+{
+    public static partial class SceneData
+    {
+        private static void Exercise()
+        {
+            // The teacher plays its spritesheet animations.
+            Holds<ExerciseCharacterView>(teacher => Has<AnimationComponent>(teacher));
+
+            // The settings menu and its controller; the scene's settings button opens the menu.
+            Holds<ExerciseView>(view =>
+            {
+                var settings = Child<ExerciseSettingsModal>(view, "SettingsModal");
+                Child<ExerciseSettingsController>(view, "SettingsController");
+                Child<Button>(view, "SettingsButton").onClick.AddListener(settings.Show);
+            });
+
+            // The answers and slots are cloned beside their templates in the scene: a quiz answer is an image, a hotspot
+            // answer and a number slot an image button with feedback, a slot's background concealer a UI object.
+            Holds<QuizView>(quiz =>
+            {
+                Template<QuizAnswerText>(quiz, "answerPrefabVariantA", Field<GameObject>(quiz, "wrapperVariantA"));
+                Template<QuizAnswerPicture>(quiz, "answerPrefabVariantB", Field<GameObject>(quiz, "wrapperVariantB"));
+                Template<QuizAnswerText>(quiz, "answerPrefabVariantC", Field<GameObject>(quiz, "wrapperVariantC"));
+            });
+            Holds<BaseQuizAnswer>(answer => Has<Image>(answer));
+            Holds<NumberInputView>(view => Template<NumberInputSlot>(view, "slotPrefab", view.gameObject));
+            Holds<NumberInputSlot>(slot =>
+            {
+                Has<Image>(slot);
+                Has<Button>(slot);
+                Has<ButtonPosNegFeedback>(slot);
+            });
+            Holds<HotspotView>(view => Template<Answer>(view, "answerPrefab", view.gameObject));
+            Holds<Answer>(answer =>
+            {
+                Has<Image>(answer);
+                Has<Button>(answer);
+                Has<ButtonPosNegFeedback>(answer);
+            });
+            Holds<DragAndDropView>(view =>
+            {
+                var concealer = Child<DragAndDropBackgroundConcealer>(view, "BackgroundConcealer");
+                concealer.gameObject.SetActive(false);
+                Set(view, "backgroundConcealerPrefab", concealer.transform);
+                // The draggables move on the view's canvas.
+                Has<Canvas>(view);
+            });
+
+            // The video player's back button fades in (also in issue 18's data).
+            Holds<VideoPlayerView>(player => Has<CanvasGroup>(Field<Button>(player, "backButton")));
+        }
+
+        /// <summary>The owner's template field set to an object of type T under the parent, in the scene.</summary>
+        private static void Template<T>(Object owner, string field, GameObject parent) where T : Component =>
+            Set(owner, field, Child<T>(parent.transform, field));
+    }
+}
