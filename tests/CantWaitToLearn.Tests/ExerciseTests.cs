@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Cysharp.Threading.Tasks;
+using MelvoRio.CantWaitToLearn.Audio;
 using MelvoRio.CantWaitToLearn.Content;
 using MelvoRio.CantWaitToLearn.DownloadMode;
 using MelvoRio.CantWaitToLearn.DragAndDrop;
@@ -246,6 +247,31 @@ namespace CantWaitToLearn.Tests
             Assert.False(data.IsSuccess);
             Assert.Equal(3, data.MistakesMade);
             WaitForPlaying("SampleInteraction", "s2");
+        }
+
+        // E3: the scene's settings button opens the exercise's settings: sound and music toggle, leaving is confirmed first.
+        [Fact]
+        public void SettingsMenuTogglesSoundAndMusicAndAsksBeforeLeaving()
+        {
+            SignIn();
+            WriteExercise("ex1", ("s1", "SampleInteraction", ""));
+            Launch("SampleInteraction");
+            var settings = SceneContainer("Exercise").Resolve<ExerciseSettingsModal>();
+            var audio = Project.Resolve<AudioController>();
+            var left = false;
+            UnityEngine.Object.FindObjectOfType<ExerciseSettingsController>().OnExitExercise.Subscribe(_ => left = true);
+
+            Click("Exercise", "SettingsButton");
+            Assert.True(Field<Canvas>(settings, "canvas").enabled);
+            settings.SfxButton.onClick.Invoke();
+            settings.MusicButton.onClick.Invoke();
+            Assert.True(audio.SfxVolume.IsMuted.Value);
+            Assert.True(audio.BackgroundMusicVolume.IsMuted.Value);
+
+            settings.LeaveExerciseButton.onClick.Invoke();
+            Field<Button>(Field<ConfirmActionModal>(settings, "confirmExitModal"), "confirmButton").onClick.Invoke();
+            Assert.True(left);
+            Assert.False(Field<Canvas>(settings, "canvas").enabled);
         }
 
         [Fact]
