@@ -29,6 +29,16 @@ namespace CantWaitToLearn.Host
                 Swiper(Child<PageSwiper>(world, "PageSwiper"), Field<RectTransform>(world, "draggablePanel"), Field<RectTransform>(world, "dotContent"));
             });
 
+            // The gameworld's HUD: its settings menu is laid out by a vertical layout group; the next-grade button is an
+            // image; the diploma button sits in a panel of the HUD, and the rays behind an awarded diploma fade in.
+            Holds<MelvoRio.CantWaitToLearn.HUD.HUDView>(hud =>
+            {
+                hud.DiplomaButton.transform.SetParent(Child<RectTransform>(hud, "DiplomaPanel"), false);
+                Has<VerticalLayoutGroup>(Field<GameObject>(hud, "settingsContainer"));
+                Has<Image>(hud.NextGradeButton);
+                Has<CanvasGroup>(Field<RectTransform>(hud, "raysRect"));
+            });
+
             // A building's segment: its road and foreground layers are images; "coming soon" shows only on the extra segment.
             Holds<GameworldSegmentView>(segment =>
             {

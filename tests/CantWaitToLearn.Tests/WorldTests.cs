@@ -223,15 +223,18 @@ namespace CantWaitToLearn.Tests
             LogInLearner();
             var closed = 0;
             Project.Resolve<IEventDispatcher>().AddEventListener<CelebrationClosedEvent>(_ => closed++);
-
-            var opening = Project.Resolve<EndOfYearCelebrationCommand.Factory>().Create().OpenForCurrent().AsTask();
-            Assert.True(RunUntil(() => opening.IsCompleted, 600));
-            Assert.True(IsLoaded("Celebration"));
+            // The learner has completed the grade: the gameworld awards the diploma, whose button opens the celebration.
+            Project.Resolve<IUserService>().Progress.Grades["grade-g1"].IsCompleted = true;
+            LoadGameworld(programme.Gameworld);
+            var diploma = SceneContainer(programme.Gameworld).Resolve<MelvoRio.CantWaitToLearn.HUD.HUDView>().DiplomaButton;
+            Assert.True(RunUntil(() => diploma.gameObject.activeInHierarchy, 600));
+            Tap(diploma);
+            Assert.True(RunUntil(() => IsLoaded("Celebration"), 600));
             Frames(3);
             Assert.Equal("Mia", GameObject.Find("PlayerNameTextField").GetComponent<TMP_Text>().text);
             Assert.Matches("^" + programme.Label + " .* 1$", GameObject.Find("ProgrammeAndGradeTextField").GetComponent<TMP_Text>().text);
 
-            GameObject.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
+            Field<Button>(UnityEngine.Object.FindObjectOfType<CelebrationView>(), "closeButton").onClick.Invoke();
             Assert.True(RunUntil(() => !IsLoaded("Celebration"), 60));
             Assert.Equal(1, closed);
         }
