@@ -274,14 +274,8 @@ namespace CantWaitToLearn.Tests
             Assert.False(users.Authenticated);
         }
 
-        /// <summary>Loads a gameworld with the HUD; the scene holds the page swiper of its map.</summary>
-        private static void LoadGameworld()
-        {
-            Project.Resolve<ZenjectSceneLoader>().LoadScene("GameworldReading", LoadSceneMode.Single,
-                _ => new GameObject("PageSwiper", typeof(RectTransform), typeof(PageSwiper)));
-            Assert.True(RunUntil(() => IsLoaded("GameworldReading")));
-            Frames(3);
-        }
+        /// <summary>Loads a gameworld with the HUD.</summary>
+        private static void LoadGameworld() => LoadGameworld("GameworldReading");
 
         [Fact]
         public void HudMutesSoundOpensTheCaregiverMenuBehindTheLockAndSwitchesAccount()
