@@ -104,7 +104,7 @@ namespace CantWaitToLearn.Host
             });
             Holds<CardReward>(card => Has<RandomButtonFeedback>(card));
 
-            // The dashboard's programme buttons: an image, the label first.
+            // The dashboard's programme buttons (an image, the label first) and its grade buttons, grades 1 and 2.
             Holds<UserDashboardView>(dashboard =>
             {
                 foreach (var name in new[] { "mathButton", "readingButton" })
@@ -113,6 +113,7 @@ namespace CantWaitToLearn.Host
                     Has<Image>(button);
                     Child<TextMeshProUGUI>(button, "Label").transform.SetAsFirstSibling();
                 }
+                Set(dashboard, "gradeButtons", Enumerable.Range(1, 2).Select(grade => Child<GradeButton>(dashboard, "Grade" + grade)).ToArray());
             });
 
             // The download view's quick-play flock: two sheep (also in issue 18's data).
@@ -122,12 +123,9 @@ namespace CantWaitToLearn.Host
                     Child<RectTransform>(Field<RectTransform>(downloads, "sheepsContainer"), "Sheep" + sheep);
             });
 
-            // The feedback's particle emitter (Shared's child 0) is a UI particle, whose scale places the burst.
+            // The feedback's particle emitter (child 0 of Shared's particle prefab) is also a UI particle, whose scale places
+            // the burst (ButtonPosNegFeedback.cs:119).
             Holds<ButtonPosNegFeedback>(feedback => Has<Coffee.UIExtensions.UIParticle>(Field<GameObject>(feedback, "particlesView").transform.GetChild(0)));
-
-            // The dashboard's grade buttons, grades 1 and 2.
-            Holds<UserDashboardView>(dashboard => Set(dashboard, "gradeButtons",
-                Enumerable.Range(1, 2).Select(grade => Child<GradeButton>(dashboard, "Grade" + grade)).ToArray()));
 
             // The celebration's close button fades in.
             Holds<CelebrationView>(celebration => Has<CanvasGroup>(Field<Button>(celebration, "closeButton")));

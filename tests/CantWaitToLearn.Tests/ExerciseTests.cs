@@ -25,14 +25,10 @@ using MelvoRio.CantWaitToLearn.Programme.Controller;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
 using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
-using MelvoRio.CantWaitToLearn.Rewards;
 using MelvoRio.CantWaitToLearn.Score;
 using MelvoRio.CantWaitToLearn.User.Controllers;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
-using MelvoRio.CantWaitToLearn.Video;
-using MelvoRio.CantWaitToLearn.Video.Events;
-using Syvovo.Events;
 using RenderHeads.Media.AVProVideo;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -109,7 +105,7 @@ namespace CantWaitToLearn.Tests
             GameButton button = null;
             Assert.True(RunUntil(() => (button = UnityEngine.Object.FindObjectsOfType<GameButton>().FirstOrDefault(b => b.exerciseId == "ex1")) != null));
             Frames(60);
-            PointerClick(button);
+            Tap(button);
             Assert.True(RunUntil(() => IsLoaded("Exercise") && IsLoaded(scene)), scene + " did not load");
             Assert.True(RunUntil(() => Data<BaseInteractionData>(scene).StateRX.Value == InteractionState.Playing));
             Frames(5);
@@ -118,10 +114,6 @@ namespace CantWaitToLearn.Tests
         /// <summary>Runs frames until the exercise has ended and the lessons page is back.</summary>
         private static void WaitForLessonsPage() =>
             Assert.True(RunUntil(() => IsLoaded("GamesPerBuilding") && !IsLoaded("Exercise"), 20000), "exercise did not end");
-
-        /// <summary>A pointer click on the object, as the event system sends it.</summary>
-        private static void PointerClick(Component target) => ExecuteEvents.Execute(target.gameObject,
-            new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 
         private static T Field<T>(object target, string name) => (T)target.GetType()
             .GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
@@ -302,10 +294,10 @@ namespace CantWaitToLearn.Tests
             var answers = SceneContainer("Quiz").Resolve<QuizView>().Answers;
             Assert.Equal(3, answers.Count);
 
-            PointerClick(answers.First(a => answers.IndexOf(a) != data.CorrectAnswer).Image);
+            Tap(answers.First(a => answers.IndexOf(a) != data.CorrectAnswer).Image);
             Assert.True(RunUntil(() => SceneContainer("Quiz").Resolve<AttemptSystemController>().CurrentMistakesRX.Value == 1));
             Frames(70);
-            PointerClick(answers[data.CorrectAnswer].Image);
+            Tap(answers[data.CorrectAnswer].Image);
             Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Success));
             Assert.Equal(1, data.MistakesMade);
         }
@@ -326,10 +318,10 @@ namespace CantWaitToLearn.Tests
         private static void PlaySpots(string scene, List<Answer> answers)
         {
             var data = Data<BaseInteractionData>(scene);
-            PointerClick(answers.First(a => !a.AnswerData.IsCorrectAnswer));
+            Tap(answers.First(a => !a.AnswerData.IsCorrectAnswer));
             Assert.Equal(1, SceneContainer(scene).Resolve<AttemptSystemController>().CurrentMistakesRX.Value);
             Frames(70);
-            PointerClick(answers.First(a => a.AnswerData.IsCorrectAnswer));
+            Tap(answers.First(a => a.AnswerData.IsCorrectAnswer));
             Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Success));
             Assert.Equal(1, data.MistakesMade);
         }
@@ -386,10 +378,10 @@ namespace CantWaitToLearn.Tests
             var data = Data<NumberInputData>("NumberInput");
             var digits = Field<Button[]>(SceneContainer("NumberInput").Resolve<KeypadView>(), "digitButtons");
 
-            PointerClick(digits[3]);
+            Tap(digits[3]);
             Assert.Equal(1, SceneContainer("NumberInput").Resolve<AttemptSystemController>().CurrentMistakesRX.Value);
             Frames(70);
-            PointerClick(digits[7]);
+            Tap(digits[7]);
             Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Success));
             Assert.Equal(1, data.MistakesMade);
         }

@@ -33,7 +33,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Zenject;
 
 namespace CantWaitToLearn.Tests
 {
