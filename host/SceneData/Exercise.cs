@@ -39,19 +39,9 @@ namespace CantWaitToLearn.Host
             });
             Holds<BaseQuizAnswer>(answer => Has<Image>(answer));
             Holds<NumberInputView>(view => Template<NumberInputSlot>(view, "slotPrefab", view.gameObject));
-            Holds<NumberInputSlot>(slot =>
-            {
-                Has<Image>(slot);
-                Has<Button>(slot);
-                Has<ButtonPosNegFeedback>(slot);
-            });
+            Holds<NumberInputSlot>(FeedbackButton);
             Holds<HotspotView>(view => Template<Answer>(view, "answerPrefab", view.gameObject));
-            Holds<Answer>(answer =>
-            {
-                Has<Image>(answer);
-                Has<Button>(answer);
-                Has<ButtonPosNegFeedback>(answer);
-            });
+            Holds<Answer>(FeedbackButton);
             Holds<DragAndDropView>(view =>
             {
                 var concealer = Child<DragAndDropBackgroundConcealer>(view, "BackgroundConcealer");
@@ -63,6 +53,14 @@ namespace CantWaitToLearn.Host
 
             // The video player's back button fades in (also in issue 18's data).
             Holds<VideoPlayerView>(player => Has<CanvasGroup>(Field<Button>(player, "backButton")));
+        }
+
+        /// <summary>An image button with feedback on the object.</summary>
+        private static void FeedbackButton(Component owner)
+        {
+            Has<Image>(owner);
+            Has<Button>(owner);
+            Has<ButtonPosNegFeedback>(owner);
         }
 
         /// <summary>The owner's template field set to an object of type T under the parent, in the scene.</summary>
