@@ -165,9 +165,6 @@ namespace CantWaitToLearn.Host
                 button.image = Has<Image>(button);
             });
 
-            // The guide on the onboarding's last screen is animated from spritesheets.
-            Holds<ExerciseCharacterView>(guide => Has<AnimationComponent>(guide));
-
             // The learner's dashboard: the programme buttons are images with a label, a button per grade.
             Holds<UserDashboardView>(view =>
             {

@@ -231,11 +231,7 @@ namespace CantWaitToLearn.Tests
         }
 
         /// <summary>Loads a gameworld with the HUD.</summary>
-        private static void LoadGameworld()
-        {
-            LoadScene("GameworldReading");
-            Frames(3);
-        }
+        private static void LoadGameworld() => LoadGameworld("GameworldReading");
 
         [Fact]
         public void HudMutesSoundOpensTheCaregiverMenuBehindTheLockAndSwitchesAccount()
