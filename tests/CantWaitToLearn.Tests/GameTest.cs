@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using CantWaitToLearn.Host;
 using Cysharp.Threading.Tasks;
 using CantWaitToLearn.Server;
 using MelvoRio.CantWaitToLearn.Gameworld;
+using MelvoRio.CantWaitToLearn.HUD;
+using MelvoRio.CantWaitToLearn.Onboarding;
 using MelvoRio.CantWaitToLearn.Programme.Controller;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.User.Controllers;
@@ -103,6 +107,43 @@ namespace CantWaitToLearn.Tests
             Tap(world.SegmentViews[0].Button);
             if (!RunUntil(() => IsLoaded("GamesPerBuilding")))
                 throw new InvalidOperationException("The building was not entered");
+        }
+
+        /// <summary>The shapes each instruction names, in the order the caregiver taps them.</summary>
+        private static readonly Dictionary<string, (ShapeType, ShapeSize, int, ShapeType, ShapeSize, int)> instructions =
+            new Dictionary<string, (ShapeType, ShapeSize, int, ShapeType, ShapeSize, int)>
+            {
+                ["caregiver-lock-instruction01"] = (ShapeType.Circle, ShapeSize.Large, 2, ShapeType.Square, ShapeSize.Large, 4),
+                ["caregiver-lock-instruction02"] = (ShapeType.Circle, ShapeSize.Small, 4, ShapeType.Triangle, ShapeSize.Small, 5),
+                ["caregiver-lock-instruction03"] = (ShapeType.Triangle, ShapeSize.Large, 3, ShapeType.Square, ShapeSize.Small, 2),
+                ["caregiver-lock-instruction04"] = (ShapeType.Triangle, ShapeSize.Small, 3, ShapeType.Square, ShapeSize.Large, 1),
+                ["caregiver-lock-instruction05"] = (ShapeType.Circle, ShapeSize.Large, 1, ShapeType.Square, ShapeSize.Small, 3),
+                ["caregiver-lock-instruction06"] = (ShapeType.Circle, ShapeSize.Small, 2, ShapeType.Triangle, ShapeSize.Large, 2),
+            };
+
+        /// <summary>The caregiver reads the instruction on screen and taps the shapes it names.</summary>
+        protected static void PassLock(CaregiverLockView view)
+        {
+            var (a, aSize, aTimes, b, bSize, bTimes) = instructions[view.instructionText.GetComponent<Polyglot.LocalizedTextMeshProUGUI>().Key];
+            void Tap(ShapeType type, ShapeSize size, int times)
+            {
+                for (var i = 0; i < times; i++) view.shapeButtons.Single(b => b.shape.Equals(new Shape(type, size))).button.onClick.Invoke();
+            }
+            Tap(a, aSize, aTimes);
+            Tap(b, bSize, bTimes);
+        }
+
+        /// <summary>In the gameworld the HUD's settings menu opens, its button there shows the caregiver lock, and the
+        /// caregiver passes it.</summary>
+        protected static void PassGameworldLock(string gameworld, Func<HUDView, Component> button)
+        {
+            var hud = SceneContainer(gameworld).Resolve<HUDView>();
+            var lockView = SceneContainer(gameworld).Resolve<CaregiverLockView>();
+            Tap(hud.SettingsButton);
+            Tap(button(hud));
+            if (!RunUntil(() => lockView.gameObject.activeInHierarchy, 600))
+                throw new InvalidOperationException("The caregiver lock did not open");
+            PassLock(lockView);
         }
 
         /// <summary>Runs frames until the task ends and gives its result.</summary>

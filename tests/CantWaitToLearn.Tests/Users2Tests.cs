@@ -65,30 +65,6 @@ namespace CantWaitToLearn.Tests
         private static void Click(Component target) => ExecuteEvents.Execute(target.gameObject,
             new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 
-        /// <summary>The shapes each instruction names, in the order the caregiver taps them.</summary>
-        private static readonly Dictionary<string, (ShapeType, ShapeSize, int, ShapeType, ShapeSize, int)> instructions =
-            new Dictionary<string, (ShapeType, ShapeSize, int, ShapeType, ShapeSize, int)>
-            {
-                ["caregiver-lock-instruction01"] = (ShapeType.Circle, ShapeSize.Large, 2, ShapeType.Square, ShapeSize.Large, 4),
-                ["caregiver-lock-instruction02"] = (ShapeType.Circle, ShapeSize.Small, 4, ShapeType.Triangle, ShapeSize.Small, 5),
-                ["caregiver-lock-instruction03"] = (ShapeType.Triangle, ShapeSize.Large, 3, ShapeType.Square, ShapeSize.Small, 2),
-                ["caregiver-lock-instruction04"] = (ShapeType.Triangle, ShapeSize.Small, 3, ShapeType.Square, ShapeSize.Large, 1),
-                ["caregiver-lock-instruction05"] = (ShapeType.Circle, ShapeSize.Large, 1, ShapeType.Square, ShapeSize.Small, 3),
-                ["caregiver-lock-instruction06"] = (ShapeType.Circle, ShapeSize.Small, 2, ShapeType.Triangle, ShapeSize.Large, 2),
-            };
-
-        /// <summary>The caregiver reads the instruction on screen and taps the shapes it names.</summary>
-        private static void PassLock(CaregiverLockView view)
-        {
-            var (a, aSize, aTimes, b, bSize, bTimes) = instructions[view.instructionText.GetComponent<Polyglot.LocalizedTextMeshProUGUI>().Key];
-            void Tap(ShapeType type, ShapeSize size, int times)
-            {
-                for (var i = 0; i < times; i++) view.shapeButtons.Single(b => b.shape.Equals(new Shape(type, size))).button.onClick.Invoke();
-            }
-            Tap(a, aSize, aTimes);
-            Tap(b, bSize, bTimes);
-        }
-
         [Fact]
         public void CaregiverLockOpensOnTheNamedShapesAndCanBeCanceled()
         {
@@ -241,17 +217,13 @@ namespace CantWaitToLearn.Tests
             Await(users.LogInAs(NewAccount("Mia")));
             LoadGameworld();
             var scene = SceneContainer("GameworldReading");
-            var hud = scene.Resolve<HUDView>();
 
             var audio = Project.Resolve<AudioController>();
             var muted = audio.SfxVolume.IsMuted.Value;
             scene.Resolve<SettingsModal>().SfxButton.onClick.Invoke();
             Assert.Equal(!muted, audio.SfxVolume.IsMuted.Value);
 
-            var lockView = scene.Resolve<CaregiverLockView>();
-            Click(hud.CaregiverButton);
-            Assert.True(RunUntil(() => lockView.gameObject.activeInHierarchy));
-            PassLock(lockView);
+            PassGameworldLock("GameworldReading", hud => hud.CaregiverButton);
             Assert.True(RunUntil(() => IsLoaded("CaregiverMenu")));
 
             LoadGameworld();

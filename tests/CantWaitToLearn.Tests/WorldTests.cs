@@ -242,36 +242,38 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void GradeSelectionIsCancelledAtTheDownloadOrConfirmedWithTheLearnerEnrolled()
         {
-            var programme = Programmes();
-            var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(programme);
+            var id = LogInLearner();
+            var reading = Project.Resolve<ProgrammeLibrary>().GetProgrammeById("ua-uk-reading");
+            var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(reading);
             Assert.True(RunUntil(() => refresh.IsCompleted, 600));
-            var id = Guid.NewGuid();
-            var selection = Project.Resolve<GradeSelectionController>();
+            var selection = Project.Resolve<GradeSelectionView>();
             var downloads = Project.Resolve<DownloadableContentView>();
 
-            GradeSelectionController.ResultState Choose(Action<DownloadableContentView> atDownload)
+            // In the gameworld the learner switches to reading, where they are not enrolled: the caregiver passes the
+            // lock and picks grade 1, whose content is not on the device, so its download is offered.
+            void Choose(Func<DownloadableContentView, Button> atDownload)
             {
-                var choosing = selection.RequestSelectionAndWaitForResult(id, programme).AsTask();
-                Frames(2);
-                var grades = UnityEngine.Object.FindObjectsOfType<ProgrammeGradeSelectionView>().Single(g => g.ProgrammeContentStatus?.Programme == programme);
-                var toggle = grades.GradeToggles.First(t => t.ChunkStatus.Chunk.GradeId == "grade-g1");
-                Field<Toggle>(toggle, "toggle").isOn = true;
-                Field<ButtonView>(Project.Resolve<GradeSelectionView>(), "confirmButton").Button.onClick.Invoke();
-                // Grade 1 is not on the device: its download is offered.
+                LoadGameworld(programme.Gameworld);
+                PassGameworldLock(programme.Gameworld, hud => hud.SwitchProgrammeButton);
+                Assert.True(RunUntil(() => selection.gameObject.activeInHierarchy, 600));
+                Frames(1);
+                var grades = selection.GetComponentsInChildren<ProgrammeGradeSelectionView>().Single(g => g.ProgrammeContentStatus.Programme == reading);
+                Tap(Field<Toggle>(grades.GradeToggles.First(t => t.ChunkStatus.Chunk.GradeId == "grade-g1"), "toggle"));
+                Tap(Field<ButtonView>(selection, "confirmButton").Button);
                 Assert.True(RunUntil(() => downloads.DownloadConfirmationPanel.activeInHierarchy, 600));
                 Frames(1);
-                atDownload(downloads);
-                Assert.True(RunUntil(() => choosing.IsCompleted));
-                return choosing.Result;
+                Tap(atDownload(downloads));
+                Assert.True(RunUntil(() => !selection.gameObject.activeInHierarchy && !downloads.DownloadConfirmationPanel.activeInHierarchy, 600));
             }
 
-            Assert.Equal(GradeSelectionController.ResultState.Cancelled, Choose(view => view.CancelButton.onClick.Invoke()));
-            var progress = Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(programme));
+            Choose(view => view.CancelButton);
+            var progress = Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(reading));
             Assert.False(Await(progress.HasProgressForUser(id)));
 
-            Assert.Equal(GradeSelectionController.ResultState.Confirmed, Choose(view => view.StartDownloadButton.onClick.Invoke()));
+            Choose(view => view.StartDownloadButton);
+            Assert.True(RunUntil(() => Project.Resolve<ProgrammeLibrary>().CurrentProgramme == reading, 30000));
             Assert.Equal(1, Await(progress.GetCurrentUserGradeIndex(id)));
-            Assert.False(Project.Resolve<IRemoteContentService>().GradeNeedsDownload(programme, "grade-g1"));
+            Assert.False(Project.Resolve<IRemoteContentService>().GradeNeedsDownload(reading, "grade-g1"));
         }
 
         private static T Field<T>(object owner, string name)
@@ -289,10 +291,12 @@ namespace CantWaitToLearn.Tests
             var id = LogInLearner();
             var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(programme);
             Assert.True(RunUntil(() => refresh.IsCompleted, 600));
-            // The caregiver edits the learner's account: its dashboard opens.
-            LoadScene("CaregiverMenu");
-            Frames(3);
-            Field<Button>(UnityEngine.Object.FindObjectsOfType<AccountButton>(true).Single(b => b.Guid == id), "editButton").onClick.Invoke();
+            // From the gameworld the caregiver opens the menu behind the lock and edits the learner's account: its dashboard opens.
+            LoadGameworld(programme.Gameworld);
+            PassGameworldLock(programme.Gameworld, hud => hud.CaregiverButton);
+            AccountButton account = null;
+            Assert.True(RunUntil(() => (account = UnityEngine.Object.FindObjectsOfType<AccountButton>().FirstOrDefault(b => b.Guid == id)) != null, 600));
+            Tap(Field<Button>(account, "editButton"));
             var view = SceneContainer("CaregiverMenu").Resolve<UserDashboardView>();
             var downloads = Project.Resolve<DownloadableContentView>();
             var progress = Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(programme));
