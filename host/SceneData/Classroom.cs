@@ -1,7 +1,6 @@
 // Scene data of the classroom scenes: the classroom onboarding, the class picker and the teacher screens.
 using System.Linq;
 using MelvoRio.CantWaitToLearn.ClassroomLogin;
-using MelvoRio.CantWaitToLearn.Generic;
 using MelvoRio.CantWaitToLearn.Onboarding;
 using MelvoRio.CantWaitToLearn.Placement.View;
 using MelvoRio.CantWaitToLearn.TeacherScreen;

@@ -8,7 +8,6 @@ using MelvoRio.CantWaitToLearn.Interactions.Hotspot.View;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.Feedback;
 using MelvoRio.CantWaitToLearn.NumberInput;
 using MelvoRio.CantWaitToLearn.Quiz;
-using MelvoRio.CantWaitToLearn.Video;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,14 +32,14 @@ namespace CantWaitToLearn.Host
             // answer and a number slot an image button with feedback, a slot's background concealer a UI object.
             Holds<QuizView>(quiz =>
             {
-                Template<QuizAnswerText>(quiz, "answerPrefabVariantA", Field<GameObject>(quiz, "wrapperVariantA"));
-                Template<QuizAnswerPicture>(quiz, "answerPrefabVariantB", Field<GameObject>(quiz, "wrapperVariantB"));
-                Template<QuizAnswerText>(quiz, "answerPrefabVariantC", Field<GameObject>(quiz, "wrapperVariantC"));
+                Template<QuizAnswerText>(quiz, "answerPrefabVariantA", Field<GameObject>(quiz, "wrapperVariantA").transform);
+                Template<QuizAnswerPicture>(quiz, "answerPrefabVariantB", Field<GameObject>(quiz, "wrapperVariantB").transform);
+                Template<QuizAnswerText>(quiz, "answerPrefabVariantC", Field<GameObject>(quiz, "wrapperVariantC").transform);
             });
             Holds<BaseQuizAnswer>(answer => Has<Image>(answer));
-            Holds<NumberInputView>(view => Template<NumberInputSlot>(view, "slotPrefab", view.gameObject));
+            Holds<NumberInputView>(view => Template<NumberInputSlot>(view, "slotPrefab"));
             Holds<NumberInputSlot>(FeedbackButton);
-            Holds<HotspotView>(view => Template<Answer>(view, "answerPrefab", view.gameObject));
+            Holds<HotspotView>(view => Template<Answer>(view, "answerPrefab"));
             Holds<Answer>(FeedbackButton);
             Holds<DragAndDropView>(view =>
             {
@@ -59,9 +58,5 @@ namespace CantWaitToLearn.Host
             Has<Button>(owner);
             Has<ButtonPosNegFeedback>(owner);
         }
-
-        /// <summary>The owner's template field set to an object of type T under the parent, in the scene.</summary>
-        private static void Template<T>(Object owner, string field, GameObject parent) where T : Component =>
-            Set(owner, field, Child<T>(parent.transform, field));
     }
 }

@@ -11,7 +11,6 @@ using MelvoRio.CantWaitToLearn.Gameworld;
 using MelvoRio.CantWaitToLearn.Generic;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.HUD;
-using MelvoRio.CantWaitToLearn.Interactions.Shared.Feedback;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.View;
 using MelvoRio.CantWaitToLearn.NarrativeCutscene.View;
 using MelvoRio.CantWaitToLearn.Onboarding;

@@ -98,10 +98,6 @@ namespace CantWaitToLearn.Host
             });
         }
 
-        /// <summary>The view's template of T placed in the scene, under the parent (the view if none).</summary>
-        private static void Template<T>(Component view, string field, Component parent = null) where T : Component =>
-            Set(view, field, Child<T>(parent ?? view, field));
-
         /// <summary>A word problem on its canvas: the item template, the source and destination slots far apart
         /// (the first phase's animation moves their characters).</summary>
         private static void WordProblem(Component view)

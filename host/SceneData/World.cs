@@ -7,7 +7,6 @@ using MelvoRio.CantWaitToLearn.Gameworld.Math.Upgrade;
 using MelvoRio.CantWaitToLearn.Gameworld.Reading;
 using MelvoRio.CantWaitToLearn.Grades;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.View;
-using MelvoRio.CantWaitToLearn.Rewards;
 using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
 using MelvoRio.CantWaitToLearn.Shared;
 using TMPro;
