@@ -14,19 +14,16 @@ using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
 using MelvoRio.CantWaitToLearn.Interactions.Hotspot.Game;
 using MelvoRio.CantWaitToLearn.Interactions.HotspotAudioCue.View;
 using MelvoRio.CantWaitToLearn.Interactions.Hotspot.View;
-using MelvoRio.CantWaitToLearn.Interactions.SampleInteraction;
 using MelvoRio.CantWaitToLearn.Interactions.WatchVideoInteraction;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.AttemptSystem;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.InteractionLaunch;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.Keypad;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.ReadingMiniGames;
 using MelvoRio.CantWaitToLearn.NumberInput;
-using MelvoRio.CantWaitToLearn.Programme.Controller;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
 using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
 using MelvoRio.CantWaitToLearn.Score;
-using MelvoRio.CantWaitToLearn.User.Controllers;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
 using RenderHeads.Media.AVProVideo;
@@ -53,10 +50,7 @@ namespace CantWaitToLearn.Tests
         private void SignIn()
         {
             // Every exercise shows fruit rewards and may ask for interaction items.
-            WriteContent("imagecollection", "rewardscollection", "[{\"RewardId\":\"apple\",\"ImageReference\":{\"hash\":\"apple\",\"ext\":\".png\"}}]");
-            var images = Path.Combine(RemoteContentService.GetContentExtractedPath(math), "images");
-            Directory.CreateDirectory(images);
-            File.WriteAllBytes(Path.Combine(images, "apple.png"), new byte[] { 0x89, 0x50, 0x4E, 0x47 });
+            WriteRewardFruit(math);
             // Interaction images and sounds, videos.
             Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(math), "interaction-media"));
             Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(math), "videos"));
@@ -74,11 +68,7 @@ namespace CantWaitToLearn.Tests
         }
 
         /// <summary>Writes content/{folder}/{id}.json as the content download leaves it.</summary>
-        private void WriteContent(string folder, string id, string json)
-        {
-            Directory.CreateDirectory(Path.Combine(Content, folder));
-            File.WriteAllText(Path.Combine(Content, folder, id + ".json"), json);
-        }
+        private void WriteContent(string folder, string id, string json) => WriteContent(math, folder, id, json);
 
         /// <summary>An ordered exercise of the given interactions, each written as content/interactions/{id}.json
         /// with its InteractionType, id and 3 lives added to the given fields.</summary>

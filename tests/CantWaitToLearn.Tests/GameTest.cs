@@ -10,6 +10,7 @@ using MelvoRio.CantWaitToLearn.Gameworld;
 using MelvoRio.CantWaitToLearn.HUD;
 using MelvoRio.CantWaitToLearn.Onboarding;
 using MelvoRio.CantWaitToLearn.Programme.Controller;
+using MelvoRio.CantWaitToLearn.RemoteContent;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.User.Controllers;
 using MelvoRio.CantWaitToLearn.User.Providers;
@@ -163,12 +164,31 @@ namespace CantWaitToLearn.Tests
             t.GetAwaiter().GetResult();
         }
 
+        /// <summary>Writes content/{folder}/{id}.json where the programme's extracted packages leave it.</summary>
+        protected static void WriteContent(Programme programme, string folder, string id, string json)
+        {
+            var path = Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "content", folder);
+            Directory.CreateDirectory(path);
+            File.WriteAllText(Path.Combine(path, id + ".json"), json);
+        }
+
+        /// <summary>The fruit that every exercise rewards (an apple), with its image.</summary>
+        protected static void WriteRewardFruit(Programme programme)
+        {
+            WriteContent(programme, "imagecollection", "rewardscollection", "[{\"RewardId\":\"apple\",\"ImageReference\":{\"hash\":\"apple\",\"ext\":\".png\"}}]");
+            var images = Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "images");
+            Directory.CreateDirectory(images);
+            File.WriteAllBytes(Path.Combine(images, "apple.png"), Convert.FromBase64String(
+                "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
+        }
+
         /// <summary>What start-up and the profile picker do: the programme listed and current, users loaded, a new
         /// learner enrolled in its grade 1 logged in, and the programme's content switched to.</summary>
         protected static Guid SignInLearner(Programme programme)
         {
             var library = Project.Resolve<ProgrammeLibrary>();
-            library.AddProgrammes(programme);
+            if (library.GetProgrammeById(programme.Id) == null)
+                library.AddProgrammes(programme);
             library.SetCurrentProgramme(programme);
             Await(Project.Resolve<IUserDataProvider>().Initialize());
             var builder = Project.Resolve<AccountBuilder>();

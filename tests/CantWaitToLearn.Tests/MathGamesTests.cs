@@ -24,6 +24,7 @@ using MelvoRio.CantWaitToLearn.Interactions.Shared.AttemptSystem;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.Keypad;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.View;
 using MelvoRio.CantWaitToLearn.Programme.Model;
+using MelvoRio.CantWaitToLearn.RemoteContent;
 using MelvoRio.CantWaitToLearn.User.Services;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -46,20 +47,10 @@ namespace CantWaitToLearn.Tests
         /// of the game) and launches the exercise as a building does; gives its result to come.</summary>
         private Task<ExerciseResult> Launch(string type, string fields)
         {
-            var content = Path.Combine(Application.persistentDataPath, math.Id, "content", "content");
-            void Write(string folder, string id, string json)
-            {
-                Directory.CreateDirectory(Path.Combine(content, folder));
-                File.WriteAllText(Path.Combine(content, folder, id + ".json"), json);
-            }
-            const string apple = "\"ImageReference\":{\"hash\":\"apple\",\"ext\":\".png\"}";
-            Write("imagecollection", "rewardscollection", "[{\"RewardId\":\"apple\"," + apple + "}]");
-            Write("imagecollection", "imagecollection", "[{\"InteractionItemId\":\"apple\"," + apple + "}]");
-            Directory.CreateDirectory(Path.Combine(content, "entries", "instructions"));
-            var images = Path.Combine(Application.persistentDataPath, math.Id, "content", "images");
-            Directory.CreateDirectory(images);
-            File.WriteAllBytes(Path.Combine(images, "apple.png"), Convert.FromBase64String(
-                "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
+            void Write(string folder, string id, string json) => WriteContent(math, folder, id, json);
+            WriteRewardFruit(math);
+            Write("imagecollection", "imagecollection", "[{\"InteractionItemId\":\"apple\",\"ImageReference\":{\"hash\":\"apple\",\"ext\":\".png\"}}]");
+            Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(math), "content", "entries", "instructions"));
             // The learner's grade: one building, one lesson holding the exercise.
             Write("grades", "grade-g1", "{\"GradeId\":\"grade-g1\",\"BuildingReferences\":[\"b1\"]}");
             Write("buildings", "b1", "{\"BuildingId\":\"b1\",\"LessonReferences\":[\"lesson-1\"]}");
@@ -114,9 +105,6 @@ namespace CantWaitToLearn.Tests
             Assert.True(Project.Resolve<IUserService>().Progress.Stars.ContainsKey("ex"));
         }
 
-        private static void Press(Component target) =>
-            ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-
         /// <summary>What is on screen, in the scene (or in any).</summary>
         private static IEnumerable<T> Shown<T>(string scene = null) where T : Component =>
             Object.FindObjectsOfType<T>().Where(c => (scene == null || c.gameObject.scene.name == scene) && c.gameObject.activeInHierarchy);
@@ -124,12 +112,12 @@ namespace CantWaitToLearn.Tests
         /// <summary>Games answered by tapping one of the number buttons (the round's three, none left of another).</summary>
         private void PlayButtons<T>(string scene, string type, string fields, Func<T, int> objective) where T : BaseInteractionData
         {
-            void Tap(T data, bool right)
+            void Answer(T data, bool right)
             {
                 Assert.True(RunUntil(() => Shown<NumberAnswerButton>().Count() == 3), "no answer buttons");
-                Press(Shown<NumberAnswerButton>().First(b => (b.Answer == objective(data)) == right).GetComponentInChildren<Button>());
+                Tap(Shown<NumberAnswerButton>().First(b => (b.Answer == objective(data)) == right).GetComponentInChildren<Button>());
             }
-            PlayTwoRounds<T>(scene, type, fields, data => Tap(data, false), data => Tap(data, true));
+            PlayTwoRounds<T>(scene, type, fields, data => Answer(data, false), data => Answer(data, true));
         }
 
         private const string Items = "\"AnswerCount\":3,\"MinValue\":1,\"MaxValue\":9,\"AvailableItemAssets\":[\"apple\"]";
@@ -150,13 +138,13 @@ namespace CantWaitToLearn.Tests
         public void MG1000bTappingTheGroupWithTheSpokenNumberOfItemsSucceeds()
         {
             // Each group shows as many pictures (clones of its template) as its number.
-            void Tap(MG1000bInteractionData data, bool right)
+            void Answer(MG1000bInteractionData data, bool right)
             {
                 Assert.True(RunUntil(() => Shown<Button>("MG1000b").Count(b => b.GetComponent<GridLayoutGroup>()) == 3), "no answer groups");
-                Press(Shown<Button>("MG1000b").First(b => b.GetComponent<GridLayoutGroup>() &&
+                Tap(Shown<Button>("MG1000b").First(b => b.GetComponent<GridLayoutGroup>() &&
                     (b.transform.Cast<Transform>().Count(t => t.name.EndsWith("(Clone)")) == data.Objective) == right));
             }
-            PlayTwoRounds<MG1000bInteractionData>("MG1000b", "MG1000bInteraction", Items, data => Tap(data, false), data => Tap(data, true));
+            PlayTwoRounds<MG1000bInteractionData>("MG1000b", "MG1000bInteraction", Items, data => Answer(data, false), data => Answer(data, true));
         }
 
         /// <summary>Types the number on the scene's keypad and submits it.</summary>
@@ -165,8 +153,8 @@ namespace CantWaitToLearn.Tests
             var keypad = SceneContainer(scene).Resolve<KeypadView>();
             Assert.True(RunUntil(() => keypad.gameObject.activeSelf), "the keypad is not shown");
             foreach (var digit in number.ToString())
-                Press(keypad.GetComponentsInChildren<Button>().First(b => b.name == "Digit" + digit));
-            Press(keypad.SubmitButton);
+                Tap(keypad.GetComponentsInChildren<Button>().First(b => b.name == "Digit" + digit));
+            Tap(keypad.SubmitButton);
         }
 
         [Theory]

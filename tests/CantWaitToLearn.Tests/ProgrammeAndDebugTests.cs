@@ -72,7 +72,8 @@ namespace CantWaitToLearn.Tests
         /// <summary>The panel of that type that the menu holds.</summary>
         private static T Panel<T>(DebugMenuManager manager) where T : AbstractDebugMenuPanel => manager.GetComponentsInChildren<T>(true).Single();
 
-        private static void Tap(Component button) => ((Button)button).onClick.Invoke();
+        /// <summary>Runs the button's onClick, as a press on it does (the tool panels need not be shown).</summary>
+        private static void Press(Component button) => ((Button)button).onClick.Invoke();
 
         // H4
         [Fact]
@@ -106,18 +107,18 @@ namespace CantWaitToLearn.Tests
 
             var network = Panel<NetworkConnectionDebugMenu>(manager);
             var cheats = Panel<CheatingMenu>(manager);
-            Tap(Serialized<Button>(network, "connectionLostButton"));
-            Tap(Serialized<Button>(network, "maintenanceModeOnButton"));
-            Tap(Serialized<Button>(cheats, "completeInteractionButton"));
-            Tap(Serialized<Button>(cheats, "completeExerciseButton2"));
+            Press(Serialized<Button>(network, "connectionLostButton"));
+            Press(Serialized<Button>(network, "maintenanceModeOnButton"));
+            Press(Serialized<Button>(cheats, "completeInteractionButton"));
+            Press(Serialized<Button>(cheats, "completeExerciseButton2"));
             Assert.Equal(new[] { typeof(ConnectionLostEvent), typeof(MaintenanceModeActivatedEvent), typeof(CompleteInteractionEvent), typeof(CompleteExerciseEvent) },
                 events.Select(e => e.GetType()));
             Assert.Equal(2, ((CompleteExerciseEvent)events[3]).amountMistakes);
 
             var playerData = Panel<PlayerDataDebugTool>(manager);
-            Tap(Serialized<Button>(playerData, "refreshDataButton"));
+            Press(Serialized<Button>(playerData, "refreshDataButton"));
             Assert.Contains(learner.ToString(), Serialized<TMPro.TextMeshProUGUI>(playerData, "playerDataText").text);
-            Tap(Serialized<Button>(playerData, "writeCurrentUserDataToFileButton"));
+            Press(Serialized<Button>(playerData, "writeCurrentUserDataToFileButton"));
             Assert.Single(Directory.GetFiles(Application.persistentDataPath, $"*_UserProfileExport_{learner}_Ada.json"));
 
             // The group panel's dropdown lists the groups; its first change is skipped as the one made on enable.
@@ -154,23 +155,23 @@ namespace CantWaitToLearn.Tests
             TapScreen(10, 10);
             Assert.True(manager.IsActive);
             Assert.True(Serialized<GameObject>(manager, "overlayCanvas").activeSelf);
-            Tap(Serialized<Button>(manager, "debugMenuCollapseButton"));
+            Press(Serialized<Button>(manager, "debugMenuCollapseButton"));
             Assert.True(manager.IsExpand);
 
             var tabs = Tabs(manager);
             tabs["TimeScaleDebugMenu"].Button.onClick.Invoke();
             var timeScale = Panel<TimeScaleDebugMenu>(manager);
             Assert.True(timeScale.gameObject.activeSelf);
-            Tap(timeScale.GetComponentsInChildren<Button>().Single(b => b.name == "SetTimeScale - 2"));
+            Press(timeScale.GetComponentsInChildren<Button>().Single(b => b.name == "SetTimeScale - 2"));
             Assert.Equal(2f, Time.timeScale);
 
             tabs["PlayerDataDebugMenu"].Button.onClick.Invoke();
             Assert.False(timeScale.gameObject.activeSelf);
             PlayerPrefs.SetString("GameContext", "School");
             var data = Panel<PlayerDataDebugMenu>(manager);
-            Tap(data.GetComponentsInChildren<Button>().Single(b => b.name == "Read"));
+            Press(data.GetComponentsInChildren<Button>().Single(b => b.name == "Read"));
             Assert.Contains("GameContext:\nSchool", data.DataText.text);
-            Tap(data.GetComponentsInChildren<Button>().Single(b => b.name == "Clear"));
+            Press(data.GetComponentsInChildren<Button>().Single(b => b.name == "Clear"));
             Assert.False(PlayerPrefs.HasKey("GameContext"));
 
             tabs["DisplaySettingsMenu"].Button.onClick.Invoke();
@@ -180,10 +181,10 @@ namespace CantWaitToLearn.Tests
             Assert.Equal("Resolution Factor: 50%", Serialized<TMPro.TextMeshProUGUI>(display, "currentFactorText").text);
 
             tabs["ScenesDebugMenu"].Button.onClick.Invoke();
-            Tap(Panel<ScenesDebugMenu>(manager).GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<Text>().text.StartsWith("ChooseContext")));
+            Press(Panel<ScenesDebugMenu>(manager).GetComponentsInChildren<Button>().Single(b => b.GetComponentInChildren<Text>().text.StartsWith("ChooseContext")));
             Assert.True(RunUntil(() => IsLoaded("ChooseContext"), 600));
 
-            Tap(Serialized<Button>(manager, "closeDebugMenuButton"));
+            Press(Serialized<Button>(manager, "closeDebugMenuButton"));
             Assert.False(manager.IsActive);
             Assert.False(manager.IsExpand);
         }

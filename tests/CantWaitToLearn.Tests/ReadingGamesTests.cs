@@ -21,13 +21,10 @@ using MelvoRio.CantWaitToLearn.Interactions.RMG591;
 using MelvoRio.CantWaitToLearn.Interactions.RMG600;
 using MelvoRio.CantWaitToLearn.Interactions.RMGBook;
 using MelvoRio.CantWaitToLearn.Interactions.Shared.Keypad;
-using MelvoRio.CantWaitToLearn.Interactions.Shared.ReadingMiniGames;
 using MelvoRio.CantWaitToLearn.Interactions.SimpleSoundMatch;
 using MelvoRio.CantWaitToLearn.Interactions.TypingInteraction;
-using MelvoRio.CantWaitToLearn.Programme.Controller;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
-using MelvoRio.CantWaitToLearn.User.Controllers;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
 using UnityEngine;
@@ -50,12 +47,7 @@ namespace CantWaitToLearn.Tests
         };
 
         /// <summary>Writes a content file where the programme's extracted packages would leave it.</summary>
-        private static void WriteContent(string folder, string id, string json)
-        {
-            var path = Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), "content", folder);
-            Directory.CreateDirectory(path);
-            File.WriteAllText(Path.Combine(path, id + ".json"), json);
-        }
+        private static void WriteContent(string folder, string id, string json) => WriteContent(Reading, folder, id, json);
 
         private static void LoadReadingContent() => Project.Resolve<IRemoteContentService>().LoadProgrammeContent(Reading);
 
@@ -92,10 +84,6 @@ namespace CantWaitToLearn.Tests
                     + string.Join(",", word.Select(l => "{\"Grapheme\":\"" + l + "\",\"Phoneme\":{\"PhonicId\":\"" + l + "\"}}")) + "]}");
         }
 
-        /// <summary>Clicks a button as the pointer does.</summary>
-        private static void Click(GameObject button) =>
-            ExecuteEvents.Execute(button, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-
         /// <summary>A serialized field of a scene object (what the child sees and taps).</summary>
         private static T Field<T>(object target, string name) =>
             (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(target);
@@ -110,13 +98,11 @@ namespace CantWaitToLearn.Tests
         {
             WriteContent("interactions", "game", "{\"InteractionType\":\"" + type + "\",\"InteractionId\":\"game\",\"TotalLives\":3," + fields + "}");
             WriteContent("imagecollection", "imagecollection", "[]");
-            // The fruit the exercise rewards, with its image.
-            WriteContent("imagecollection", "rewardscollection", "[{\"RewardId\":\"apple\",\"ImageReference\":{\"hash\":\"apple\",\"ext\":\".png\"}}]");
+            WriteRewardFruit(Reading);
             WriteContent("exercises", "ex", "{\"ExerciseType\":\"OrderedExercise\",\"ExerciseId\":\"ex\",\"Name\":\"ex\",\"Interactions\":[{\"InteractionId\":\"game\"}]}");
             Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), "content", "entries", "instructions"));
             foreach (var media in new[] { "fonts", "images", "audio", "words-media", "books-media", "sentences-media", "interaction-media" })
                 Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), media));
-            File.WriteAllBytes(Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), "images", "apple.png"), new byte[] { 0x89, 0x50, 0x4E, 0x47 });
             SignInLearner(Reading);
 
             result = Project.Resolve<ExerciseLaunchCommand.Factory>().Create("ex", "b1", null, null).ExecuteAndWait().AsTask();
@@ -240,11 +226,11 @@ namespace CantWaitToLearn.Tests
             Assert.Equal(10, answers.Count);
             Assert.Equal(2, answers.Count(a => a.IsCorrect));
 
-            Click(answers.First(a => !a.IsCorrect).gameObject);
+            Tap(answers.First(a => !a.IsCorrect));
             AssertPassedWithOneMistake("RMG600", data, () =>
             {
                 foreach (var answer in answers.Where(a => a.IsCorrect).ToList())
-                    Click(answer.gameObject);
+                    Tap(answer);
             });
         }
 

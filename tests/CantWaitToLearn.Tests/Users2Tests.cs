@@ -27,7 +27,6 @@ using MelvoRio.CantWaitToLearn.User.Services;
 using MelvoRio.CantWaitToLearn.UserSelection;
 using MelvoRio.CantWaitToLearn.Utils;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -62,9 +61,6 @@ namespace CantWaitToLearn.Tests
         private static T Field<T>(object owner, string name) => (T)owner.GetType()
             .GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
 
-        private static void Click(Component target) => ExecuteEvents.Execute(target.gameObject,
-            new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-
         [Fact]
         public void CaregiverLockOpensOnTheNamedShapesAndCanBeCanceled()
         {
@@ -83,7 +79,7 @@ namespace CantWaitToLearn.Tests
 
             request = controller.RequestLockAndWaitForResult(true).AsTask();
             Frames(2);
-            Click(view.CancelButton);
+            Tap(view.CancelButton);
             Assert.True(RunUntil(() => request.IsCompleted));
             Assert.Equal(CaregiverLockController.LockResult.Canceled, request.Result);
         }
@@ -227,7 +223,7 @@ namespace CantWaitToLearn.Tests
             Assert.True(RunUntil(() => IsLoaded("CaregiverMenu")));
 
             LoadGameworld();
-            Click(SceneContainer("GameworldReading").Resolve<HUDView>().SwitchAccountButton);
+            Tap(SceneContainer("GameworldReading").Resolve<HUDView>().SwitchAccountButton);
             Assert.True(RunUntil(() => IsLoaded("Accounts")));
             Assert.False(users.Authenticated);
         }

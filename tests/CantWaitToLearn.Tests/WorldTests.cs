@@ -16,7 +16,6 @@ using MelvoRio.CantWaitToLearn.NarrativeCutscene.Events;
 using MelvoRio.CantWaitToLearn.NarrativeCutscene.View;
 using MelvoRio.CantWaitToLearn.PlaySession.Controller;
 using MelvoRio.CantWaitToLearn.PlaySession.Events;
-using MelvoRio.CantWaitToLearn.Programme.Controller;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.Programme.Util;
 using MelvoRio.CantWaitToLearn.RemoteConfiguration;
@@ -24,10 +23,8 @@ using MelvoRio.CantWaitToLearn.RemoteContent;
 using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
 using MelvoRio.CantWaitToLearn.Score;
 using MelvoRio.CantWaitToLearn.Upgrades;
-using MelvoRio.CantWaitToLearn.User.Controllers;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
-using Cysharp.Threading.Tasks;
 using Syvovo.Events;
 using TMPro;
 using UnityEngine;
@@ -96,16 +93,7 @@ namespace CantWaitToLearn.Tests
         private Guid LogInLearner()
         {
             WriteGradeContent();
-            Await(Project.Resolve<IUserDataProvider>().Initialize());
-            var builder = Project.Resolve<AccountBuilder>();
-            builder.StartNewAccount();
-            builder.SetUsername("Mia");
-            builder.EnrollInProgramme(programme, 1);
-            var id = Await(builder.CreateAccount());
-            Await(Project.Resolve<IUserService>().Initialize());
-            Await(Project.Resolve<IUserService>().LogInAs(id));
-            Await(Project.Resolve<ChangeProgrammeCommand.Factory>().Create(programme.Id).Execute());
-            return id;
+            return SignInLearner(programme);
         }
 
         // D6
