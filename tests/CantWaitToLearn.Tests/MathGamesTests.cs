@@ -225,8 +225,9 @@ namespace CantWaitToLearn.Tests
         [InlineData("MG22020Interaction")]
         [InlineData("MG22030Interaction")]
         public void MG22000SeriesALineOfRightAnswersWins(string type) =>
-            // The board is blocked for good once a line is won.
-            PlayTwoRounds<InARowInteractionData>("MG22000Series", type, "\"ColumnCount\":3,\"MinValue\":1,\"MaxValue\":9",
+            // The board is blocked for good once a line is won. Operands up to 40 give boards of varied answers (with 1-9,
+            // most quotients are 1), so a free cell that misses the objective is there to tap wrong.
+            PlayTwoRounds<InARowInteractionData>("MG22000Series", type, "\"ColumnCount\":3,\"MinValue\":1,\"MaxValue\":40",
                 data => TapCell(data, false), data =>
                 {
                     var blocker = SceneContainer("Exercise").Resolve<ExerciseInteractionBlockView>();
