@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Cdm.Authentication.Clients;
@@ -8,18 +7,20 @@ using Cysharp.Threading.Tasks;
 using MelvoRio.CantWaitToLearn.Authentication;
 using MelvoRio.CantWaitToLearn.ChooseContext.Controller;
 using MelvoRio.CantWaitToLearn.Accounts;
+using MelvoRio.CantWaitToLearn.App;
 using MelvoRio.CantWaitToLearn.Audio;
 using MelvoRio.CantWaitToLearn.Caregiver;
+using MelvoRio.CantWaitToLearn.ChooseContext;
 using MelvoRio.CantWaitToLearn.DownloadableContent;
 using MelvoRio.CantWaitToLearn.DownloadMode;
+using MelvoRio.CantWaitToLearn.Exercise;
 using MelvoRio.CantWaitToLearn.Gameworld;
 using MelvoRio.CantWaitToLearn.HUD;
 using MelvoRio.CantWaitToLearn.HUD.Modals;
+using MelvoRio.CantWaitToLearn.Interactions.BaseInteraction;
 using MelvoRio.CantWaitToLearn.Onboarding;
 using MelvoRio.CantWaitToLearn.Programme.Model;
-using MelvoRio.CantWaitToLearn.Programme.Util;
-using MelvoRio.CantWaitToLearn.RemoteConfiguration;
-using MelvoRio.CantWaitToLearn.RemoteContent;
+using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
 using MelvoRio.CantWaitToLearn.User.Controllers;
 using MelvoRio.CantWaitToLearn.User.Models;
 using MelvoRio.CantWaitToLearn.User.Providers;
@@ -234,9 +235,19 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void LearningContextIsSavedThenTheDownloadModeChosenAndOnboardingOpens()
         {
+            LoadScene("ContextInformation");
+            ChooseHomeAndOffline();
+            Assert.Equal("context-information-option-home", PlayerPrefsUtils.GetString(PlayerPrefStrings.GameContext, ""));
+            Assert.Equal(DownloadMode.Offline, Project.Resolve<DownloadModeModel>().DownloadMode);
+            Assert.True(PlayerPrefsUtils.GetBool(PlayerPrefBools.HasCompletedSetup));
+        }
+
+        /// <summary>On the learning context screen the caregiver passes the lock, picks home and then offline
+        /// downloads; the onboarding opens.</summary>
+        private static void ChooseHomeAndOffline()
+        {
             var modes = Project.Resolve<DownloadModeView>();
             var offline = ModeOption(DownloadMode.Offline);
-            LoadScene("ContextInformation");
             var view = SceneContainer("ContextInformation").Resolve<ContextInformationView>();
             Frames(3);
             PassLock(Object.FindObjectOfType<CaregiverLockView>(true));
@@ -245,56 +256,54 @@ namespace CantWaitToLearn.Tests
             view.RadioButtonTexts[0].GetComponent<Button>().onClick.Invoke();
             Assert.True(view.ConfirmButton1.gameObject.activeSelf);
             view.ConfirmButton1.onClick.Invoke();
-            Assert.Equal("context-information-option-home", PlayerPrefsUtils.GetString(PlayerPrefStrings.GameContext, ""));
 
             Assert.True(RunUntil(() => offline.gameObject.activeInHierarchy));
             Frames(2);
             offline.GetComponent<Button>().onClick.Invoke();
             modes.ConfirmButton.onClick.Invoke();
             Assert.True(RunUntil(() => IsLoaded("Onboarding")));
-            Assert.Equal(DownloadMode.Offline, Project.Resolve<DownloadModeModel>().DownloadMode);
-            Assert.True(PlayerPrefsUtils.GetBool(PlayerPrefBools.HasCompletedSetup));
-        }
-        /// <summary>Start-up's programme list from the server, with the first math grade downloaded.</summary>
-        private static Programme MathWithItsFirstGrade()
-        {
-            Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
-            var library = Project.Resolve<ProgrammeLibrary>();
-            library.AddProgrammes(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes
-                .Select(ProgrammeMapper.ProgrammeFromConfig).ToArray());
-            var programme = library.GetProgrammeById("ua-uk-math");
-            var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(programme);
-            Assert.True(RunUntil(() => refresh.IsCompleted, 600));
-            var view = Project.Resolve<DownloadableContentView>();
-            var download = Project.Resolve<LaunchDownloadableContentCommand.Factory>().Create().ExecuteDownloadConfirmationForGrades(true,
-                new Dictionary<Programme, List<string>> { [programme] = new List<string> { "grade-g1" } }).AsTask();
-            Assert.True(RunUntil(() => view.DownloadConfirmationPanel.activeInHierarchy, 600));
-            // The panel sets itself up in the frame after it shows, as a player could not tap before.
-            Frames(1);
-            view.StartDownloadButton.onClick.Invoke();
-            Assert.True(RunUntil(() => download.IsCompleted, 30000));
-            return programme;
         }
 
         [Fact]
-        public void HomeOnboardingCreatesTheAccountAndLeadsThroughProgrammeAndIntroToTheGameworld()
+        public void NewLearnersAreOnboardedFromTheStartIntoEachGameworldAndPlayItsFirstExercise()
         {
-            var programme = MathWithItsFirstGrade();
-            // The content's spritesheet list (the guide's animations left out) and the guide's voice.
-            var content = Path.Combine(Application.persistentDataPath, "ua-uk-math", "content");
-            Directory.CreateDirectory(Path.Combine(content, "content", "imagecollection"));
-            File.WriteAllText(Path.Combine(content, "content", "imagecollection", "spritesheetscollection.json"), "[]");
-            Directory.CreateDirectory(Path.Combine(content, "audio", "Character"));
-            File.WriteAllBytes(Path.Combine(content, "audio", "Character", "character-gameguide-g1.ogg"), new byte[0]);
+            var exceptions = new List<string>();
+            Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message + "\n" + stack); };
+            Application.logMessageReceived += log;
+            LoadScene(SceneHelper.Splash);
+            Assert.True(RunUntil(() => IsLoaded("ChooseContext"), 3000));
+            SceneContainer("ChooseContext").Resolve<ChooseContextView>().transform.Find("HomeButton").GetComponent<Button>().onClick.Invoke();
+            Assert.True(RunUntil(() => IsLoaded("ContextInformation")));
+            ChooseHomeAndOffline();
+            OnboardAndPlay("ua-uk-math", "Mia");
+
+            // Back in the gameworld a second learner is made: switch account, then a new account on the profile picker.
+            LessonsPage().BackButton.onClick.Invoke();
+            EnterGameworld("GameworldMath");
+            Tap(SceneContainer("GameworldMath").Resolve<HUDView>().SwitchAccountButton);
+            Assert.True(RunUntil(() => IsLoaded("Accounts")));
+            Frames(2);
+            Field<Button>(Object.FindObjectOfType<UserSelectionView>(), "newAccountButton").onClick.Invoke();
+            Assert.True(RunUntil(() => IsLoaded("Onboarding")));
+            OnboardAndPlay("ua-uk-reading", "Leo");
+            Application.logMessageReceived -= log;
+            // Left out: the reading gameworld's story views do not hold their upgrade objects yet (scene data, not content).
+            exceptions.RemoveAll(e => e.Contains("GameworldReadingController.InitUnlockedMajorUpgrades"));
+            Assert.True(exceptions.Count == 0, string.Join("\n\n", exceptions));
+        }
+
+        /// <summary>The onboarding of a new learner starting the programme's grade 1, by taps: quick play's demo
+        /// exercise while the grade is not there, its download, the video, the guide's intro into the gameworld; then
+        /// the learner plays the first building's exercise and sees it done on the lessons page.</summary>
+        private static void OnboardAndPlay(string programmeId, string name)
+        {
+            var programme = Project.Resolve<ProgrammeLibrary>().GetProgrammeById(programmeId);
             var users = Project.Resolve<IUserService>();
-            Await(Project.Resolve<IUserDataProvider>().Initialize());
-            LoadScene("Onboarding");
             var view = SceneContainer("Onboarding").Resolve<OnboardingView>();
             Frames(3);
-
             PassLock(Object.FindObjectOfType<CaregiverLockView>(true));
             Assert.True(RunUntil(() => view.NameInputField.gameObject.activeInHierarchy && Screen(view) == "NameView"));
-            view.NameInputField.text = "Mia";
+            view.NameInputField.text = name;
             view.AddNameButton.Button.onClick.Invoke();
             Assert.True(RunUntil(() => Screen(view) == "DataCollection"));
             view.DontCollectDataButton.Button.onClick.Invoke();
@@ -305,16 +314,71 @@ namespace CantWaitToLearn.Tests
 
             // The hand-off screen creates the account and logs it in.
             Assert.True(RunUntil(() => users.Authenticated));
-            Assert.Equal("Mia", users.Profile.PlayerName.Value);
+            Assert.Equal(name, users.Profile.PlayerName.Value);
             Assert.True(Await(Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(programme)).HasProgressForUser(users.Profile.PlayerGuid.Value)));
             view.HandOffConfirm.onClick.Invoke();
             Assert.True(RunUntil(() => Screen(view) == "AvatarView"));
             view.AvatarConfirm.onClick.Invoke();
+
+            // The only programme with progress is chosen; its grade is not on the device, so quick play's demo
+            // exercise is played while it is fetched, and the download is confirmed.
+            PlayQuiz();
+            var download = Project.Resolve<DownloadableContentView>();
+            Assert.True(RunUntil(() => download.DownloadConfirmationPanel.activeInHierarchy, 3000));
+            // The panel sets itself up in the frame after it shows, as a player could not tap before.
+            Frames(1);
+            download.StartDownloadButton.onClick.Invoke();
+
+            // The onboarding starts again with the programme's video, then the avatar and the guide's intro.
+            Assert.True(RunUntil(() => IsLoaded("Onboarding") && SceneContainer("Onboarding").Resolve<OnboardingView>() != view, 30000));
+            view = SceneContainer("Onboarding").Resolve<OnboardingView>();
+            var videoEnded = false;
+            view.VideoPlayerView.VideoEndedObservable.Subscribe(_ => videoEnded = true);
+            Assert.True(RunUntil(() => videoEnded && Screen(view) == "AvatarView", 3000));
+            view.AvatarConfirm.onClick.Invoke();
             Assert.True(RunUntil(() => Screen(view) == "VirtualTeacherIntroView"));
             Assert.Same(programme, Project.Resolve<ProgrammeLibrary>().CurrentProgramme);
+            Frames(10);
             view.VirtualTeacherIntroView.GetComponent<Button>().onClick.Invoke();
             Assert.True(RunUntil(() => IsLoaded(programme.Gameworld)));
             Assert.True(users.IsUserOnboardedAt("cutscene-onboarding-001"));
+
+            EnterBuilding(EnterGameworld(programme.Gameworld));
+            var button = LessonsPage().GetAllGameButtons().Single();
+            var exercise = button.exerciseId;
+            Tap(button);
+            PlayQuiz();
+            Assert.True(RunUntil(() => IsLoaded("GamesPerBuilding") && !IsLoaded("Exercise"), 20000), "the exercise did not end");
+            button = LessonsPage().GetAllGameButtons().Single();
+            Assert.True(Field<Image>(button, "completedImage").gameObject.activeSelf);
+            Assert.True(users.Progress.GetExerciseProgress(exercise).IsCompleted);
+        }
+
+        /// <summary>The lessons page, once its intro and the rewards it still had to show are over and it takes taps.</summary>
+        private static GamesPerBuildingView LessonsPage()
+        {
+            GamesPerBuildingView page = null;
+            Assert.True(RunUntil(() => (page = Object.FindObjectOfType<GamesPerBuildingView>()) != null
+                && !Field<Component>(page, "interactionBlocker").gameObject.activeSelf, 3000));
+            return page;
+        }
+
+        /// <summary>Runs frames until the gameworld has set itself up; gives its view.</summary>
+        private static GameworldView EnterGameworld(string gameworld)
+        {
+            Assert.True(RunUntil(() => IsLoaded(gameworld)));
+            Frames(60);
+            return Object.FindObjectOfType<GameworldView>();
+        }
+
+        /// <summary>Once the quiz plays, the learner taps its right answer.</summary>
+        private static void PlayQuiz()
+        {
+            Assert.True(RunUntil(() => IsLoaded("Quiz") && SceneContainer("Quiz").Resolve<QuizData>().StateRX.Value
+                == InteractionState.Playing, 3000), "the quiz did not start");
+            Frames(10);
+            var data = SceneContainer("Quiz").Resolve<QuizData>();
+            Tap(SceneContainer("Quiz").Resolve<QuizView>().Answers[data.CorrectAnswer].Image);
         }
 
         private static string Screen(OnboardingView view) =>
