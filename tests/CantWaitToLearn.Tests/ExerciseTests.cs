@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using MelvoRio.CantWaitToLearn.Audio;
-using MelvoRio.CantWaitToLearn.Content;
 using MelvoRio.CantWaitToLearn.DownloadMode;
 using MelvoRio.CantWaitToLearn.DragAndDrop;
 using MelvoRio.CantWaitToLearn.Exercise;
@@ -37,11 +36,7 @@ namespace CantWaitToLearn.Tests
     /// <summary>E1-E12: exercises launched as the game launches them, with their interactions played.</summary>
     public class ExerciseTests : GameTest
     {
-        private readonly Programme math = new Programme
-        {
-            Id = "ua-uk-math", Label = "Math", UserProgressDataPostfix = "ua-uk-math",
-            Fonts = new List<FontReference>(), DefaultFont = new FontReference(), Colors = new List<ColorReference>(),
-        };
+        private static Programme math => ServerProgramme("ua-uk-math");
 
         /// <summary>The "content" library in the programme's content cache, where the content download unpacks it.</summary>
         private string Content => Path.Combine(RemoteContentService.GetContentExtractedPath(math), "content");
@@ -49,12 +44,12 @@ namespace CantWaitToLearn.Tests
         /// <summary>A signed-in learner whose programme content is loaded, as start-up and login leave them.</summary>
         private void SignIn()
         {
-            // Every exercise shows fruit rewards and may ask for interaction items.
-            WriteRewardFruit(math);
+            // Every exercise shows the guide and fruit rewards, and may ask for interaction items.
+            FetchDemoPackages(math);
             // Interaction images and sounds, videos.
             Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(math), "interaction-media"));
             Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(math), "videos"));
-            foreach (var collection in new[] { "imagecollection", "spritesheetscollection", "gradebackgroundscollection", "exercisescollection" })
+            foreach (var collection in new[] { "imagecollection", "gradebackgroundscollection", "exercisescollection" })
                 WriteContent("imagecollection", collection, "[]");
             // The learner's grade: one building, one lesson holding exercise "ex1" and assessment "as1"; its gameworld's backgrounds.
             WriteContent("grades", "grade-g1", "{\"GradeId\":\"grade-g1\",\"BuildingReferences\":[\"b1\"]}");
@@ -132,7 +127,8 @@ namespace CantWaitToLearn.Tests
             // The fruit the progression system rolled at the start comes back with the score, which the lessons page plays and saves.
             var queued = Project.Resolve<IScoreService>().QueuedMinigameProgression;
             Assert.Equal("ex1", queued.Single().ExerciseId);
-            Assert.StartsWith("apple", Assert.Single(queued.Single().RewardId));
+            var fruit = Assert.Single(queued.Single().RewardId);
+            Assert.Contains(Project.Resolve<MelvoRio.CantWaitToLearn.Helper.RewardProvider>().RewardEntryCollection, entry => fruit.StartsWith(entry.RewardId));
             Assert.True(RunUntil(() => queued.Count == 0, 1200));
             var users = Project.Resolve<IUserService>();
             Assert.Equal(3, users.Progress.Stars["ex1"]);

@@ -12,6 +12,8 @@ using MelvoRio.CantWaitToLearn.Onboarding;
 using MelvoRio.CantWaitToLearn.Programme.Controller;
 using MelvoRio.CantWaitToLearn.RemoteContent;
 using MelvoRio.CantWaitToLearn.Programme.Model;
+using MelvoRio.CantWaitToLearn.Programme.Util;
+using MelvoRio.CantWaitToLearn.RemoteConfiguration;
 using MelvoRio.CantWaitToLearn.User.Controllers;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
@@ -156,12 +158,13 @@ namespace CantWaitToLearn.Tests
             return t.GetAwaiter().GetResult();
         }
 
-        protected static void Await(UniTask task)
+        protected static void Await(UniTask task) => Await(task.AsTask());
+
+        protected static void Await(Task task)
         {
-            var t = task.AsTask();
-            if (!RunUntil(() => t.IsCompleted))
+            if (!RunUntil(() => task.IsCompleted))
                 throw new TimeoutException("The task did not end");
-            t.GetAwaiter().GetResult();
+            task.GetAwaiter().GetResult();
         }
 
         /// <summary>Writes content/{folder}/{id}.json where the programme's extracted packages leave it.</summary>
@@ -172,14 +175,26 @@ namespace CantWaitToLearn.Tests
             File.WriteAllText(Path.Combine(path, id + ".json"), json);
         }
 
-        /// <summary>The fruit that every exercise rewards (an apple), with its image.</summary>
-        protected static void WriteRewardFruit(Programme programme)
+        /// <summary>The programme as start-up lists it from the server's remote config (its fonts and colours).</summary>
+        protected static Programme ServerProgramme(string id)
         {
-            WriteContent(programme, "imagecollection", "rewardscollection", "[{\"RewardId\":\"apple\",\"ImageReference\":{\"hash\":\"apple\",\"ext\":\".png\"}}]");
-            var images = Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "images");
-            Directory.CreateDirectory(images);
-            File.WriteAllBytes(Path.Combine(images, "apple.png"), Convert.FromBase64String(
-                "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
+            var library = Project.Resolve<ProgrammeLibrary>();
+            if (library.GetProgrammeById(id) == null)
+            {
+                Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
+                library.AddProgrammes(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes
+                    .Select(ProgrammeMapper.ProgrammeFromConfig).ToArray());
+            }
+            return library.GetProgrammeById(id);
+        }
+
+        /// <summary>What start-up fetches of the programme's content: its demo packages, with the demo grade and what every
+        /// exercise shows (the guide's spritesheets, the reward fruit and their images).</summary>
+        protected static void FetchDemoPackages(Programme programme)
+        {
+            var content = Project.Resolve<IRemoteContentService>();
+            Await(content.RefreshRemoteContentStatus(programme));
+            Await(content.DownloadDemoPackagesForProgramme(programme));
         }
 
         /// <summary>What start-up and the profile picker do: the programme listed and current, users loaded, a new

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Cysharp.Threading.Tasks;
-using MelvoRio.CantWaitToLearn.Content;
 using MelvoRio.CantWaitToLearn.DragAndDrop;
 using MelvoRio.CantWaitToLearn.Exercise;
 using MelvoRio.CantWaitToLearn.Exercise.Model;
@@ -37,18 +36,14 @@ namespace CantWaitToLearn.Tests
     /// <summary>F1-F12: math mini-games launched in an exercise as a building launches them, and played by taps.</summary>
     public class MathGamesTests : GameTest
     {
-        private readonly Programme math = new Programme
-        {
-            Id = "ua-uk-math", Label = "Math", UserProgressDataPostfix = "ua-uk-math",
-            Fonts = new List<FontReference>(), Colors = new List<ColorReference>(), DefaultFont = new FontReference(),
-        };
+        private static Programme math => ServerProgramme("ua-uk-math");
 
         /// <summary>Signs a learner in, writes the game's content as the download leaves it (an exercise of two rounds
         /// of the game) and launches the exercise as a building does; gives its result to come.</summary>
         private Task<ExerciseResult> Launch(string type, string fields)
         {
             void Write(string folder, string id, string json) => WriteContent(math, folder, id, json);
-            WriteRewardFruit(math);
+            FetchDemoPackages(math);
             Write("imagecollection", "imagecollection", "[{\"InteractionItemId\":\"apple\",\"ImageReference\":{\"hash\":\"apple\",\"ext\":\".png\"}}]");
             Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(math), "content", "entries", "instructions"));
             // The learner's grade: one building, one lesson holding the exercise.

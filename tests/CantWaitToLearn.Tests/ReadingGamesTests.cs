@@ -1,11 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Cysharp.Threading.Tasks;
-using MelvoRio.CantWaitToLearn.Content;
 using MelvoRio.CantWaitToLearn.DragAndDrop;
 using MelvoRio.CantWaitToLearn.Exercise;
 using MelvoRio.CantWaitToLearn.Exercise.Model;
@@ -39,12 +37,7 @@ namespace CantWaitToLearn.Tests
     public class ReadingGamesTests : GameTest
     {
         /// <summary>The reading programme as the remote configuration gives it (a font, the colours the games read).</summary>
-        private static readonly ProgrammeModel Reading = new ProgrammeModel
-        {
-            Id = "ua-uk-reading", Label = "Reading", UserProgressDataPostfix = "ua-uk-reading",
-            Fonts = new List<FontReference> { new FontReference { Id = "main", FontAsset = "main.ttf" } }, DefaultFont = new FontReference(),
-            Colors = new List<ColorReference> { new ColorReference { Id = "cwtl-quaternary", Color = "rgba(20, 40, 60, 1)" } },
-        };
+        private static ProgrammeModel Reading => ServerProgramme("ua-uk-reading");
 
         /// <summary>Writes a content file where the programme's extracted packages would leave it.</summary>
         private static void WriteContent(string folder, string id, string json) => WriteContent(Reading, folder, id, json);
@@ -98,7 +91,7 @@ namespace CantWaitToLearn.Tests
         {
             WriteContent("interactions", "game", "{\"InteractionType\":\"" + type + "\",\"InteractionId\":\"game\",\"TotalLives\":3," + fields + "}");
             WriteContent("imagecollection", "imagecollection", "[]");
-            WriteRewardFruit(Reading);
+            FetchDemoPackages(Reading);
             WriteContent("exercises", "ex", "{\"ExerciseType\":\"OrderedExercise\",\"ExerciseId\":\"ex\",\"Name\":\"ex\",\"Interactions\":[{\"InteractionId\":\"game\"}]}");
             Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), "content", "entries", "instructions"));
             foreach (var media in new[] { "fonts", "images", "audio", "words-media", "books-media", "sentences-media", "interaction-media" })

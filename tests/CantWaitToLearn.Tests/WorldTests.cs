@@ -17,8 +17,6 @@ using MelvoRio.CantWaitToLearn.NarrativeCutscene.View;
 using MelvoRio.CantWaitToLearn.PlaySession.Controller;
 using MelvoRio.CantWaitToLearn.PlaySession.Events;
 using MelvoRio.CantWaitToLearn.Programme.Model;
-using MelvoRio.CantWaitToLearn.Programme.Util;
-using MelvoRio.CantWaitToLearn.RemoteConfiguration;
 using MelvoRio.CantWaitToLearn.RemoteContent;
 using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
 using MelvoRio.CantWaitToLearn.Score;
@@ -40,23 +38,16 @@ namespace CantWaitToLearn.Tests
         private string programmeId = "ua-uk-math";
 
         /// <summary>What start-up does first: the remote config gives the programme list.</summary>
-        private Programme Programmes()
-        {
-            if (programme != null) return programme;
-            Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
-            var config = Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig();
-            var library = Project.Resolve<ProgrammeLibrary>();
-            library.AddProgrammes(config.Programmes.Select(ProgrammeMapper.ProgrammeFromConfig).ToArray());
-            return programme = library.GetProgrammeById(programmeId);
-        }
+        private Programme Programmes() => programme = ServerProgramme(programmeId);
 
         /// <summary>
         /// Grade 1 of the programme as the download leaves it in the "content" library: two buildings,
-        /// the first with a lesson, an assessment, one major upgrade (character, animal, minor upgrade).
+        /// the first with a lesson, an assessment, one major upgrade (character, animal, minor upgrade);
+        /// the demo grade, the guide and the reward fruit as start-up fetches them.
         /// </summary>
         private void WriteGradeContent()
         {
-            Programmes();
+            FetchDemoPackages(Programmes());
             var content = Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "content");
             void Write(string path, string json)
             {
@@ -65,7 +56,6 @@ namespace CantWaitToLearn.Tests
                 File.WriteAllText(file, json);
             }
             Write("grades/grade-g1.json", "{\"GradeId\":\"grade-g1\",\"BuildingReferences\":[\"math-g1-building-1\",\"math-g1-building-2\"]}");
-            Write("grades/grade-g0.json", "{\"GradeId\":\"grade-g0\",\"BuildingReferences\":[],\"IsDemoGrade\":true}");
             Write("buildings/math-g1-building-1.json", "{\"BuildingId\":\"math-g1-building-1\",\"LessonReferences\":[\"math-g1-b1-lesson-1\",\"math-g1-b1-lesson-2\"]}");
             Write("buildings/math-g1-building-2.json", "{\"BuildingId\":\"math-g1-building-2\",\"LessonReferences\":[\"math-g1-b2-lesson-1\"]}");
             Write("lessons/math-g1-b1-lesson-1.json", "{\"LessonId\":\"math-g1-b1-lesson-1\",\"LessonType\":\"Lesson\",\"Configuration\":[{\"ExerciseId\":\"math-g1-ex-1\"},{\"ExerciseId\":\"math-g1-ex-2\",\"IsOptional\":true}]}");
@@ -76,9 +66,6 @@ namespace CantWaitToLearn.Tests
             Write("upgrades/minorupgrades/math-g1-b1-minor-1.json", "{\"MinorUpgradeId\":\"math-g1-b1-minor-1\",\"Label\":\"Swing\"}");
             Write("upgrades/characters/character-1.json", "{\"CharacterId\":\"character-1\",\"MajorUpgradeId\":\"math-g1-b1-major-1\"}");
             Write("upgrades/animals/animal-1.json", "{\"CharacterId\":\"animal-1\"}");
-            Write("imagecollection/rewardscollection.json", "[" + string.Join(",", new[] { "apple", "pear", "plum" }.Select(fruit => "{\"RewardId\":\"" + fruit +
-                "\",\"ImageReference\":{\"hash\":\"" + fruit + "\",\"ext\":\".png\"},\"ImageReferenceUncollected\":{\"hash\":\"" + fruit + "-grey\",\"ext\":\".png\"}}")) + "]");
-            Write("imagecollection/spritesheetscollection.json", "[]");
             Write("imagecollection/gradebackgroundscollection.json", "[]");
             Write("imagecollection/exercisescollection.json", "[]");
             Write("backgrounds/backgrounds-grade-g1.json", "{\"GradeId\":\"grade-g1\",\"Backgrounds\":[{\"Location\":\"Sky\",\"ImageReference\":\"sky\"}," +
