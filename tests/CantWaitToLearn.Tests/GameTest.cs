@@ -191,15 +191,21 @@ namespace CantWaitToLearn.Tests
                 library.AddProgrammes(programme);
             library.SetCurrentProgramme(programme);
             Await(Project.Resolve<IUserDataProvider>().Initialize());
-            var builder = Project.Resolve<AccountBuilder>();
-            builder.StartNewAccount();
-            builder.SetUsername("Mia");
-            builder.EnrollInProgramme(programme, 1);
-            var id = Await(builder.CreateAccount());
+            var id = NewLearner(programme, "Mia");
             Await(Project.Resolve<IUserService>().Initialize());
             Await(Project.Resolve<IUserService>().LogInAs(id));
             Await(Project.Resolve<ChangeProgrammeCommand.Factory>().Create(programme.Id).Execute());
             return id;
+        }
+
+        /// <summary>What the onboarding does: a new learner enrolled in the programme's grade 1.</summary>
+        protected static Guid NewLearner(Programme programme, string name)
+        {
+            var builder = Project.Resolve<AccountBuilder>();
+            builder.StartNewAccount();
+            builder.SetUsername(name);
+            builder.EnrollInProgramme(programme, 1);
+            return Await(builder.CreateAccount());
         }
 
         public virtual void Dispose()

@@ -276,20 +276,24 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void CaregiverDashboardShowsTheLearnerAndChangesGradeOnlyWhenItsContentIsDownloaded()
         {
-            var id = LogInLearner();
+            // Start-up starts tracking before Mia logs in, so her play session runs.
+            Await(Project.Resolve<PlaySessionController>().Initialize());
+            var mia = LogInLearner();
+            var id = NewLearner(programme, "Ben");
             var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(programme);
             Assert.True(RunUntil(() => refresh.IsCompleted, 600));
-            // From the gameworld the caregiver opens the menu behind the lock and edits the learner's account: its dashboard opens.
+            // From Mia's gameworld the caregiver opens the menu behind the lock, picks Ben and edits his account: his dashboard opens.
             LoadGameworld(programme.Gameworld);
             PassGameworldLock(programme.Gameworld, hud => hud.CaregiverButton);
             AccountButton account = null;
             Assert.True(RunUntil(() => (account = UnityEngine.Object.FindObjectsOfType<AccountButton>().FirstOrDefault(b => b.Guid == id)) != null, 600));
+            Tap(Field<Toggle>(account, "selectUserToggle"));
             Tap(Field<Button>(account, "editButton"));
             var view = SceneContainer("CaregiverMenu").Resolve<UserDashboardView>();
             var downloads = Project.Resolve<DownloadableContentView>();
             var progress = Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(programme));
 
-            Assert.True(RunUntil(() => Field<TMP_Text>(view, "nameText").text == "Mia", 600));
+            Assert.True(RunUntil(() => Field<TMP_Text>(view, "nameText").text == "Ben", 600));
             Assert.Equal("0h 0m", Field<TMP_Text>(view, "timePlayedText").text);
 
             // Grade 2's content is not on the device: cancelling its download keeps grade 1.
@@ -305,6 +309,8 @@ namespace CantWaitToLearn.Tests
             Frames(1);
             downloads.StartDownloadButton.onClick.Invoke();
             Assert.True(RunUntil(() => Await(progress.GetCurrentUserGradeIndex(id)) == 2));
+            // Mia keeps her own progress and grade.
+            Assert.Equal(1, Await(progress.GetCurrentUserGradeIndex(mia)));
         }
 
         // D13: nothing in the game binds the provider yet, so the test makes it through the project container.

@@ -487,6 +487,9 @@ namespace MelvoRio.CantWaitToLearn.User.Services
 
         private void SaveOnChange(UserProgressData progress)
         {
+            // The progress belongs to the learner logged in when it is set, and is saved under them
+            // even once another learner has logged in.
+            var owner = Profile;
             progressSubscriptionDisposable.Disposable = progress.ObserveAnyChange()
                 .Throttle(TimeSpan.FromTicks(1) /* Prevents saving too often too fast.*/)
                 .Subscribe(_ =>
@@ -499,7 +502,7 @@ namespace MelvoRio.CantWaitToLearn.User.Services
                     }
 
                     progress.BumpVersion();
-                    userDataProvider.SaveUserProgress(Profile.PlayerGuid.Value, progress);
+                    userDataProvider.SaveUserProgress(owner.PlayerGuid.Value, progress);
                 });
         }
 
