@@ -22,6 +22,7 @@ using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
 using UnityEngine;
 using System.Reflection;
+using System.Text;
 using Xunit;
 
 namespace CantWaitToLearn.Tests
@@ -83,7 +84,12 @@ namespace CantWaitToLearn.Tests
             Assert.True(RunUntil(() => IsLoaded("ClassroomOnboarding")));
 
             Frames(3);
+            Tap(SceneContainer("ClassroomOnboarding").Resolve<AvatarSelectionView>().AvatarImageCollection["owl"], "button");
             Tap(SceneContainer("ClassroomOnboarding").Resolve<ClassroomOnboardingView>(), "confirmAvatar");
+            // The account reaches Drive with the chosen avatar.
+            byte[] drive = null;
+            Assert.True(RunUntil(() => (drive = Server.Google.Files().FirstOrDefault(f => f.Name == "profile.json")?.Content) != null));
+            Assert.Contains("\"owl\"", Encoding.UTF8.GetString(drive));
             Assert.True(RunUntil(() => IsLoaded("CaregiverMenu")));
             var google = Project.Resolve<GoogleDataService>();
             try

@@ -9,7 +9,6 @@ using MelvoRio.CantWaitToLearn.Caregiver;
 using MelvoRio.CantWaitToLearn.Classroom;
 using MelvoRio.CantWaitToLearn.Exercise;
 using MelvoRio.CantWaitToLearn.User.Controllers;
-using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
 using Zenject;
 
@@ -17,8 +16,8 @@ namespace MelvoRio.CantWaitToLearn.Onboarding
 {
     /// <summary>
     /// Welcome flow of a new classroom account. The classroom login leaves the account in the
-    /// account builder; once the avatar is confirmed the account is created, logged in with the
-    /// chosen avatar, and sent on as the login sends an existing account: a teacher to the
+    /// account builder; once the avatar is confirmed the account is created with the chosen
+    /// avatar, logged in, and sent on as the login sends an existing account: a teacher to the
     /// students panel, a pupil to its only class or to the class picker.
     /// </summary>
     public class ClassroomOnboardingController : MonoBehaviour
@@ -29,7 +28,6 @@ namespace MelvoRio.CantWaitToLearn.Onboarding
         [Inject(Id = LoaderInstances.GlobalLoader)] protected LoaderView globalLoaderView;
         [Inject] protected ZenjectSceneLoader sceneLoader;
         [Inject] protected IUserService userService;
-        [Inject] protected IUserDataProvider userDataProvider;
         [Inject] private AccountBuilder accountBuilder;
         [Inject] private ClassDataProvider classDataProvider;
 
@@ -65,10 +63,11 @@ namespace MelvoRio.CantWaitToLearn.Onboarding
             interactionBlocker.Activate();
             await globalLoaderView.ShowAsync();
 
+            // The avatar goes with the account's first save: a second save before the first has
+            // reached Drive would write nothing there.
+            accountBuilder.SetAvatar(avatarSelectionView.GetSelectedAvatarId());
             Guid userId = await accountBuilder.CreateAccount();
             await userService.LogInAs(userId);
-            userService.Profile.PlayerAvatarId.Value = avatarSelectionView.GetSelectedAvatarId();
-            userDataProvider.SaveUserProfile(userId, userService.Profile);
 
             if (userService.Profile.IsTeacher)
             {

@@ -45,6 +45,7 @@ namespace MelvoRio.CantWaitToLearn.User.Controllers
         public void SetAge(int age) => profile.PlayerAge.Value = age;
         public void SetYearOfBirth(int year) => profile.PlayerYearOfBirth.Value = year;
         public void SetGender(string gender) => profile.PlayerGender.Value = gender;
+        public void SetAvatar(string avatarId) => profile.PlayerAvatarId.Value = avatarId;
 
         public void EnrollInProgramme(Programme.Model.Programme programme, int startingGrade)
         {
