@@ -30,7 +30,8 @@ namespace UniRx.Triggers
 
     public class ObservableDestroyTrigger : ObservableTriggerBase
     {
-        private List<IDisposable> disposables;
+        // Not serialized, as in UniRx: a copy made by Instantiate starts without the original's disposables.
+        [NonSerialized] private List<IDisposable> disposables;
         private bool isDestroyed;
 
         public void AddDisposableOnDestroy(IDisposable disposable)

@@ -265,8 +265,12 @@ namespace CantWaitToLearn.Tests
         }
 
         /// <summary>Word problems. Phase one: submitting the items as first laid out is wrong; with the second number of
-        /// items dragged from the first slot to the second it is right. Phase two: the equation's answer is typed.</summary>
-        private void PlayWordProblem(string scene, string type, string fields, Func<int, int, int> objective) =>
+        /// items dragged from the first slot to the second it is right. Phase two: the equation's answer is typed. Nothing
+        /// throws as the rounds' items go.</summary>
+        private void PlayWordProblem(string scene, string type, string fields, Func<int, int, int> objective)
+        {
+            var thrown = new List<string>();
+            Application.logMessageReceived += (message, stack, logType) => { if (logType == LogType.Exception && stack.Contains("OnDestroy")) thrown.Add(message); };
             PlayTwoRounds<WordProblemInteractionData>(scene, type, fields, data =>
             {
                 RunUntil(() => SceneContainer(scene).Resolve<KeypadView>().gameObject.activeSelf);
@@ -281,6 +285,8 @@ namespace CantWaitToLearn.Tests
                 Frames(240);
                 Type(scene, data.Objective);
             });
+            Assert.Empty(thrown);
+        }
 
         [Theory]
         [InlineData("MG3000Interaction", "[2,1]", 3)]
