@@ -65,13 +65,16 @@ namespace CantWaitToLearn.Host
                 Has<AnimatedCarryOver>(slot);
             });
 
-            // Vertical sums: the column is a template in the scene; MG15030 clones its column prefab into the
-            // holders of its three sections (two multiplications, the addition).
+            // Vertical sums: the column is a template in the scene; MG15030 clones it into the holders of its three
+            // sections (two multiplications, the addition).
             Holds<MG15000InteractionView>(view => Template<VerticalEquationSingleColumn>(view, "columnPrefab"));
             Holds<MG15010InteractionView>(view => Template<VerticalEquationSingleColumn>(view, "columnPrefab"));
             Holds<MG15020InteractionView>(view => Template<VerticalEquationMultipleColumn>(view, "columnPrefab"));
-            Holds<MG15030InteractionView>(view => Set(view, "columnHolders",
-                Enumerable.Range(0, 3).Select(i => Child<RectTransform>(view, "Section" + i)).Cast<Transform>().ToList()));
+            Holds<MG15030InteractionView>(view =>
+            {
+                Template<VerticalEquationMultipleColumn>(view, "columnPrefab");
+                Set(view, "columnHolders", Enumerable.Range(0, 3).Select(i => Child<RectTransform>(view, "Section" + i)).Cast<Transform>().ToList());
+            });
             // MG15010: the borrow button shows in its wrapper.
             Holds<VerticalEquationSingleColumn>(column => Field<Button>(column, "borrowButton").transform
                 .SetParent(Field<GameObject>(column, "borrowButtonWrapper").transform, false));

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Cysharp.Threading.Tasks;
+using MelvoRio.CantWaitToLearn.Audio;
 using MelvoRio.CantWaitToLearn.Content;
 using MelvoRio.CantWaitToLearn.DragAndDrop;
 using MelvoRio.CantWaitToLearn.Exercise;
@@ -171,13 +172,15 @@ namespace CantWaitToLearn.Tests
                     Type("MG11000Series", data.Objective);
                 });
 
-        /// <summary>Vertical sums: each column's answer typed from the units up; a wrong first column is a mistake.</summary>
+        /// <summary>Vertical sums: each column's answer typed from the units up; a wrong first column is a mistake, and
+        /// its sound plays.</summary>
         private void PlayColumns<T>(string scene, string equation, int objective, int[] answers, Action borrow = null) where T : VerticalEquationInteractionData =>
             PlayTwoRounds<T>(scene, scene + "Interaction", "\"MinValue\":0,\"MaxValue\":99,\"Equations\":[" + equation + "]",
                 data =>
                 {
                     borrow?.Invoke();
                     Type(scene, answers[0] + 1);
+                    Assert.Contains(Project.Resolve<AudioController>().GetComponents<AudioSource>(), sound => sound.clip?.name == "IncorrectFeedback" && sound.isPlaying);
                 }, data =>
                 {
                     Assert.Equal(objective, data.Objective);
