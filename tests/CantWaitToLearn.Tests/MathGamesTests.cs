@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Cysharp.Threading.Tasks;
+using MelvoRio.CantWaitToLearn.Audio;
 using MelvoRio.CantWaitToLearn.DragAndDrop;
 using MelvoRio.CantWaitToLearn.Exercise;
 using MelvoRio.CantWaitToLearn.Exercise.Model;
@@ -166,13 +167,15 @@ namespace CantWaitToLearn.Tests
                     Type("MG11000Series", data.Objective);
                 });
 
-        /// <summary>Vertical sums: each column's answer typed from the units up; a wrong first column is a mistake.</summary>
+        /// <summary>Vertical sums: each column's answer typed from the units up; a wrong first column is a mistake, and
+        /// its sound plays.</summary>
         private void PlayColumns<T>(string scene, string equation, int objective, int[] answers, Action borrow = null) where T : VerticalEquationInteractionData =>
             PlayTwoRounds<T>(scene, scene + "Interaction", "\"MinValue\":0,\"MaxValue\":99,\"Equations\":[" + equation + "]",
                 data =>
                 {
                     borrow?.Invoke();
                     Type(scene, answers[0] + 1);
+                    Assert.Contains(Project.Resolve<AudioController>().GetComponents<AudioSource>(), sound => sound.clip?.name == "IncorrectFeedback" && sound.isPlaying);
                 }, data =>
                 {
                     Assert.Equal(objective, data.Objective);
@@ -260,8 +263,12 @@ namespace CantWaitToLearn.Tests
         }
 
         /// <summary>Word problems. Phase one: submitting the items as first laid out is wrong; with the second number of
-        /// items dragged from the first slot to the second it is right. Phase two: the equation's answer is typed.</summary>
-        private void PlayWordProblem(string scene, string type, string fields, Func<int, int, int> objective) =>
+        /// items dragged from the first slot to the second it is right. Phase two: the equation's answer is typed. Nothing
+        /// throws as the rounds' items go.</summary>
+        private void PlayWordProblem(string scene, string type, string fields, Func<int, int, int> objective)
+        {
+            var thrown = new List<string>();
+            Application.logMessageReceived += (message, stack, logType) => { if (logType == LogType.Exception && stack.Contains("OnDestroy")) thrown.Add(message); };
             PlayTwoRounds<WordProblemInteractionData>(scene, type, fields, data =>
             {
                 RunUntil(() => SceneContainer(scene).Resolve<KeypadView>().gameObject.activeSelf);
@@ -276,6 +283,8 @@ namespace CantWaitToLearn.Tests
                 Frames(240);
                 Type(scene, data.Objective);
             });
+            Assert.Empty(thrown);
+        }
 
         [Theory]
         [InlineData("MG3000Interaction", "[2,1]", 3)]
