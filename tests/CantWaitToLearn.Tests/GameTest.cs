@@ -50,9 +50,13 @@ namespace CantWaitToLearn.Tests
 
         protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "cwtl-tests", Guid.NewGuid().ToString("N"));
 
+        /// <summary>The exceptions the game logged during the test.</summary>
+        protected readonly List<string> LoggedExceptions = new List<string>();
+
         protected GameTest()
         {
             EngineLoop.Reset();
+            Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) LoggedExceptions.Add(message + "\n" + stack); };
             Application.persistentDataPath = Path.Combine(DataDir, "persistent");
             Application.temporaryCachePath = Path.Combine(DataDir, "cache");
             GameTables.Apply();
@@ -172,14 +176,29 @@ namespace CantWaitToLearn.Tests
             File.WriteAllText(Path.Combine(path, id + ".json"), json);
         }
 
+        /// <summary>A picture (one blank pixel) in the programme's images.</summary>
+        private static void WriteImage(Programme programme, string file)
+        {
+            var images = Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "images");
+            Directory.CreateDirectory(images);
+            File.WriteAllBytes(Path.Combine(images, file), new Texture2D(1, 1).EncodeToPNG());
+        }
+
         /// <summary>The fruit that every exercise rewards (an apple), with its image.</summary>
         protected static void WriteRewardFruit(Programme programme)
         {
             WriteContent(programme, "imagecollection", "rewardscollection", "[{\"RewardId\":\"apple\",\"ImageReference\":{\"hash\":\"apple\",\"ext\":\".png\"}}]");
-            var images = Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "images");
-            Directory.CreateDirectory(images);
-            File.WriteAllBytes(Path.Combine(images, "apple.png"), Convert.FromBase64String(
-                "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
+            WriteImage(programme, "apple.png");
+        }
+
+        /// <summary>The programme's spritesheet list: the guide's idle and talking animations, a frame each.</summary>
+        protected static void WriteGuideAnimations(Programme programme)
+        {
+            var animations = new[] { "CharacterIdle", "CharacterTalk" };
+            WriteContent(programme, "imagecollection", "spritesheetscollection", "[" + string.Join(",", animations.Select(id => "{\"spritesheetId\":\"" + id
+                + "\",\"spritesheetReference\":{\"hash\":\"" + id + "\",\"ext\":\".png\",\"frameWidth\":1,\"frameHeight\":1,\"framesPerSecond\":12}}")) + "]");
+            foreach (var id in animations)
+                WriteImage(programme, id + "0.png");
         }
 
         /// <summary>What start-up and the profile picker do: the programme listed and current, users loaded, a new

@@ -10,17 +10,13 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void FirstRunGoesFromSplashThroughStartupToChooseContext()
         {
-            var exceptions = new System.Collections.Generic.List<string>();
-            Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
-            Application.logMessageReceived += log;
             LoadScene(SceneHelper.Splash);
 
             Assert.True(RunUntil(() => IsLoaded(SceneHelper.ChooseContext), 3000));
             // Start-up fetched the localization and the demo packages from the server into the content cache.
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "localization", "app-localization.csv")));
             Assert.True(Directory.Exists(Path.Combine(Application.persistentDataPath, "ua-uk-math", "content")));
-            Application.logMessageReceived -= log;
-            Assert.Empty(exceptions);
+            Assert.Empty(LoggedExceptions);
         }
     }
 }
