@@ -69,8 +69,8 @@ namespace CantWaitToLearn.Host
             Holds<TraceableLettersCollection>(collection => collection.TraceableLetters =
                 Alphabet.SelectMany(c => new[] { c, char.ToUpperInvariant(c) }).Select(LetterPrefab).ToList());
 
-            // G6: three word slots side by side (the most words the game takes), each with its gap, picture and sound, and a
-            // sound tile for each.
+            // G6: three word slots side by side (the most words the game takes), each with its gap, picture and sound (an
+            // image the picture takes the place of), and a sound tile for each.
             Holds<RMG591InteractionView>(view =>
             {
                 Has<Canvas>(view);
@@ -78,7 +78,7 @@ namespace CantWaitToLearn.Host
                 Set(view, "slots", Enumerable.Range(0, 3).Select(i =>
                 {
                     var slot = LaidOut(Child<DragAndDropSlot>(view, "Slot" + i), i, 300);
-                    Has<RMG591Slot>(slot);
+                    Has<Image>(Field<GameObject>(Has<RMG591Slot>(slot), "helperAudioContainer"));
                     return slot;
                 }).ToList());
                 Set(view, "answers", Enumerable.Range(0, 3).Select(i =>
@@ -143,13 +143,16 @@ namespace CantWaitToLearn.Host
         }
 
         /// <summary>A letter prefab: its strokes under its first child (here one, down the letter's middle), each a line
-        /// drawn along a spline, the pen that traces them and the outline that shows feedback.</summary>
+        /// drawn along a spline from the line's own position (where the pen starts), the pen that traces them and the
+        /// outline that shows feedback.</summary>
         private static TraceableLetter LetterPrefab(char character)
         {
             var letter = Placeholders.MakePrefab(typeof(GameObject), "Letter " + character);
             var stroke = Child<TraceableLetterPart>(Child<RectTransform>(letter.transform, "Parts"), "Stroke");
-            var spline = Field<BezierSpline>(Has<BezierUILineRenderer>(Child<UILineRenderer>(stroke, "Line")), "m_spline");
-            foreach (var y in new[] { 100, -100 })
+            var line = Child<UILineRenderer>(stroke, "Line");
+            line.transform.localPosition = new Vector3(0, 100);
+            var spline = Field<BezierSpline>(Has<BezierUILineRenderer>(line), "m_spline");
+            foreach (var y in new[] { 0, -200 })
                 Child<BezierPoint>(spline, "Point").transform.localPosition = new Vector3(0, y);
             var traceable = Has<TraceableLetter>(letter);
             Set(traceable, "character", character);

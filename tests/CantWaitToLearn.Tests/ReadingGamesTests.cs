@@ -66,6 +66,13 @@ namespace CantWaitToLearn.Tests
             return "{\"hash\":\"" + hash + "\",\"ext\":\".wav\"}";
         }
 
+        /// <summary>A picture (one blank pixel) written as a media file of a content library.</summary>
+        private static string WritePicture(string library, string hash)
+        {
+            File.WriteAllBytes(Path.Combine(RemoteContentService.GetContentExtractedPath(Reading), library, hash + ".png"), new Texture2D(1, 1).EncodeToPNG());
+            return "{\"hash\":\"" + hash + "\",\"ext\":\".png\"}";
+        }
+
         /// <summary>Letters with their name and sound clips.</summary>
         private static void WriteLetters(params string[] letters)
         {
@@ -74,13 +81,14 @@ namespace CantWaitToLearn.Tests
                     + WriteClip("words-media", "name-" + letter) + ",\"SoundAudio\":" + WriteClip("words-media", "sound-" + letter) + "}");
         }
 
-        /// <summary>Words spelled letter by letter, each letter a phonic, with their audio.</summary>
+        /// <summary>Words spelled letter by letter, each letter a phonic, with their audio and picture.</summary>
         private static void WriteWords(params string[] words)
         {
             foreach (var letter in words.SelectMany(w => w).Distinct())
                 WriteContent("phonics", letter.ToString(), "{\"PhonicId\":\"" + letter + "\",\"PhoneticNotation\":\"" + letter + "\",\"Audio\":" + WriteClip("words-media", "phonic-" + letter) + "}");
             foreach (var word in words)
-                WriteContent("words", word, "{\"WordId\":\"" + word + "\",\"Spelling\":\"" + word + "\",\"Audio\":" + WriteClip("words-media", "word-" + word) + ",\"Breakdown\":["
+                WriteContent("words", word, "{\"WordId\":\"" + word + "\",\"Spelling\":\"" + word + "\",\"Audio\":" + WriteClip("words-media", "word-" + word)
+                    + ",\"Illustration\":" + WritePicture("words-media", "picture-" + word) + ",\"Breakdown\":["
                     + string.Join(",", word.Select(l => "{\"Grapheme\":\"" + l + "\",\"Phoneme\":{\"PhonicId\":\"" + l + "\"}}")) + "]}");
         }
 
@@ -338,6 +346,7 @@ namespace CantWaitToLearn.Tests
             var data = Launch<RMG591InteractionData>("RMG591", "MG591Interaction", "\"CorrectWordOptions\":[\"cat\",\"dog\"]");
             var view = SceneContainer("RMG591").Resolve<RMG591InteractionView>();
             Assert.Equal(2, view.Draggables.Count);
+            Assert.NotNull(Field<Image>(view.Slots[0].GetComponent<RMG591Slot>(), "helperImage").sprite);
 
             DropOn(view.Draggables[1], view.Slots[0]);
             Assert.Null(view.Draggables[1].AddedToSlotIndex);
@@ -356,10 +365,16 @@ namespace CantWaitToLearn.Tests
             Assert.Equal('l', traced.Character);
             Frames(60);
 
-            // The child puts a finger on the pen and draws the stroke from its start to its end.
+            // The pen waits where the stroke starts; a short drag draws only the stroke's start.
             var pen = traced.GetComponentInChildren<DraggableAlongBezierController>();
             var stroke = traced.GetComponentInChildren<BezierSolution.BezierSpline>();
-            Drag(pen.gameObject, stroke.GetPoint(0), stroke.GetPoint(1));
+            Assert.True(Vector3.Distance(stroke.GetPoint(0), pen.transform.position) < 1, "the pen is not at the stroke's start");
+            Drag(pen.gameObject, stroke.GetPoint(0), stroke.GetPoint(0.2f));
+            Frames(60);
+            Assert.False(traced.IsCompletedRX.Value);
+
+            // The child draws on from there to the stroke's end.
+            Drag(pen.gameObject, pen.transform.position, stroke.GetPoint(1));
             Assert.True(pen.CurrentNormalizedT >= 0.99f, "the stroke was not traced to its end: " + pen.CurrentNormalizedT);
             AssertExerciseEnded(data, 0);
         }
