@@ -35,12 +35,15 @@ namespace CantWaitToLearn.Host
 
         private static void Home()
         {
-            // The cutscene overlay is a canvas of its own, its onboarding layout has the onboarding page; each page fades as
-            // a group.
+            // The cutscene overlay is a canvas of its own, its default layout has a default page on each side and its
+            // onboarding layout the onboarding page; each page fades as a group.
             Holds<NarrativeCutsceneView>(view =>
             {
                 Has<Canvas>(view);
                 Has<CanvasGroup>(view);
+                var defaultLayout = Field<GameObject>(view, "defaultWrapper").transform;
+                Set(view, "pageLeft", Child<DefaultCutscenePageView>(defaultLayout, "PageLeft"));
+                Set(view, "pageRight", Child<DefaultCutscenePageView>(defaultLayout, "PageRight"));
                 Set(view, "onboardingPage", Child<OnboardingCutscenePageView>(Field<GameObject>(view, "onboardingWrapper").transform, "OnboardingPage"));
             });
             Holds<BaseCutscenePageView>(page => Has<CanvasGroup>(page));

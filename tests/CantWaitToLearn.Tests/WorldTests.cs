@@ -355,15 +355,21 @@ namespace CantWaitToLearn.Tests
             EnterBuilding(world);
         }
 
-        // D11
-        [Fact]
-        public void OnboardingCutsceneShowsItsPagesAndReportsStartAndCompletion()
+        /// <summary>A cutscene of the grade's content: its type and pages, each told by the teacher.</summary>
+        private void WriteCutscene(string type, params string[] pages)
         {
             WriteGradeContent();
             var cutscenes = Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "content", "cutscenes");
             Directory.CreateDirectory(cutscenes);
-            File.WriteAllText(Path.Combine(cutscenes, "cutscene-test.json"), "{\"Type\":\"Onboarding\",\"CutsceneId\":\"cutscene-test\",\"Pages\":[" +
-                "{\"Character\":{\"CharacterId\":\"teacher\",\"CharacterName\":\"Ms Lee\"},\"SpeechText\":\"Hello {0}\",\"ActionText\":\"Tap\"}]}");
+            File.WriteAllText(Path.Combine(cutscenes, "cutscene-test.json"), "{\"Type\":\"" + type + "\",\"CutsceneId\":\"cutscene-test\",\"Pages\":["
+                + string.Join(",", pages.Select(page => "{\"Character\":{\"CharacterId\":\"teacher\",\"CharacterName\":\"Ms Lee\"}," + page + "}")) + "]}");
+        }
+
+        // D11
+        [Fact]
+        public void OnboardingCutsceneShowsItsPagesAndReportsStartAndCompletion()
+        {
+            WriteCutscene("Onboarding", "\"SpeechText\":\"Hello {0}\",\"ActionText\":\"Tap\"");
             var view = Project.Resolve<NarrativeCutsceneView>();
             var page = Field<OnboardingCutscenePageView>(view, "onboardingPage");
 
@@ -376,8 +382,7 @@ namespace CantWaitToLearn.Tests
             Assert.Equal("Ms Lee", Field<TMP_Text>(page, "heroNameText").text);
 
             // A tap on the shade hides the last page, fades out and completes.
-            UnityEngine.EventSystems.ExecuteEvents.Execute(view.Shade.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current),
-                UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+            Tap(view.Shade);
             Assert.True(RunUntil(() => completed, 600));
             Assert.False(view.Canvas.enabled);
             Assert.Equal(new[] { OnboardingEventState.Started, OnboardingEventState.Completed }, events);
@@ -386,6 +391,39 @@ namespace CantWaitToLearn.Tests
             completed = false;
             Project.Resolve<IEventDispatcher>().DispatchEvent(new CutsceneEvent("cutscene-missing", () => completed = true));
             Assert.True(completed);
+        }
+
+        // D11: a default cutscene shows each page on its teacher's side of the screen.
+        [Fact]
+        public void DefaultCutsceneIsTappedThroughItsPagesToCompletionOrCancelledByTheBackButton()
+        {
+            var sides = new[] { "Left", "Right", "Left" };
+            WriteCutscene("Default", sides.Select(side => "\"CharacterPosition\":\"" + side + "\",\"SpeechText\":\"Look, " + side + "\"").ToArray());
+            var view = Project.Resolve<NarrativeCutsceneView>();
+            var events = Project.Resolve<IEventDispatcher>();
+            bool completed = false, cancelled = false;
+
+            // Each page, once shown, is tapped away; after the last the cutscene completes.
+            events.DispatchEvent(new CutsceneEvent("cutscene-test", () => completed = true, () => cancelled = true));
+            foreach (var side in sides)
+            {
+                var page = Field<BaseCutscenePageView>(view, "page" + side);
+                Assert.True(RunUntil(() => view.CurrentPage == page && page.State == PageState.Visible, 600), "no page on the " + side);
+                Assert.Equal("Look, " + side, Field<TMP_Text>(page, "speechText").text);
+                Tap(view.Shade);
+            }
+            Assert.True(RunUntil(() => completed, 600));
+            Assert.False(cancelled);
+            Assert.False(view.Canvas.enabled);
+
+            // Played again, the back button cancels it.
+            completed = false;
+            events.DispatchEvent(new CutsceneEvent("cutscene-test", () => completed = true, () => cancelled = true));
+            Assert.True(RunUntil(() => view.CurrentPage.State == PageState.Visible, 600));
+            Tap(view.BackButton);
+            Assert.True(RunUntil(() => cancelled, 600));
+            Assert.False(completed);
+            Assert.False(view.Canvas.enabled);
         }
 
         private static void SetField(object owner, string name, object value)

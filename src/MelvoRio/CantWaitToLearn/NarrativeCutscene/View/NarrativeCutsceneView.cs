@@ -95,6 +95,44 @@ namespace MelvoRio.CantWaitToLearn.NarrativeCutscene.View
     }
     #endregion
 
+    #region Default Pages
+    /// <summary>
+    /// Default page, one on each side of the screen. The group fades in as the hero and the bubble
+    /// pop in; then the page is Visible and the voice plays. Out, the group fades away and the page
+    /// is reset before the callback.
+    /// </summary>
+    public class DefaultCutscenePageView : BaseCutscenePageView
+    {
+        protected override void AnimateElementsIn()
+        {
+            base.AnimateElementsIn();
+
+            hero.transform.DOKill();
+            hero.transform.DOScale(defaultHeroScale, 0.4f).SetEase(Ease.OutBack);
+
+            speechBubble.DOKill();
+            speechBubble.DOScale(1f, 0.4f).SetEase(Ease.OutBack);
+
+            canvasGroup.DOKill();
+            canvasGroup.DOFade(1f, 0.4f).OnComplete(() =>
+            {
+                State = PageState.Visible;
+                TryPlayPageAudio();
+            });
+        }
+
+        protected override void AnimateElementsOut(System.Action onComplete = null)
+        {
+            canvasGroup.DOKill();
+            canvasGroup.DOFade(0f, 0.3f).OnComplete(() =>
+            {
+                Reset();
+                onComplete?.Invoke();
+            });
+        }
+    }
+    #endregion
+
     #region Onboarding Pages
     /// <summary>
     /// Onboarding page. On a character change, the bubble and hero slide in from 500 units left of
