@@ -1,9 +1,10 @@
 // Scene data of every scene and of the home flow: the cutscene overlay, the audio bank, the caregiver lock, the
 // choose-context, learning-context, accounts and onboarding screens, avatars, the download mode and download windows,
-// and the video player.
+// the video player and the caregiver menu's dashboard.
 using System;
 using System.Linq;
 using MelvoRio.CantWaitToLearn.Audio;
+using MelvoRio.CantWaitToLearn.Caregiver;
 using MelvoRio.CantWaitToLearn.ChooseContext;
 using MelvoRio.CantWaitToLearn.DownloadableContent;
 using MelvoRio.CantWaitToLearn.DownloadMode;
@@ -21,6 +22,7 @@ using Polyglot;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace CantWaitToLearn.Host
 {
@@ -127,6 +129,13 @@ namespace CantWaitToLearn.Host
                 }
             });
 
+            // In the onboarding the avatar picker's confirm is the onboarding's avatar confirm: one tap saves and moves on.
+            Holds<AvatarSelectionView>(picker =>
+            {
+                var onboarding = Object.FindObjectsOfType<OnboardingView>(true).FirstOrDefault(v => v.gameObject.scene == picker.gameObject.scene);
+                if (onboarding != null) Set(onboarding, "confirmAvatar", Field<ButtonView>(picker, "confirmButton").Button);
+            });
+
             // The avatars the project holds; their ids are the sprites' names.
             Holds<AvatarImageProvider>(provider => Set(provider, "avatarSprites", new[] { "fox", "owl", "bear", "cat" }.Select(name =>
             {
@@ -165,6 +174,14 @@ namespace CantWaitToLearn.Host
                 var button = Field<Button>(view, "button") ?? Has<Button>(view);
                 Set(view, "button", button);
                 button.image = Has<Image>(button);
+            });
+
+            // The caregiver menu holds the learner's dashboard, inactive until an account's edit button shows it.
+            Holds<CaregiverMenuView>(menu =>
+            {
+                var dashboard = Child<RectTransform>(menu, "UserDashboard").gameObject;
+                dashboard.SetActive(false);
+                Has<UserDashboardView>(dashboard);
             });
 
             // The learner's dashboard: the programme buttons are images with a label, a button per grade.

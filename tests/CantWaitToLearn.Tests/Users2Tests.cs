@@ -179,6 +179,7 @@ namespace CantWaitToLearn.Tests
             var dashboard = SceneContainer("CaregiverMenu").Resolve<UserDashboardView>();
             Assert.True(RunUntil(() => dashboard.gameObject.activeSelf));
             Assert.Equal(mia, accounts.AccountToEdit);
+            Assert.Empty(LoggedExceptions);
 
             // The settings change the download mode.
             var cellular = ModeOption(DownloadMode.StreamingWifiAndCellular);
@@ -255,7 +256,8 @@ namespace CantWaitToLearn.Tests
             Assert.Equal(DownloadMode.Offline, Project.Resolve<DownloadModeModel>().DownloadMode);
             Assert.True(PlayerPrefsUtils.GetBool(PlayerPrefBools.HasCompletedSetup));
         }
-        /// <summary>Start-up's programme list from the server, with the first math grade downloaded.</summary>
+        /// <summary>Start-up's programme list from the server with each programme's content status, and the first math
+        /// grade downloaded.</summary>
         private static Programme MathWithItsFirstGrade()
         {
             Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
@@ -263,7 +265,7 @@ namespace CantWaitToLearn.Tests
             library.AddProgrammes(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes
                 .Select(ProgrammeMapper.ProgrammeFromConfig).ToArray());
             var programme = library.GetProgrammeById("ua-uk-math");
-            var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(programme);
+            var refresh = Project.Resolve<IRemoteContentService>().RefreshRemoteContentStatus(library.Programmes);
             Assert.True(RunUntil(() => refresh.IsCompleted, 600));
             var view = Project.Resolve<DownloadableContentView>();
             var download = Project.Resolve<LaunchDownloadableContentCommand.Factory>().Create().ExecuteDownloadConfirmationForGrades(true,
@@ -280,10 +282,9 @@ namespace CantWaitToLearn.Tests
         public void HomeOnboardingCreatesTheAccountAndLeadsThroughProgrammeAndIntroToTheGameworld()
         {
             var programme = MathWithItsFirstGrade();
-            // The content's spritesheet list (the guide's animations left out) and the guide's voice.
+            // The content's spritesheet list (the guide's animations) and the guide's voice.
+            WriteGuideAnimations(programme);
             var content = Path.Combine(Application.persistentDataPath, "ua-uk-math", "content");
-            Directory.CreateDirectory(Path.Combine(content, "content", "imagecollection"));
-            File.WriteAllText(Path.Combine(content, "content", "imagecollection", "spritesheetscollection.json"), "[]");
             Directory.CreateDirectory(Path.Combine(content, "audio", "Character"));
             File.WriteAllBytes(Path.Combine(content, "audio", "Character", "character-gameguide-g1.ogg"), new byte[0]);
             var users = Project.Resolve<IUserService>();
@@ -308,13 +309,17 @@ namespace CantWaitToLearn.Tests
             Assert.Equal("Mia", users.Profile.PlayerName.Value);
             Assert.True(Await(Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(programme)).HasProgressForUser(users.Profile.PlayerGuid.Value)));
             view.HandOffConfirm.onClick.Invoke();
+            // The avatar screen's one confirm saves the avatar picked and moves on.
             Assert.True(RunUntil(() => Screen(view) == "AvatarView"));
+            Field<Button>(SceneContainer("Onboarding").Resolve<AvatarSelectionView>().AvatarImageCollection["owl"], "button").onClick.Invoke();
             view.AvatarConfirm.onClick.Invoke();
             Assert.True(RunUntil(() => Screen(view) == "VirtualTeacherIntroView"));
+            Assert.Equal("owl", users.Profile.PlayerAvatarId.Value);
             Assert.Same(programme, Project.Resolve<ProgrammeLibrary>().CurrentProgramme);
             view.VirtualTeacherIntroView.GetComponent<Button>().onClick.Invoke();
             Assert.True(RunUntil(() => IsLoaded(programme.Gameworld)));
             Assert.True(users.IsUserOnboardedAt("cutscene-onboarding-001"));
+            Assert.Empty(LoggedExceptions);
         }
 
         private static string Screen(OnboardingView view) =>

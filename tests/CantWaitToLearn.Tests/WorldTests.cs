@@ -291,6 +291,8 @@ namespace CantWaitToLearn.Tests
 
             Assert.True(RunUntil(() => Field<TMP_Text>(view, "nameText").text == "Mia", 600));
             Assert.Equal("0h 0m", Field<TMP_Text>(view, "timePlayedText").text);
+            // The dashboard sets itself up in the frame after it shows, as a caregiver could not tap before.
+            Frames(1);
 
             // Grade 2's content is not on the device: cancelling its download keeps grade 1.
             Assert.True(Project.Resolve<IRemoteContentService>().GradeNeedsDownload(programme, "grade-g2"));
@@ -305,6 +307,7 @@ namespace CantWaitToLearn.Tests
             Frames(1);
             downloads.StartDownloadButton.onClick.Invoke();
             Assert.True(RunUntil(() => Await(progress.GetCurrentUserGradeIndex(id)) == 2));
+            Assert.Empty(LoggedExceptions);
         }
 
         // D13: nothing in the game binds the provider yet, so the test makes it through the project container.
