@@ -1,8 +1,10 @@
 // Scene data of the world: the gameworlds (map, building segments, cards), the lessons page, the caregiver
 // dashboard, the grade downloads and the end-of-year celebration.
+using System.Collections.Generic;
 using System.Linq;
 using MelvoRio.CantWaitToLearn.Celebration;
 using MelvoRio.CantWaitToLearn.Gameworld;
+using MelvoRio.CantWaitToLearn.Gameworld.Math;
 using MelvoRio.CantWaitToLearn.Gameworld.Math.Upgrade;
 using MelvoRio.CantWaitToLearn.Gameworld.Reading;
 using MelvoRio.CantWaitToLearn.Grades;
@@ -20,9 +22,12 @@ namespace CantWaitToLearn.Host
     {
         private static void World()
         {
-            // The gameworld's background layers are images; its page swiper moves the segments' panel and lights its dots.
+            // The gameworld's background layers are images; its page swiper moves the segments' panel and lights its dots;
+            // it lays out a segment for each building: a building in the math gameworld, a story in the reading one.
             Holds<GameworldView>(world =>
             {
+                var segment = world.gameObject.scene.name == "GameworldReading" ? typeof(GameworldStoryView) : typeof(GameworldBuildingView);
+                Set(world, "SegmentPrefab", Placeholders.MakePrefab(segment, segment.Name).GetComponent(segment));
                 foreach (var layer in new[] { "skyBackground", "backgroundBackground", "cloudBackground", "foregroundBackground" })
                     Has<Image>(Field<GameObject>(world, layer));
                 Swiper(Child<PageSwiper>(world, "PageSwiper"), Field<RectTransform>(world, "draggablePanel"), Field<RectTransform>(world, "dotContent"));
@@ -38,13 +43,24 @@ namespace CantWaitToLearn.Host
                 Has<CanvasGroup>(Field<RectTransform>(hud, "raysRect"));
             });
 
-            // A building's segment: its road and foreground layers are images; "coming soon" shows only on the extra segment.
+            // A building's segment: its road and foreground layers, character and animal are images; "coming soon" shows
+            // only on the extra segment.
             Holds<GameworldSegmentView>(segment =>
             {
-                foreach (var layer in new[] { "emptyforegroundStart", "emptyforegroundEnd", "roadMiddle", "foregroundStart", "foregroundEnd" })
+                foreach (var layer in new[] { "emptyforegroundStart", "emptyforegroundEnd", "roadMiddle", "foregroundStart", "foregroundEnd", "character", "animal" })
                     Has<Image>(Field<GameObject>(segment, layer));
                 Field<TextMeshProUGUI>(segment, "comingSoonText").gameObject.SetActive(false);
             });
+
+            // A math building shows its stage as an image and holds a place for each of a stage's five minor upgrades;
+            // a reading story holds an image for each of its three stages, named as its major upgrade's id ends. The
+            // places and stages are hidden until shown.
+            Holds<GameworldBuildingView>(building =>
+            {
+                Has<Image>(Field<GameObject>(building, "majorUpgradeObject"));
+                building.minorUpgradesInBuilding = HiddenImages(building, "minor-", 5);
+            });
+            Holds<GameworldStoryView>(story => story.majorUpgradeObjects = HiddenImages(story, "major-", 3));
 
             // A page dot is a button; its first child marks the current page.
             Holds<DotView>(dot =>
@@ -84,6 +100,15 @@ namespace CantWaitToLearn.Host
             Holds<AssessmentButton>(button => Set(button, "fruitGameobjects",
                 Enumerable.Range(0, 3).Select(n => Child<Image>(button, "Fruit" + n).gameObject).ToArray()));
 
+            // An upgrade's gift: its graphic, copied into the showcase when the gift is given, is an image and a button
+            // with feedback.
+            Holds<UpgradeButtonGiftPulse>(gift =>
+            {
+                Has<Image>(gift.graphicGO);
+                Has<Button>(gift.graphicGO);
+                Has<ButtonFeedback>(gift.graphicGO);
+            });
+
             // The card rewards: three stack places, five card slots, a stack is a button, a card its programme's picture.
             Holds<CardRewardView>(view =>
             {
@@ -106,6 +131,14 @@ namespace CantWaitToLearn.Host
             // The celebration's close button fades in.
             Holds<CelebrationView>(celebration => Has<CanvasGroup>(Field<Button>(celebration, "closeButton")));
         }
+
+        /// <summary>Images under the owner, numbered from 1 after the prefix, hidden until shown.</summary>
+        private static List<GameObject> HiddenImages(Component owner, string prefix, int count) => Enumerable.Range(1, count).Select(n =>
+        {
+            var image = Child<Image>(owner, prefix + n).gameObject;
+            image.SetActive(false);
+            return image;
+        }).ToList();
 
         private static void Swiper(PageSwiper swiper, RectTransform content, RectTransform dots)
         {

@@ -54,7 +54,7 @@ namespace CantWaitToLearn.Tests
             // Interaction images and sounds, videos.
             Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(math), "interaction-media"));
             Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(math), "videos"));
-            foreach (var collection in new[] { "imagecollection", "spritesheetscollection", "gradebackgroundscollection", "exercisescollection" })
+            foreach (var collection in new[] { "imagecollection", "spritesheetscollection", "gradebackgroundscollection", "exercisescollection", "majorupgradescollection" })
                 WriteContent("imagecollection", collection, "[]");
             // The learner's grade: one building, one lesson holding exercise "ex1" and assessment "as1"; its gameworld's backgrounds.
             WriteContent("grades", "grade-g1", "{\"GradeId\":\"grade-g1\",\"BuildingReferences\":[\"b1\"]}");

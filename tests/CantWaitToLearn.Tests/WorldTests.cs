@@ -74,18 +74,23 @@ namespace CantWaitToLearn.Tests
             Write("upgrades/majorupgrades/math-g1-b1-major-1.json", "{\"MajorUpgradeId\":\"math-g1-b1-major-1\",\"CharacterId\":\"character-1\",\"AnimalId\":\"animal-1\",\"MinorUpgradeReferences\":[\"math-g1-b1-minor-1\"]}");
             Write("upgrades/majorupgrades/math-g1-b1-major-2.json", "{\"MajorUpgradeId\":\"math-g1-b1-major-2\",\"MinorUpgradeReferences\":[]}");
             Write("upgrades/minorupgrades/math-g1-b1-minor-1.json", "{\"MinorUpgradeId\":\"math-g1-b1-minor-1\",\"Label\":\"Swing\"}");
-            Write("upgrades/characters/character-1.json", "{\"CharacterId\":\"character-1\",\"MajorUpgradeId\":\"math-g1-b1-major-1\"}");
-            Write("upgrades/animals/animal-1.json", "{\"CharacterId\":\"animal-1\"}");
+            Write("upgrades/characters/character-1.json", "{\"CharacterId\":\"character-1\",\"MajorUpgradeId\":\"math-g1-b1-major-1\",\"Position\":[0,0,0],\"Rotation\":[0,0,0]}");
+            Write("upgrades/animals/animal-1.json", "{\"CharacterId\":\"animal-1\",\"Position\":[0,0,0],\"Rotation\":[0,0,0]}");
             Write("imagecollection/rewardscollection.json", "[" + string.Join(",", new[] { "apple", "pear", "plum" }.Select(fruit => "{\"RewardId\":\"" + fruit +
                 "\",\"ImageReference\":{\"hash\":\"" + fruit + "\",\"ext\":\".png\"},\"ImageReferenceUncollected\":{\"hash\":\"" + fruit + "-grey\",\"ext\":\".png\"}}")) + "]");
-            Write("imagecollection/spritesheetscollection.json", "[]");
             Write("imagecollection/gradebackgroundscollection.json", "[]");
+            Write("imagecollection/characterscollection.json", "[]");
+            Write("imagecollection/minorupgradescollection.json", "[]");
+            // A major upgrade's card is its picture, from the content's image collection.
+            Write("imagecollection/majorupgradescollection.json", "[{\"MajorUpgradeId\":\"math-g1-b1-major-1\",\"ImageReference\":{\"hash\":\"stage-1\",\"ext\":\".png\"}}]");
             Write("imagecollection/exercisescollection.json", "[]");
             Write("backgrounds/backgrounds-grade-g1.json", "{\"GradeId\":\"grade-g1\",\"Backgrounds\":[{\"Location\":\"Sky\",\"ImageReference\":\"sky\"}," +
                 "{\"Location\":\"Backgrounds\",\"ImageReference\":\"hills\"},{\"Location\":\"Clouds\",\"ImageReference\":\"clouds\"},{\"Location\":\"Foregrounds\",\"ImageReference\":\"grass\"}]," +
                 "\"Foregrounds\":[{\"Location\":\"ExtendedForegroundStart\"},{\"Location\":\"ExtendedForegroundEnd\"},{\"Location\":\"RoadStart\"},{\"Location\":\"RoadMid\"},{\"Location\":\"RoadEnd\"}]}");
             Write("exercises/math-g1-ex-1.json", "{\"ExerciseType\":\"OrderedExercise\",\"ExerciseId\":\"math-g1-ex-1\",\"Interactions\":[{},{},{},{},{}]}");
-            Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "images"));
+            WriteGuideAnimations(programme);
+            File.WriteAllBytes(Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "images", "stage-1.png"), new byte[] { 1, 2, 3 });
+            Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "audio"));
             Project.Resolve<IRemoteContentService>().LoadProgrammeContent(programme);
         }
 
@@ -356,6 +361,7 @@ namespace CantWaitToLearn.Tests
             Assert.IsType<MelvoRio.CantWaitToLearn.Gameworld.Reading.GameworldReadingController>(UnityEngine.Object.FindObjectOfType<GameworldController>());
             Assert.Equal(new[] { "math-g1-building-1", "math-g1-building-2" }, world.SegmentViews.Select(s => s.Id));
             EnterBuilding(world);
+            Assert.Empty(LoggedExceptions);
         }
 
         /// <summary>A cutscene of the grade's content: its type and pages, each told by the teacher.</summary>
@@ -518,22 +524,28 @@ namespace CantWaitToLearn.Tests
 
         // D14
         [Fact]
-        public void MajorUpgradeCardsStackInTheGameworldAndOpenAndCloseOnTap()
+        public void MajorUpgradeGiftOpensToItsCardInAStackThatOpensAndClosesOnTap()
         {
-            // A card is the picture of its major upgrade, from the content's image collection.
-            var cache = RemoteContentService.GetContentExtractedPath(Programmes());
-            Directory.CreateDirectory(Path.Combine(cache, "content", "imagecollection"));
-            File.WriteAllText(Path.Combine(cache, "content", "imagecollection", "majorupgradescollection.json"),
-                "[{\"MajorUpgradeId\":\"math-g1-b1-major-1\",\"ImageReference\":{\"hash\":\"stage-1\",\"ext\":\".png\"}}]");
-            Directory.CreateDirectory(Path.Combine(cache, "images"));
-            File.WriteAllBytes(Path.Combine(cache, "images", "stage-1.png"), new byte[] { 1, 2, 3 });
             LogInLearner();
-            // The building's second stage is open: the first stage's card is earned.
-            var users = Project.Resolve<IUserService>();
-            users.Progress.Grades["grade-g1"].Buildings["math-g1-building-1"].MajorUpgrades["math-g1-b1-major-2"].IsLocked = false;
+            // The building's assessment is passed and the next building can be opened: the building's next stage is earned.
+            var buildings = Project.Resolve<IUserService>().Progress.Grades["grade-g1"].Buildings;
+            buildings["math-g1-building-1"].Lessons["math-g1-b1-lesson-2"].Games["math-g1-ex-3"].IsCompleted = true;
+            buildings["math-g1-building-2"].IsUnlockable = true;
             LoadGameworld(programme.Gameworld);
-            var controller = SceneContainer("GameworldMath").Resolve<CardRewardController>();
-            var view = SceneContainer("GameworldMath").Resolve<CardRewardView>();
+            var scene = SceneContainer("GameworldMath");
+            var controller = scene.Resolve<CardRewardController>();
+            var view = scene.Resolve<CardRewardView>();
+
+            // The stage's gift shows; tapped, it opens to the upgrade, and a tap on that takes the first stage's picture to
+            // a stack and gives the next stage.
+            var showcase = scene.Resolve<RewardShowcaseView>().transform;
+            Transform gift = null;
+            Assert.True(RunUntil(() => (gift = showcase.Find("rewardIconShow")) != null && gift.GetComponent<Button>().interactable, 600), "no gift to open");
+            Tap(gift);
+            var upgrade = scene.Resolve<MajorUpgradeMathView>().UpgradeButton;
+            Assert.True(RunUntil(() => upgrade.transform.localScale.x < 1, 600), "the gift did not open to the upgrade popping in");
+            Tap(upgrade);
+            Assert.True(RunUntil(() => !buildings["math-g1-building-1"].MajorUpgrades["math-g1-b1-major-2"].IsLocked, 1200), "the next stage was not given");
 
             var stack = view.Stacks.Single();
             Assert.Equal("math-g1-b1-major-1", stack.Cards.Single().data.name);
@@ -547,10 +559,11 @@ namespace CantWaitToLearn.Tests
             Assert.True(RunUntil(() => view.CancelCardsButton.gameObject.activeSelf, 600));
             Assert.Equal(1, opened);
             Assert.Same(view.cards, stack.Cards[0].transform.parent);
-            view.CancelCardsButton.onClick.Invoke();
+            Tap(view.CancelCardsButton);
             Assert.True(RunUntil(() => !view.CancelCardsButton.gameObject.activeSelf, 600));
             Assert.Equal(1, closed);
             Assert.Same(stack.transform, stack.Cards[0].transform.parent);
+            Assert.Empty(LoggedExceptions);
         }
 
         // D14: the fruit an exercise won waits in the score queue until the lessons page shows it in its collection and sends it to the exercise.
