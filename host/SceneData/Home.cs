@@ -1,9 +1,10 @@
 // Scene data of every scene and of the home flow: the cutscene overlay, the audio bank, the caregiver lock, the
 // choose-context, learning-context, accounts and onboarding screens, avatars, the download mode and download windows,
-// and the video player.
+// the video player and the caregiver menu's dashboard.
 using System;
 using System.Linq;
 using MelvoRio.CantWaitToLearn.Audio;
+using MelvoRio.CantWaitToLearn.Caregiver;
 using MelvoRio.CantWaitToLearn.ChooseContext;
 using MelvoRio.CantWaitToLearn.DownloadableContent;
 using MelvoRio.CantWaitToLearn.DownloadMode;
@@ -21,6 +22,7 @@ using Polyglot;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace CantWaitToLearn.Host
 {
@@ -35,12 +37,15 @@ namespace CantWaitToLearn.Host
 
         private static void Home()
         {
-            // The cutscene overlay is a canvas of its own, its onboarding layout has the onboarding page; each page fades as
-            // a group.
+            // The cutscene overlay is a canvas of its own, its default layout has a default page on each side and its
+            // onboarding layout the onboarding page; each page fades as a group.
             Holds<NarrativeCutsceneView>(view =>
             {
                 Has<Canvas>(view);
                 Has<CanvasGroup>(view);
+                var defaultLayout = Field<GameObject>(view, "defaultWrapper").transform;
+                Set(view, "pageLeft", Child<DefaultCutscenePageView>(defaultLayout, "PageLeft"));
+                Set(view, "pageRight", Child<DefaultCutscenePageView>(defaultLayout, "PageRight"));
                 Set(view, "onboardingPage", Child<OnboardingCutscenePageView>(Field<GameObject>(view, "onboardingWrapper").transform, "OnboardingPage"));
             });
             Holds<BaseCutscenePageView>(page => Has<CanvasGroup>(page));
@@ -124,6 +129,13 @@ namespace CantWaitToLearn.Host
                 }
             });
 
+            // In the onboarding the avatar picker's confirm is the onboarding's avatar confirm: one tap saves and moves on.
+            Holds<AvatarSelectionView>(picker =>
+            {
+                var onboarding = Object.FindObjectsOfType<OnboardingView>(true).FirstOrDefault(v => v.gameObject.scene == picker.gameObject.scene);
+                if (onboarding != null) Set(onboarding, "confirmAvatar", Field<ButtonView>(picker, "confirmButton").Button);
+            });
+
             // The avatars the project holds; their ids are the sprites' names.
             Holds<AvatarImageProvider>(provider => Set(provider, "avatarSprites", new[] { "fox", "owl", "bear", "cat" }.Select(name =>
             {
@@ -162,6 +174,14 @@ namespace CantWaitToLearn.Host
                 var button = Field<Button>(view, "button") ?? Has<Button>(view);
                 Set(view, "button", button);
                 button.image = Has<Image>(button);
+            });
+
+            // The caregiver menu holds the learner's dashboard, inactive until an account's edit button shows it.
+            Holds<CaregiverMenuView>(menu =>
+            {
+                var dashboard = Child<RectTransform>(menu, "UserDashboard").gameObject;
+                dashboard.SetActive(false);
+                Has<UserDashboardView>(dashboard);
             });
 
             // The learner's dashboard: the programme buttons are images with a label, a button per grade.

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using CantWaitToLearn.Host;
 using Cysharp.Threading.Tasks;
 using CantWaitToLearn.Server;
+using MelvoRio.CantWaitToLearn.App;
 using MelvoRio.CantWaitToLearn.Gameworld;
 using MelvoRio.CantWaitToLearn.HUD;
 using MelvoRio.CantWaitToLearn.Onboarding;
@@ -20,6 +21,7 @@ using MelvoRio.CantWaitToLearn.User.Services;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using Syvovo.ScreenTransition;
 using Zenject;
 
 namespace CantWaitToLearn.Tests
@@ -52,9 +54,13 @@ namespace CantWaitToLearn.Tests
 
         protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "cwtl-tests", Guid.NewGuid().ToString("N"));
 
+        /// <summary>The exceptions the game logged during the test.</summary>
+        protected readonly List<string> LoggedExceptions = new List<string>();
+
         protected GameTest()
         {
             EngineLoop.Reset();
+            Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) LoggedExceptions.Add(message + "\n" + stack); };
             Application.persistentDataPath = Path.Combine(DataDir, "persistent");
             Application.temporaryCachePath = Path.Combine(DataDir, "cache");
             GameTables.Apply();
@@ -98,8 +104,20 @@ namespace CantWaitToLearn.Tests
         protected static GameworldView LoadGameworld(string gameworld)
         {
             LoadScene(gameworld);
+            return EnterGameworld(gameworld);
+        }
+
+        /// <summary>Runs frames until the gameworld has laid out its content (its segments there, the loader hidden, as
+        /// its content is read off the main thread); gives its view.</summary>
+        protected static GameworldView EnterGameworld(string gameworld)
+        {
+            var loader = Project.ResolveId<FadeLoaderView>(LoaderInstances.GlobalLoader);
+            GameworldView world = null;
+            if (!RunUntil(() => IsLoaded(gameworld) && (world = UnityEngine.Object.FindObjectOfType<GameworldView>()) != null
+                && world.SegmentViews.Count > 0 && !loader.IsShown))
+                throw new InvalidOperationException($"The gameworld {gameworld} did not set itself up");
             Frames(60);
-            return UnityEngine.Object.FindObjectOfType<GameworldView>();
+            return world;
         }
 
         /// <summary>A new learner's first tap on the first building opens it, the next enters its lessons page.</summary>

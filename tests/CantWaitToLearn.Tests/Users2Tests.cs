@@ -180,6 +180,7 @@ namespace CantWaitToLearn.Tests
             var dashboard = SceneContainer("CaregiverMenu").Resolve<UserDashboardView>();
             Assert.True(RunUntil(() => dashboard.gameObject.activeSelf));
             Assert.Equal(mia, accounts.AccountToEdit);
+            Assert.Empty(LoggedExceptions);
 
             // The settings change the download mode.
             var cellular = ModeOption(DownloadMode.StreamingWifiAndCellular);
@@ -203,8 +204,12 @@ namespace CantWaitToLearn.Tests
             Assert.False(users.Authenticated);
         }
 
-        /// <summary>Loads a gameworld with the HUD.</summary>
-        private static void LoadGameworld() => LoadGameworld("GameworldReading");
+        /// <summary>Loads a gameworld for its HUD (no grade content to lay out).</summary>
+        private static void LoadGameworld()
+        {
+            LoadScene("GameworldReading");
+            Frames(60);
+        }
 
         [Fact]
         public void HudMutesSoundOpensTheCaregiverMenuBehindTheLockAndSwitchesAccount()
@@ -267,9 +272,6 @@ namespace CantWaitToLearn.Tests
         [Fact]
         public void NewLearnersAreOnboardedFromTheStartIntoEachGameworldAndPlayItsFirstExercise()
         {
-            var exceptions = new List<string>();
-            Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message + "\n" + stack); };
-            Application.logMessageReceived += log;
             LoadScene(SceneHelper.Splash);
             Assert.True(RunUntil(() => IsLoaded("ChooseContext"), 3000));
             SceneContainer("ChooseContext").Resolve<ChooseContextView>().transform.Find("HomeButton").GetComponent<Button>().onClick.Invoke();
@@ -286,10 +288,7 @@ namespace CantWaitToLearn.Tests
             Field<Button>(Object.FindObjectOfType<UserSelectionView>(), "newAccountButton").onClick.Invoke();
             Assert.True(RunUntil(() => IsLoaded("Onboarding")));
             OnboardAndPlay("ua-uk-reading", "Leo");
-            Application.logMessageReceived -= log;
-            // Left out: the reading gameworld's story views do not hold their upgrade objects yet (scene data, not content).
-            exceptions.RemoveAll(e => e.Contains("GameworldReadingController.InitUnlockedMajorUpgrades"));
-            Assert.True(exceptions.Count == 0, string.Join("\n\n", exceptions));
+            Assert.Empty(LoggedExceptions);
         }
 
         /// <summary>The onboarding of a new learner starting the programme's grade 1, by taps: quick play's demo
@@ -317,7 +316,9 @@ namespace CantWaitToLearn.Tests
             Assert.Equal(name, users.Profile.PlayerName.Value);
             Assert.True(Await(Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(programme)).HasProgressForUser(users.Profile.PlayerGuid.Value)));
             view.HandOffConfirm.onClick.Invoke();
+            // The avatar screen's one confirm saves the avatar picked and moves on.
             Assert.True(RunUntil(() => Screen(view) == "AvatarView"));
+            Field<Button>(SceneContainer("Onboarding").Resolve<AvatarSelectionView>().AvatarImageCollection["owl"], "button").onClick.Invoke();
             view.AvatarConfirm.onClick.Invoke();
 
             // The only programme with progress is chosen; its grade is not on the device, so quick play's demo
@@ -337,6 +338,7 @@ namespace CantWaitToLearn.Tests
             Assert.True(RunUntil(() => videoEnded && Screen(view) == "AvatarView", 3000));
             view.AvatarConfirm.onClick.Invoke();
             Assert.True(RunUntil(() => Screen(view) == "VirtualTeacherIntroView"));
+            Assert.Equal("owl", users.Profile.PlayerAvatarId.Value);
             Assert.Same(programme, Project.Resolve<ProgrammeLibrary>().CurrentProgramme);
             Frames(10);
             view.VirtualTeacherIntroView.GetComponent<Button>().onClick.Invoke();
@@ -361,14 +363,6 @@ namespace CantWaitToLearn.Tests
             Assert.True(RunUntil(() => (page = Object.FindObjectOfType<GamesPerBuildingView>()) != null
                 && !Field<Component>(page, "interactionBlocker").gameObject.activeSelf, 3000));
             return page;
-        }
-
-        /// <summary>Runs frames until the gameworld has set itself up; gives its view.</summary>
-        private static GameworldView EnterGameworld(string gameworld)
-        {
-            Assert.True(RunUntil(() => IsLoaded(gameworld)));
-            Frames(60);
-            return Object.FindObjectOfType<GameworldView>();
         }
 
         /// <summary>Once the quiz plays, the learner taps its right answer.</summary>
