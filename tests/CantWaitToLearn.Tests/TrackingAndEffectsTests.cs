@@ -8,8 +8,6 @@ using MelvoRio.CantWaitToLearn.Content;
 using MelvoRio.CantWaitToLearn.ExperienceApi.Controller;
 using MelvoRio.CantWaitToLearn.ExperienceApi.Events;
 using MelvoRio.CantWaitToLearn.Programme.Model;
-using MelvoRio.CantWaitToLearn.Programme.Util;
-using MelvoRio.CantWaitToLearn.RemoteConfiguration;
 using MelvoRio.CantWaitToLearn.User.Controllers;
 using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
@@ -28,11 +26,7 @@ namespace CantWaitToLearn.Tests
         /// </summary>
         private static void SignInConsentingLearnerWithXapi()
         {
-            Assert.NotNull(Server);
-            Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
-            var config = Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig();
-            var library = Project.Resolve<ProgrammeLibrary>();
-            library.AddProgrammes(config.Programmes.Select(ProgrammeMapper.ProgrammeFromConfig).ToArray());
+            var math = ServerProgramme("ua-uk-math");
 
             var users = Project.Resolve<IUserDataProvider>();
             Await(users.Initialize());
@@ -45,7 +39,7 @@ namespace CantWaitToLearn.Tests
             Await(Project.Resolve<IUserService>().LogInAs(guid));
 
             Await(Project.Resolve<IExperienceApiService>().Initialize());
-            library.SetCurrentProgramme(library.GetProgrammeById("ua-uk-math"));
+            Project.Resolve<ProgrammeLibrary>().SetCurrentProgramme(math);
         }
 
         private static void DispatchStartedBubble(string bubbleId) =>
