@@ -279,7 +279,12 @@ namespace CantWaitToLearn.Tests
             PassGameworldLock(programme.Gameworld, hud => hud.CaregiverButton);
             AccountButton account = null;
             Assert.True(RunUntil(() => (account = UnityEngine.Object.FindObjectsOfType<AccountButton>().FirstOrDefault(b => b.Guid == id)) != null, 600));
+            // Mia stays logged in until a tile is tapped.
+            Frames(30);
+            var users = Project.Resolve<IUserService>();
+            Assert.Equal(mia, users.Profile.PlayerGuid.Value);
             Tap(Field<Toggle>(account, "selectUserToggle"));
+            Assert.True(RunUntil(() => users.Profile.PlayerGuid.Value == id, 600));
             Tap(Field<Button>(account, "editButton"));
             var view = SceneContainer("CaregiverMenu").Resolve<UserDashboardView>();
             var downloads = Project.Resolve<DownloadableContentView>();

@@ -58,6 +58,8 @@ namespace UnityEngine
             foreach (var f in depth <= MaxDepth ? SerializationRules.SerializedFields(target.GetType()) : Array.Empty<FieldInfo>())
             {
                 if (!typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+                // A toggle has a group only where the scene gives it one.
+                if (target is UI.Toggle && f.FieldType == typeof(UI.ToggleGroup)) continue;
                 var current = f.GetValue(target) as Object;
                 if (current != null) continue;
                 var made = IsPrefabField(f)
