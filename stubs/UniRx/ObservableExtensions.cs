@@ -1,6 +1,7 @@
 // Stand-in for UniRx's Subscribe overloads and AddTo (UniRx.ObservableExtensions, DisposableExtensions).
 using System;
 using System.Collections.Generic;
+using Cysharp.Threading.Tasks;
 using UniRx.Triggers;
 using UnityEngine;
 
@@ -33,7 +34,7 @@ namespace UniRx
             return disposable;
         }
 
-        /// <summary>Disposed when the GameObject is destroyed (at once if it already is).</summary>
+        /// <summary>Disposed when the GameObject is destroyed (at once if it already is), active or not.</summary>
         public static T AddTo<T>(this T disposable, GameObject gameObject) where T : IDisposable
         {
             if (gameObject == null)
@@ -44,6 +45,15 @@ namespace UniRx
             var trigger = gameObject.GetComponent<ObservableDestroyTrigger>();
             if (trigger == null) trigger = gameObject.AddComponent<ObservableDestroyTrigger>();
             trigger.AddDisposableOnDestroy(disposable);
+            // The trigger of an object that is not active has not woken, and gets no OnDestroy if it never does:
+            // its destruction is looked for at the start of each frame, before any timer ticks.
+            if (!gameObject.activeInHierarchy)
+                PlayerLoopRunner.Add(PlayerLoopTiming.EarlyUpdate, () =>
+                {
+                    if (gameObject != null) return true;
+                    disposable.Dispose();
+                    return false;
+                });
             return disposable;
         }
 

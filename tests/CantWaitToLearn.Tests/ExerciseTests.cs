@@ -46,9 +46,9 @@ namespace CantWaitToLearn.Tests
         {
             // Every exercise shows the guide and fruit rewards, and may ask for interaction items.
             FetchDemoPackages(math);
-            // Interaction images and sounds, videos.
-            Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(math), "interaction-media"));
-            Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(math), "videos"));
+            // Interaction images and sounds, videos, the guide's voice.
+            foreach (var library in new[] { "interaction-media", "videos", "audio" })
+                Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(math), library));
             foreach (var collection in new[] { "imagecollection", "gradebackgroundscollection", "exercisescollection", "majorupgradescollection" })
                 WriteContent("imagecollection", collection, "[]");
             // The learner's grade: one building, one lesson holding exercise "ex1" and assessment "as1"; its gameworld's backgrounds.
@@ -401,6 +401,9 @@ namespace CantWaitToLearn.Tests
             WaitForLessonsPage();
             Assert.True(data.IsSuccess);
             Assert.True(RunUntil(() => Project.Resolve<IUserService>().Progress.GetExerciseProgress("ex1").IsCompleted, 1200));
+            // Nothing of the exercise ticks on once its scene has unloaded.
+            Frames(30);
+            Assert.Empty(LoggedExceptions);
         }
 
         /// <summary>Clicks the button the interaction's view holds under the given object name.</summary>
