@@ -23,6 +23,7 @@ using MelvoRio.CantWaitToLearn.User.Providers;
 using MelvoRio.CantWaitToLearn.User.Services;
 using MelvoRio.CantWaitToLearn.DebugTools;
 using MelvoRio.CantWaitToLearn.DebugTools.Network;
+using MelvoRio.CantWaitToLearn.DebugTools.OpenExercise;
 using MelvoRio.CantWaitToLearn.DebugTools.PlayerData;
 using MelvoRio.CantWaitToLearn.DebugTools.SetPlayerGroup;
 using MelvoRio.CantWaitToLearn.Network.Events;
@@ -127,6 +128,17 @@ namespace CantWaitToLearn.Tests
             groups.value = 1;
             groups.value = 2;
             Assert.Equal(3, Project.Resolve<IUserService>().Profile.PlayerGroup.Value);
+
+            // The open-exercise tool lists the exercises of the programme's content; a tap on one launches it.
+            var math = ServerProgramme("ua-uk-math");
+            FetchDemoPackages(math);
+            SignInLearner(math);
+            Tabs(manager)["OpenExerciseDebugMenu"].Button.onClick.Invoke();
+            var exercises = Panel<OpenExerciseDebugMenu>(manager).GetComponentsInChildren<Button>();
+            Assert.Equal(new[] { "math-g0-ex-1" }, exercises.Select(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text));
+            Tap(exercises[0]);
+            Assert.True(RunUntil(() => IsLoaded("Exercise") && IsLoaded("Quiz")));
+            Assert.Empty(LoggedExceptions);
         }
 
         /// <summary>A tap at a point of the screen.</summary>

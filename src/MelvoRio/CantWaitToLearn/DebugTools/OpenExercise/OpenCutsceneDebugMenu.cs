@@ -64,7 +64,7 @@ namespace MelvoRio.CantWaitToLearn.DebugTools.OpenExercise
             {
                 var cutsceneButton = Object.Instantiate(exerciseButtonTemplate.gameObject, exerciseButtonTemplate.transform.parent, false);
                 cutsceneButton.SetActive(true);
-                cutsceneButton.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = cutsceneId;
+                cutsceneButton.GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text = cutsceneId;
                 cutsceneButton.GetComponent<Button>().OnClickAsObservable().TakeUntilDestroy(this).Subscribe(_ => { LaunchCutscene(cutsceneId); });
             }
             exerciseButtonTemplate.gameObject.SetActive(false);

@@ -108,7 +108,7 @@ namespace MelvoRio.CantWaitToLearn.DebugTools.OpenExercise
                 var exerciseId = exercise.Id;
                 var exerciseButton = Object.Instantiate(exerciseButtonTemplate.gameObject, exerciseButtonTemplate.transform.parent, false);
                 exerciseButton.SetActive(true);
-                exerciseButton.GetComponentInChildren<TextMeshProUGUI>().text = exerciseId;
+                exerciseButton.GetComponentInChildren<TextMeshProUGUI>(true).text = exerciseId;
                 var button = exerciseButton.GetComponent<Button>();
                 button.OnClickAsObservable().TakeUntilDestroy(this).Subscribe(_ => { LaunchExercise(exerciseId).Forget(); });
                 launchExerciseButtons.Add(button);
