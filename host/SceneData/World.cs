@@ -43,10 +43,11 @@ namespace CantWaitToLearn.Host
                 Has<CanvasGroup>(Field<RectTransform>(hud, "raysRect"));
             });
 
-            // A building's segment: its road and foreground layers, character and animal are images; "coming soon" shows
-            // only on the extra segment.
+            // A building's segment is a page a screen wide (the swiper's page width): its road and foreground layers,
+            // character and animal are images; "coming soon" shows only on the extra segment.
             Holds<GameworldSegmentView>(segment =>
             {
+                ((RectTransform)segment.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
                 foreach (var layer in new[] { "emptyforegroundStart", "emptyforegroundEnd", "roadMiddle", "foregroundStart", "foregroundEnd", "character", "animal" })
                     Has<Image>(Field<GameObject>(segment, layer));
                 Field<TextMeshProUGUI>(segment, "comingSoonText").gameObject.SetActive(false);
