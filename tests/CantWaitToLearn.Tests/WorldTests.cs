@@ -19,6 +19,7 @@ using MelvoRio.CantWaitToLearn.PlaySession.Events;
 using MelvoRio.CantWaitToLearn.Programme.Model;
 using MelvoRio.CantWaitToLearn.RemoteContent;
 using MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding;
+using MelvoRio.CantWaitToLearn.Shared;
 using MelvoRio.CantWaitToLearn.Score;
 using MelvoRio.CantWaitToLearn.Upgrades;
 using MelvoRio.CantWaitToLearn.User.Providers;
@@ -26,6 +27,7 @@ using MelvoRio.CantWaitToLearn.User.Services;
 using Syvovo.Events;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -43,9 +45,9 @@ namespace CantWaitToLearn.Tests
         /// <summary>
         /// Grade 1 of the programme as the download leaves it in the "content" library: two buildings,
         /// the first with a lesson, an assessment, one major upgrade (character, animal, minor upgrade);
-        /// the demo grade, the guide and the reward fruit as start-up fetches them.
+        /// the demo grade, the guide and the reward fruit as start-up fetches them; then any more files given.
         /// </summary>
-        private void WriteGradeContent()
+        private void WriteGradeContent(params (string Path, string Json)[] more)
         {
             FetchDemoPackages(Programmes());
             var content = Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "content");
@@ -78,13 +80,15 @@ namespace CantWaitToLearn.Tests
             Write("exercises/math-g1-ex-1.json", "{\"ExerciseType\":\"OrderedExercise\",\"ExerciseId\":\"math-g1-ex-1\",\"Interactions\":[{},{},{},{},{}]}");
             File.WriteAllBytes(Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "images", "stage-1.png"), new byte[] { 1, 2, 3 });
             Directory.CreateDirectory(Path.Combine(RemoteContentService.GetContentExtractedPath(programme), "audio"));
+            foreach (var (path, json) in more)
+                Write(path, json);
             Project.Resolve<IRemoteContentService>().LoadProgrammeContent(programme);
         }
 
         /// <summary>What start-up and the profile picker do: programme list, users loaded, a learner in grade 1 logged in.</summary>
-        private Guid LogInLearner()
+        private Guid LogInLearner(params (string Path, string Json)[] more)
         {
-            WriteGradeContent();
+            WriteGradeContent(more);
             return SignInLearner(programme);
         }
 
@@ -555,6 +559,50 @@ namespace CantWaitToLearn.Tests
             Tap(view.CancelCardsButton);
             Assert.True(RunUntil(() => !view.CancelCardsButton.gameObject.activeSelf, 600));
             Assert.Equal(1, closed);
+            Assert.Same(stack.transform, stack.Cards[0].transform.parent);
+            Assert.Empty(LoggedExceptions);
+        }
+
+        // D14: a gameworld that loads on the next building, which has no card yet, is swiped back to the farm: the
+        // farm's stack, filled from the pool on the page change, opens once on a tap and closes.
+        [Fact]
+        public void FarmStackOpensAndClosesOnTapAfterSwipingBackFromTheNextBuilding()
+        {
+            // The next building has one stage, so no card.
+            LogInLearner(("upgrades/upgrades-math-g1-building-2.json", "{\"BuildingId\":\"math-g1-building-2\",\"MajorUpgradeReferences\":[\"math-g1-b2-major-1\"]}"),
+                ("upgrades/majorupgrades/math-g1-b2-major-1.json", "{\"MajorUpgradeId\":\"math-g1-b2-major-1\",\"MinorUpgradeReferences\":[]}"));
+            var users = Project.Resolve<IUserService>();
+            var buildings = users.Progress.Grades["grade-g1"].Buildings;
+            buildings["math-g1-building-1"].MajorUpgrades["math-g1-b1-major-2"].IsLocked = false;
+            buildings["math-g1-building-2"].IsLocked = false;
+            Await(users.SetPlayerCurrentBuilding("math-g1-building-2"));
+            LoadGameworld(programme.Gameworld);
+            var scene = SceneContainer("GameworldMath");
+            var controller = scene.Resolve<CardRewardController>();
+            var view = scene.Resolve<CardRewardView>();
+            Assert.Empty(view.Stacks);
+
+            // The learner swipes right, back to the farm: the finger goes down, moves past the swiper's threshold and on, and lifts.
+            var swiper = ((Component)scene.Resolve<IPageSwiper>()).gameObject;
+            var finger = new PointerEventData(EventSystem.current) { pressPosition = new Vector2(500, 300), position = new Vector2(530, 300) };
+            Input.Press(KeyCode.Mouse0);
+            Frames(1);
+            ExecuteEvents.Execute(swiper, finger, ExecuteEvents.dragHandler);
+            finger.position = new Vector2(1500, 300);
+            ExecuteEvents.Execute(swiper, finger, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(swiper, finger, ExecuteEvents.endDragHandler);
+            Input.Release(KeyCode.Mouse0);
+            Assert.True(RunUntil(() => view.Stacks.Count == 1, 600), "the farm's stack did not show");
+            var stack = view.Stacks[0];
+            Assert.Equal("math-g1-b1-major-1", stack.Cards.Single().data.name);
+            int opened = 0;
+            controller.OnOpenedStack.Subscribe(_ => opened++);
+
+            Tap(stack);
+            Assert.True(RunUntil(() => view.CancelCardsButton.gameObject.activeSelf, 600), "the farm's stack did not open");
+            Assert.Equal(1, opened);
+            Tap(view.CancelCardsButton);
+            Assert.True(RunUntil(() => !view.CancelCardsButton.gameObject.activeSelf, 600));
             Assert.Same(stack.transform, stack.Cards[0].transform.parent);
             Assert.Empty(LoggedExceptions);
         }

@@ -42,7 +42,8 @@ namespace MelvoRio.CantWaitToLearn.Gameworld
 
         private void Subscribe()
         {
-            foreach (var stack in view.Stacks)
+            // Every pooled stack is wired once: Stacks is refilled from the pool on each page change.
+            foreach (var stack in view.CardRewardStacksPool)
             {
                 // Per-stack flags captured by the handlers below to tell a quick press-and-leave
                 // from a real click.

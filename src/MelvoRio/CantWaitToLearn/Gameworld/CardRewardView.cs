@@ -32,6 +32,7 @@ namespace MelvoRio.CantWaitToLearn.Gameworld
         [Space(10), SerializeField] private Button cancelCardsButton;
 
         public List<CardBase> CardRewardsPool => cardRewardsPool;
+        public List<CardRewardStack> CardRewardStacksPool => cardRewardStacksPool;
         public List<CardRewardStack> Stacks { get; private set; } = new List<CardRewardStack>();
         private List<CardRewardStack> cardRewardStacksPool = new List<CardRewardStack>();
         private List<CardBase> cardRewardsPool = new List<CardBase>();
