@@ -22,16 +22,30 @@ namespace CantWaitToLearn.Host
     {
         private static void World()
         {
-            // The gameworld's background layers are images; its page swiper moves the segments' panel and lights its dots;
-            // it lays out a segment for each building: a building in the math gameworld, a story in the reading one.
+            // The gameworld's background layers are images; its page swiper moves the segments' panel and lights its dots.
             Holds<GameworldView>(world =>
             {
-                var segment = world.gameObject.scene.name == "GameworldReading" ? typeof(GameworldStoryView) : typeof(GameworldBuildingView);
-                Set(world, "SegmentPrefab", Placeholders.MakePrefab(segment, segment.Name).GetComponent(segment));
                 foreach (var layer in new[] { "skyBackground", "backgroundBackground", "cloudBackground", "foregroundBackground" })
                     Has<Image>(Field<GameObject>(world, layer));
                 Swiper(Child<PageSwiper>(world, "PageSwiper"), Field<RectTransform>(world, "draggablePanel"), Field<RectTransform>(world, "dotContent"));
             });
+
+            // Each gameworld view lays out its programme's segment for each building: the math one a building, the reading
+            // one a story. The math view copies its minor upgrade prefab for each option of a minor gift; the options
+            // show in a panel, whose parent the chosen option's graphic moves to.
+            Holds<GameworldMathView>(world =>
+            {
+                Set(world, "SegmentPrefab", Placeholders.MakePrefab(typeof(GameworldBuildingView), "GameworldBuildingView").GetComponent<GameworldBuildingView>());
+                Set(world, "minorUpgradeGameObject", Placeholders.MakePrefab(typeof(MinorUpgradeButton), "MinorUpgradeButton"));
+            });
+            Holds<GameworldReadingView>(world =>
+                Set(world, "SegmentPrefab", Placeholders.MakePrefab(typeof(GameworldStoryView), "GameworldStoryView").GetComponent<GameworldStoryView>()));
+            Holds<MinorUpgradeButton>(option =>
+            {
+                Has<Button>(option);
+                Set(option, "image", Has<Image>(option.graphicGO));
+            });
+            Holds<MinorUpgradeOptionsView>(options => options.transform.SetParent(new GameObject("MinorUpgradeOptions", typeof(RectTransform)).transform, false));
 
             // The gameworld's HUD: its settings menu is laid out by a vertical layout group; the next-grade button is an
             // image; the diploma button sits in a panel of the HUD, and the rays behind an awarded diploma fade in.

@@ -66,9 +66,13 @@ namespace Zenject
             }
         }
 
-        /// <summary>Injects the context's objects, resolves NonLazy bindings, wakes the objects and initializes.</summary>
+        /// <summary>Resolves NonLazy bindings, injects the context's objects not injected yet, wakes the objects and
+        /// initializes. As in Zenject, the NonLazy objects exist before the scene's objects inject, so a scene object's
+        /// FromComponentInHierarchy dependency finds a component that another binding creates.</summary>
         protected void Finish(IEnumerable<GameObject> roots, GameObject contextRoot)
         {
+            Container.ResolveNonLazy();
+
             // The table's own objects must inject; other objects found in the scene (blank placeholders standing in
             // for scene or prefab content) only log when they cannot.
             foreach (var root in roots.ToList())
@@ -89,8 +93,6 @@ namespace Zenject
                     Debug.LogException(e);
                 }
             }
-
-            Container.ResolveNonLazy();
 
             foreach (var go in created)
                 if (go != null) go.SetActive(true);

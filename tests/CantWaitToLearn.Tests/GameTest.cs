@@ -83,11 +83,12 @@ namespace CantWaitToLearn.Tests
 
         protected static bool IsLoaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
 
-        /// <summary>Loads a scene as the engine does and runs frames until it is loaded.</summary>
+        /// <summary>Loads a scene as the engine does and runs frames until it is loaded (anew, if it was).</summary>
         protected static void LoadScene(string scene, LoadSceneMode mode = LoadSceneMode.Single)
         {
+            var before = SceneManager.GetSceneByName(scene).handle;
             SceneManager.LoadScene(scene, mode);
-            if (!RunUntil(() => IsLoaded(scene), 600))
+            if (!RunUntil(() => IsLoaded(scene) && SceneManager.GetSceneByName(scene).handle != before, 600))
                 throw new InvalidOperationException($"Scene {scene} did not load");
         }
 
@@ -108,13 +109,15 @@ namespace CantWaitToLearn.Tests
         }
 
         /// <summary>Runs frames until the gameworld has laid out its content (its segments there, the loader hidden, as
-        /// its content is read off the main thread); gives its view.</summary>
+        /// its content is read off the main thread) and takes taps (every building's button subscribed, which the
+        /// controller does after the layout); gives its view.</summary>
         protected static GameworldView EnterGameworld(string gameworld)
         {
             var loader = Project.ResolveId<FadeLoaderView>(LoaderInstances.GlobalLoader);
             GameworldView world = null;
             if (!RunUntil(() => IsLoaded(gameworld) && (world = UnityEngine.Object.FindObjectOfType<GameworldView>()) != null
-                && world.SegmentViews.Count > 0 && !loader.IsShown))
+                && world.SegmentViews.Count > 0 && !loader.IsShown
+                && world.SegmentViews.All(segment => segment.Button.GetComponent<UniRx.Triggers.ObservableTriggerBase>() != null)))
                 throw new InvalidOperationException($"The gameworld {gameworld} did not set itself up");
             Frames(60);
             return world;

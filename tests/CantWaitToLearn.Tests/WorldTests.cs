@@ -322,16 +322,60 @@ namespace CantWaitToLearn.Tests
             Assert.Null(profiles.GetCharacterProfile("nobody"));
         }
 
+        /// <summary>Mia has opened her first building and played its first lesson's exercise, as its end leaves her
+        /// progress: the stage's points earn a minor upgrade, the gameworld's gift for it.</summary>
+        private MelvoRio.CantWaitToLearn.User.Models.BuildingProgress PlayFirstLesson()
+        {
+            var users = Project.Resolve<IUserService>();
+            Await(users.SetUserOnboardedId("cutscene-onboarding-002"));
+            var building = users.Progress.Grades["grade-g1"].Buildings["math-g1-building-1"];
+            building.IsLocked = building.IsUnlockable = false;
+            building.Lessons["math-g1-b1-lesson-1"].Games["math-g1-ex-1"].CurrentProgress = 400;
+            return building;
+        }
+
+        /// <summary>The gift shows in the gameworld's showcase and is tapped open.</summary>
+        private static void OpenGift(Zenject.DiContainer scene)
+        {
+            var showcase = scene.Resolve<RewardShowcaseView>().transform;
+            Transform gift = null;
+            Assert.True(RunUntil(() => (gift = showcase.Find("rewardIconShow")) != null && gift.GetComponent<Button>().interactable, 600), "no gift to open");
+            Tap(gift);
+        }
+
+        /// <summary>The minor gift's options show; the first, once it takes taps, is tapped. Gives its name.</summary>
+        private static string ChooseMinorUpgrade(Zenject.DiContainer scene)
+        {
+            var options = scene.Resolve<MinorUpgradeOptionsView>().transform;
+            Button option = null;
+            Assert.True(RunUntil(() => options.gameObject.activeInHierarchy && options.childCount > 0
+                && (option = options.GetChild(0).GetComponent<Button>()).interactable, 1200), "no options shown");
+            var name = option.name;
+            Tap(option);
+            return name;
+        }
+
         // D2, D8
         [Fact]
         public void MathGameworldEntersTheTappedBuildingWhoseLessonsPageLaunchesTheTappedExercise()
         {
             LogInLearner();
+            var building = PlayFirstLesson();
             var world = LoadGameworld(programme.Gameworld);
             var users = Project.Resolve<IUserService>();
             // With no current building the first unlocked one (or the first) becomes current; one segment per building.
             Assert.Equal("math-g1-building-1", users.Progress.PlayerCurrentBuilding.Value);
             Assert.Equal(new[] { "math-g1-building-1", "math-g1-building-2" }, world.SegmentViews.Select(s => s.Id));
+
+            // The lesson's gift opens to the stage's minor upgrades; the one tapped goes to its place in the building and
+            // is saved, and shows there when Mia comes back to the gameworld.
+            OpenGift(SceneContainer(programme.Gameworld));
+            Assert.Equal("math-g1-b1-minor-1", ChooseMinorUpgrade(SceneContainer(programme.Gameworld)));
+            GameObject Place(GameworldView gameworld) => ((MelvoRio.CantWaitToLearn.Gameworld.Math.GameworldBuildingView)gameworld.SegmentViews[0]).minorUpgradesInBuilding[0];
+            Assert.True(RunUntil(() => Place(world).activeSelf && !building.MinorUpgrades["math-g1-b1-minor-1"].IsLocked), "the upgrade was not placed");
+            world = LoadGameworld(programme.Gameworld);
+            Assert.Equal("math-g1-b1-minor-1", Place(world).name);
+            Assert.True(Place(world).activeSelf);
 
             EnterBuilding(world);
             Frames(30);
@@ -350,9 +394,18 @@ namespace CantWaitToLearn.Tests
         {
             programmeId = "ua-uk-reading";
             LogInLearner();
+            var building = PlayFirstLesson();
             var world = LoadGameworld(programme.Gameworld);
             Assert.IsType<MelvoRio.CantWaitToLearn.Gameworld.Reading.GameworldReadingController>(UnityEngine.Object.FindObjectOfType<GameworldController>());
             Assert.Equal(new[] { "math-g1-building-1", "math-g1-building-2" }, world.SegmentViews.Select(s => s.Id));
+
+            // The lesson's gift opens to the stage's minor upgrades as cards; the one tapped goes to its stage's stack and
+            // is saved.
+            var scene = SceneContainer(programme.Gameworld);
+            OpenGift(scene);
+            Assert.Equal("math-g1-b1-minor-1", ChooseMinorUpgrade(scene));
+            var stack = scene.Resolve<CardRewardView>().Stacks[0];
+            Assert.True(RunUntil(() => stack.ContainsCard("math-g1-b1-minor-1") && !building.MinorUpgrades["math-g1-b1-minor-1"].IsLocked), "the card was not given");
             EnterBuilding(world);
             Assert.Empty(LoggedExceptions);
         }
@@ -531,10 +584,7 @@ namespace CantWaitToLearn.Tests
 
             // The stage's gift shows; tapped, it opens to the upgrade, and a tap on that takes the first stage's picture to
             // a stack and gives the next stage.
-            var showcase = scene.Resolve<RewardShowcaseView>().transform;
-            Transform gift = null;
-            Assert.True(RunUntil(() => (gift = showcase.Find("rewardIconShow")) != null && gift.GetComponent<Button>().interactable, 600), "no gift to open");
-            Tap(gift);
+            OpenGift(scene);
             var upgrade = scene.Resolve<MajorUpgradeMathView>().UpgradeButton;
             Assert.True(RunUntil(() => upgrade.transform.localScale.x < 1, 600), "the gift did not open to the upgrade popping in");
             Tap(upgrade);
