@@ -345,7 +345,12 @@ namespace CantWaitToLearn.Tests
             Assert.True(RunUntil(() => IsLoaded(programme.Gameworld)));
             Assert.True(users.IsUserOnboardedAt("cutscene-onboarding-001"));
 
-            EnterBuilding(EnterGameworld(programme.Gameworld));
+            // The building shows its stage, the major upgrade's picture in the grade's content.
+            var world = EnterGameworld(programme.Gameworld);
+            var stage = world.SegmentViews[0] is MelvoRio.CantWaitToLearn.Gameworld.Reading.GameworldStoryView story
+                ? story.majorUpgradeObjects[0] : Field<GameObject>(world.SegmentViews[0], "majorUpgradeObject");
+            Assert.NotNull(stage.GetComponent<Image>().sprite);
+            EnterBuilding(world);
             var button = LessonsPage().GetAllGameButtons().Single();
             var exercise = button.exerciseId;
             Tap(button);
