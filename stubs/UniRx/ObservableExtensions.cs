@@ -46,12 +46,12 @@ namespace UniRx
             if (trigger == null) trigger = gameObject.AddComponent<ObservableDestroyTrigger>();
             trigger.AddDisposableOnDestroy(disposable);
             // The trigger of an object that is not active has not woken, and gets no OnDestroy if it never does:
-            // its destruction is looked for at the start of each frame, before any timer ticks.
-            if (!gameObject.activeInHierarchy)
+            // its destruction is looked for at the start of each frame, before any timer ticks, until it wakes.
+            if (!trigger.awoken)
                 PlayerLoopRunner.Add(PlayerLoopTiming.EarlyUpdate, () =>
                 {
-                    if (gameObject != null) return true;
-                    disposable.Dispose();
+                    if (gameObject == null) disposable.Dispose();
+                    else if (!trigger.awoken) return true;
                     return false;
                 });
             return disposable;
