@@ -84,11 +84,13 @@ namespace CantWaitToLearn.Host
                 Child<RectTransform>(dot, "Marker").SetAsFirstSibling();
             });
 
-            // The lessons page: page colours, a canvas, and the scene's page swiper on its pages and dots.
+            // The lessons page: page colours, a canvas a screen in size (each page's size), and the scene's page swiper
+            // on its pages and dots.
             Holds<GamesPerBuildingView>(view =>
             {
                 Set(view, "panelColours", new[] { Color.white });
                 Has<Canvas>(view);
+                Field<RectTransform>(view, "canvas").sizeDelta = new Vector2(Screen.width, Screen.height);
             });
             Holds<PageSwiper>(swiper =>
             {

@@ -343,6 +343,20 @@ namespace CantWaitToLearn.Tests
             return building;
         }
 
+        /// <summary>A finger goes down on the scene's page swiper, moves past its threshold and on to <paramref name="to"/>, and lifts.</summary>
+        private static void Swipe(Zenject.DiContainer scene, float from, float to)
+        {
+            var swiper = ((Component)scene.Resolve<IPageSwiper>()).gameObject;
+            var finger = new PointerEventData(EventSystem.current) { pressPosition = new Vector2(from, 300), position = new Vector2(from + Math.Sign(to - from) * 30, 300) };
+            Input.Press(KeyCode.Mouse0);
+            Frames(1);
+            ExecuteEvents.Execute(swiper, finger, ExecuteEvents.dragHandler);
+            finger.position = new Vector2(to, 300);
+            ExecuteEvents.Execute(swiper, finger, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(swiper, finger, ExecuteEvents.endDragHandler);
+            Input.Release(KeyCode.Mouse0);
+        }
+
         /// <summary>The gift shows in the gameworld's showcase and is tapped open.</summary>
         private static void OpenGift(Zenject.DiContainer scene)
         {
@@ -392,6 +406,21 @@ namespace CantWaitToLearn.Tests
             Assert.Equal(new[] { "math-g1-ex-1", "math-g1-ex-2", "math-g1-ex-3" }, buttons.Select(b => b.exerciseId));
             // The first building has no earlier assessment to pass: all its lessons are open.
             Assert.All(buttons, b => Assert.False(b.IsLocked()));
+
+            // A swipe left turns to the assessment's page, and a dot to its own page; each time the content comes to rest
+            // on the page it moved to. The first dot brings back the first lesson, whose exercise is launched.
+            var lessons = SceneContainer("GamesPerBuilding");
+            var swiper = lessons.Resolve<IPageSwiper>();
+            var content = Field<RectTransform>(lessons.Resolve<IGamesPerBuildingView>(), "content");
+            var dots = Field<RectTransform>(lessons.Resolve<IGamesPerBuildingView>(), "dotContent");
+            bool ShowsPage(int page) => swiper.CurrentPage == page && Math.Abs(content.localPosition.x + content.GetChild(page).localPosition.x) < 1;
+            Swipe(lessons, 1300, 300);
+            Assert.True(RunUntil(() => ShowsPage(1), 600), "the swipe did not show the assessment's page");
+            foreach (var page in new[] { 0, 1, 0 })
+            {
+                Tap(dots.GetChild(page));
+                Assert.True(RunUntil(() => ShowsPage(page), 600), "dot " + page + " did not show its page");
+            }
 
             Tap(buttons[0]);
             Assert.True(RunUntil(() => IsLoaded("Exercise"), 600));
@@ -637,16 +666,8 @@ namespace CantWaitToLearn.Tests
             var view = scene.Resolve<CardRewardView>();
             Assert.Empty(view.Stacks);
 
-            // The learner swipes right, back to the farm: the finger goes down, moves past the swiper's threshold and on, and lifts.
-            var swiper = ((Component)scene.Resolve<IPageSwiper>()).gameObject;
-            var finger = new PointerEventData(EventSystem.current) { pressPosition = new Vector2(500, 300), position = new Vector2(530, 300) };
-            Input.Press(KeyCode.Mouse0);
-            Frames(1);
-            ExecuteEvents.Execute(swiper, finger, ExecuteEvents.dragHandler);
-            finger.position = new Vector2(1500, 300);
-            ExecuteEvents.Execute(swiper, finger, ExecuteEvents.dragHandler);
-            ExecuteEvents.Execute(swiper, finger, ExecuteEvents.endDragHandler);
-            Input.Release(KeyCode.Mouse0);
+            // The learner swipes right, back to the farm.
+            Swipe(scene, 500, 1500);
             Assert.True(RunUntil(() => view.Stacks.Count == 1, 600), "the farm's stack did not show");
             var stack = view.Stacks[0];
             Assert.Equal("math-g1-b1-major-1", stack.Cards.Single().data.name);
