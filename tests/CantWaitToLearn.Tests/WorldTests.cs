@@ -392,8 +392,9 @@ namespace CantWaitToLearn.Tests
 
             // The lesson's gift opens to the stage's minor upgrades; the one tapped goes to its place in the building and
             // is saved, and shows there when Mia comes back to the gameworld.
-            OpenGift(SceneContainer(programme.Gameworld));
-            Assert.Equal("math-g1-b1-minor-1", ChooseMinorUpgrade(SceneContainer(programme.Gameworld)));
+            var scene = SceneContainer(programme.Gameworld);
+            OpenGift(scene);
+            Assert.Equal("math-g1-b1-minor-1", ChooseMinorUpgrade(scene));
             GameObject Place(GameworldView gameworld) => ((MelvoRio.CantWaitToLearn.Gameworld.Math.GameworldBuildingView)gameworld.SegmentViews[0]).minorUpgradesInBuilding[0];
             Assert.True(RunUntil(() => Place(world).activeSelf && !building.MinorUpgrades["math-g1-b1-minor-1"].IsLocked), "the upgrade was not placed");
             world = LoadGameworld(programme.Gameworld);
@@ -402,17 +403,18 @@ namespace CantWaitToLearn.Tests
 
             EnterBuilding(world);
             Frames(30);
-            var buttons = SceneContainer("GamesPerBuilding").Resolve<IGamesPerBuildingView>().GetAllGameButtons();
+            var lessons = SceneContainer("GamesPerBuilding");
+            var lessonsPage = lessons.Resolve<IGamesPerBuildingView>();
+            var buttons = lessonsPage.GetAllGameButtons();
             Assert.Equal(new[] { "math-g1-ex-1", "math-g1-ex-2", "math-g1-ex-3" }, buttons.Select(b => b.exerciseId));
             // The first building has no earlier assessment to pass: all its lessons are open.
             Assert.All(buttons, b => Assert.False(b.IsLocked()));
 
             // A swipe left turns to the assessment's page, and a dot to its own page; each time the content comes to rest
             // on the page it moved to. The first dot brings back the first lesson, whose exercise is launched.
-            var lessons = SceneContainer("GamesPerBuilding");
             var swiper = lessons.Resolve<IPageSwiper>();
-            var content = Field<RectTransform>(lessons.Resolve<IGamesPerBuildingView>(), "content");
-            var dots = Field<RectTransform>(lessons.Resolve<IGamesPerBuildingView>(), "dotContent");
+            var content = Field<RectTransform>(lessonsPage, "content");
+            var dots = Field<RectTransform>(lessonsPage, "dotContent");
             bool ShowsPage(int page) => swiper.CurrentPage == page && Math.Abs(content.localPosition.x + content.GetChild(page).localPosition.x) < 1;
             Swipe(lessons, 1300, 300);
             Assert.True(RunUntil(() => ShowsPage(1), 600), "the swipe did not show the assessment's page");
