@@ -14,9 +14,11 @@ public class EvenlyRotateChildren : MonoBehaviour
 
     void OnTransformChildrenChanged()
     {
-        // The result includes this transform and all nested children, so the angle is 360 divided
+        // The array holds this transform and its direct children, so the angle is 360 divided
         // by the count minus one.
-        var childTransforms = GetComponentsInChildren<Transform>();
+        var childTransforms = new Transform[transform.childCount + 1];
+        childTransforms[0] = transform;
+        for(int c = 0; c < transform.childCount; c++) childTransforms[c + 1] = transform.GetChild(c);
         float angle = 360f / (childTransforms.Length - 1);
         for(int i = 0; i < childTransforms.Length; i++) 
         {
