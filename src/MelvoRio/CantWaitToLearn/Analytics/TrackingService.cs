@@ -114,9 +114,8 @@ namespace MelvoRio.CantWaitToLearn.Analytics
 			using var sha512 = new SHA512Managed();
 			var hashBytes = sha512.ComputeHash(Encoding.UTF8.GetBytes(uniqueDeviceIdentifier));
 			
-			// The 64-byte digest is decoded as UTF-8, so the result is not printable text and can
-			// contain replacement characters.
-			return Encoding.UTF8.GetString(hashBytes);
+			// The 64-byte digest is written as lowercase hexadecimal, so the result is printable text.
+			return BitConverter.ToString(hashBytes).Replace("-", string.Empty).ToLowerInvariant();
 		}
 	}
 }
