@@ -289,7 +289,7 @@ namespace MelvoRio.CantWaitToLearn.Audio
 		/// </summary>
 		public async UniTask PlaySpeechQueue(Action callback = null)
 		{
-			voiceAudioSource.DOKill();
+			voiceAudioSource.DOKill(true);
 
 			if (!voiceAudioSource.isPlaying)
 			{
