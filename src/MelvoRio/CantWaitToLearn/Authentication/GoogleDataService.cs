@@ -50,8 +50,7 @@ namespace MelvoRio.CantWaitToLearn.Authentication
         /// </summary>
         private Google.Apis.Drive.v3.Data.File userProfileMeta;
         /// <summary>
-        /// Keyed by programme id alone, while the file name also holds the course id, so the same
-        /// programme under a second course reuses the first cached file.
+        /// Keyed by the progress file name, which holds both the course id and the programme id.
         /// </summary>
         private Dictionary<string, Google.Apis.Drive.v3.Data.File> userProgressMeta;
 
@@ -65,6 +64,7 @@ namespace MelvoRio.CantWaitToLearn.Authentication
 
         private const double AccessTokenRefreshThresholdInSeconds = 300d;
         private bool initialized = false;
+        private bool refreshingAccessToken = false;
 
         /// <summary>
         /// The title that marks the course work used to store a class's settings. Lookups match on
@@ -73,13 +73,15 @@ namespace MelvoRio.CantWaitToLearn.Authentication
         protected const string COURSE_WORK_IDENTIFIER = "DO NOT DELETE - CWTL Course Work";
 
         /// <summary>
-        /// Leaves the Drive and Classroom clients and the cached file metadata in place; only the
-        /// user, the token and the initialized flag are cleared.
+        /// Leaves the Drive and Classroom clients in place; the user, the token, the cached file
+        /// metadata and the initialized flag are cleared.
         /// </summary>
         public void Reset()
         {
             CurrentlyLoggedInUserGuid = null;
             tokenData = null;
+            userProfileMeta = null;
+            userProgressMeta = null;
             initialized = false;
         }
 
@@ -113,20 +115,27 @@ namespace MelvoRio.CantWaitToLearn.Authentication
         }
 
         /// <summary>
-        /// Called from Tick every frame and not awaited there. Nothing marks a refresh as already
-        /// running, so if the refresh takes longer than a frame the next frames can start more of
-        /// them until the new token data is set.
+        /// Called from Tick every frame and not awaited there. A flag marks a refresh as already
+        /// running, so frames that tick while it is in progress do not start another.
         /// </summary>
         public async UniTask RefreshAccessTokenIfNeeded()
         {
-            if (AccessTokenNeedsToBeRefreshed)
+            if (AccessTokenNeedsToBeRefreshed && !refreshingAccessToken)
             {
-                Log($"RefreshAccessTokenIfNeeded - AccessTokenNeedsToBeRefreshed");
-                //  refresh token data model
-                OAuthTokenData newTokenData = await accessTokenRefresher.RefreshAccessToken(tokenData);
-                // Rebuilds the services. Any request already started keeps the old client and its
-                // old token.
-                Initialize(newTokenData);
+                refreshingAccessToken = true;
+                try
+                {
+                    Log($"RefreshAccessTokenIfNeeded - AccessTokenNeedsToBeRefreshed");
+                    //  refresh token data model
+                    OAuthTokenData newTokenData = await accessTokenRefresher.RefreshAccessToken(tokenData);
+                    // Rebuilds the services. Any request already started keeps the old client and its
+                    // old token.
+                    Initialize(newTokenData);
+                }
+                finally
+                {
+                    refreshingAccessToken = false;
+                }
             }
         }
 
@@ -354,12 +363,15 @@ namespace MelvoRio.CantWaitToLearn.Authentication
                         }
                     };
                     // DownloadAsync reports failure through its returned status rather than by
-                    // throwing, so a failed download leaves the stream empty. Deserializing empty
-                    // text then gives null, and the line that reads PlayerGuid throws a
-                    // NullReferenceException that this catch does not handle.
-                    await getRequest.DownloadAsync(stream);
+                    // throwing, so a failed download is thrown here: taken as no profile, it would
+                    // send the user to onboarding, whose save overwrites the stored profile. A
+                    // stored file with no profile in it deserializes to null, and no profile is
+                    // returned.
+                    var download = await getRequest.DownloadAsync(stream);
+                    if (download.Status == DownloadStatus.Failed) throw new InvalidOperationException("Profile download failed", download.Exception);
                     var data = Encoding.UTF8.GetString(stream.ToArray());
                     var profileData = JsonConvert.DeserializeObject<UserProfileData>(data);
+                    if (profileData == null) return null;
                     // Value throws if the stored profile has no PlayerGuid.
                     CurrentlyLoggedInUserGuid = profileData.PlayerGuid.Value;
                     return profileData;
@@ -384,7 +396,7 @@ namespace MelvoRio.CantWaitToLearn.Authentication
             // Set before the upload, so the guid changes even if the save later fails.
             CurrentlyLoggedInUserGuid = profileData.PlayerGuid.Value;
 
-            bool isFileNotCreated = userProfileMeta == null;
+            bool isFileNotCreated = userProfileMeta == null || userProfileMeta.Id == null;
             if (isFileNotCreated)
             {
                 userProfileMeta = new Google.Apis.Drive.v3.Data.File();
@@ -400,8 +412,8 @@ namespace MelvoRio.CantWaitToLearn.Authentication
             }
             else
             {
-                // If an earlier upload failed and left Id unset, nothing is saved here and no
-                // error is raised.
+                // An earlier upload that failed leaves Id unset, and that case takes the create
+                // branch above instead.
                 if (userProfileMeta.Id != null) await UpdateFile(userProfileMeta, bytes);
             }
         }
@@ -435,7 +447,7 @@ namespace MelvoRio.CantWaitToLearn.Authentication
                     var file = fileList.Files[0];
                     // Caching the file here lets a later save update this file instead of making a
                     // second one.
-                    userProgressMeta[programmeId] = file;
+                    userProgressMeta[fileId] = file;
                     var getRequest = driveService.Files.Get(file.Id);
                     var stream = new MemoryStream();
 
@@ -490,16 +502,16 @@ namespace MelvoRio.CantWaitToLearn.Authentication
                 userProgressMeta = new Dictionary<string, Google.Apis.Drive.v3.Data.File>();
             }
 
-            // Only the programme id is checked here, so a file cached for one course is
-            // overwritten with another course's progress under the old file name.
-            bool isFileNotCreated = !userProgressMeta.ContainsKey(programmeId);
+            // The cache is keyed by file name, so each course keeps its own progress file.
+            var fileName = $"{courseId}_{programmeId}_progressData.json";
+            bool isFileNotCreated = !userProgressMeta.ContainsKey(fileName);
             if (isFileNotCreated)
             {
                 var file = new Google.Apis.Drive.v3.Data.File();
-                file.Name = $"{courseId}_{programmeId}_progressData.json";
+                file.Name = fileName;
                 file.MimeType = "application/json";
                 file.Parents = new string[] { "appDataFolder" };
-                userProgressMeta[programmeId] = file;
+                userProgressMeta[fileName] = file;
             }
             var jsonData = JsonConvert.SerializeObject(progressData);
             var bytes = Encoding.UTF8.GetBytes(jsonData);
@@ -507,11 +519,11 @@ namespace MelvoRio.CantWaitToLearn.Authentication
             {
                 // On success UploadFile writes the new id into this cached entry, so the next save
                 // becomes an update.
-                await UploadFile(userProgressMeta[programmeId], bytes);
+                await UploadFile(userProgressMeta[fileName], bytes);
             }
             else
             {
-                await UpdateFile(userProgressMeta[programmeId], bytes);
+                await UpdateFile(userProgressMeta[fileName], bytes);
             }
         }
 
@@ -548,10 +560,14 @@ namespace MelvoRio.CantWaitToLearn.Authentication
                     var driveRequest = driveService.Files.Create(metaData, stream, "application/json");
                     // Asks only for the id back, so ResponseBody has no other fields filled in.
                     driveRequest.Fields = "id";
-                    await driveRequest.UploadAsync();
+                    var uploadProgress = await driveRequest.UploadAsync();
                     // UploadAsync reports failure through its returned status rather than by
-                    // throwing, so a failed upload leaves ResponseBody null and this line then
-                    // throws a NullReferenceException.
+                    // throwing, so a failed upload is logged and no file is returned.
+                    if (uploadProgress.Status != UploadStatus.Completed)
+                    {
+                        LogError("Upload failed: " + uploadProgress.Exception?.Message);
+                        return null;
+                    }
                     Log("Uploaded: " + driveRequest.ResponseBody.Id);
                     // Writing the id into the caller's metadata lets the next save update this
                     // file instead of creating a duplicate.
@@ -591,7 +607,12 @@ namespace MelvoRio.CantWaitToLearn.Authentication
                     // as they are.
                     var driveRequest = driveService.Files.Update(null, metaData.Id, stream, "application/json");
                     driveRequest.Fields = "id";
-                    await driveRequest.UploadAsync();
+                    var uploadProgress = await driveRequest.UploadAsync();
+                    if (uploadProgress.Status != UploadStatus.Completed)
+                    {
+                        LogError("Update failed: " + uploadProgress.Exception?.Message);
+                        return null;
+                    }
                     Log("Updated: " + driveRequest.ResponseBody.Id);
                     return driveRequest.ResponseBody;
                 }
