@@ -111,6 +111,11 @@ namespace MelvoRio.CantWaitToLearn.Celebration
 
         private UniTask PopulateDiploma()
         {
+            if (viewData == null)
+            {
+                return UniTask.CompletedTask;
+            }
+
             var avatarSprite = avatarImageProvider.GetAvatarSpriteById(viewData.playerAvatarId);
             // A missing avatar sprite keeps the image's default sprite.
             if (avatarSprite != null)
