@@ -283,13 +283,28 @@ namespace MelvoRio.CantWaitToLearn.Classroom
             }
 
             // cwtlClass is null for a course without a config, and its StudentPlacements may be
-            // null; both are dereferenced below.
+            // null; both are filled in below before use.
             var cwtlClass = await GetClass(course.Id);
 
             ClassConfig classConfig = await googleDataService.GetClassConfig(course.Id);
+            classConfig ??= new ClassConfig { StartingGrades = new List<ProgrammeStartingGrade>() };
+            classConfig.StudentPlacements ??= new List<ProgrammeStudentPlacement>();
 
-            // Placements are taken from the cached class, not from the config just fetched, and
-            // that list is written back to the server below.
+            if (cwtlClass == null)
+            {
+                cwtlClass = new CWTLClass(course.Id, course.Name);
+                cwtlClass.StartingGrades = new Dictionary<string, int>();
+                foreach (ProgrammeStartingGrade startingGrade in classConfig.StartingGrades ?? new List<ProgrammeStartingGrade>())
+                {
+                    cwtlClass.StartingGrades[startingGrade.ProgrammeId] = startingGrade.StartingGrade;
+                }
+                allClasses.Add(cwtlClass);
+            }
+
+            cwtlClass.StudentPlacements = classConfig.StudentPlacements;
+
+            // Placements are taken from the config just fetched, and the cached class shares that
+            // list, which is written back to the server below.
             ProgrammeStudentPlacement programmeStudentPlacement = cwtlClass.StudentPlacements.FirstOrDefault(studentPlacement => studentPlacement.ProgrammeId == programmeId);
             if (programmeStudentPlacement == null)
             {
