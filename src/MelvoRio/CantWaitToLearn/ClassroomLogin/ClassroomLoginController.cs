@@ -147,6 +147,7 @@ namespace MelvoRio.CantWaitToLearn.ClassroomLogin
                     userProfile.PlayerName.Value = classroomProfile.Name.GivenName;
                     userProfile.ExternalServiceId.Value = classroomProfile.Id;
                     userProfile.PlayerType.Value = UserType.Teacher;
+                    userDataProvider.SaveUserProfile(userProfile.PlayerGuid.Value, userProfile);
                 }
             }
 
