@@ -111,7 +111,8 @@ namespace MelvoRio.CantWaitToLearn.DebugTools.SaveGameSlots
                 var progress = PlayerPrefsUtils.GetString(GetProgressPlayerPrefKeyForSlot(slotNumber, programme));
                 if (progress == null)
                 {
-                    return;
+                    PlayerPrefs.DeleteKey($"{PlayerPrefStrings.PlayerProgress}_{programme.Id}");
+                    continue;
                 }
                 PlayerPrefsUtils.SetString($"{PlayerPrefStrings.PlayerProgress}_{programme.Id}", progress);
             }
