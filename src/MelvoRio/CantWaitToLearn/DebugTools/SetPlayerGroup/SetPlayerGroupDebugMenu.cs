@@ -20,10 +20,10 @@ namespace MelvoRio.CantWaitToLearn.DebugTools.SetPlayerGroup
         protected void Start()
         {
             this.debugMenuManager.AddDebugPanel(this);
-            // Skip(1) ignores the first value change. The dropdown index starts at 0, while the
+            // Value changes that match the current player group are ignored. The dropdown index starts at 0, while the
             // player group starts at 1, so index 0 means group 1.
             this.dropdown.onValueChanged.AsObservable()
-            .Skip(1)
+            .Where(x => x + 1 != this.userService.Profile.PlayerGroup.Value)
             .Subscribe(x => 
             {
                 UnityEngine.Debug.Log("dropdown value changed to " + (x+1));
