@@ -65,6 +65,7 @@ namespace MelvoRio.CantWaitToLearn.DownloadableContent
         public async UniTask OpenDownloadSelection(bool canCancel, bool canContinueWithoutDownloading = false)
         {
             this.canContinueWithoutDownloading = canContinueWithoutDownloading;
+            skipChooseContentPanel = false;
             // Must run before the await below so a caller's WaitForCompletion gets the new source
             // rather than a previous one.
             InitializeCompletionSource();
@@ -87,6 +88,7 @@ namespace MelvoRio.CantWaitToLearn.DownloadableContent
         public async UniTask OpenPreSelectedDownload(bool canCancel,
             Dictionary<Programme, List<string>> gradesToDownloadPerProgramme)
         {
+            skipChooseContentPanel = false;
             InitializeCompletionSource();
             await UpdateRemoteContentStatus();
             InitializeProgrammeSelection();
@@ -149,8 +151,7 @@ namespace MelvoRio.CantWaitToLearn.DownloadableContent
             }
 
             // Makes cancel on the confirmation panel end the flow instead of returning to a choose
-            // panel that was never set up. This flag is never reset, so later flows on this
-            // controller inherit it.
+            // panel that was never set up. The selection flows reset this flag when they open.
             skipChooseContentPanel = true;
 
             view.Show();
@@ -408,8 +409,8 @@ namespace MelvoRio.CantWaitToLearn.DownloadableContent
             {
                 eventDispatcher.DispatchEvent(new BlockingErrorEvent("generic-error-title", "generic-error-message",
                     false));
-                // Rethrown from an async void path, so the completion source is never set and
-                // WaitForCompletion stays pending until the next open aborts it.
+                // Resolved as Failed before rethrowing so WaitForCompletion does not stay pending.
+                completionSource?.TrySetResult(new DownloadContentResult(DownloadContentResult.ResultState.Failed));
                 throw;
             }
             finally
