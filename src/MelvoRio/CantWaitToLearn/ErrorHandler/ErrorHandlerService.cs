@@ -66,11 +66,12 @@ namespace MelvoRio.CantWaitToLearn.ErrorHandler
 		protected void FlushActionsQueue()
 		{
 			// Each queued action re-calls its method, so it runs for real only once the service is
-			// ready; otherwise it queues itself again while the list is being walked.
-			foreach (var action in actionsQueue)
-				action.Invoke();
-
+			// ready; otherwise it queues itself again for a later flush.
+			var pending = new List<System.Action>(actionsQueue);
 			actionsQueue.Clear();
+
+			foreach (var action in pending)
+				action.Invoke();
 		}
 
 		public void Log(string log)
