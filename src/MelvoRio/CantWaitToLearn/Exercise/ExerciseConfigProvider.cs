@@ -42,8 +42,8 @@ namespace MelvoRio.CantWaitToLearn.Exercise
         public List<BaseExerciseConfig> GetAllExercises(Predicate<BaseExerciseConfig> predicate = null)
         {
             // Reads and caches every exercise file found on disk, so the first call costs one load
-            // per file. A file that fails to load gives a null entry here, and a null entry makes
-            // the predicate or the callers below throw.
+            // per file. A file that fails to load gives a null entry here, and a null entry is
+            // passed to the predicate and to the callers below.
             return contentService
                    .GetAllFileNamesWithoutExtension("content", "exercises", "*.json")
                    .Select(id => GetExerciseConfig(id))
@@ -98,8 +98,8 @@ namespace MelvoRio.CantWaitToLearn.Exercise
 
         public bool InteractionExists(string interactionId)
         {
-            // Uses a backslash separator, unlike the forward slash in GetInteractionConfig.
-            return File.Exists(contentService.GetFullPath("content", "interactions\\" + interactionId + ".json"));
+            // Uses the same forward slash separator as GetInteractionConfig.
+            return File.Exists(contentService.GetFullPath("content", "interactions/" + interactionId + ".json"));
         }
 
         public string GetInteractionImageFullPath(ImageReference reference)
@@ -195,7 +195,7 @@ namespace MelvoRio.CantWaitToLearn.Exercise
             var allExercises = GetAllExercises();
             foreach (var e in allExercises)
             {
-                if (e.Competencies.Contains(competency))
+                if (e != null && e.Competencies.Contains(competency))
                 {
                     // A non-ordered exercise would be added as null here.
                     exerciseConfigs.Add(e as OrderedExerciseConfig);
