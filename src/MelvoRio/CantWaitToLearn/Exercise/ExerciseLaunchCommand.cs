@@ -37,9 +37,8 @@ namespace MelvoRio.CantWaitToLearn.Exercise
         public async UniTask<ExerciseResult> ExecuteAndWait(ExerciseMode exerciseMode = ExerciseMode.Default)
         {
             LaunchExercise(exerciseMode);
-            // LaunchExercise creates the completion source only on the ordered path. For any other
-            // type it stays null, or keeps the one from an earlier call, so this await fails or
-            // never completes.
+            // LaunchExercise creates a new completion source on every call. For an unsupported
+            // type the source is already faulted, so this await throws.
             return await exerciseResultCompletionSource.Task;
         }
 
@@ -53,6 +52,8 @@ namespace MelvoRio.CantWaitToLearn.Exercise
             }
 
             Debug.LogError($"[{GetType().Name}] Could not launch exercise with type {config.ExerciseType}");
+            exerciseResultCompletionSource = new UniTaskCompletionSource<ExerciseResult>();
+            exerciseResultCompletionSource.TrySetException(new InvalidOperationException($"Could not launch exercise with type {config.ExerciseType}"));
         }
 
         protected void LaunchOrderedExercise(OrderedExerciseConfig config, ExerciseMode exerciseMode)
