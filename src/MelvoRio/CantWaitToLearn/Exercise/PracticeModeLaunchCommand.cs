@@ -63,11 +63,11 @@ namespace MelvoRio.CantWaitToLearn.Exercise
 
             var temp = new Dictionary<string, List<OrderedExerciseConfig>>();
 
-            // Assumes mistakes were recorded for this assessment; with no entry, fromCompetencies
-            // stays null and this line throws.
-            config.numberOfCompetencies = fromCompetencies.Count;
+            // With no mistakes recorded for this assessment, fromCompetencies stays null and no
+            // competencies are used.
+            config.numberOfCompetencies = fromCompetencies?.Count ?? 0;
 
-            foreach (var competency in fromCompetencies)
+            foreach (var competency in fromCompetencies ?? Enumerable.Empty<string>())
             {
                 // Dictionary.Add throws if the same competency appears twice in the list.
                 temp.Add(competency, exerciseConfigProvider.GetExercisesWithCompetency(competency));
@@ -95,10 +95,11 @@ namespace MelvoRio.CantWaitToLearn.Exercise
 
 
 
-            // Per competency, takes the first video exercise found; a null is added for each
-            // non-video exercise checked before it, so VideosInteractions can hold nulls.
+            // Per competency, takes the first video exercise found; a null is added when the
+            // competency has no video, so VideosInteractions can hold nulls.
             foreach (var key in temp.Keys)
             {
+                var videoCountBefore = videoInteractions.Count;
                 for (int i = 0; i < temp[key].Count; i++)
                 {
                     if (exerciseConfigProvider.GetInteractionConfig<WatchVideoInteraction.WatchVideoInteractionData>(temp[key][i].Interactions[0].InteractionId).InteractionType == VideoInteractionType)
@@ -107,6 +108,9 @@ namespace MelvoRio.CantWaitToLearn.Exercise
                         temp[key].RemoveAt(i);
                         break;
                     }
+                }
+                if (videoInteractions.Count == videoCountBefore)
+                {
                     videoInteractions.Add(null);
                 }
 
