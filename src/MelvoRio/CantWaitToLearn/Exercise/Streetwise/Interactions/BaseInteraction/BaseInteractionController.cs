@@ -184,16 +184,20 @@ namespace MelvoRio.CantWaitToLearn.Exercise.Streetwise.Interactions.BaseInteract
     }
 
     protected async void CheckIfInteractionShouldEnd() {
+      int mistakesBeforeCheck = currentMistakes;
       // If interaction is completed
       if (!IsCompletedCheck())
         return;
 
+      // An assessment ended by a new mistake is a failure.
+      bool success = !(launchArgs.IsAssessment && currentMistakes > mistakesBeforeCheck);
+
       BlockInteraction();
 
-      // Input stays blocked while completion feedback plays, before the success state is set.
+      // Input stays blocked while completion feedback plays, before the final state is set.
       await CompleteFeedback();
 
-      CompleteInteraction(true);
+      CompleteInteraction(success);
     }
 
     /// <summary>
