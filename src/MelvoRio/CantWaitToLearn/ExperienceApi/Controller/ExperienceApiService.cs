@@ -188,13 +188,13 @@ namespace MelvoRio.CantWaitToLearn.ExperienceApi.Controller
             AppRemoteLrs lrs = AppLrs;
 
             // The id depends only on account and activity, so a later save for the same pair
-            // targets the same document. The registration is new on every save.
+            // targets the same document. No registration is set on the save.
             StateDocument document = new StateDocument
             {
                 id = "state-" + agent.account.name + "-" + activity.id,
                 agent = agent,
                 activity = activity,
-                registration = Guid.NewGuid(),
+                registration = null,
                 contentType = "application/json",
                 content = byteData
             };
@@ -212,7 +212,14 @@ namespace MelvoRio.CantWaitToLearn.ExperienceApi.Controller
         {
             UserProfileData userProfile = userService.Profile;
 
-            UpdateCurrentAgent();
+            if (userProfile?.PlayerGuid != null)
+            {
+                UpdateCurrentAgent();
+            }
+            else
+            {
+                ClearActor();
+            }
 
             if (!HasCurrentAgent || userProfile.PlayerGuid == null)
             {
@@ -364,7 +371,7 @@ namespace MelvoRio.CantWaitToLearn.ExperienceApi.Controller
                 TargetLRS             = lrs,
                 Statement             = statement,
                 IsProgrammeSpecific   = true,
-                ProgrammeId           = lrs.Programme?.Id
+                ProgrammeId           = lrs?.Programme?.Id
             };
         }
 
@@ -461,7 +468,7 @@ namespace MelvoRio.CantWaitToLearn.ExperienceApi.Controller
                 {
                     Debug.LogWarning("[ExperienceApiService] No internet connection available. Persisting request...");
                     EnqueuePersistRequest(request);
-                    break;
+                    return;
                 }
 
                 LRSResponse response = await request.Send();
