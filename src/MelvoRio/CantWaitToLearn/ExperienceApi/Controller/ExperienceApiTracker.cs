@@ -325,7 +325,7 @@ namespace MelvoRio.CantWaitToLearn.ExperienceApi.Controller
 
             // The extended context is built from a copy of the base extensions, so baseContext
             // stays unchanged and can be used as the fallback if anything in the try block throws.
-            if (TrackStatement.LearnerAnsweredInteractionAdditionalAnalyticsData)
+            if (TrackStatement?.LearnerAnsweredInteractionAdditionalAnalyticsData == true)
             {
                 try
                 {
