@@ -203,7 +203,7 @@ namespace MelvoRio.CantWaitToLearn.Gameworld
             minorUpgradeButton.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, minorUpgradeButton.transform.position.z);
             await UniTask.Delay(TimeSpan.FromSeconds(1.2f));
             
-            ActivateUpgradeGift(minorUpgradeButton,GetMinorUpgradeData(),OnOpenedRewardMinorRx,OnMinorUpgradeReceivedRx).Forget();
+            await ActivateUpgradeGift(minorUpgradeButton,GetMinorUpgradeData(),OnOpenedRewardMinorRx,OnMinorUpgradeReceivedRx);
         }
 
         protected bool ShouldMinorUpgradeBeUnlocked() {
