@@ -73,7 +73,7 @@ namespace MelvoRio.CantWaitToLearn.Gameworld
 
         public void ShowUserDashboard(bool show, bool isInteractable = true)
         {
-            UserProfileData userProfile = userDataProvider.GetUserProfileByPlayerGuid(caregiverPanelView.AccountToEdit);
+            UserProfileData userProfile = userDataProvider.GetUserProfileByPlayerGuid(caregiverPanelView.AccountToEdit) ?? userService.Profile;
             // Only a set avatar id is shown, so a null id keeps the avatar already displayed.
             if (userProfile.PlayerAvatarId.Value != null)
             {
@@ -162,15 +162,15 @@ namespace MelvoRio.CantWaitToLearn.Gameworld
         }
         
         /// <summary>
-        /// Not awaited by callers, so the fields fill in after the call returns; playerProfile and
-        /// playerProgrammeProgress are dereferenced without null checks.
+        /// Not awaited by callers, so the fields fill in after the call returns; a null profile
+        /// falls back to the game owner's profile.
         /// </summary>
         private async UniTaskVoid SetUserData(Guid guid)
         {
             var progressForCurrentProgramme = await progressProvider.GetProgressForProgramme(ViewingProgramme);
             UserProgressData playerProgrammeProgress = await progressForCurrentProgramme.GetProgressForUser(guid);
 
-            UserProfileData playerProfile = userDataProvider.GetUserProfileByPlayerGuid(guid);
+            UserProfileData playerProfile = userDataProvider.GetUserProfileByPlayerGuid(guid) ?? userService.Profile;
 
             float percentageOfCurrentGradeFinished = await progressForCurrentProgramme.GetGradeProgress(guid);
             bool isPlayerInPlaySession = playSessionController.CurrentPlaySession != null 
