@@ -39,9 +39,9 @@ namespace MelvoRio.CantWaitToLearn.Helper
             }
 
             Sprite sprite = await base.GetSpriteByName(imageName);
-            // Add throws if another awaiting call for the same name finished first; GetSprite uses
-            // the indexer and does not have this issue.
-            spriteCollection.Add(imageName, sprite);
+            // Uses the indexer like GetSprite, so another awaiting call for the same name that
+            // finished first is overwritten.
+            spriteCollection[imageName] = sprite;
             return sprite;
         }
 
