@@ -177,6 +177,8 @@ namespace MelvoRio.CantWaitToLearn.Helper
                 {
                     if (i == 0)
                         result = Numbers[i];
+                    else if (Operators[i - 1] == EquationOperator.equals)
+                        break;
                     else
                         result = DoCalculation(result, Operators[i - 1], Numbers[i]);
                 }
