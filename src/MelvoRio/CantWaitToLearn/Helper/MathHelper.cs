@@ -40,9 +40,11 @@ namespace MelvoRio.CantWaitToLearn.Helper
             EquationData selected;
             foreach (var usedEquation in usedEquations)
             {
-                // Used equations are matched by value rather than by reference, so duplicate
-                // entries are removed together.
-                eqs.RemoveAll(x => x.FirstOperand == usedEquation.FirstOperand && x.OperatorSymbol == usedEquation.OperatorSymbol && x.SecondOperand == usedEquation.SecondOperand);
+                // Used equations are matched by value rather than by reference, and each use
+                // removes one matching entry.
+                int usedIndex = eqs.FindIndex(x => x.FirstOperand == usedEquation.FirstOperand && x.OperatorSymbol == usedEquation.OperatorSymbol && x.SecondOperand == usedEquation.SecondOperand);
+                if (usedIndex >= 0)
+                    eqs.RemoveAt(usedIndex);
             }
             selected = eqs[UnityEngine.Random.Range(0, eqs.Count)];
             usedEquations.Add(selected);
