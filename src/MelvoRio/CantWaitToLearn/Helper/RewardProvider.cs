@@ -58,11 +58,11 @@ namespace MelvoRio.CantWaitToLearn.Helper
             UpgradeMinorAvailable = null;
             UpgradeMajorAvailable = null;
 
-            // Reading the property here loads the collection if it was never loaded, only to clear
-            // it straight away.
-            if (RewardEntryCollection != null)
+            // Dropping the loaded collection makes the next read of the property load it again.
+            if (rewardEntryCollection != null)
             {
-                RewardEntryCollection.Clear();
+                rewardEntryCollection.Clear();
+                rewardEntryCollection = null;
             }
 
             ClearUnmanagedTextures();
