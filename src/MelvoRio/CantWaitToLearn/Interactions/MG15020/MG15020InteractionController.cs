@@ -178,9 +178,6 @@ namespace MelvoRio.CantWaitToLearn.Interactions.MG15020
         protected void OnActionSubmitted(bool isCorrect)
         {
             SubmitAnswer(isCorrect);
-
-            //display visual feedback on button press
-            view.ShowFeedback(isCorrect, currentColumn);
         }
     }
 }
