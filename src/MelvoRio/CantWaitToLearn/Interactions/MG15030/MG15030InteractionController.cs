@@ -268,9 +268,6 @@ namespace MelvoRio.CantWaitToLearn.Interactions.MG15030
         protected void OnActionSubmitted(bool isCorrect)
         {
             SubmitAnswer(isCorrect);
-
-            //display visual feedback on button press
-            view.ShowFeedback(isCorrect, columnIndex);
         }
 
         /// <summary>
