@@ -77,6 +77,8 @@ namespace MelvoRio.CantWaitToLearn.Interactions.RMGBook
         private PageData pageData;
 
         private AnswerButton[] answerButtons;
+        private readonly CompositeDisposable answerSubscriptions = new CompositeDisposable();
+        private IDisposable nextButtonSubscription;
 
         
 
@@ -232,9 +234,9 @@ namespace MelvoRio.CantWaitToLearn.Interactions.RMGBook
         }
 
         /// <summary>
-        /// Only as many buttons as there are answers are set up, capped at three. Each call adds
-        /// another subscription to the button subjects, so reusing the view for a second question
-        /// forwards clicks more than once.
+        /// Only as many buttons as there are answers are set up, capped at three. Each call replaces
+        /// the subscriptions from the previous call, so reusing the view for a second question
+        /// forwards each click once.
         /// </summary>
         public UniTask InitWithData(PageQuestion pageQuestion)
         {
@@ -244,6 +246,7 @@ namespace MelvoRio.CantWaitToLearn.Interactions.RMGBook
 
             this.questionText.text = pageQuestion.Text;
 
+            answerSubscriptions.Clear();
             this.answerButtons = new[] { answerButton1, answerButton2, answerButton3 };
             for (int i = 0; i < Mathf.Min(pageQuestion.Answers.Count, answerButtons.Length); i++)
             {
@@ -252,15 +255,15 @@ namespace MelvoRio.CantWaitToLearn.Interactions.RMGBook
                 answerButton.InitWithData(answer);
                 // answerButton is declared inside the loop, so each lambda captures its own
                 // button.
-                answerButton.ButtonClickRx.Subscribe(_ => { AnswerClickedRx.OnNext(answerButton); });
+                answerButton.ButtonClickRx.Subscribe(_ => { AnswerClickedRx.OnNext(answerButton); }).AddTo(answerSubscriptions);
             }
             return UniTask.CompletedTask;
 
         }
 
         /// <summary>
-        /// Must be called after InitWithData(PageQuestion); answerButtons is null until then. Every
-        /// call adds another subscription to the next button.
+        /// Must be called after InitWithData(PageQuestion); answerButtons is null until then. Each
+        /// call replaces the previous subscription to the next button.
         /// </summary>
         public UniTask TurnQuestionButtonsToText()
         {
@@ -268,7 +271,8 @@ namespace MelvoRio.CantWaitToLearn.Interactions.RMGBook
             {
                 ab.TurnButtonToText();
             }
-            this.nextButton.OnClickAsObservable().Subscribe(_ => { nextButtonClickAfterTextConversion.OnNext(Unit.Default); });
+            nextButtonSubscription?.Dispose();
+            nextButtonSubscription = this.nextButton.OnClickAsObservable().Subscribe(_ => { nextButtonClickAfterTextConversion.OnNext(Unit.Default); });
             return UniTask.CompletedTask;
         }
 
