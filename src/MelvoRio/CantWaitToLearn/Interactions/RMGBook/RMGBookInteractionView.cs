@@ -121,6 +121,12 @@ namespace MelvoRio.CantWaitToLearn.Interactions.RMGBook
                 bookCoverImage.enabled = true;
                 bookCoverImage.gameObject.SetActive(true);
             }
+            else
+            {
+                bookAuthor.enabled = true;
+                bookCoverImage.enabled = false;
+                bookCoverImage.sprite = null;
+            }
 
             // Pages are built one after another, so bookPages keeps the same order as data.Pages;
             // unknown page types are logged and skipped, and leave no gap in numbering.
