@@ -51,7 +51,7 @@ namespace MelvoRio.CantWaitToLearn.Interactions.Shared.Keypad {
 				// group is disabled so it stops overriding sizes, and the object is hidden again.
 				gameObject.SetActive(true);
 				LayoutRebuilder.ForceRebuildLayoutImmediate(layoutGroup.GetComponent<RectTransform>());
-				GetComponent<VerticalLayoutGroup>().enabled = false;
+				if (layoutGroup is VerticalLayoutGroup) layoutGroup.enabled = false;
 				gameObject.SetActive(false);
 			}
 		}
