@@ -138,6 +138,8 @@ namespace MelvoRio.CantWaitToLearn.Interactions.Shared.View
         {
             if (ignorePointerUp||!IsButtonInteractable())
             {
+                if (buttonDown)
+                    SetRayCastAllButtonFeedbacks(true);
                 return false;
             }
 
