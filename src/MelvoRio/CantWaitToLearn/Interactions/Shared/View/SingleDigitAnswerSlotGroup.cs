@@ -17,16 +17,25 @@ namespace MelvoRio.CantWaitToLearn.Interactions.Shared.View
         public SingleDigitAnswerSlot[] Slots => slots;
 
         /// <summary>
-        /// Creates numberOfSlots fresh slots each call. Slots from an earlier call are not
-        /// destroyed.
+        /// Creates numberOfSlots fresh slots each call. Slots from an earlier call are deactivated,
+        /// not destroyed.
         /// </summary>
         public void Init(int numberOfSlots)
         {
+            if (slots != null)
+            {
+                foreach (SingleDigitAnswerSlot oldSlot in slots)
+                {
+                    oldSlot.gameObject.SetActive(false);
+                }
+            }
+
             slots = new SingleDigitAnswerSlot[numberOfSlots];
 
             for (int slotIndex = 0; slotIndex < numberOfSlots; slotIndex++)
             {
                 SingleDigitAnswerSlot instance = Instantiate(slotPrefab, transform);
+                instance.gameObject.SetActive(true);
 
                 // Set("") runs the shrink tween, and Reset then kills it and forces scale zero, so
                 // new slots start hidden.
