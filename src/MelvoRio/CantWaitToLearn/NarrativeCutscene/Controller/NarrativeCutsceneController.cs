@@ -46,9 +46,8 @@ namespace MelvoRio.CantWaitToLearn.NarrativeCutscene.Controller
                 .Subscribe(x =>
                 {
                     audioController.PlayOneShot(Audio.AudioIds.Click);
-                    // The back button assumes a page is already showing, since CurrentPage is null
-                    // until the first ShowPage.
-                    view.CurrentPage.Reset();
+                    // CurrentPage is null until the first ShowPage, so the reset is skipped then.
+                    view.CurrentPage?.Reset();
 
                     EndCutscene(false);
                 })
