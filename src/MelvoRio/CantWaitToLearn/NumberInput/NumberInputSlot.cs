@@ -99,9 +99,9 @@ namespace MelvoRio.CantWaitToLearn.NumberInput
                 return;
             }
             
-            // Pops the number in only when the text changes, so an identical value causes no
-            // flicker.
-            if (label != previousLabel)
+            // Pops the number in when the text changes or the number is hidden, so an identical
+            // visible value causes no flicker.
+            if (label != previousLabel || numberText.transform.localScale == Vector3.zero)
             {
                 numberText.transform.DOKill();
                 numberText.transform.localScale = Vector3.zero;
