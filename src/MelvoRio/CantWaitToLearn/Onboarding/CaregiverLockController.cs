@@ -71,6 +71,12 @@ namespace MelvoRio.CantWaitToLearn.Onboarding
 
             await UniTask.WaitUntil(() => { return result != LockResult.None; });
 
+            if (result == LockResult.Canceled)
+            {
+                userTaps.Clear();
+                ResetToggles();
+            }
+
             view.gameObject.SetActive(false);
 
             return result;
@@ -168,7 +174,7 @@ namespace MelvoRio.CantWaitToLearn.Onboarding
                 OnCorrectAnswerAfterFeedback.OnNext(true);
                 userTaps.Clear();
             }
-            else if (IsPartialMatch(userTaps, correctSequence))
+            else if (userTaps.Count < correctSequence.Count && IsPartialMatch(userTaps, correctSequence))
             {
                 Debug.Log("Partial match");
                 // Nothing, for now.
