@@ -79,7 +79,7 @@ namespace MelvoRio.CantWaitToLearn.Onboarding
             AvatarConfirmed?.Invoke();
         }
 
-        public string GetOnboardingPageName() => onboardingPages[onboardingIndex].PageName;
+        public string GetOnboardingPageName() => onboardingPages[currentPage].PageName;
 
         public void OnCloseButtonPressed()
         {
@@ -137,6 +137,10 @@ namespace MelvoRio.CantWaitToLearn.Onboarding
             // Handle Page Transition
             if (currentPage == 0)
             {
+                if (prevPage != 0 && prevPage != -1)
+                {
+                    slideOut(onboardingPages[prevPage]);
+                }
                 slideIn(onboardingPages[currentPage], 0, !instant);
             }
             else
