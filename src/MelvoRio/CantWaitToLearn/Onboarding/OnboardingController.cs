@@ -135,7 +135,7 @@ namespace MelvoRio.CantWaitToLearn.Onboarding
 		{
 			accountBuilder.StartNewAccount();
 
-			if ((await userDataProvider.GetAllProfiles()).Count > 1)
+			if ((await userDataProvider.GetAllProfiles()).Count > 0)
 			{
 				view.BackButton.gameObject.SetActive(true);
 			}
