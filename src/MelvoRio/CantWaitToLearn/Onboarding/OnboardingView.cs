@@ -490,7 +490,7 @@ namespace MelvoRio.CantWaitToLearn.Onboarding
             };
             Action<GameObject> screenExitTween = (screenGO) =>
             {
-                ExitScreenRx.OnNext(screens[screen].name);
+                ExitScreenRx.OnNext(screenGO.name);
                 screenGO.transform
                     .DOLocalMoveX(-screenSlideOffsetX, tweenDuration)
                     .SetEase(Ease.InSine);
