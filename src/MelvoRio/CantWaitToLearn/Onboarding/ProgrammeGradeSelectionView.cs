@@ -56,6 +56,12 @@ namespace MelvoRio.CantWaitToLearn.Onboarding
             {
                 CreateGradeToggleFromTemplate(gradeToggleTemplate, chunkStatus);
             }
+
+            if (SelectedGradeToggle != null)
+            {
+                SelectedGradeToggle = null;
+                onSelectedGradeUpdated.OnNext(this);
+            }
         }
         
         public void UpdateDownloadStatusOfGradeToggles()
