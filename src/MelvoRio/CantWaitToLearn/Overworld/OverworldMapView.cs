@@ -200,7 +200,7 @@ namespace MelvoRio.CantWaitToLearn.Overworld
 		{
 			var overworldOrigin = overworldPanel.TransformPoint(overworldPanel.rect.center);
 			var zoneOrigin = zone.button.transform.position;
-			return new Vector3(overworldOrigin.x - zoneOrigin.x, overworldOrigin.y - zoneOrigin.y, overworldPanel.position.z - zoomInOffset);
+			return new Vector3(overworldPanel.position.x + overworldOrigin.x - zoneOrigin.x, overworldPanel.position.y + overworldOrigin.y - zoneOrigin.y, overworldPanel.position.z - zoomInOffset);
 		}
 
 		protected NeighborhoodZone GetNeighborhoodZone(string neighborhoodId)
