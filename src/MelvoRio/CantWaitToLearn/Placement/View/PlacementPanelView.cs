@@ -194,6 +194,7 @@ namespace MelvoRio.CantWaitToLearn.Placement.View
             // Reads the selection at the moment OK is pressed; later clicks do not change this
             // request.
             var selectedBuilding = currentProgrammeGrades[currentlySelectedGrade].Buildings[currentlySelectedPlacement];
+            int selectedGradeNumber = currentlySelectedGrade + 1;
 
             placementViewData.GradeNumber = currentlySelectedGrade + 1;
             // The 1-based position within the building's own grade list; it matches
@@ -205,7 +206,7 @@ namespace MelvoRio.CantWaitToLearn.Placement.View
             switch (confirmationResult.State)
             {
                 case PlacementConfirmationResult.ResultState.Confirmed:
-                    OnPlacementConfirmed?.Invoke(currentlySelectedGrade + 1, selectedBuilding.BuildingId);
+                    OnPlacementConfirmed?.Invoke(selectedGradeNumber, selectedBuilding.BuildingId);
                     break;
                 case PlacementConfirmationResult.ResultState.Cancelled:
                 // A prompt superseded by a newer one is treated the same as a cancellation.
