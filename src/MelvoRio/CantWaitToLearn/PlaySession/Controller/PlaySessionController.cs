@@ -139,7 +139,7 @@ namespace MelvoRio.CantWaitToLearn.PlaySession.Controller
             LogVerbose($"On application pause, pause: {pause}");
             // Pause and focus loss both persist the suspended session, so either callback alone is
             // enough to survive the app being killed in the background.
-            if (PlaySessionInProgress)
+            if (pause && PlaySessionInProgress)
             {
                 CurrentPlaySession.SuspendSession(DateTime.Now);
                 PersistPlaySessionModel(CurrentPlaySession);
@@ -187,6 +187,7 @@ namespace MelvoRio.CantWaitToLearn.PlaySession.Controller
                 }
 
                 CurrentPlaySession = unClosedPlaySession;
+                ClearPersistedPlaySessionModel();
                 // A session idle past the timeout while away is closed and a fresh one is started
                 // for the same programme, instead of resuming the stale one.
                 if (unClosedPlaySession.TimeSinceLastInteraction.TotalMilliseconds > SESSION_TIMEOUT_IN_MILLISECONDS)
