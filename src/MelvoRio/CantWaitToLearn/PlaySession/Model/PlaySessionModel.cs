@@ -70,10 +70,14 @@ namespace MelvoRio.CantWaitToLearn.PlaySession.Model
                     return LastSuspend.Value - Start - TimeThatSessionWasSuspended;
                 }
 
-                if (State == PlaySessionState.ENDED || State == PlaySessionState.PLAYING)
+                if (State == PlaySessionState.ENDED)
                 {
-                    // Even for an ended session this measures to now rather than to End, and
-                    // suspended time is not subtracted here.
+                    return (End ?? DateTime.Now) - Start - TimeThatSessionWasSuspended;
+                }
+
+                if (State == PlaySessionState.PLAYING)
+                {
+                    // A playing session measures to now; suspended time is not subtracted here.
                     return DateTime.Now - Start;
                 }
                 
