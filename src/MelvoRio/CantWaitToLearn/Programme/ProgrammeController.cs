@@ -137,11 +137,11 @@ namespace MelvoRio.CantWaitToLearn.Programme
 			// Cancelling is only offered when there is a back action to fall back on.
 			var canCancel = backAction != null;
 			var result = await launchDownloadContentFactory.Create().ExecuteUpdate(canCancel, new List<Model.Programme>() { programme });
-			// If the update did not finish, the back action runs and the launch below still goes
-			// ahead.
+			// If the update did not finish, the back action runs instead of the launch below.
 			if (canCancel && result.State != DownloadableContent.DownloadContentResult.ResultState.DownloadFinished) 
 			{
 				backAction(null);
+				return;
 			}
 
 			await LaunchProgramme(programme);
