@@ -221,9 +221,8 @@ namespace MelvoRio.CantWaitToLearn.RemoteContent
             var chunksOfWhichPackagesAreOnDevice = chunkStatuses.Where(status => status.IsLocallyAvailable)
                 .SelectMany(status => status.Chunk.PackageIds);
 
-            // Every demo package is treated as present, so a changed demo version is always
-            // offered.
-            var demoPackagesOfWhichPackagesAreOnDevice = newAssetsManifest.DemoPackageIds;
+            // Only demo packages already installed are checked for a changed version.
+            var demoPackagesOfWhichPackagesAreOnDevice = newAssetsManifest.DemoPackageIds.Where(IsPackageLocallyAvailable);
             
             var existingPackageIds = chunksOfWhichPackagesAreOnDevice
                                      .Union(newAssetsManifest.CommonPackageIds)
