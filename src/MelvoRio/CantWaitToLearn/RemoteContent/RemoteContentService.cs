@@ -688,7 +688,14 @@ namespace MelvoRio.CantWaitToLearn.RemoteContent
 				Debug.Log($"[{GetType().Name}] Removing content directory at path '{path}'");
 				try
 				{
-					File.Delete(path);
+					if (Directory.Exists(path))
+					{
+						Directory.Delete(path, true);
+					}
+					else
+					{
+						File.Delete(path);
+					}
 				}
 				catch (Exception e)
 				{
