@@ -50,12 +50,12 @@ namespace MelvoRio.CantWaitToLearn.RemoveContent
         }
         
         /// <summary>
-        /// Size is in whole megabytes and is added as a parameter of the localized text, so each
-        /// call appends another parameter.
+        /// Size is in whole megabytes and is set as the parameter of the localized text, so each
+        /// call replaces the previous one.
         /// </summary>
         public void SetContentSize(long size)
         {
-            _confirmationTextField.AddParameter((float)size);
+            _confirmationTextField.SetParameters((float)size);
         }
         
         public void SetCancelButtonActive(bool active)
