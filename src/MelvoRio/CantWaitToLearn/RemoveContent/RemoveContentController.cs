@@ -76,6 +76,7 @@ namespace MelvoRio.CantWaitToLearn.RemoveContent
 
         private List<IProgrammeRemoteContentStatus> programmeStatuses;
         private UniTaskCompletionSource<RemoveContentResult> completionSource;
+        private readonly CompositeDisposable confirmationSubscriptions = new CompositeDisposable();
 
         /// <summary>
         /// Marks matching chunks for removal, then either asks for confirmation or removes at once.
@@ -117,14 +118,16 @@ namespace MelvoRio.CantWaitToLearn.RemoveContent
                     .Sum(status => status.GetTotalSizeBytesToBeRemoved()) / 1024 / 1024;
                 contentRemovalConfirmationPanelView.SetContentSize(totalTotalToBeRemoved);
                 
-                // Subscriptions live until this component is destroyed, so each call with a prompt
-                // adds another handler to both buttons.
+                // Handlers from an earlier prompt are released first, so each button has one
+                // handler at a time.
+                confirmationSubscriptions.Clear();
                 contentRemovalConfirmationPanelView.CancelButton.OnClickAsObservable()
                     .Subscribe(_ =>
                     {
                         HandleCancel();
                         contentRemovalConfirmationPanelView.Hide().Forget();
                     })
+                    .AddTo(confirmationSubscriptions)
                     .AddTo(this);
                 
                 contentRemovalConfirmationPanelView.ConfirmButton.OnClickAsObservable()
@@ -133,6 +136,7 @@ namespace MelvoRio.CantWaitToLearn.RemoveContent
                         HandleConfirm();
                         contentRemovalConfirmationPanelView.Hide().Forget();
                     })
+                    .AddTo(confirmationSubscriptions)
                     .AddTo(this);
                 
                 await contentRemovalConfirmationPanelView.Show();
@@ -210,14 +214,18 @@ namespace MelvoRio.CantWaitToLearn.RemoveContent
                 
                 downloadedProgrammes = programmeStatuses.Select(status => status.Programme).ToList();
             }
+            catch
+            {
+                completionSource?.TrySetResult(new RemoveContentResult(RemoveContentResult.ResultState.Failed));
+                throw;
+            }
             finally
             {
                 appScreenService.SetScreenNeverSleep(false);
                 await globalLoaderView.HideAsync(false, 0f);
             }
             
-            // Not reached if removal throws, so the completion task stays pending until a later
-            // request aborts it.
+            // Not reached if removal throws; the catch above reports Failed instead.
             completionSource?.TrySetResult(new RemoveContentResult(result, downloadedProgrammes));
         }
 
