@@ -82,6 +82,8 @@ namespace MelvoRio.CantWaitToLearn.RemoveContent
             // The file work runs off the main thread; the loader is hidden only after switching
             // back.
             await UniTask.SwitchToThreadPool();
+            try
+            {
             foreach (var programmeContentStatus in programmeStatuses)
             {
                 Debug.Log("RemoveUnusedContent: Cleaning up unused content for the '" +
@@ -218,8 +220,12 @@ namespace MelvoRio.CantWaitToLearn.RemoveContent
             timer.Stop();
             Debug.Log("RemoveUnusedContent: Finished removing unused content! Took " + timer.ElapsedMilliseconds +
                       "ms.");
+            }
+            finally
+            {
             await UniTask.SwitchToMainThread();
             await globalLoaderView.HideAsync(false);
+            }
         }
 
         /// <summary>
