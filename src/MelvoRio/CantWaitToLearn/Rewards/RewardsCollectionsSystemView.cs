@@ -141,10 +141,11 @@ namespace MelvoRio.CantWaitToLearn.Rewards
             foreach (ExerciseScoreData scoreData in scoreService.QueuedMinigameProgression)
             {
                 foreach (string rewardId in scoreData.RewardId) {
+                    if (activeRewards.ContainsKey(rewardId)) continue;
                     RewardData data = await rewardProvider.GetRewardData(rewardId);
                     var rewardGO = CreateReward(data);
-                    // Add throws on a duplicate id, so the same reward id appearing twice in the
-                    // queued progression stops the loading.
+                    // A reward id appearing more than once in the queued progression is shown
+                    // only once in the grid.
                     activeRewards.Add(rewardId, rewardGO);
                     num += 1;
                 }
