@@ -359,13 +359,15 @@ namespace MelvoRio.CantWaitToLearn.Scenes.GamesPerBuilding
         
         /// <summary>
         /// This commits any queued progress that Initialize did not get to play, so leaving the
-        /// scene early loses no scores. The early return on an empty queue also skips the
+        /// scene early loses no scores. The early return on an empty queue still runs the
         /// assessment texture cleanup and the event unregistration.
         /// </summary>
         public void Dispose()
         {
             if (scoreService.QueuedMinigameProgression.Count == 0)
             {
+                rewardProvider.ClearUnmanagedAssessmentTextures();
+                UnRegisterEvents();
                 return;
             }
 
