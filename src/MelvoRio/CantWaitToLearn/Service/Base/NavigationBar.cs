@@ -38,11 +38,8 @@ namespace MelvoRio.CantWaitToLearn.Service.Base
 				.Select(view => viewService.GetNavigationMenuStyle(view))
 				.Subscribe(navigationMenuStyle =>
 				{
-					// Only hiding happens here; nothing in this class enables the canvas again.
-					if(navigationMenuStyle == NavigationMenuStyle.Invisible)
-					{
-						this.canvas.enabled = false;
-					}
+					// The canvas is hidden for Invisible views and shown for all others.
+					this.canvas.enabled = navigationMenuStyle != NavigationMenuStyle.Invisible;
 				})
 				.AddTo(this);
 

@@ -3,7 +3,7 @@ namespace MelvoRio.CantWaitToLearn.Service.Base
     public enum NavigationMenuStyle
     {
         /// <summary>
-        /// The navigation bar is left as it is; Invisible hides its canvas.
+        /// The navigation bar is shown; Invisible hides its canvas.
         /// </summary>
         None,
         Invisible,
