@@ -328,8 +328,16 @@ namespace MelvoRio.CantWaitToLearn.Startup
 
 		protected async UniTaskVoid ExecuteAsyncWithPromise(Action<float> onProgress, Promise promise)
 		{
-			// If Execute throws, the promise is never resolved or rejected.
-			await Execute(onProgress);
+			// If Execute throws, the promise is rejected with that exception.
+			try
+			{
+				await Execute(onProgress);
+			}
+			catch (Exception e)
+			{
+				promise.Reject(e);
+				return;
+			}
 
 			promise.Resolve();
 		}
