@@ -74,7 +74,7 @@ namespace MelvoRio.CantWaitToLearn.TeacherScreen
 			{
 				gradelabel.text = userProgressData.PlayerGrade.Value.ToString();
 				var totalPlaytime = userProgressData.TotalPlaytime.Value;
-				timePlayedLabel.text = string.Format("{0}h {1}m", totalPlaytime.Hours, totalPlaytime.Minutes);
+				timePlayedLabel.text = string.Format("{0}h {1}m", (int)totalPlaytime.TotalHours, totalPlaytime.Minutes);
 				// Students without grades show zero progress instead of calling
 				// GetCurrentGradeProgress.
 				progression.value = userProgressData.HasGrades ? userProgressData.GetCurrentGradeProgress() : 0f;
@@ -92,6 +92,7 @@ namespace MelvoRio.CantWaitToLearn.TeacherScreen
 		/// </summary>
 		public void Populate(StudentData studentData)
 		{
+			StudentData = studentData;
 			nameLabel.text = studentData.Name;
 			timePlayedLabel.text = "-";
 			gradelabel.text = "-";
