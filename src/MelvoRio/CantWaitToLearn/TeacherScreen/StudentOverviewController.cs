@@ -368,6 +368,7 @@ namespace MelvoRio.CantWaitToLearn.TeacherScreen
                 studentOverviewView.PopulateUsers(userProfileDatum, allUserProgressData, studentsData, studentPlacements);
 
                 //Add Listeners
+                studentOverviewView.StudentListItemClicked -= OnStudentItemClicked;
                 studentOverviewView.StudentListItemClicked += OnStudentItemClicked;
 
             }
@@ -439,9 +440,8 @@ namespace MelvoRio.CantWaitToLearn.TeacherScreen
             AbortPendingUiActions();
             teacherScreenDataProvider.SetSelectedCourseData(courseData[index]);
             // Selecting the class that is already shown does not reload the list.
-            // presentedCourseData must have been set by an earlier Populate, which needs a course
-            // to have been found.
-            if (presentedCourseData.Id != courseData[index].Id)
+            // When no earlier Populate has set presentedCourseData, the list is loaded.
+            if (presentedCourseData == null || presentedCourseData.Id != courseData[index].Id)
                 await Populate(teacherScreenDataProvider.SelectedProgramme);
         }
 
