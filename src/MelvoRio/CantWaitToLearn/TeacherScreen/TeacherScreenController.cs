@@ -179,7 +179,7 @@ namespace MelvoRio.CantWaitToLearn.TeacherScreen
             // The provider's selection is updated before the comparison, so the restarted switch
             // reads the new class. presentedCourseData is assigned only once a course has been
             // shown, and is null if this fires before then.
-            if (presentedCourseData.Id != courseData[index].Id)
+            if (presentedCourseData?.Id != courseData[index].Id)
             {
                 AbortPendingUiActions();
                 SwitchToProgramme(teacherScreenDataProvider.SelectedProgramme).Forget();
@@ -304,10 +304,13 @@ namespace MelvoRio.CantWaitToLearn.TeacherScreen
                     // If the download did not finish, the screen falls back to the programme that
                     // was shown before. currentProgramme is only assigned in ShowProgress's
                     // finally block, so on the very first switch it is still null here.
-                    await SwitchToProgramme(currentProgramme);
+                    if (currentProgramme != null)
+                    {
+                        await SwitchToProgramme(currentProgramme);
 
-                    teacherScreenView.HighlightProgrammeSelection(
-                        teacherScreenDataProvider.GetIndexOf(currentProgramme), false);
+                        teacherScreenView.HighlightProgrammeSelection(
+                            teacherScreenDataProvider.GetIndexOf(currentProgramme), false);
+                    }
                     await globalLoaderView.HideAsync();
                     return;
                 }
@@ -359,13 +362,19 @@ namespace MelvoRio.CantWaitToLearn.TeacherScreen
 
                 // With no explicit grade, the previously shown grade is looked up again by id in
                 // the freshly loaded data, since the old Grade object may belong to earlier
-                // content. The first non-demo grade is used when nothing was shown yet. If neither
-                // lookup finds a grade, grade is null and the next line throws.
+                // content. The first non-demo grade is used when nothing was shown yet or the
+                // previous grade is missing. If no grade is found, no progress is shown.
                 if (grade == null)
                 {
                     grade = currentGrade == null
                                 ? gradeDataProvider.NonDemoGrades.FirstOrDefault()
-                                : gradeDataProvider.Grades.Find(a => a.GradeId == currentGrade.GradeId);
+                                : gradeDataProvider.Grades.Find(a => a.GradeId == currentGrade.GradeId)
+                                  ?? gradeDataProvider.NonDemoGrades.FirstOrDefault();
+                }
+
+                if (grade == null)
+                {
+                    return;
                 }
                 
                 buildings = grade.Buildings;
@@ -481,10 +490,13 @@ namespace MelvoRio.CantWaitToLearn.TeacherScreen
                 // Befor showing progress, precomputed vertical centers for labels are incorrect.
                 await teacherScreenView.UpdateLayoutOnNextFrame();
 
-                teacherScreenDataProvider.SetSelectedProgramme(programme);
+                if (!token.IsCancellationRequested)
+                {
+                    teacherScreenDataProvider.SetSelectedProgramme(programme);
 
-                currentProgramme = programme;
-                currentGrade = grade;
+                    currentProgramme = programme;
+                    currentGrade = grade;
+                }
                 
                 teacherScreenView.UpdateSelectionState(true);
             }
