@@ -205,9 +205,8 @@ namespace MelvoRio.CantWaitToLearn.TeacherScreen
 
         private void OnGradeDropdownChanged(int index)
         {
-            // Index refers to the full selectable grade list, while the options only include
-            // grades with building references, so the two can drift apart; an index past the end
-            // gives null.
+            // Index refers to the selectable grade list, which holds the same grades as the
+            // options; an index past the end gives null.
             var grade = this.selectableGrades.Skip(index).FirstOrDefault();
 
             // Set value again because of out of bounds check for selecting a grade that can't be selected
@@ -318,12 +317,11 @@ namespace MelvoRio.CantWaitToLearn.TeacherScreen
 
         public void PopulateGradeSelection(IEnumerable<Grade> grades)
         {
-            this.selectableGrades = grades;
+            this.selectableGrades = grades.Where(grade => grade.BuildingReferences.Any());
 
             this.gradeSelection.ClearOptions();
 
-            // Grades without building references get no option, so option positions only match
-            // selectableGrades when every grade has buildings.
+            // Grades without building references get no option, matching selectableGrades.
             var options = grades
                 .Where(grade => grade.BuildingReferences.Any())
                 .Select(grade =>
