@@ -134,11 +134,14 @@ namespace MelvoRio.CantWaitToLearn.User.Controllers
                                 
                                 assessmentProgress.ExerciseId = exercise.Id;
                                 assessmentProgress.RemainingAttempts = exercise.Stars;
-                                // Each pass overwrites the last, so only the final entry of the
-                                // mistakes map ends up on this record.
+                                // Only the mistakes map entry for this exercise ends up on this
+                                // record.
                                 foreach (var kv in progressData.AssessmentInteractionMistakes)
                                 {
-                                    assessmentProgress.FailedCompetencies = kv.Value;
+                                    if (kv.Key.Equals(exercise.Id))
+                                    {
+                                        assessmentProgress.FailedCompetencies = kv.Value;
+                                    }
                                 }
                             }
 
