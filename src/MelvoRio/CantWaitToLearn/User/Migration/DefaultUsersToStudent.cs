@@ -48,6 +48,7 @@ namespace MelvoRio.CantWaitToLearn.User.Migration
                     if (string.IsNullOrEmpty(((userProfileData[PlayerTypePropertyKey])["Value"]).ToString()))
                     {
                         (userProfileData[PlayerTypePropertyKey])["Value"] = UserType.Student.ToString();
+                        (userProfileData[PlayerTypePropertyKey])["HasValue"] = true;
                     }
                 }
                 else // just default it to student
