@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Cysharp.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 
@@ -44,6 +45,10 @@ namespace MelvoRio.CantWaitToLearn.User.Migration
             foreach (var data in zippedData.Values)
             {
                 var loadedProfileData = data.Profile;
+                if (loadedProfileData == null || data.ProgressPerProgramme == null || !data.ProgressPerProgramme.Any())
+                {
+                    continue;
+                }
 
                 #region RELOCATING
 
@@ -85,6 +90,10 @@ namespace MelvoRio.CantWaitToLearn.User.Migration
             foreach (var data in zippedData.Values)
             {
                 var loadedProfileData = data.Profile;
+                if (loadedProfileData == null || data.ProgressPerProgramme == null || !data.ProgressPerProgramme.Any())
+                {
+                    continue;
+                }
 
                 #region RELOCATING BACK
 
