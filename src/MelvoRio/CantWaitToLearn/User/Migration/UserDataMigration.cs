@@ -24,23 +24,19 @@ namespace MelvoRio.CantWaitToLearn.User.Migration
 
 
         /// <summary>
-        /// The backup and migrate tasks are started in that order but not awaited, so the returned
-        /// task completes without waiting for them.
+        /// The backup and migrate tasks are run in that order and awaited, so the returned
+        /// task completes only after both have finished.
         /// </summary>
-        public UniTask Up()
+        public async UniTask Up()
         {
-            BackupBeforeUp();
-            MigrateUp();
-
-            return UniTask.CompletedTask;
+            await BackupBeforeUp();
+            await MigrateUp();
         }
 
-        public virtual UniTask Down()
+        public virtual async UniTask Down()
         {
-            BackupBeforeDown();
-            MigrateDown();
-
-            return UniTask.CompletedTask;
+            await BackupBeforeDown();
+            await MigrateDown();
         }
     }
 }
