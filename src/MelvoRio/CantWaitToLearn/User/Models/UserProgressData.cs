@@ -43,9 +43,8 @@ namespace MelvoRio.CantWaitToLearn.User.Models
         public List<ExerciseProgress> ExerciseProgresses => LessonProgresses.SelectMany(lessonProgress => lessonProgress.Games.Values).ToList();
 
         /// <summary>
-        /// Emits this object on any change so a subscriber can save it; PlacementInfo and
-        /// PlayerUnlockedFirstBuilding are not merged in, so editing them alone raises nothing
-        /// here.
+        /// Emits this object on any change so a subscriber can save it; PlacementInfo is not
+        /// merged in, so editing it alone raises nothing here.
         /// </summary>
         public IObservable<UserProgressData> ObserveAnyChange()
         {
@@ -59,6 +58,7 @@ namespace MelvoRio.CantWaitToLearn.User.Models
                 TotalPlaytime.ObserveAnyChange(),
                 AssessmentInteractionMistakes.ObserveAnyChange(),
                 PlayerUnlockAssessment.ObserveAnyChange(),
+                PlayerUnlockedFirstBuilding.ObserveAnyChange(),
                 GradeIdsWithAwardedDiploma.ObserveAnyChange()
             ).Select(_ => this);
         }
