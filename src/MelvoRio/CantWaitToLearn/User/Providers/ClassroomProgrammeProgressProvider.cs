@@ -94,9 +94,9 @@ namespace MelvoRio.CantWaitToLearn.User.Providers
             if (googleDataService.CurrentlyLoggedInUserGuid != null)
             {
                 var currentPlayerGuid = googleDataService.CurrentlyLoggedInUserGuid.Value;
-                // The indexer throws KeyNotFoundException when the current user has no entry, so
-                // Load or CreateProgressForUser must have added one first.
-                if (progressDataByUserGuid != null && currentPlayerGuid != Guid.Empty && progressDataByUserGuid[currentPlayerGuid] != null)
+                // Skips the upload when the current user has no entry from Load or
+                // CreateProgressForUser.
+                if (progressDataByUserGuid != null && currentPlayerGuid != Guid.Empty && progressDataByUserGuid.ContainsKey(currentPlayerGuid) && progressDataByUserGuid[currentPlayerGuid] != null)
                 {
                     if (progressDataByUserGuid[currentPlayerGuid].FlaggedForRemoteSave)
                     {
