@@ -172,7 +172,7 @@ namespace MelvoRio.CantWaitToLearn.User.Providers
             }
 
             // If the profile has getting deleted is the one of the current player...
-            if (userGuid == profileData.PlayerGuid.Value)
+            if (userGuid == googleDataService.CurrentlyLoggedInUserGuid)
             {
                 // ... then delete the profile data remotely
                 await googleDataService.DeleteUserDataProfile();
