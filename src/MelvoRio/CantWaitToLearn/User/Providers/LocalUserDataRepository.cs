@@ -56,9 +56,9 @@ namespace MelvoRio.CantWaitToLearn.User.Providers
 				return profileData;
 			}
 
-			// Reads the same PlayerProfile key that GetAllProfiles and SaveUserProfile use for the
-			// whole profile dictionary.
-			var lastActiveAccount = await LoadCachedData<UserProfileData>(PlayerPrefStrings.PlayerProfile);
+			// Takes a profile from the whole profile dictionary that GetAllProfiles and
+			// SaveUserProfile keep under the PlayerProfile key.
+			var lastActiveAccount = (await GetAllProfiles()).Values.FirstOrDefault();
 			profileData = lastActiveAccount;
 			if (profileData == null)
 			{
