@@ -182,11 +182,11 @@ namespace MelvoRio.CantWaitToLearn.User.Providers
             }
 
             var programmeProgress = programmeProgressByProgrammeId[programmeId];
-            // Not awaited, so Save may run before or while setting completes.
-            programmeProgress.SetProgressForUser(userGuid, userProgressData);
+            // Awaited, so Save runs only after setting completes.
+            await programmeProgress.SetProgressForUser(userGuid, userProgressData);
             if (save)
             {
-                programmeProgress.Save();
+                await programmeProgress.Save();
             }
         }
 
