@@ -7,6 +7,11 @@ public class Parallax : MonoBehaviour
 
     [HideInInspector] private Vector3 previousCamPos;
 
+    void Start()
+    {
+        previousCamPos = reference.position;
+    }
+
     void Update()
     {
         if (distanceX != 0)
