@@ -149,7 +149,7 @@ public class RewardShowcaseView : MonoBehaviour
         rewardGO.transform.localScale = Vector3.one * targetScale;
         float targetStretchScale = showcase.GetComponent<RectTransform>().rect.width * showcase.transform.lossyScale.x * 0.38f;
         float rewardStretchScale = rewardGO.GetComponent<RectTransform>().rect.width * rewardGO.transform.lossyScale.x;
-        float stretchFactor = rewardStretchScale / targetStretchScale;
+        float stretchFactor = targetStretchScale / rewardStretchScale;
         holder.transform.localScale = holderOriginalScale;
         rewardGO.transform.localScale = rewardOriginalScale;
 
