@@ -69,11 +69,13 @@ public class StaggerAnimateGames : MonoBehaviour
 
     /// <summary>
     /// Items are appended to one sequence, so each waits for the previous to finish; staggerTime
-    /// only delays when each is added. With duration 1, item 3 starts around 2s.
+    /// only delays when each is added, and playback begins once the last is added. With duration 1,
+    /// item 3 starts around 2s after that.
     /// </summary>
     IEnumerator PlayAnimation()
     {
         var mySequence = DOTween.Sequence();
+        mySequence.Pause();
 
         for (int i = 0; i < rect.Length; i++)
         {
@@ -90,5 +92,7 @@ public class StaggerAnimateGames : MonoBehaviour
             
             yield return new WaitForSeconds(staggerTime);
         }
+
+        mySequence.Play();
     }
 }
