@@ -51,23 +51,24 @@ namespace Syvovo.ScreenTransition
             }
 
             // Assigned before the first await so concurrent callers have a task to wait on.
-            taskCompletionSource = new UniTaskCompletionSource();
+            var source = new UniTaskCompletionSource();
+            taskCompletionSource = source;
             isInitialized = true;
             IsShown = true;
 
             try
             {
                 await AnimateShowAsync(instant, delay);
-                taskCompletionSource.TrySetResult();
+                source.TrySetResult();
             }
             catch (Exception ex)
             {
                 // The exception is stored and rethrown by the await below. Every caller sharing
                 // this transition therefore sees the same failure.
-                taskCompletionSource.TrySetException(ex);
+                source.TrySetException(ex);
             }
 
-            await taskCompletionSource.Task;
+            await source.Task;
         }
 
         public async UniTask ShowWithDelayAsync(float delay = 0.1f)
@@ -87,19 +88,20 @@ namespace Syvovo.ScreenTransition
 
             isInitialized = true;
             IsShown = false;
-            taskCompletionSource = new UniTaskCompletionSource();
+            var source = new UniTaskCompletionSource();
+            taskCompletionSource = source;
 
             try
             {
                 await AnimateHideAsync(instant, delay);
-                taskCompletionSource.TrySetResult();
+                source.TrySetResult();
             }
             catch (Exception ex)
             {
-                taskCompletionSource.TrySetException(ex);
+                source.TrySetException(ex);
             }
 
-            await taskCompletionSource.Task;
+            await source.Task;
         }
 
         [Obsolete("Use the async/await compatible ShowAsync method instead")]
