@@ -15,6 +15,8 @@ namespace Syvovo.ScreenTransition.Sample
         [SerializeField] protected Button loaderButtonTemplate;
 
         protected ScreenTransitionSampleController sampleController;
+
+        private bool isPlayingLoader;
         #endregion
 
         #region Unity Life-cycle
@@ -49,11 +51,23 @@ namespace Syvovo.ScreenTransition.Sample
         #region Helper Methods
         private async UniTask PlayLoaderAsync(LoaderView loader)
         {
+            // A loading started here keeps its own view until it ends.
+            if (isPlayingLoader)
+                return;
+
             // Swaps the controller's view before playing, so later Space presses reuse the last
             // picked loader.
             sampleController.Loader = loader;
 
-            await sampleController.PlayLoading();
+            isPlayingLoader = true;
+            try
+            {
+                await sampleController.PlayLoading();
+            }
+            finally
+            {
+                isPlayingLoader = false;
+            }
         }
         #endregion
     }
