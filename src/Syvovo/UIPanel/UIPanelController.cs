@@ -37,6 +37,10 @@ namespace Syvovo.UIPanel
             // the default state applied on their first initialize.
             CurrentState = DefaultState;
             InitializePanels();
+            if (!string.IsNullOrEmpty(DefaultState))
+            {
+                SetState(DefaultState);
+            }
             // Set last so child changes made during initialization do not trigger a second,
             // re-entrant scan.
             isInitialized = true;
@@ -164,9 +168,15 @@ namespace Syvovo.UIPanel
                 {
                     UIPanel uiPanel = GameObject.Instantiate(PanelsPrefabs[i].gameObject).GetComponent<UIPanel>();
                     uiPanel.transform.SetParent(PanelsParent, false);
-                    instantiatedPanels.Add(uiPanel);
+                    if (!instantiatedPanels.Contains(uiPanel))
+                    {
+                        instantiatedPanels.Add(uiPanel);
+                    }
                     PanelsPrefabs.RemoveAt(i);
-                    uiPanel.Initialize();
+                    if (!uiPanel.IsInitialized)
+                    {
+                        uiPanel.Initialize();
+                    }
                 }
                 else
                 {
