@@ -16,18 +16,18 @@ namespace Syvovo.Utils
         /// <returns>Returns the difference between then r0 and r1</returns>
         public static float CalcDeltaRotation(float r0, float r1, bool clockwise = true)
         {
-            // When r0 < r1 the result is shifted by 360, e.g. r0 10, r1 30 gives 20 - 360 = -340.
+            // When r0 > r1 the result is shifted by 360, e.g. r0 30, r1 10 gives -20 + 360 = 340.
             float result = r1 - r0;
             // Check if need to add extra rotation to make the rotation always in the right direction
-            if (r0 < r1)
-                result -= 360;
+            if (r0 > r1)
+                result += 360;
 
             // If the coordinates are counter-clockwise, we will need to negate the result
             if (!clockwise)
                 result = 360 - result;
 
-            // With clockwise false the result is 360 minus the clockwise value, e.g. -340 becomes
-            // 700, so no fixed range is kept.
+            // With clockwise false the result is 360 minus the clockwise value, e.g. 340 becomes
+            // 20, so the result stays within one turn.
             return result;
         }
 
@@ -88,11 +88,11 @@ namespace Syvovo.Utils
             { // shortcut, handles infinities
                 return true;
             }
-            else if (a == 0 || b == 0 || diff < float.MinValue)
+            else if (a == 0 || b == 0 || diff < 1.17549435E-38f)
             {
                 // a or b is zero or both are extremely close to it
                 // relative error is less meaningful here
-                return diff < (float.Epsilon * float.MinValue);
+                return diff < (epsilon * 1.17549435E-38f);
             }
             else
             { // use relative error
