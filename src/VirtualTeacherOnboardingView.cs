@@ -66,8 +66,8 @@ public class VirtualTeacherOnboardingView : MonoBehaviour
                                             })
                                  .AddTo(this);
 
-        // Tap-to-skip listens to the input blocker, so the blocker must be present here.
-        if(skippable || demoMode.IsDemo)
+        // Tap-to-skip listens to the input blocker, so it is only available when the blocker is present.
+        if((skippable || demoMode.IsDemo) && interactionBlocker != null)
             OnTapAnywhereDispose = interactionBlocker.OnBlockedTapRX
                                                      .Subscribe(evtData =>
                                                                 {
