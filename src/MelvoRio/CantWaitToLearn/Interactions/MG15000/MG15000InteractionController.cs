@@ -158,9 +158,6 @@ namespace MelvoRio.CantWaitToLearn.Interactions.MG15000
         protected void OnActionSubmitted(bool isCorrect)
         {
             SubmitAnswer(isCorrect);
-            // After a correct answer currentColumn points to the next column, or past the end,
-            // where the view ignores it.
-            view.ShowFeedback(isCorrect, currentColumn);
         }
     }
 }
