@@ -173,9 +173,6 @@ namespace MelvoRio.CantWaitToLearn.Interactions.MG15010
         protected void OnActionSubmitted(bool isCorrect)
         {
             SubmitAnswer(isCorrect);
-            // currentColumn has already advanced on a correct answer, so this feedback goes to the
-            // next column, or nowhere after the last.
-            view.ShowFeedback(isCorrect, currentColumn);
         }
 
         private int GetColumnEquationAnswer(VerticalMiniEquationData miniEquationData)
