@@ -55,7 +55,7 @@ namespace MelvoRio.CantWaitToLearn.DebugTools
         {
             // This sends one unlock event per configured exercise. Nothing is unlocked directly
             // here, so the effect depends entirely on who listens for these events.
-            var allExerciseConfigs = exerciseConfig.GetAllExercises();
+            var allExerciseConfigs = exerciseConfig.GetAllExercises(e => e != null);
 
             // The loop variable hides the injected exerciseConfig field inside this loop.
             foreach (var exerciseConfig in allExerciseConfigs)
