@@ -72,7 +72,7 @@ namespace MelvoRio.CantWaitToLearn.DebugTools.SetExerciseScore
 
         protected void InitializeExercises()
         {
-            var exercises = configProvider.GetAllExercises();
+            var exercises = configProvider.GetAllExercises(e => e != null);
             
             // Order alphabetically.
             exercises.Sort((x, y) => (x.Name ?? x.Id).CompareTo(y.Name ?? y.Id));
