@@ -101,7 +101,7 @@ namespace MelvoRio.CantWaitToLearn.DebugTools.OpenExercise
         {
             ClearExercises();
 
-            var exercises = exerciseConfigProvider.GetAllExercises(null);
+            var exercises = exerciseConfigProvider.GetAllExercises(e => e != null);
             exercises.Sort(delegate (BaseExerciseConfig x, BaseExerciseConfig y) { return x.Id.CompareTo(y.Id); });
             foreach (var exercise in exercises)
             {
