@@ -227,6 +227,24 @@ namespace CantWaitToLearn.Tests
             WaitForPlaying("SampleInteraction", "s2");
         }
 
+        [Fact]
+        public void InAnAssessmentAWrongAnswerEndsTheInteractionAsAFailure()
+        {
+            SignIn();
+            WriteExercise("as1", ("s1", "SampleInteraction", ""), ("s2", "SampleInteraction", ""));
+            var assessment = new MelvoRio.CantWaitToLearn.Grades.Lesson { LessonId = "lesson-1", LessonType = "Assessment" };
+            Project.Resolve<ExerciseLaunchCommand.Factory>().Create("as1", "b1", null, assessment).ExecuteAndWait();
+            WaitForPlaying("SampleInteraction", "s1");
+            var data = Data<BaseInteractionData>("SampleInteraction");
+            Frames(5);
+
+            Click("SampleInteraction", "IncorrectButton");
+            Assert.True(RunUntil(() => data.StateRX.Value == InteractionState.Success || data.StateRX.Value == InteractionState.Fail), "interaction did not end");
+            Assert.Equal(InteractionState.Fail, data.StateRX.Value);
+            Assert.False(data.IsSuccess);
+            Assert.Equal(1, data.MistakesMade);
+        }
+
         // E3: the scene's settings button opens the exercise's settings: sound and music toggle, leaving is confirmed first.
         [Fact]
         public void SettingsMenuTogglesSoundAndMusicAndAsksBeforeLeaving()
