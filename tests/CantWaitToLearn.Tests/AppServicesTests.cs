@@ -112,6 +112,16 @@ namespace CantWaitToLearn.Tests
             var round = Enumerable.Range(0, 3).Select(_ => helper.GenerateEquation(EquationOperator.multiply, custom).GetAnswer()).ToList();
             Assert.Equal(new[] { 6f, 20f, 42f }, round.OrderBy(a => a));
 
+            // An equation listed twice is asked twice in a round.
+            var repeated = new EquationSettings(useCustomEquation: true, equations: new List<EquationData>
+            {
+                new EquationData { FirstOperand = 2, OperatorSymbol = "x", SecondOperand = 3 },
+                new EquationData { FirstOperand = 2, OperatorSymbol = "x", SecondOperand = 3 },
+                new EquationData { FirstOperand = 4, OperatorSymbol = "x", SecondOperand = 5 },
+            });
+            round = Enumerable.Range(0, 3).Select(_ => helper.GenerateEquation(EquationOperator.multiply, repeated).GetAnswer()).ToList();
+            Assert.Equal(new[] { 6f, 6f, 20f }, round.OrderBy(a => a));
+
             var answers = helper.GetListOfRandomAnswers(4, 1, 10, 7);
             Assert.Single(answers, 7);
             Assert.Equal(4, answers.Distinct().Count());
