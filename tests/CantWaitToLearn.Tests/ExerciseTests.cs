@@ -203,6 +203,17 @@ namespace CantWaitToLearn.Tests
         }
 
         [Fact]
+        public void PracticeForAnAssessmentWithoutRecordedMistakesGoesBackToTheLessonsPage()
+        {
+            SignIn();
+            Project.Resolve<IUserService>().Progress.PlayerCurrentBuilding.Value = "b1";
+
+            Project.Resolve<PracticeModeLaunchCommand.Factory>().Create("as1").ExecuteAndWait();
+            Assert.True(RunUntil(() => IsLoaded("GamesPerBuilding")), "the lessons page was not shown");
+            Assert.False(IsLoaded("Exercise"));
+        }
+
+        [Fact]
         public void WrongAnswersTakeALifeEachAndTheLastLifeFailsTheInteraction()
         {
             SignIn();
