@@ -72,7 +72,7 @@ namespace MelvoRio.CantWaitToLearn.User.Migration
                     Debug.Log($"[{this.GetType().Name}] Migrating bubble progress for user: '{userId}'.");
                     
                     // search for all bubbles
-                    foreach (var grade in userData["Grades"] as JObject)
+                    foreach (var grade in userData["Grades"] as JObject ?? new JObject())
                     {
                         foreach (var building in grade.Value["Buildings"] as JObject)
                         {
@@ -154,7 +154,7 @@ namespace MelvoRio.CantWaitToLearn.User.Migration
                     Debug.Log($"[{this.GetType().Name}] Recovering bubble progress for user: '{userId}'.");
                     
                     // search for all bubbles
-                    foreach (var grade in userData["Grades"] as JObject)
+                    foreach (var grade in userData["Grades"] as JObject ?? new JObject())
                     {
                         foreach (var building in grade.Value["Buildings"] as JObject)
                         {
