@@ -42,6 +42,10 @@ namespace MelvoRio.CantWaitToLearn.User.Migration
             foreach (var data in zippedData.Values)
             {
                 var loadedProfileData = data.Profile;
+                if (loadedProfileData == null || data.ProgressPerProgramme.Count == 0)
+                {
+                    continue;
+                }
                 // Only the first progress entry exists at this version, so index 0 is the whole
                 // progress record.
                 var progressForProgramme = data.ProgressPerProgramme[0];
@@ -76,6 +80,10 @@ namespace MelvoRio.CantWaitToLearn.User.Migration
             foreach (var data in zippedData.Values)
             {
                 var loadedProfileData = data.Profile;
+                if (loadedProfileData == null || data.ProgressPerProgramme.Count == 0)
+                {
+                    continue;
+                }
 
                 #region RELOCATING BACK
 
