@@ -502,9 +502,10 @@ namespace MelvoRio.CantWaitToLearn.Authentication
                 userProgressMeta = new Dictionary<string, Google.Apis.Drive.v3.Data.File>();
             }
 
-            // The cache is keyed by file name, so each course keeps its own progress file.
+            // The cache is keyed by file name, so each course keeps its own progress file. An
+            // earlier upload that failed leaves Id unset, and the file is then created again.
             var fileName = $"{courseId}_{programmeId}_progressData.json";
-            bool isFileNotCreated = !userProgressMeta.ContainsKey(fileName);
+            bool isFileNotCreated = !userProgressMeta.ContainsKey(fileName) || userProgressMeta[fileName].Id == null;
             if (isFileNotCreated)
             {
                 var file = new Google.Apis.Drive.v3.Data.File();
