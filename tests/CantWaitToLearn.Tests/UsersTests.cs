@@ -89,5 +89,28 @@ namespace CantWaitToLearn.Tests
             Assert.Equal(TimeSpan.FromMinutes(12), progress.TotalPlaytime.Value);
             Assert.Equal(3, progress.Stars["ex1"]);
         }
+
+        [Fact]
+        public void MigrationsMoveALearnersGradeWhenAnotherLearnerHasNoProgressYet()
+        {
+            // Mia has played; Ben was made on the same device but has no progress saved yet.
+            var mia = Guid.NewGuid();
+            var ben = Guid.NewGuid();
+            PlayerPrefs.SetString("PlayerProfile", "{\"" + mia + "\":{\"PlayerName\":{\"Value\":\"Mia\",\"HasValue\":true}," +
+                "\"PlayerGrade\":{\"Value\":2,\"HasValue\":true},\"PlayerCurrentBuilding\":{\"Value\":\"b1\",\"HasValue\":true}," +
+                "\"PlayerUnlockedFirstBuilding\":{\"Value\":true,\"HasValue\":true},\"TotalPlaytime\":{\"Value\":\"00:12:00\",\"HasValue\":true}}," +
+                "\"" + ben + "\":{\"PlayerName\":{\"Value\":\"Ben\",\"HasValue\":true},\"PlayerGrade\":{\"Value\":1,\"HasValue\":true}," +
+                "\"TotalPlaytime\":{\"Value\":\"00:00:00\",\"HasValue\":true}}}");
+            PlayerPrefs.SetString("PlayerProgress", "{\"" + mia + "\":{\"Stars\":{\"ex1\":3}}}");
+
+            LoadScene(MelvoRio.CantWaitToLearn.App.SceneHelper.Splash);
+            Assert.True(RunUntil(() => IsLoaded("Accounts") || IsLoaded("ChooseContext"), 3000));
+            Assert.Equal("Ben", Project.Resolve<IUserDataProvider>().GetUserProfileByPlayerGuid(ben).PlayerName.Value);
+            var serverMath = Project.Resolve<ProgrammeLibrary>().GetProgrammeById("ua-uk-math");
+            var progress = Await(Await(Project.Resolve<ProgressProvider>().GetProgressForProgramme(serverMath)).GetProgressForUser(mia));
+            Assert.Equal(2, progress.PlayerGrade.Value);
+            Assert.Equal("b1", progress.PlayerCurrentBuilding.Value);
+            Assert.Equal(TimeSpan.FromMinutes(12), progress.TotalPlaytime.Value);
+        }
     }
 }
