@@ -141,6 +141,33 @@ namespace CantWaitToLearn.Tests
         }
 
         [Fact]
+        public void ProgressOfOneProgrammeIsKeptInItsOwnFilePerCourse()
+        {
+            var google = Project.Resolve<GoogleDataService>();
+            google.Initialize(Token(Pupil));
+            // A programme of its own, so that its progress files in the stand-in Drive are this test's.
+            var programmeId = "c4" + Guid.NewGuid().ToString("N");
+            var progress = new UserProgressData();
+            progress.Stars["ex1"] = 2;
+            var otherProgress = new UserProgressData();
+            otherProgress.Stars["ex1"] = 1;
+            try
+            {
+                Await(google.SaveUserProgressData(progress, programmeId, CourseId));
+                Await(google.SaveUserProgressData(otherProgress, programmeId, OtherCourseId));
+
+                google.Reset();
+                google.Initialize(Token(Pupil));
+                Assert.Equal(2, Await(google.GetUserProgressData(programmeId, CourseId)).Stars["ex1"]);
+                Assert.Equal(1, Await(google.GetUserProgressData(programmeId, OtherCourseId)).Stars["ex1"]);
+            }
+            finally
+            {
+                Await(google.RemoveUserProgressData(programmeId));
+            }
+        }
+
+        [Fact]
         public void AnExpiringAccessTokenIsRenewedWithTheRefreshToken()
         {
             StartClassroom();
