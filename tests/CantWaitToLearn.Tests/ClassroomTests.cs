@@ -168,6 +168,30 @@ namespace CantWaitToLearn.Tests
         }
 
         [Fact]
+        public void RemovingTheSignedInPupilsAccountDeletesItsProfileFromDrive()
+        {
+            var google = Project.Resolve<GoogleDataService>();
+            google.Initialize(Token(Pupil));
+            var profile = new UserProfileData();
+            profile.PlayerName.Value = "Paul";
+            Await(google.SaveCurrentUserDataProfile(profile));
+            try
+            {
+                StartClassroom();
+                var data = Project.Resolve<IUserDataProvider>();
+                Await(data.Reset());
+                Assert.NotNull(data.GetUserProfileByPlayerGuid(profile.PlayerGuid.Value));
+
+                Await(Project.Resolve<IUserService>().RemoveUserAccount(profile.PlayerGuid.Value));
+                Assert.DoesNotContain(Server.Google.Files(), f => f.Name == "profile.json" && f.Owner == "100000000000000000003");
+            }
+            finally
+            {
+                Await(google.DeleteUserDataProfile());
+            }
+        }
+
+        [Fact]
         public void AnExpiringAccessTokenIsRenewedWithTheRefreshToken()
         {
             StartClassroom();
