@@ -142,6 +142,26 @@ namespace CantWaitToLearn.Tests
 
         // A3
         [Fact]
+        public void RemoteContentOffersNoUpdateForDemoPackagesThatWereNeverDownloaded()
+        {
+            Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
+            var math = ProgrammeMapper.ProgrammeFromConfig(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes.First(p => p.Id == "ua-uk-math"));
+            var content = Project.Resolve<IRemoteContentService>();
+            Await(content.RefreshRemoteContentStatus(math).AsUniTask());
+            var status = content.GetProgrammeContentStatus(math);
+            status.SetChunkAction(status.ChunkStatuses.Single(), IChunkStatus.ChunkAction.Download);
+            Await(content.ApplyContentStatus(status, null).AsUniTask());
+
+            Await(content.RefreshRemoteContentStatus(math).AsUniTask());
+            status = content.GetProgrammeContentStatus(math);
+            Assert.False(status.DemoPackagesAreLocallyAvailable);
+            Assert.False(status.DemoPackagesHaveUpdates);
+            Assert.False(status.HasUpdate);
+            Assert.Equal(0, status.GetTotalDownloadSizeBytes());
+        }
+
+        // A3
+        [Fact]
         public void RemoteContentUsesTheCachedManifestWhenTheHostIsUnreachable()
         {
             Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
