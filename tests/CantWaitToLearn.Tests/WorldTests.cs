@@ -182,6 +182,27 @@ namespace CantWaitToLearn.Tests
             Assert.False(PlayerPrefs.HasKey("QueuedEndedPlaySession"));
         }
 
+        // D10
+        [Fact]
+        public void PlaySessionRestoredOnRegainingFocusIsNotSentAgainOnTheNextStart()
+        {
+            LogInLearner();
+            var events = Project.Resolve<IEventDispatcher>();
+            var sessions = Project.Resolve<PlaySessionController>();
+            Await(sessions.Initialize());
+            var ended = new System.Collections.Generic.List<PlaySessionEndedEvent>();
+            events.AddEventListener<PlaySessionEndedEvent>(e => ended.Add(e));
+
+            events.DispatchEvent(new StartPlaySessionEvent { At = DateTime.Now, UserProfileData = Project.Resolve<IUserService>().Profile, ProgrammeId = "ua-uk-math" });
+            Application.SimulateFocus(false);
+            Application.SimulateFocus(true);
+            Assert.True(sessions.PlaySessionInProgress);
+            events.DispatchEvent(new EndPlaySessionEvent { At = DateTime.Now });
+
+            Await(sessions.DispatchPersistedEvents());
+            Assert.Single(ended);
+        }
+
         // D7
         [Fact]
         public void UpgradeInfoLinksUpgradesToProgressAndGivesTheCurrentAndNextOnes()
