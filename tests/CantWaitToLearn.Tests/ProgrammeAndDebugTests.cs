@@ -491,6 +491,32 @@ namespace CantWaitToLearn.Tests
             Assert.True(content.IsGradeLocallyAvailable(math, "grade-g1"));
         }
 
+        // B15
+        [Fact]
+        public void CancellingTheConfirmationReturnsToTheChoiceEvenAfterAGradeOnlyFlow()
+        {
+            var math = FetchProgrammes().GetProgrammeById("ua-uk-math");
+            var view = Project.Resolve<DownloadableContentView>();
+            var downloads = Project.Resolve<LaunchDownloadableContentCommand.Factory>();
+            var grades = new Dictionary<Programme, List<string>> { [math] = new List<string> { "grade-g1" } };
+            var declined = downloads.Create().ExecuteDownloadConfirmationForGrades(true, grades).AsTask();
+            Assert.True(RunUntil(() => view.DownloadConfirmationPanel.activeInHierarchy, 600));
+            Frames(1);
+            view.CancelConfirmButton.onClick.Invoke();
+            Assert.True(RunUntil(() => declined.IsCompleted, 600));
+
+            var chosen = downloads.Create().ExecutePreSelectedDownload(true, grades).AsTask();
+            Assert.True(RunUntil(() => view.ChooseContentPanel.activeInHierarchy, 600));
+            Frames(1);
+            view.ConfirmButton.onClick.Invoke();
+            Assert.True(view.DownloadConfirmationPanel.activeInHierarchy);
+            view.CancelConfirmButton.onClick.Invoke();
+            Frames(1);
+
+            Assert.True(view.ChooseContentPanel.activeInHierarchy);
+            Assert.False(chosen.IsCompleted);
+        }
+
         // H6
         [Fact]
         public void AssetDemoScriptsDoTheirEffectsOverFrames()
