@@ -382,6 +382,32 @@ namespace CantWaitToLearn.Tests
 
         // A13
         [Fact]
+        public void APanelThatAStateMakesFromItsPrefabUnderTheControllerShows()
+        {
+            var root = new GameObject("Panels");
+            root.SetActive(false);
+            var controller = root.AddComponent<UIPanelController>();
+            controller.DefaultActiveSubPanels = new List<string>();
+            controller.SubPanelsPrefabs = new List<UISubPanel>();
+            controller.PanelsParent = root.transform;
+            var prefab = new GameObject("Settings");
+            prefab.SetActive(false);
+            var settings = prefab.AddComponent<UIPanel>();
+            settings.ActiveStates = new List<string> { "Settings" };
+            controller.PanelsPrefabs = new List<UIPanel> { settings };
+            Project.Inject(controller);
+            root.SetActive(true);
+            Frames(1);
+
+            Project.Resolve<IEventDispatcher>().DispatchEvent(new UISetStateEvent("Settings"));
+            Frames(1);
+
+            var shown = root.GetComponentsInChildren<UIPanel>(true).Single();
+            Assert.True(shown.gameObject.activeSelf);
+        }
+
+        // A13
+        [Fact]
         public void PageSwiperTurnsAPageOnAFarEnoughSwipeAndMovesToAnIndex()
         {
             var go = new GameObject("Swiper");
