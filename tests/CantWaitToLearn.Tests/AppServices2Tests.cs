@@ -408,6 +408,31 @@ namespace CantWaitToLearn.Tests
 
         // A13
         [Fact]
+        public void ALoaderHiddenWhileItFadesInLetsEveryCallerThatShowedItGoOn()
+        {
+            var loaderObject = new GameObject("Loader");
+            loaderObject.SetActive(false);
+            var loader = loaderObject.AddComponent<FadeLoaderView>();
+            var overlay = new GameObject("Overlay");
+            var overlayGroup = overlay.AddComponent<CanvasGroup>();
+            typeof(FadeLoaderView).GetField("targetObject", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(loader, overlay);
+            typeof(FadeLoaderView).GetField("canvasGroup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(loader, overlayGroup);
+            loaderObject.SetActive(true);
+            Frames(1);
+
+            var shown = loader.ShowAsync();
+            var shownAgain = loader.ShowAsync();
+            Frames(2);
+            var hidden = loader.HideAsync();
+
+            Await(shown);
+            Await(shownAgain);
+            Await(hidden);
+            Assert.False(overlay.activeSelf);
+        }
+
+        // A13
+        [Fact]
         public void PageSwiperTurnsAPageOnAFarEnoughSwipeAndMovesToAnIndex()
         {
             var go = new GameObject("Swiper");
