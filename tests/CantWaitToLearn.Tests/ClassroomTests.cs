@@ -483,5 +483,37 @@ namespace CantWaitToLearn.Tests
                 Await(google.DeleteUserDataProfile());
             }
         }
+
+        [Fact]
+        public void TheStudentOverviewShowsAPupilsPlaytimeOfMoreThanADayInFull()
+        {
+            ClearClassConfig();
+            var google = Project.Resolve<GoogleDataService>();
+            Await(google.SaveCourseConfig(CourseId, new ClassConfig { StartingGrades = new List<ProgrammeStartingGrade> { new ProgrammeStartingGrade { ProgrammeId = math.Id, StartingGrade = 1 } } }));
+            StartClassroom();
+            DownloadMathContent();
+            // Paul has played for a day and two and a half hours.
+            var work = Await(google.GetCourseWork(CourseId));
+            var submission = Await(google.GetAllStudentSubmission(CourseId, work)).Single(s => s.UserId == "100000000000000000003");
+            Await(Project.Resolve<AzureContainerStorageService>().UploadObjectToAzureBlobStorage(
+                new CompressedUserProgress { PlayerGuid = Guid.NewGuid(), ProgrammeId = math.Id, PlayerGrade = 1, CompletedExerciseIds = new List<string>(),
+                    AssessmentProgress = new List<AssessmentProgress>(), TotalPlaytime = new TimeSpan(1, 2, 30, 0) },
+                math.Id, CourseId + "_" + work.Id + "_" + submission.Id + "_progress.json"));
+            LogInWithAccount(Teacher, UserType.Teacher);
+            try
+            {
+                LoadScene("CaregiverMenu");
+                var view = SceneContainer("CaregiverMenu").Resolve<MelvoRio.CantWaitToLearn.TeacherScreen.StudentOverviewView>();
+                string Playtime() => view.GetComponentsInChildren<MelvoRio.CantWaitToLearn.TeacherScreen.StudentListItemView>(true)
+                    .Select(row => row.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).ToArray())
+                    .Where(labels => labels[0].text == "Paul Pupil" && labels[1].text == "1").Select(labels => labels[2].text).FirstOrDefault();
+                Assert.True(RunUntil(() => Playtime() != null));
+                Assert.Equal("26h 30m", Playtime());
+            }
+            finally
+            {
+                Await(google.DeleteUserDataProfile());
+            }
+        }
     }
 }
