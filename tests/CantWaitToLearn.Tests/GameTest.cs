@@ -134,7 +134,7 @@ namespace CantWaitToLearn.Tests
         }
 
         /// <summary>The shapes each instruction names, in the order the caregiver taps them.</summary>
-        private static readonly Dictionary<string, (ShapeType, ShapeSize, int, ShapeType, ShapeSize, int)> instructions =
+        protected static readonly Dictionary<string, (ShapeType, ShapeSize, int, ShapeType, ShapeSize, int)> instructions =
             new Dictionary<string, (ShapeType, ShapeSize, int, ShapeType, ShapeSize, int)>
             {
                 ["caregiver-lock-instruction01"] = (ShapeType.Circle, ShapeSize.Large, 2, ShapeType.Square, ShapeSize.Large, 4),

@@ -83,6 +83,17 @@ namespace CantWaitToLearn.Tests
             Tap(view.CancelButton);
             Assert.True(RunUntil(() => request.IsCompleted));
             Assert.Equal(CaregiverLockController.LockResult.Canceled, request.Result);
+
+            // The named shapes tapped in the wrong order clear the taps, and the caregiver then passes the lock.
+            request = controller.RequestLockAndWaitForResult().AsTask();
+            Frames(2);
+            var (a, aSize, aTimes, b, bSize, bTimes) = instructions[view.instructionText.GetComponent<Polyglot.LocalizedTextMeshProUGUI>().Key];
+            foreach (var (type, size, times) in new[] { (b, bSize, bTimes), (a, aSize, aTimes) })
+                for (var i = 0; i < times; i++) view.shapeButtons.Single(s => s.shape.Equals(new Shape(type, size))).button.onClick.Invoke();
+            Assert.True(RunUntil(() => view.shapeToggles.All(t => !t.isOn), 600), "the wrong entry was kept");
+            PassLock(view);
+            Assert.True(RunUntil(() => request.IsCompleted));
+            Assert.Equal(CaregiverLockController.LockResult.Correct, request.Result);
         }
 
         [Fact]
