@@ -542,6 +542,20 @@ namespace CantWaitToLearn.Tests
             Assert.False(view.Canvas.enabled);
         }
 
+        // D11: the back button tapped while the first cutscene fades in, before any page shows, cancels it.
+        [Fact]
+        public void CutsceneIsCancelledByTheBackButtonBeforeItsFirstPageShows()
+        {
+            WriteCutscene("Default", "\"CharacterPosition\":\"Left\",\"SpeechText\":\"Look\"");
+            var view = Project.Resolve<NarrativeCutsceneView>();
+            bool completed = false, cancelled = false;
+            Project.Resolve<IEventDispatcher>().DispatchEvent(new CutsceneEvent("cutscene-test", () => completed = true, () => cancelled = true));
+            Tap(view.BackButton);
+            Assert.True(RunUntil(() => cancelled, 600));
+            Assert.False(completed);
+            Assert.False(view.Canvas.enabled);
+        }
+
         private static void SetField(object owner, string name, object value)
         {
             for (var type = owner.GetType(); type != null; type = type.BaseType)
