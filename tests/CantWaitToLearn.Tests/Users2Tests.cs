@@ -80,9 +80,17 @@ namespace CantWaitToLearn.Tests
 
             request = controller.RequestLockAndWaitForResult(true).AsTask();
             Frames(2);
+            view.shapeButtons[0].button.onClick.Invoke();
             Tap(view.CancelButton);
             Assert.True(RunUntil(() => request.IsCompleted));
             Assert.Equal(CaregiverLockController.LockResult.Canceled, request.Result);
+
+            // A shape tapped before the cancel is not kept: the next request is passed.
+            request = controller.RequestLockAndWaitForResult().AsTask();
+            Frames(2);
+            PassLock(view);
+            Assert.True(RunUntil(() => request.IsCompleted), "the lock was not passed");
+            Assert.Equal(CaregiverLockController.LockResult.Correct, request.Result);
 
             // The named shapes tapped in the wrong order clear the taps, and the caregiver then passes the lock.
             request = controller.RequestLockAndWaitForResult().AsTask();
