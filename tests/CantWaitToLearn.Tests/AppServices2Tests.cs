@@ -142,6 +142,26 @@ namespace CantWaitToLearn.Tests
 
         // A3
         [Fact]
+        public void RemoteContentOffersNoUpdateForDemoPackagesThatWereNeverDownloaded()
+        {
+            Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
+            var math = ProgrammeMapper.ProgrammeFromConfig(Project.Resolve<RemoteConfigurationProvider>().GetRemoteConfig().Programmes.First(p => p.Id == "ua-uk-math"));
+            var content = Project.Resolve<IRemoteContentService>();
+            Await(content.RefreshRemoteContentStatus(math).AsUniTask());
+            var status = content.GetProgrammeContentStatus(math);
+            status.SetChunkAction(status.ChunkStatuses.Single(), IChunkStatus.ChunkAction.Download);
+            Await(content.ApplyContentStatus(status, null).AsUniTask());
+
+            Await(content.RefreshRemoteContentStatus(math).AsUniTask());
+            status = content.GetProgrammeContentStatus(math);
+            Assert.False(status.DemoPackagesAreLocallyAvailable);
+            Assert.False(status.DemoPackagesHaveUpdates);
+            Assert.False(status.HasUpdate);
+            Assert.Equal(0, status.GetTotalDownloadSizeBytes());
+        }
+
+        // A3
+        [Fact]
         public void RemoteContentUsesTheCachedManifestWhenTheHostIsUnreachable()
         {
             Await(Project.Resolve<IRemoteConfigurationController>().FetchConfig());
@@ -358,6 +378,57 @@ namespace CantWaitToLearn.Tests
             Await(loader.HideAsync());
             Assert.False(overlay.activeSelf);
             Assert.Equal(0f, overlayGroup.alpha);
+        }
+
+        // A13
+        [Fact]
+        public void APanelThatAStateMakesFromItsPrefabUnderTheControllerShows()
+        {
+            var root = new GameObject("Panels");
+            root.SetActive(false);
+            var controller = root.AddComponent<UIPanelController>();
+            controller.DefaultActiveSubPanels = new List<string>();
+            controller.SubPanelsPrefabs = new List<UISubPanel>();
+            controller.PanelsParent = root.transform;
+            var prefab = new GameObject("Settings");
+            prefab.SetActive(false);
+            var settings = prefab.AddComponent<UIPanel>();
+            settings.ActiveStates = new List<string> { "Settings" };
+            controller.PanelsPrefabs = new List<UIPanel> { settings };
+            Project.Inject(controller);
+            root.SetActive(true);
+            Frames(1);
+
+            Project.Resolve<IEventDispatcher>().DispatchEvent(new UISetStateEvent("Settings"));
+            Frames(1);
+
+            var shown = root.GetComponentsInChildren<UIPanel>(true).Single();
+            Assert.True(shown.gameObject.activeSelf);
+        }
+
+        // A13
+        [Fact]
+        public void ALoaderHiddenWhileItFadesInLetsEveryCallerThatShowedItGoOn()
+        {
+            var loaderObject = new GameObject("Loader");
+            loaderObject.SetActive(false);
+            var loader = loaderObject.AddComponent<FadeLoaderView>();
+            var overlay = new GameObject("Overlay");
+            var overlayGroup = overlay.AddComponent<CanvasGroup>();
+            typeof(FadeLoaderView).GetField("targetObject", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(loader, overlay);
+            typeof(FadeLoaderView).GetField("canvasGroup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(loader, overlayGroup);
+            loaderObject.SetActive(true);
+            Frames(1);
+
+            var shown = loader.ShowAsync();
+            var shownAgain = loader.ShowAsync();
+            Frames(2);
+            var hidden = loader.HideAsync();
+
+            Await(shown);
+            Await(shownAgain);
+            Await(hidden);
+            Assert.False(overlay.activeSelf);
         }
 
         // A13

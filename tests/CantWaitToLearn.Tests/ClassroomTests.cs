@@ -141,6 +141,57 @@ namespace CantWaitToLearn.Tests
         }
 
         [Fact]
+        public void ProgressOfOneProgrammeIsKeptInItsOwnFilePerCourse()
+        {
+            var google = Project.Resolve<GoogleDataService>();
+            google.Initialize(Token(Pupil));
+            // A programme of its own, so that its progress files in the stand-in Drive are this test's.
+            var programmeId = "c4" + Guid.NewGuid().ToString("N");
+            var progress = new UserProgressData();
+            progress.Stars["ex1"] = 2;
+            var otherProgress = new UserProgressData();
+            otherProgress.Stars["ex1"] = 1;
+            try
+            {
+                Await(google.SaveUserProgressData(progress, programmeId, CourseId));
+                Await(google.SaveUserProgressData(otherProgress, programmeId, OtherCourseId));
+
+                google.Reset();
+                google.Initialize(Token(Pupil));
+                Assert.Equal(2, Await(google.GetUserProgressData(programmeId, CourseId)).Stars["ex1"]);
+                Assert.Equal(1, Await(google.GetUserProgressData(programmeId, OtherCourseId)).Stars["ex1"]);
+            }
+            finally
+            {
+                Await(google.RemoveUserProgressData(programmeId));
+            }
+        }
+
+        [Fact]
+        public void RemovingTheSignedInPupilsAccountDeletesItsProfileFromDrive()
+        {
+            var google = Project.Resolve<GoogleDataService>();
+            google.Initialize(Token(Pupil));
+            var profile = new UserProfileData();
+            profile.PlayerName.Value = "Paul";
+            Await(google.SaveCurrentUserDataProfile(profile));
+            try
+            {
+                StartClassroom();
+                var data = Project.Resolve<IUserDataProvider>();
+                Await(data.Reset());
+                Assert.NotNull(data.GetUserProfileByPlayerGuid(profile.PlayerGuid.Value));
+
+                Await(Project.Resolve<IUserService>().RemoveUserAccount(profile.PlayerGuid.Value));
+                Assert.DoesNotContain(Server.Google.Files(), f => f.Name == "profile.json" && f.Owner == "100000000000000000003");
+            }
+            finally
+            {
+                Await(google.DeleteUserDataProfile());
+            }
+        }
+
+        [Fact]
         public void AnExpiringAccessTokenIsRenewedWithTheRefreshToken()
         {
             StartClassroom();
@@ -426,6 +477,38 @@ namespace CantWaitToLearn.Tests
                     .Select(row => row.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Take(2).Select(label => label.text).ToArray()).ToArray();
                 Assert.True(RunUntil(() => Rows().Length == 2 && Rows().All(row => !string.IsNullOrEmpty(row[1]))));
                 Assert.Equal(new[] { new[] { "Paul Pupil", "2" }, new[] { "Pia Pupil", "1" } }, Rows().OrderBy(row => row[0]));
+            }
+            finally
+            {
+                Await(google.DeleteUserDataProfile());
+            }
+        }
+
+        [Fact]
+        public void TheStudentOverviewShowsAPupilsPlaytimeOfMoreThanADayInFull()
+        {
+            ClearClassConfig();
+            var google = Project.Resolve<GoogleDataService>();
+            Await(google.SaveCourseConfig(CourseId, new ClassConfig { StartingGrades = new List<ProgrammeStartingGrade> { new ProgrammeStartingGrade { ProgrammeId = math.Id, StartingGrade = 1 } } }));
+            StartClassroom();
+            DownloadMathContent();
+            // Paul has played for a day and two and a half hours.
+            var work = Await(google.GetCourseWork(CourseId));
+            var submission = Await(google.GetAllStudentSubmission(CourseId, work)).Single(s => s.UserId == "100000000000000000003");
+            Await(Project.Resolve<AzureContainerStorageService>().UploadObjectToAzureBlobStorage(
+                new CompressedUserProgress { PlayerGuid = Guid.NewGuid(), ProgrammeId = math.Id, PlayerGrade = 1, CompletedExerciseIds = new List<string>(),
+                    AssessmentProgress = new List<AssessmentProgress>(), TotalPlaytime = new TimeSpan(1, 2, 30, 0) },
+                math.Id, CourseId + "_" + work.Id + "_" + submission.Id + "_progress.json"));
+            LogInWithAccount(Teacher, UserType.Teacher);
+            try
+            {
+                LoadScene("CaregiverMenu");
+                var view = SceneContainer("CaregiverMenu").Resolve<MelvoRio.CantWaitToLearn.TeacherScreen.StudentOverviewView>();
+                string Playtime() => view.GetComponentsInChildren<MelvoRio.CantWaitToLearn.TeacherScreen.StudentListItemView>(true)
+                    .Select(row => row.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).ToArray())
+                    .Where(labels => labels[0].text == "Paul Pupil" && labels[1].text == "1").Select(labels => labels[2].text).FirstOrDefault();
+                Assert.True(RunUntil(() => Playtime() != null));
+                Assert.Equal("26h 30m", Playtime());
             }
             finally
             {

@@ -182,6 +182,27 @@ namespace CantWaitToLearn.Tests
             Assert.False(PlayerPrefs.HasKey("QueuedEndedPlaySession"));
         }
 
+        // D10
+        [Fact]
+        public void PlaySessionRestoredOnRegainingFocusIsNotSentAgainOnTheNextStart()
+        {
+            LogInLearner();
+            var events = Project.Resolve<IEventDispatcher>();
+            var sessions = Project.Resolve<PlaySessionController>();
+            Await(sessions.Initialize());
+            var ended = new System.Collections.Generic.List<PlaySessionEndedEvent>();
+            events.AddEventListener<PlaySessionEndedEvent>(e => ended.Add(e));
+
+            events.DispatchEvent(new StartPlaySessionEvent { At = DateTime.Now, UserProfileData = Project.Resolve<IUserService>().Profile, ProgrammeId = "ua-uk-math" });
+            Application.SimulateFocus(false);
+            Application.SimulateFocus(true);
+            Assert.True(sessions.PlaySessionInProgress);
+            events.DispatchEvent(new EndPlaySessionEvent { At = DateTime.Now });
+
+            Await(sessions.DispatchPersistedEvents());
+            Assert.Single(ended);
+        }
+
         // D7
         [Fact]
         public void UpgradeInfoLinksUpgradesToProgressAndGivesTheCurrentAndNextOnes()
@@ -515,6 +536,20 @@ namespace CantWaitToLearn.Tests
             completed = false;
             events.DispatchEvent(new CutsceneEvent("cutscene-test", () => completed = true, () => cancelled = true));
             Assert.True(RunUntil(() => view.CurrentPage.State == PageState.Visible, 600));
+            Tap(view.BackButton);
+            Assert.True(RunUntil(() => cancelled, 600));
+            Assert.False(completed);
+            Assert.False(view.Canvas.enabled);
+        }
+
+        // D11: the back button tapped while the first cutscene fades in, before any page shows, cancels it.
+        [Fact]
+        public void CutsceneIsCancelledByTheBackButtonBeforeItsFirstPageShows()
+        {
+            WriteCutscene("Default", "\"CharacterPosition\":\"Left\",\"SpeechText\":\"Look\"");
+            var view = Project.Resolve<NarrativeCutsceneView>();
+            bool completed = false, cancelled = false;
+            Project.Resolve<IEventDispatcher>().DispatchEvent(new CutsceneEvent("cutscene-test", () => completed = true, () => cancelled = true));
             Tap(view.BackButton);
             Assert.True(RunUntil(() => cancelled, 600));
             Assert.False(completed);
