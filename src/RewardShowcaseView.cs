@@ -6,7 +6,6 @@ using Zenject;
 using MelvoRio.CantWaitToLearn.Audio;
 using System.Threading.Tasks;
 using Cysharp.Threading.Tasks;
-using UnitTask = Cysharp.Threading.Tasks.UniTask;
 
 public class RewardShowcaseView : MonoBehaviour
 {
@@ -179,7 +178,7 @@ public class RewardShowcaseView : MonoBehaviour
         myParticleSystem.gameObject.SetActive(false);
     }
 
-    public async UnitTask Hide()
+    public async UniTask Hide()
     {
         followRewardPosition = true;
 

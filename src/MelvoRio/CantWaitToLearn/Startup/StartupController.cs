@@ -7,7 +7,6 @@ using UnityEngine.SceneManagement;
 using Zenject;
 using UniRx;
 using Cysharp.Threading.Tasks;
-using UniTaskEx = Cysharp.Threading.Tasks.UniTask;
 using Cdm.Authentication.Clients;
 using Cdm.Authentication.Browser;
 using Syvovo.ScreenTransition;
@@ -263,7 +262,7 @@ namespace MelvoRio.CantWaitToLearn.Startup
             Debug.Log("Available programme's: " + string.Join(", ", programmeLibrary.Programmes.Select(p => p.Id)));
 
             // Keeps the method awaitable; the body itself is synchronous.
-            await UniTaskEx.CompletedTask;
+            await UniTask.CompletedTask;
         }
 
         /// <summary>
