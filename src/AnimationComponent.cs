@@ -92,10 +92,10 @@ public class AnimationComponent : MonoBehaviour
 
             // Column and row of the frame, by integer division; e.g. frame 9 at 4 per line is
             // column 1, row 2.
-            var bla = (frame % curFramesPerLine);
-            var bla2 = Mathf.FloorToInt((frame / curFramesPerLine));
+            var column = (frame % curFramesPerLine);
+            var row = Mathf.FloorToInt((frame / curFramesPerLine));
 
-            SetSpritesheetPositionTo(bla, bla2);
+            SetSpritesheetPositionTo(column, row);
         }
     }
 

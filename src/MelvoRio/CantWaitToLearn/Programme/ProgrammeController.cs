@@ -73,18 +73,18 @@ namespace MelvoRio.CantWaitToLearn.Programme
 
 			await globalLoaderView.HideAsync();
 
-			var needListTest = new List<bool>();
-			var countProg400 = programmeLibrary.Programmes.Count;
+			var programmeHasUpdate = new List<bool>();
+			var programmeCount = programmeLibrary.Programmes.Count;
 
 			// Every flag passed to the view is false. The loop only asks the remote content
 			// service for each programme's status.
-			for (int i = 0; i < countProg400; i++)
+			for (int i = 0; i < programmeCount; i++)
 			{
 				remoteContentService.GetProgrammeContentStatus(programmeLibrary.Programmes[i]);
-				needListTest.Add(false);
+				programmeHasUpdate.Add(false);
 			}
 
-			view.CreateButtons(programmeLibrary.Programmes,needListTest);
+			view.CreateButtons(programmeLibrary.Programmes,programmeHasUpdate);
 
             Subscribe();
 		}
