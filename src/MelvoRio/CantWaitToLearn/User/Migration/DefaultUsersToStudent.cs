@@ -61,7 +61,7 @@ namespace MelvoRio.CantWaitToLearn.User.Migration
                 }
             }
             // Writes back to the live profile key, not to a backup key.
-            await UserDataMigrationUtil.PersistUserData(PlayerProfileKey, (JObject)profilesObj);
+            await UserDataMigrationUtil.PersistUserData(PlayerProfileKey, profilesObj);
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace MelvoRio.CantWaitToLearn.User.Migration
                     userProfileData.Remove(PlayerTypePropertyKey);
                 }
             }
-            await UserDataMigrationUtil.PersistUserData(PlayerProfileKey, (JObject)profilesObj);
+            await UserDataMigrationUtil.PersistUserData(PlayerProfileKey, profilesObj);
         }
 
         protected override async UniTask BackupBeforeUp()
