@@ -359,15 +359,7 @@ namespace CantWaitToLearn.Tests
             Assert.True(RunUntil(() => !menu.gameObject.activeSelf, 600));
             Assert.Equal(0f, menuGroup.alpha);
 
-            var loaderObject = new GameObject("Loader");
-            loaderObject.SetActive(false);
-            var loader = loaderObject.AddComponent<FadeLoaderView>();
-            var overlay = new GameObject("Overlay");
-            var overlayGroup = overlay.AddComponent<CanvasGroup>();
-            typeof(FadeLoaderView).GetField("targetObject", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(loader, overlay);
-            typeof(FadeLoaderView).GetField("canvasGroup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(loader, overlayGroup);
-            loaderObject.SetActive(true);
-            Frames(1);
+            var loader = FadeLoader(out var overlay, out var overlayGroup);
             Assert.False(overlay.activeSelf);
             Assert.False(loader.IsShown);
 
@@ -406,19 +398,26 @@ namespace CantWaitToLearn.Tests
             Assert.True(shown.gameObject.activeSelf);
         }
 
-        // A13
-        [Fact]
-        public void ALoaderHiddenWhileItFadesInLetsEveryCallerThatShowedItGoOn()
+        /// <summary>A fade loader with its overlay, woken as a scene would hold it.</summary>
+        private FadeLoaderView FadeLoader(out GameObject overlay, out CanvasGroup overlayGroup)
         {
             var loaderObject = new GameObject("Loader");
             loaderObject.SetActive(false);
             var loader = loaderObject.AddComponent<FadeLoaderView>();
-            var overlay = new GameObject("Overlay");
-            var overlayGroup = overlay.AddComponent<CanvasGroup>();
+            overlay = new GameObject("Overlay");
+            overlayGroup = overlay.AddComponent<CanvasGroup>();
             typeof(FadeLoaderView).GetField("targetObject", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(loader, overlay);
             typeof(FadeLoaderView).GetField("canvasGroup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(loader, overlayGroup);
             loaderObject.SetActive(true);
             Frames(1);
+            return loader;
+        }
+
+        // A13
+        [Fact]
+        public void ALoaderHiddenWhileItFadesInLetsEveryCallerThatShowedItGoOn()
+        {
+            var loader = FadeLoader(out var overlay, out _);
 
             var shown = loader.ShowAsync();
             var shownAgain = loader.ShowAsync();

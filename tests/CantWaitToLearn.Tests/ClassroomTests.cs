@@ -385,13 +385,17 @@ namespace CantWaitToLearn.Tests
         /// <summary>What a pupil's game uploads for its submission: its progress in the class's programme.</summary>
         private void UploadPupilProgress(string userId, Guid playerGuid, int grade, params string[] completedExerciseIds)
         {
+            UploadPupilProgress(userId, new CompressedUserProgress { PlayerGuid = playerGuid, ProgrammeId = math.Id, PlayerGrade = grade,
+                CompletedExerciseIds = completedExerciseIds.ToList(), AssessmentProgress = new List<AssessmentProgress>() });
+        }
+
+        private void UploadPupilProgress(string userId, CompressedUserProgress progress)
+        {
             var google = Project.Resolve<GoogleDataService>();
             var work = Await(google.GetCourseWork(CourseId));
             var submission = Await(google.GetAllStudentSubmission(CourseId, work)).Single(s => s.UserId == userId);
             Await(Project.Resolve<AzureContainerStorageService>().UploadObjectToAzureBlobStorage(
-                new CompressedUserProgress { PlayerGuid = playerGuid, ProgrammeId = math.Id, PlayerGrade = grade, CompletedExerciseIds = completedExerciseIds.ToList(),
-                    AssessmentProgress = new List<AssessmentProgress>() },
-                math.Id, CourseId + "_" + work.Id + "_" + submission.Id + "_progress.json"));
+                progress, math.Id, CourseId + "_" + work.Id + "_" + submission.Id + "_progress.json"));
         }
 
         [Fact]
@@ -493,12 +497,8 @@ namespace CantWaitToLearn.Tests
             StartClassroom();
             DownloadMathContent();
             // Paul has played for a day and two and a half hours.
-            var work = Await(google.GetCourseWork(CourseId));
-            var submission = Await(google.GetAllStudentSubmission(CourseId, work)).Single(s => s.UserId == "100000000000000000003");
-            Await(Project.Resolve<AzureContainerStorageService>().UploadObjectToAzureBlobStorage(
-                new CompressedUserProgress { PlayerGuid = Guid.NewGuid(), ProgrammeId = math.Id, PlayerGrade = 1, CompletedExerciseIds = new List<string>(),
-                    AssessmentProgress = new List<AssessmentProgress>(), TotalPlaytime = new TimeSpan(1, 2, 30, 0) },
-                math.Id, CourseId + "_" + work.Id + "_" + submission.Id + "_progress.json"));
+            UploadPupilProgress("100000000000000000003", new CompressedUserProgress { PlayerGuid = Guid.NewGuid(), ProgrammeId = math.Id, PlayerGrade = 1,
+                CompletedExerciseIds = new List<string>(), AssessmentProgress = new List<AssessmentProgress>(), TotalPlaytime = new TimeSpan(1, 2, 30, 0) });
             LogInWithAccount(Teacher, UserType.Teacher);
             try
             {
