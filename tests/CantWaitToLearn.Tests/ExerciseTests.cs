@@ -208,9 +208,11 @@ namespace CantWaitToLearn.Tests
             SignIn();
             Project.Resolve<IUserService>().Progress.PlayerCurrentBuilding.Value = "b1";
 
-            Project.Resolve<PracticeModeLaunchCommand.Factory>().Create("as1").ExecuteAndWait();
+            var practice = Project.Resolve<PracticeModeLaunchCommand.Factory>().Create("as1").ExecuteAndWait();
             Assert.True(RunUntil(() => IsLoaded("GamesPerBuilding")), "the lessons page was not shown");
             Assert.False(IsLoaded("Exercise"));
+            // The caller's wait ends too, with a failed run.
+            Assert.Equal(ExerciseResult.SuccessState.Failed, Await(practice).SuccessStatus);
         }
 
         [Fact]

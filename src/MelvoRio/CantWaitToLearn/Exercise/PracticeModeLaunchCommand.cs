@@ -45,7 +45,8 @@ namespace MelvoRio.CantWaitToLearn.Exercise
         }
 
         /// <summary>
-        /// Completes only when the exercise scene sets the completion source bound for it.
+        /// Completes when the exercise scene sets the completion source bound for it, or at once as
+        /// a failed run when no practice interactions are found.
         /// </summary>
         public async UniTask<ExerciseResult> ExecuteAndWait()
         {
@@ -139,8 +140,8 @@ namespace MelvoRio.CantWaitToLearn.Exercise
             }
             config.Interactions = interactions.ToArray();
             config.VideosInteractions = videoInteractions.ToArray();
-            // With no interactions the exercise scene is not loaded, and the result task is never
-            // completed here.
+            // With no interactions the exercise scene is not loaded, and the result is completed
+            // here as an incomplete, failed run.
             if (config.Interactions != null && config.Interactions.Length > 0)
             {
                 sceneLoader.LoadScene("Exercise", LoadSceneMode.Single, delegate (DiContainer container)
@@ -156,6 +157,7 @@ namespace MelvoRio.CantWaitToLearn.Exercise
             {
                 Debug.LogError("NO INTERACTIONS FOUND WITH MY COMPETENCIES SAVED!");
                 sceneLoader.LoadScene("GamesPerBuilding", LoadSceneMode.Single);
+                exerciseResult.TrySetResult(new ExerciseResult { CompletionStatus = ExerciseResult.CompletionState.Incomplete, SuccessStatus = ExerciseResult.SuccessState.Failed });
             }
         }
 
