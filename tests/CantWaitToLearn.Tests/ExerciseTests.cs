@@ -246,7 +246,7 @@ namespace CantWaitToLearn.Tests
             SignIn();
             WriteExercise("as1", ("s1", "SampleInteraction", ""), ("s2", "SampleInteraction", ""));
             var assessment = new MelvoRio.CantWaitToLearn.Grades.Lesson { LessonId = "lesson-1", LessonType = "Assessment" };
-            Project.Resolve<ExerciseLaunchCommand.Factory>().Create("as1", "b1", null, assessment).ExecuteAndWait();
+            var result = Project.Resolve<ExerciseLaunchCommand.Factory>().Create("as1", "b1", null, assessment).ExecuteAndWait();
             WaitForPlaying("SampleInteraction", "s1");
             var data = Data<BaseInteractionData>("SampleInteraction");
             Frames(5);
@@ -256,6 +256,13 @@ namespace CantWaitToLearn.Tests
             Assert.Equal(InteractionState.Fail, data.StateRX.Value);
             Assert.False(data.IsSuccess);
             Assert.Equal(1, data.MistakesMade);
+
+            // The mistake cost the assessment its only fruit; answering the next question still ends it.
+            WaitForPlaying("SampleInteraction", "s2");
+            Frames(5);
+            Click("SampleInteraction", "CorrectButton");
+            Assert.Equal(ExerciseResult.CompletionState.Complete, Await(result).CompletionStatus);
+            Assert.Empty(LoggedExceptions);
         }
 
         // E3: the scene's settings button opens the exercise's settings: sound and music toggle, leaving is confirmed first.

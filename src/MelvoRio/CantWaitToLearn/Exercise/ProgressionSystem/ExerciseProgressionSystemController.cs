@@ -56,7 +56,8 @@ namespace MelvoRio.CantWaitToLearn.Exercise.ProgressionSystem
 
         public async UniTask ShowFruitReward()
         {
-            if (IsExerciseCompleted)
+            // Nothing is shown once mistakes have taken every fruit.
+            if (IsExerciseCompleted || _exerciseProgressionView.Rewards.Count == 0)
             {
                 return;
             }
