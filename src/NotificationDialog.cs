@@ -82,8 +82,9 @@ public class NotificationDialog : MonoBehaviour
     {
         canvas.enabled = false;
 
-        onClosed?.Invoke();
+        // The id is cleared before the callback, which may show the next notification.
         currentNotificationId = default(Guid);
+        onClosed?.Invoke();
     }
 
     /// <summary>

@@ -66,6 +66,13 @@ namespace CantWaitToLearn.Tests
             dispatcher.DispatchEvent(new MaintenanceModeActivatedEvent());
             dispatcher.DispatchEvent(new RequiredConnectionNotAvailableEvent());
             Assert.Equal("critical-update-title", Shown());
+
+            // A notice that another's close shows can be closed by its own id.
+            var next = System.Guid.Empty;
+            dialog.Show("generic-error-title", "generic-error-message", onClosed: () => next = dialog.Show("disconnected-title", "disconnected-message"));
+            dialog.Hide();
+            Assert.True(dialog.HideIfCurrent(next));
+            Assert.Null(Shown());
         }
 
         // A2
