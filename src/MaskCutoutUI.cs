@@ -7,14 +7,21 @@ using UnityEngine.UI;
 /// </summary>
 public class MaskCutoutUI : Image
 {
+    private Material cutoutMaterial;
+
     public override Material materialForRendering
     {
         get
         {
-            // Builds a new material on every read, so the base material stays unchanged.
+            // Builds a new material on every read, so the base material stays unchanged. The copy
+            // from the previous read is destroyed, so copies do not pile up.
+            if (cutoutMaterial != null)
+            {
+                Destroy(cutoutMaterial);
+            }
             Material material = new Material(base.materialForRendering);
             material.SetInt("_StencilComp", (int) CompareFunction.NotEqual);
-            return material;
+            return cutoutMaterial = material;
         }
     }
 }
