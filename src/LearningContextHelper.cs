@@ -14,6 +14,7 @@ public class LearningContextHelper
                 return "Formal school";
             case LearningContext.OTHER:
                 return "Other";
+            case LearningContext.NOT_SET:
             case LearningContext.UNKNOWN:
                 return "Not set";
         }
